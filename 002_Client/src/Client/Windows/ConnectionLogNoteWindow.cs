@@ -1,0 +1,7 @@
+namespace Client.Windows
+{
+    public partial class ConnectionLogNoteWindow
+    {
+        private bool enableMessage = true;
+    }
+}

@@ -1,0 +1,6 @@
+namespace Client.Windows
+{
+    public partial class ConnectionViewContactWindow
+    {
+    }
+}

@@ -1,0 +1,68 @@
+using System.Collections.Generic;
+using Client.Enums;
+using Client.Helpers;
+using Client.Views.Controls.Dashboard;
+using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Forms;
+using Daldevel.RemoteDesktopManager.Managers;
+using Daldevel.RemoteDesktopManager.Services;
+using Gtk;
+using UI = Gtk.Builder.ObjectAttribute;
+
+namespace Client.Views.Dashboard
+{
+    public class DashboardDataEntryView : BaseDashboardView
+    {
+        [UI] private readonly Paned splitView;
+        [UI] private readonly Viewport actionContainer;
+        [UI] private readonly Image connectionImage;
+        [UI] private readonly Label connectionName;
+        
+        private readonly DashboardActionList actionList;
+
+        public DashboardDataEntryView() : this(BuilderHelper.CreateBuilder())
+        {
+        }
+
+        private DashboardDataEntryView(Builder builder) : base(builder.GetRawOwnedObject(nameof(MainView)))
+        {
+            builder.Autoconnect(this);
+            BuilderHelper.Translate(this);
+
+            DashboardName = GetType().Name;
+            AllowedActions = new List<DashboardActionType>
+            {
+                DashboardActionType.NAVIGATE_URL, DashboardActionType.VIEW_PASSWORD, DashboardActionType.VIEW_OTP,
+                DashboardActionType.VIEW, DashboardActionType.CHECK_IN, DashboardActionType.CHECK_OUT,
+                DashboardActionType.COPY_USERNAME_PASSWORD, DashboardActionType.COPY_USERNAME, DashboardActionType.COPY_PASSWORD,
+                DashboardActionType.COPY_OTP, DashboardActionType.COPY_DOMAIN, DashboardActionType.ADD_ENTRY,
+                DashboardActionType.PROPERTIES
+            };
+
+            actionList = new DashboardActionList(AllowedActions);
+            SecondaryView = new DashboardSecondaryView(new List<DashboardViewsOption>
+            {
+                DashboardViewsOption.OVERVIEW, DashboardViewsOption.LOGS
+            });
+            
+            actionContainer.Add(actionList);
+            splitView.Add2(SecondaryView);
+            ShowAll();
+        }
+
+        public override void SetConnectionInfo(Connection connection)
+        {
+            if (connection == null)
+                return;
+
+            connectionImage.Pixbuf = connection.LargeImage.ToPixbuf();
+            connectionName.Text = connection.Name;
+        }
+
+        public override void SetControlState()
+        {
+            actionList.Source = UIManager.FrmMain.TreeSource;
+            actionList.RefreshActionButtons();
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    public class ApplicationToolCustom : BaseApplicationTool
+    {
+        public override void Execute()
+        {
+            
+        }
+    }
+}

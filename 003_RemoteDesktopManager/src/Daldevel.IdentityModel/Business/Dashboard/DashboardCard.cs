@@ -1,0 +1,8 @@
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    public class DashboardCard
+    {
+        public string Hyperlink;
+        public string Title;
+    }
+}

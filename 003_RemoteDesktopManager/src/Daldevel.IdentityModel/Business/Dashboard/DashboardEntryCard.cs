@@ -1,0 +1,7 @@
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    public class DashboardEntryCard : DashboardCard
+    {
+        public DashboardEntryItem[] Items;
+    }
+}

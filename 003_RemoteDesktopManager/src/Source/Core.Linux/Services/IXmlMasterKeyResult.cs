@@ -1,0 +1,8 @@
+namespace Daldevel.RemoteDesktopManager.Services
+{
+    public interface IXmlMasterKeyResult
+    {
+        bool Canceled { get; }
+        string MasterKey { get; }
+    }
+}

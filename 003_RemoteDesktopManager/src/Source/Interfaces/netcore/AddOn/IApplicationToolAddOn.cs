@@ -1,0 +1,10 @@
+namespace RemoteDesktopManager.AddOn
+{
+    public interface IApplicationToolAddOn : IAddOn
+    {
+
+        string MenuText { get; }
+        string SvgName { get; }
+        ToolExecuteResult Execute();
+    }
+}

@@ -1,0 +1,18 @@
+using Daldevel.Hub.Clients;
+using System;
+using System.Collections.Generic;
+
+namespace Daldevel.RemoteDesktopManager.Business.DataSources
+{
+    public class TimestampTransactionStates : TransactionStates
+    {
+        public TimestampTransactionStates()
+        {
+            this.UpdatedOn = DateTime.Now;
+            this.System = new Hub.Clients.HubTransactionState();
+            this.Vaults = new Dictionary<string, VaultTransactionState>();
+        }
+
+        public DateTime UpdatedOn { get; set; }
+    }
+}
