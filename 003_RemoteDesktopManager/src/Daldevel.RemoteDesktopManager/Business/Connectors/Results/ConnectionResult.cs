@@ -1,0 +1,6 @@
+namespace Daldevel.RemoteDesktopManager.Business.Connectors.Results
+{
+    public class ConnectionResult
+    {
+    }
+}

@@ -1,0 +1,18 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum DataEntryConnectionType
+    {
+        Credential,
+        UserNamePassword,
+        WebBrowser,
+        StandaloneWeb,
+        WebAccessDetails,
+        WebOtp,
+        EMail,
+        EmailAccessDetails,
+        SecureNote,
+        Software,
+        User,
+        Wifi,
+    }
+}

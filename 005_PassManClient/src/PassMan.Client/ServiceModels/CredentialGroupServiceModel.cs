@@ -1,0 +1,6 @@
+namespace PassMan.Client.ServiceModels
+{
+    public class CredentialGroupServiceModel
+    {
+    }
+}

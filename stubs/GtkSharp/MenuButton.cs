@@ -1,0 +1,39 @@
+// Gtk.MenuButton: a stand-in for the GTK# binding's class that Debian's GTK# 3 (2.99.3, older than GTK 3.6) lacks.
+// It calls libgtk-3.so.0 directly; GTK# maps a native GtkMenuButton (from a Glade file too) to this class by its name.
+namespace Gtk
+{
+    using System;
+    using System.Runtime.InteropServices;
+
+    public class MenuButton : Gtk.ToggleButton
+    {
+        #region Native
+        [DllImport("libgtk-3.so.0", CallingConvention = CallingConvention.Cdecl)]
+        private static extern IntPtr gtk_menu_button_get_type();
+
+        [DllImport("libgtk-3.so.0", CallingConvention = CallingConvention.Cdecl)]
+        private static extern IntPtr gtk_menu_button_new();
+        #endregion
+
+        #region Constructors
+        public MenuButton(IntPtr raw) : base(raw)
+        {
+        }
+
+        public MenuButton() : base(IntPtr.Zero)
+        {
+            if (this.GetType() != typeof(MenuButton))
+            {
+                this.CreateNativeObject(new string[0], new GLib.Value[0]);
+                return;
+            }
+
+            this.Raw = gtk_menu_button_new();
+        }
+        #endregion
+
+        #region GLib.GType
+        public static new GLib.GType GType => new GLib.GType(gtk_menu_button_get_type());
+        #endregion
+    }
+}
