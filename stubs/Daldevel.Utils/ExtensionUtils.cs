@@ -1,4 +1,5 @@
 // Stand-in for ExtensionUtils of the maker's Daldevel.Utils library, which can't be had here: the members that the code calls.
+using System;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -10,6 +11,24 @@ namespace Daldevel.Utils
         public static bool IsEmpty<T>(IEnumerable<T> items)
         {
             return items == null || !items.Any();
+        }
+
+        public static void AddOrUpdate<TKey, TValue>(this IDictionary<TKey, TValue> dictionary, TKey key, TValue value)
+        {
+            dictionary[key] = value;
+        }
+
+        public static void ForEach<T>(this IEnumerable<T> items, Action<T> action)
+        {
+            if (items == null)
+            {
+                return;
+            }
+
+            foreach (var item in items)
+            {
+                action(item);
+            }
         }
         #endregion
     }

@@ -10,6 +10,11 @@ namespace Daldevel.Utils
         {
             return WebUtility.HtmlEncode(value);
         }
+
+        public static string UrlDecode(string value)
+        {
+            return WebUtility.UrlDecode(value);
+        }
         #endregion
     }
 }

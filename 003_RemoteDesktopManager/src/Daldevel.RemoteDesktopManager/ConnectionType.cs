@@ -54,6 +54,7 @@ namespace Daldevel.RemoteDesktopManager
         Tools,
         Form,
         ILO,
+        iDrac,
         KubernetesShell,
         PowerShell,
         MetaInformation,

@@ -15,8 +15,8 @@ namespace RemoteDesktopManager.Tests.Managers
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", home);
             try
             {
-                var first = FileManager.GetDataSourceDirectory(new BaseConnectionDataSource());
-                var second = FileManager.GetDataSourceDirectory(new BaseConnectionDataSource());
+                var first = FileManager.GetDataSourceDirectory(new SQLiteConnectionDataSource());
+                var second = FileManager.GetDataSourceDirectory(new SQLiteConnectionDataSource());
 
                 Assert.StartsWith(FileManager.LocalApplicationDirectory, first);
                 Assert.StartsWith(home, first);

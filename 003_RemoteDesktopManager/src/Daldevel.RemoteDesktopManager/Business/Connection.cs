@@ -1,6 +1,489 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Xml.Serialization;
+
 namespace Daldevel.RemoteDesktopManager.Business
 {
+    /// <summary>
+    /// An entry of a data source: a session, credentials, a document, a contact, a data entry or a group.
+    /// Groups are kept in <see cref="Group"/> as paths separated by '\'; several groups by ';'.
+    /// </summary>
+    [Serializable]
     public class Connection
     {
+        #region Properties
+        public Guid ID { get; set; } = Guid.NewGuid();
+
+        public string Name { get; set; }
+
+        public string Group { get; set; }
+
+        public string Host { get; set; }
+
+        public string Description { get; set; }
+
+        public string Domain { get; set; }
+
+        public ConnectionType ConnectionType { get; set; }
+
+        public string ConnectionSubType { get; set; }
+
+        public ActiveDirectoryConsoleConnection ActiveDirectoryConsole { get; set; } = new ActiveDirectoryConsoleConnection();
+
+        public bool AllowPasswordVariable { get; set; }
+
+        public string CommandLine { get; set; }
+
+        public ConnectionEvents Events { get; set; } = new ConnectionEvents();
+
+        [XmlIgnore]
+        public Daldevel.Drawing.Image Image { get; set; }
+
+        public string ImageName { get; set; }
+
+        public bool IsTemplate { get; set; }
+
+        [XmlIgnore]
+        public string NameFormatted => this.Name;
+
+        public string RepositoryID { get; set; }
+
+        public bool SharedTemplate { get; set; }
+
+        public bool IsPrivate { get; set; }
+
+        public string CredentialConnectionID { get; set; }
+
+        public string PrivateKeyConnectionID { get; set; }
+
+        public string PersonalConnectionID { get; set; }
+
+        public CredentialsConnection Credentials { get; set; } = new CredentialsConnection();
+
+        public VPNConnection VPN { get; set; } = new VPNConnection();
+
+        public ConnectionTools Tools { get; set; } = new ConnectionTools();
+
+        public ConnectionMetaInformation MetaInformation { get; set; } = new ConnectionMetaInformation();
+
+        public DataEntryConnection DataEntry { get; set; } = new DataEntryConnection();
+
+        public bool AllowViewPasswordAction { get; set; }
+
+        public IDracConnection IDrac { get; set; } = new IDracConnection();
+
+        public ILOConnection ILO { get; set; } = new ILOConnection();
+
+        public OTPConnection OTP { get; set; } = new OTPConnection();
+
+        public WebConnection Web { get; set; } = new WebConnection();
+
+        public string Password { get; set; }
+
+        public ProxyTunnelConnection ProxyTunnel { get; set; } = new ProxyTunnelConnection();
+
+        public TerminalConnection Terminal { get; set; } = new TerminalConnection();
+
+        public TerminalConnection TerminalMac { get; set; } = new TerminalConnection();
+
+        public string UserName { get; set; }
+
+        public DocumentConnection Document { get; set; } = new DocumentConnection();
+
+        public string CreationSource { get; set; }
+
+        public bool OpenEmbedded { get; set; }
+
+        public PlayListConnection PlayList { get; set; } = new PlayListConnection();
+
+        public string Status { get; set; }
+
+        public string StatusMessage { get; set; }
+
+        public SyncConnection Sync { get; set; } = new SyncConnection();
+
+        [XmlIgnore]
+        public bool HasOfflineEmbeddedDataInfo => this.OfflineEmbeddedDataInfo != null;
+
+        [XmlIgnore]
+        public string HostUserName
+        {
+            get => this.UserName;
+            set => this.UserName = value;
+        }
+
+        [XmlIgnore]
+        public IntelligentCacheAction IntelligentCacheAction { get; set; }
+
+        public OfflineAction OfflineAction { get; set; }
+
+        public Attachments.OfflineEmbeddedDataInfo OfflineEmbeddedDataInfo { get; set; }
+
+        public SecurityConnection Security { get; set; } = new SecurityConnection();
+
+        [XmlIgnore]
+        public SerializationMode SerializationMode { get; set; }
+
+        /// <summary>
+        /// The user name of the root entry of a data source.
+        /// </summary>
+        public ConnectionRoot Root { get; set; }
+
+        [XmlIgnore]
+        public Connection Parent { get; set; }
+
+        [XmlIgnore]
+        public List<Connection> Children { get; } = new List<Connection>();
+
+        [XmlIgnore]
+        public Connection[] ChildrenSorted => this.Children.OrderBy(c => c.Name, StringComparer.CurrentCultureIgnoreCase).ToArray();
+
+        [XmlIgnore]
+        public bool HasChildren => this.Children.Count > 0;
+
+        [XmlIgnore]
+        public bool IsChild => this.Parent != null;
+
+        [XmlIgnore]
+        public bool IsSecureGroup => this.ConnectionType == ConnectionType.Group && this.Credentials.CredentialType != CredentialResolverConnectionType.None;
+
+        /// <summary>
+        /// The first of the entry's groups.
+        /// </summary>
+        [XmlIgnore]
+        public string GroupMain => this.Group?.Split(';')[0];
+
+        /// <summary>
+        /// Each of the entry's groups.
+        /// </summary>
+        [XmlIgnore]
+        public string[] Groups => string.IsNullOrEmpty(this.Group) ? new string[0] : this.Group.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
+
+        [XmlIgnore]
+        public bool HasImage => this.Image != null;
+
+        public string ImageMD5 { get; set; }
+
+        [XmlIgnore]
+        public string NameExpanded => this.Name;
+
+        /// <summary>
+        /// The name with the entry's main group: "Group\Sub\Name".
+        /// </summary>
+        [XmlIgnore]
+        public string NameFull => string.IsNullOrEmpty(this.GroupMain) ? this.Name : this.GroupMain + "\\" + this.Name;
+
+        /// <summary>
+        /// The SVG image of the entry: its image name without a "#RRGGBB" colour, or else its type.
+        /// </summary>
+        [XmlIgnore]
+        public string SvgName => string.IsNullOrEmpty(this.ImageName) ? this.ConnectionType.ToString() : this.ImageName.Split('#')[0];
+
+        public AddOnConnection AddOn { get; set; } = new AddOnConnection();
+
+        public string CreatedBy { get; set; }
+
+        public DateTime CreationDateTime { get; set; }
+
+        public string CredentialConnectionGroup { get; set; }
+
+        public bool LocalTemplate { get; set; }
+
+        public string TemplateGroup { get; set; }
+
+        public string TemplateGroupData { get; set; }
+
+        public string TemplateName { get; set; }
+
+        /// <summary>
+        /// The ID of the template that the entry was made from.
+        /// </summary>
+        public string TemplateSourceID { get; set; }
+
+        /// <summary>
+        /// The name of the entry's kind; for a data entry, the name of its main kind of information.
+        /// </summary>
+        [XmlIgnore]
+        public string ConnectionTypeName
+        {
+            get
+            {
+                if (this.ConnectionType == ConnectionType.DataEntry && this.DataEntry.ConnectionTypes.Count > 0)
+                {
+                    var dataEntryConnectionType = this.DataEntry.ConnectionTypes[0].DataEntryConnectionType;
+                    return dataEntryConnectionType == DataEntryConnectionType.EMail ? Properties.BusinessResources.DataEntryConnectionType_EmailAccount : dataEntryConnectionType.ToString();
+                }
+
+                return this.ConnectionType.ToString();
+            }
+        }
+
+        [XmlIgnore]
+        public string HostDomain
+        {
+            get => this.Domain;
+            set => this.Domain = value;
+        }
+
+        [XmlIgnore]
+        public string HostPassword
+        {
+            get => this.Password;
+            set => this.Password = value;
+        }
+        #endregion
+
+        #region Methods
+        /// <summary>
+        /// The web settings of the entry: a web data entry's own, copied out of its data entry, or else those of <see cref="Web"/>.
+        /// </summary>
+        public IWebConnection AsWebConnection()
+        {
+            if (this.ConnectionType != ConnectionType.Web)
+            {
+                return this.Web;
+            }
+
+            return new WebConnection
+            {
+                OTPCodeSize = this.DataEntry.WebOTPCodeSize,
+                OTPCredentialId = this.DataEntry.WebOTPCredentialId,
+                OTPHashAlgorithm = this.DataEntry.WebOTPHashAlgorithm,
+                OTPKey = this.DataEntry.WebOTPKey,
+                OTPPrivateVaultSearchString = this.DataEntry.WebOTPPrivateVaultSearchString,
+                OTPTimeStep = this.DataEntry.WebOTPTimeStep,
+            };
+        }
+
+        public static Connection CreateRoot(Guid? repositoryID)
+        {
+            return new Connection
+            {
+                ID = repositoryID ?? Guid.Empty,
+                ConnectionType = ConnectionType.Root,
+                RepositoryID = repositoryID?.ToString(),
+                Root = new ConnectionRoot(),
+            };
+        }
+
+        /// <summary>
+        /// A group path and each of its parents: "A\B" gives "A" and "A\B".
+        /// </summary>
+        public static string[] SplitGroup(string group)
+        {
+            if (string.IsNullOrEmpty(group))
+            {
+                return new string[0];
+            }
+
+            var parts = group.Split('\\');
+            var result = new string[parts.Length];
+            for (var i = 0; i < parts.Length; i++)
+            {
+                result[i] = string.Join("\\", parts, 0, i + 1);
+            }
+
+            return result;
+        }
+
+        /// <summary>
+        /// A deep copy of the entry with the same ID.
+        /// </summary>
+        public Connection Clone()
+        {
+            return this.Clone(true);
+        }
+
+        /// <summary>
+        /// A deep copy of the entry; a new ID unless keepSameID.
+        /// </summary>
+        public Connection Clone(bool keepSameID)
+        {
+            var clone = this.Copy();
+            if (!keepSameID)
+            {
+                clone.ID = Guid.NewGuid();
+            }
+
+            return clone;
+        }
+
+        /// <summary>
+        /// Lets go of the children and parent of a copy that is no longer used.
+        /// </summary>
+        public void Dispose()
+        {
+            this.Children.Clear();
+            this.Parent = null;
+        }
+
+        /// <summary>
+        /// Renames the group oldValue, and the groups under it, to newValue in the entry's groups; true when one changed.
+        /// </summary>
+        public bool ReplaceGroup(string oldValue, string newValue)
+        {
+            if (string.IsNullOrEmpty(this.Group) || string.IsNullOrEmpty(oldValue))
+            {
+                return false;
+            }
+
+            var changed = false;
+            var groups = this.Group.Split(';').Select(g =>
+            {
+                if (string.Equals(g, oldValue, StringComparison.OrdinalIgnoreCase))
+                {
+                    changed = true;
+                    return newValue;
+                }
+
+                if (g.StartsWith(oldValue + "\\", StringComparison.OrdinalIgnoreCase))
+                {
+                    changed = true;
+                    return newValue + g.Substring(oldValue.Length);
+                }
+
+                return g;
+            }).ToArray();
+
+            if (changed)
+            {
+                this.Group = string.Join(";", groups);
+            }
+
+            return changed;
+        }
+
+        /// <summary>
+        /// A deep copy of the entry, through its XML form, with the same ID.
+        /// </summary>
+        public Connection Copy()
+        {
+            var serializer = new XmlSerializer(typeof(Connection));
+            using (var stream = new MemoryStream())
+            {
+                serializer.Serialize(stream, this);
+                stream.Position = 0;
+                return (Connection)serializer.Deserialize(stream);
+            }
+        }
+
+        /// <summary>
+        /// Sets the password that the entry connects with, where its kind keeps it; false for the root and groups, which keep none.
+        /// </summary>
+        public bool SetPassword(string password)
+        {
+            switch (this.ConnectionType)
+            {
+                case ConnectionType.Root:
+                case ConnectionType.Group:
+                    return false;
+                case ConnectionType.ProxyTunnel:
+                    this.ProxyTunnel.Password = password;
+                    break;
+                case ConnectionType.VPN:
+                    this.VPN.Password = password;
+                    break;
+                case ConnectionType.SSHShell:
+                case ConnectionType.SSHShellScript:
+                case ConnectionType.SSHTunnel:
+                case ConnectionType.NativeSshTunnel:
+                case ConnectionType.Telnet:
+                case ConnectionType.TelnetRLogin:
+                case ConnectionType.Terminal:
+                    this.Terminal.Password = password;
+                    break;
+                default:
+                    this.Password = password;
+                    break;
+            }
+
+            return true;
+        }
+
+        /// <summary>
+        /// Sets the user name that the entry connects with, where its kind keeps it.
+        /// </summary>
+        public void SetUserName(string userName)
+        {
+            switch (this.ConnectionType)
+            {
+                case ConnectionType.ProxyTunnel:
+                    this.ProxyTunnel.Username = userName;
+                    break;
+                case ConnectionType.VPN:
+                    this.VPN.UserName = userName;
+                    break;
+                case ConnectionType.SSHShell:
+                case ConnectionType.SSHShellScript:
+                case ConnectionType.SSHTunnel:
+                case ConnectionType.NativeSshTunnel:
+                case ConnectionType.Telnet:
+                case ConnectionType.TelnetRLogin:
+                case ConnectionType.Terminal:
+                    this.Terminal.Username = userName;
+                    break;
+                default:
+                    this.UserName = userName;
+                    break;
+            }
+        }
+
+        /// <summary>
+        /// Takes child out of this entry's sub-entries.
+        /// </summary>
+        public void RemoveChild(Connection child)
+        {
+            if (this.Children.Remove(child))
+            {
+                child.Parent = null;
+            }
+        }
+
+        /// <summary>
+        /// Makes child a sub-entry of this one, taking it from its former parent.
+        /// </summary>
+        public void AddChild(Connection child)
+        {
+            if (child.Parent != null && child.Parent != this)
+            {
+                child.Parent.Children.Remove(child);
+            }
+
+            child.Parent = this;
+            if (!this.Children.Contains(child))
+            {
+                this.Children.Add(child);
+            }
+        }
+
+        /// <summary>
+        /// Removes the credentials kept in the entry itself.
+        /// </summary>
+        public void ClearCredential()
+        {
+            this.SetUserName(string.Empty);
+            this.SetPassword(string.Empty);
+            this.Domain = string.Empty;
+        }
+
+        /// <summary>
+        /// A deep copy of the entry, with copies of its sub-entries when includeChildren; new IDs unless keepSameID.
+        /// </summary>
+        public Connection Clone(bool keepSameID, bool includeChildren)
+        {
+            var clone = this.Clone(keepSameID);
+            if (includeChildren)
+            {
+                foreach (var child in this.ChildrenSorted)
+                {
+                    clone.AddChild(child.Clone(keepSameID, true));
+                }
+            }
+
+            return clone;
+        }
+        #endregion
     }
 }

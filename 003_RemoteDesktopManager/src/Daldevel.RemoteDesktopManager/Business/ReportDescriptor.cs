@@ -477,7 +477,7 @@ namespace Daldevel.RemoteDesktopManager.Business
             if(string.IsNullOrEmpty(svg))
                 svg = ImageResources.GetCustomSvgRaw(SvgName, ImagePaletteType.HighContrastBlack);
 
-            HtmlExportService.WriteTitleSection(this.Title, UIResources.mnuReport, svg, content);
+            HtmlExportService.WriteTitleSection(this.Title, Properties.UIResources.mnuReport, svg, content);
         }
 
         protected virtual ReportResult Generate(object data, ReportParameterInfo parameter)

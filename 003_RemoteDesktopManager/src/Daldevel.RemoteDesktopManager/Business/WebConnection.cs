@@ -1,6 +1,24 @@
+using System;
+
 namespace Daldevel.RemoteDesktopManager.Business
 {
-    public class WebConnection
+    [Serializable]
+    public class WebConnection : IWebConnection
     {
+        public string OTPAccount { get; set; }
+
+        public string OTPApplication { get; set; }
+
+        public OTPCodeSize OTPCodeSize { get; set; }
+
+        public string OTPCredentialId { get; set; }
+
+        public OTPHashAlgorithm OTPHashAlgorithm { get; set; }
+
+        public string OTPKey { get; set; }
+
+        public string OTPPrivateVaultSearchString { get; set; }
+
+        public int OTPTimeStep { get; set; } = 30;
     }
 }

@@ -14,7 +14,7 @@ namespace Daldevel.RemoteDesktopManager.Kernel
     {
         #region Constants
         private const string ApplicationFolderName = "RemoteDesktopManager";
-        private const string OfflineExtension = ".offline";
+        private const string OfflineExtension = ".off";
         #endregion
 
         #region Properties

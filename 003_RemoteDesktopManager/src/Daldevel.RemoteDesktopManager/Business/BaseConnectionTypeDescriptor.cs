@@ -1,0 +1,78 @@
+using System;
+
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    [Serializable]
+    public class BaseConnectionTypeDescriptor
+    {
+        #region Properties
+        public ConnectionType ConnectionType { get; protected set; }
+
+        public virtual string[] Keywords => new string[0];
+
+        public Managers.ImagePaletteType ImagePaletteType { get; protected set; } = Managers.ImagePaletteType.Full;
+
+        public string Name { get; protected set; }
+
+        public bool SupportConnectionOverrides { get; protected set; }
+
+        public bool SupportCredentialRepository { get; protected set; }
+
+        public bool SupportCredentials { get; protected set; }
+
+        public bool SupportEmbedded { get; protected set; }
+
+        public bool SupportExternal { get; protected set; }
+
+        public bool SupportHostRepository { get; protected set; }
+
+        public bool SupportPrivateKey { get; protected set; }
+
+        public string SvgName { get; protected set; }
+        #endregion
+
+        #region Methods
+        public virtual string GetHost(Connection connection)
+        {
+            return null;
+        }
+
+        public virtual string GetHostDomain(Connection connection)
+        {
+            return null;
+        }
+
+        public virtual string GetHostPassword(Connection connection, bool resolving = true)
+        {
+            return null;
+        }
+
+        public virtual string GetHostUserName(Connection connection)
+        {
+            return null;
+        }
+
+        public virtual string GetParameter(Connection connection)
+        {
+            return null;
+        }
+
+        public virtual void SetHost(Connection connection, string host)
+        {
+        }
+
+        public virtual void SetHostDomain(Connection connection, string domain)
+        {
+        }
+
+        public virtual bool SetHostPassword(Connection connection, string password)
+        {
+            return false;
+        }
+
+        public virtual void SetHostUserName(Connection connection, string userName)
+        {
+        }
+        #endregion
+    }
+}

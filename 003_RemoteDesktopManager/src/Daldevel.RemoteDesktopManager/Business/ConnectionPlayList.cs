@@ -1,0 +1,7 @@
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    public class ConnectionPlayList
+    {
+        public string Name { get; set; }
+    }
+}

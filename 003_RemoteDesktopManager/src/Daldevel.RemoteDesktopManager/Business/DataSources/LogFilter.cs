@@ -1,0 +1,17 @@
+namespace Daldevel.RemoteDesktopManager.Business.DataSources
+{
+    public class LogFilter
+    {
+        public ConnectionLogGridDateKind DateKind { get; set; }
+
+        public System.DateTime? EndDate { get; set; }
+
+        public System.DateTime? EndDateUTC { get; set; }
+
+        public string LoggedUserName { get; set; }
+
+        public System.DateTime? StartDate { get; set; }
+
+        public System.DateTime? StartDateUTC { get; set; }
+    }
+}

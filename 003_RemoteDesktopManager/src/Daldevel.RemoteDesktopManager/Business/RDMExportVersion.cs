@@ -1,0 +1,8 @@
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    public enum RDMExportVersion
+    {
+        V2022_1,
+        Current,
+    }
+}

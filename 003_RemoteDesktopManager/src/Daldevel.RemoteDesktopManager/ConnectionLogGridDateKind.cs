@@ -1,0 +1,10 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum ConnectionLogGridDateKind
+    {
+        Unknown,
+        Local,
+        Universal,
+        Timestamp
+    }
+}

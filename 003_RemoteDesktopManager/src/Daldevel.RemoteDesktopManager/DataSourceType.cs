@@ -1,0 +1,19 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum DataSourceType
+    {
+        SQLite,
+        Database,
+        MicrosoftSQLServer,
+        MicrosoftSQLServerFile,
+        RemoteDesktopManager,
+        RemoteDesktopManagerOnline,
+        FromMemoryFileDataSource,
+        Offline,
+        OfflineFile,
+        Remote,
+        RDMS,
+        SOLROTIA,
+        Hub,
+    }
+}

@@ -1,0 +1,10 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum DefaultBoolean
+    {
+        Default,
+        True,
+        False,
+        Inherit,
+    }
+}

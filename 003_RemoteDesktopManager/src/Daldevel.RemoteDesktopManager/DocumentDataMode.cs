@@ -1,0 +1,15 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum DocumentDataMode
+    {
+        Base,
+        Data,
+        Attached,
+        HyperLink,
+        InternalDocument,
+        PrivateAttachment,
+        StoredInDatabase,
+        StoredInDataSource,
+        Web,
+    }
+}

@@ -1,0 +1,10 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum DuoCapability
+    {
+        None,
+        Push,
+        Phone,
+        Sms
+    }
+}

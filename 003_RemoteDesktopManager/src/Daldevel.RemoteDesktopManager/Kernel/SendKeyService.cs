@@ -1,0 +1,128 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Text.RegularExpressions;
+using System.Threading;
+using Daldevel.RemoteDesktopManager.Business;
+
+namespace Daldevel.RemoteDesktopManager.Kernel
+{
+    /// <summary>
+    /// Types a macro into the window that has the focus, through xdotool: plain text is typed, {KEY} names a key
+    /// ({ENTER}, {TAB}, {F5} ...), {DELAY:ms} waits, and $HOST$, $USERNAME$, $DOMAIN$ and $PASSWORD$ take the entry's values.
+    /// </summary>
+    public static class SendKeyService
+    {
+        #region Members
+        private static readonly Regex TokenRegex = new Regex(@"\{(?<name>[A-Za-z0-9]+)(?:[: ](?<value>\d+))?\}", RegexOptions.Compiled);
+
+        private static readonly Dictionary<string, string> KeyNames = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
+        {
+            { "ENTER", "Return" },
+            { "TAB", "Tab" },
+            { "ESC", "Escape" },
+            { "BACKSPACE", "BackSpace" },
+            { "BS", "BackSpace" },
+            { "DELETE", "Delete" },
+            { "DEL", "Delete" },
+            { "INSERT", "Insert" },
+            { "HOME", "Home" },
+            { "END", "End" },
+            { "PGUP", "Prior" },
+            { "PGDN", "Next" },
+            { "UP", "Up" },
+            { "DOWN", "Down" },
+            { "LEFT", "Left" },
+            { "RIGHT", "Right" },
+            { "SPACE", "space" },
+        };
+        #endregion
+
+        #region Methods
+        public static void Send(string macro, int delay, int commandDelay, Connection connection, bool allowPassword)
+        {
+            if (string.IsNullOrEmpty(macro))
+            {
+                return;
+            }
+
+            var text = ExpandVariables(macro, connection, allowPassword);
+            var position = 0;
+            foreach (Match match in TokenRegex.Matches(text))
+            {
+                TypeText(text.Substring(position, match.Index - position), delay, commandDelay);
+                position = match.Index + match.Length;
+
+                var name = match.Groups["name"].Value;
+                if (string.Equals(name, "DELAY", StringComparison.OrdinalIgnoreCase))
+                {
+                    Thread.Sleep(match.Groups["value"].Success ? int.Parse(match.Groups["value"].Value) : 1000);
+                }
+                else if (KeyNames.TryGetValue(name, out var key))
+                {
+                    Run("key", key, commandDelay);
+                }
+                else if (Regex.IsMatch(name, @"^F([1-9]|1[0-2])$", RegexOptions.IgnoreCase))
+                {
+                    Run("key", name.ToUpperInvariant(), commandDelay);
+                }
+                else
+                {
+                    TypeText(match.Value, delay, commandDelay);
+                }
+            }
+
+            TypeText(text.Substring(position), delay, commandDelay);
+        }
+
+        private static string ExpandVariables(string macro, Connection connection, bool allowPassword)
+        {
+            if (connection == null)
+            {
+                return macro;
+            }
+
+            var result = macro.Replace("$HOST$", ConnectionTypeService.GetHost(connection) ?? string.Empty);
+            result = result.Replace("$USERNAME$", ConnectionTypeService.GetHostUserName(connection) ?? string.Empty);
+            result = result.Replace("$DOMAIN$", ConnectionTypeService.GetHostDomain(connection) ?? string.Empty);
+            return result.Replace("$PASSWORD$", allowPassword ? ConnectionTypeService.GetHostPassword(connection) ?? string.Empty : string.Empty);
+        }
+
+        private static void Run(string command, string argument, int commandDelay)
+        {
+            var startInfo = new ProcessStartInfo("xdotool")
+            {
+                UseShellExecute = false,
+                Arguments = command + " " + argument,
+            };
+
+            try
+            {
+                using (var process = Process.Start(startInfo))
+                {
+                    process.WaitForExit();
+                }
+            }
+            catch (Exception ex)
+            {
+                LogService.LogError(ex);
+            }
+
+            if (commandDelay > 0)
+            {
+                Thread.Sleep(commandDelay);
+            }
+        }
+
+        private static void TypeText(string text, int delay, int commandDelay)
+        {
+            if (string.IsNullOrEmpty(text))
+            {
+                return;
+            }
+
+            Run("type", string.Format("--delay {0} -- \"{1}\"", Math.Max(delay, 0), text.Replace("\\", "\\\\").Replace("\"", "\\\"")), commandDelay);
+        }
+        #endregion
+    }
+}

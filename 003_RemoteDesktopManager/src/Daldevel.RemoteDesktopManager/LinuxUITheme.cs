@@ -1,0 +1,10 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum LinuxUITheme
+    {
+        Light,
+        Dark,
+        DarkAccent,
+        Graphite,
+    }
+}

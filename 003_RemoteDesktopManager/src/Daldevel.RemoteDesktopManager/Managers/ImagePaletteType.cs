@@ -1,0 +1,12 @@
+namespace Daldevel.RemoteDesktopManager.Managers
+{
+    public enum ImagePaletteType
+    {
+        Theme,
+        Full,
+        HighContrastBlack,
+        RoleColor,
+        Default,
+        Dark
+    }
+}

@@ -1,0 +1,9 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum OTPHashAlgorithm
+    {
+        SHA1,
+        SHA256,
+        SHA512,
+    }
+}

@@ -1,0 +1,10 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum OfflineAction
+    {
+        NA,
+        Add,
+        Edit,
+        Delete,
+    }
+}

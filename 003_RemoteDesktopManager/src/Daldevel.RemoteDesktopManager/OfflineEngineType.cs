@@ -1,0 +1,10 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum OfflineEngineType
+    {
+        None,
+        OpenMCDF,
+        OpenMCDFv2,
+        Sqlite,
+    }
+}

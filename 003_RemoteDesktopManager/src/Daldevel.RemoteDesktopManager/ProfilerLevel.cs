@@ -1,0 +1,12 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum ProfilerLevel
+    {
+        Normal,
+        Core,
+        Verbose,
+        Profiling,
+        Size,
+        OfflineMultiThreading,
+    }
+}

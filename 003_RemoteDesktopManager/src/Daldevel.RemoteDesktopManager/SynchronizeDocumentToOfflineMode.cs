@@ -1,0 +1,11 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum SynchronizeDocumentToOfflineMode
+    {
+        Default,
+        Inherited,
+        Never,
+        Forced,
+        ForceOnMaxSize,
+    }
+}
