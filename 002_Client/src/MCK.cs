@@ -5,6 +5,8 @@ using System.Linq;
 
 namespace Daldevel.RemoteDesktopManager.Managers
 {
+    using Utils = global::Daldevel.Utils;
+
     public static class UIManager
     {
         private static readonly object lockObject = new object();
@@ -117,6 +119,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         private static Client.Windows.WaitProgressWindow waitProgressWindow;
         private static int waitProgressCount;
+
+        public static int GeneratePort(int excludedPort) => GeneratePort(new[] { excludedPort });
 
         public static int GeneratePort(int[] excludedPorts = null)
         {
@@ -231,7 +235,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 return;
             }
 
-            if (wnd.Maximized)
+            if (wnd.Window != null && wnd.Window.State.HasFlag(Gdk.WindowState.Maximized))
             {
                 wnd.Unmaximize();
             }
@@ -483,6 +487,21 @@ namespace Daldevel.RemoteDesktopManager.Managers
             return false;
         }
         
+        public static bool ShowErrorDetailMessage(string message, string informativeText = null, Core.IWindow inWindow = null)
+        {
+            return ShowErrorMessage(message, informativeText, inWindow);
+        }
+
+        public static bool ShowErrorDetailMessage(string message, params string[] detailsPerLine)
+        {
+            return ShowErrorMessage(message, String.Join(Environment.NewLine, detailsPerLine));
+        }
+
+        public static bool ShowGoOfflinePrompt(Business.DataSources.BaseConnectionDataSource connectionDataSource, Exception ex, string message, bool offlineModeAvailable = true, bool largeMode = false)
+        {
+            return Kernel.UIService.ShowUnableToConnectToDataSource(connectionDataSource, ex, message, offlineModeAvailable, largeMode) == System.Windows.Forms.DialogResult.Yes;
+        }
+
         public static bool ShowErrorDetailMessage(Exception exception)
         {
             using (Client.Windows.ErrorDetailWindow md = new(exception))
@@ -1223,6 +1242,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 window.Destroy();
             }
         }
+
+        public static string ShowPasswordGenerator() => ShowPasswordGenerator(false);
 
         public static string ShowPasswordGenerator(bool withSelectButton, Business.PasswordComplexity complexity = null)
         {

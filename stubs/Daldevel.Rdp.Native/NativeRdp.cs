@@ -116,6 +116,15 @@ namespace Daldevel.Rdp.Native
             return Find(instance)?.LastError ?? 0;
         }
 
+        /// <summary>
+        /// The text of an error code, as a native string (the caller reads it with Marshal.PtrToStringAuto).
+        /// </summary>
+        public static IntPtr GetErrorInfoString(int code)
+        {
+            string text = code == 0 ? "No error." : string.Format("The RDP connection failed (error {0}): {1}", code, new SocketException(code).Message);
+            return System.Runtime.InteropServices.Marshal.StringToHGlobalAuto(text);
+        }
+
         public static void WaitForSingleObject(IntPtr instance)
         {
             Thread.Sleep(50);

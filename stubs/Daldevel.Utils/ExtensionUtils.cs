@@ -8,7 +8,12 @@ namespace Daldevel.Utils
     public static class ExtensionUtils
     {
         #region Methods
-        public static bool IsEmpty<T>(IEnumerable<T> items)
+        public static TAccumulate Aggregate<TSource, TAccumulate>(this IEnumerable<TSource> items, Func<TAccumulate, TSource, TAccumulate> func, TAccumulate seed)
+        {
+            return (items ?? Enumerable.Empty<TSource>()).Aggregate(seed, func);
+        }
+
+        public static bool IsEmpty<T>(this IEnumerable<T> items)
         {
             return items == null || !items.Any();
         }
@@ -18,17 +23,19 @@ namespace Daldevel.Utils
             dictionary[key] = value;
         }
 
-        public static void ForEach<T>(this IEnumerable<T> items, Action<T> action)
+        public static IEnumerable<T> ForEach<T>(this IEnumerable<T> items, Action<T> action)
         {
             if (items == null)
             {
-                return;
+                return items;
             }
 
             foreach (var item in items)
             {
                 action(item);
             }
+
+            return items;
         }
         #endregion
     }

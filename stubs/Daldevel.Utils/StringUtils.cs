@@ -31,6 +31,37 @@ namespace Daldevel.Utils
             return value.EndsWith(trailing, StringComparison.Ordinal) ? value : value + trailing;
         }
 
+        public static string ToNotNullOrEmpty(string value, string defaultValue)
+        {
+            return string.IsNullOrEmpty(value) ? defaultValue : value;
+        }
+
+        public static string EnsureTraillingSlash(string value)
+        {
+            return string.IsNullOrEmpty(value) ? string.Empty : value.EnsureTraillingString("\\");
+        }
+
+        public static string AddPortToURL(string url, decimal port)
+        {
+            if (string.IsNullOrEmpty(url) || port <= 0)
+            {
+                return url;
+            }
+
+            var builder = new UriBuilder(url.Contains("://") ? url : "https://" + url) { Port = (int)port };
+            return builder.Uri.ToString();
+        }
+
+        public static byte[] ToBytes(string value)
+        {
+            return System.Text.Encoding.UTF8.GetBytes(value ?? string.Empty);
+        }
+
+        public static string[] SplitLines(this string value)
+        {
+            return (value ?? string.Empty).Split(new[] { "\r\n", "\n", "\r" }, StringSplitOptions.None);
+        }
+
         public static string FromBytes(byte[] bytes)
         {
             return bytes == null ? null : System.Text.Encoding.UTF8.GetString(bytes);

@@ -11,6 +11,14 @@ namespace Daldevel.Utils
     public static class UnsafeEncryptionUtils
     {
         #region Methods
+        public static string CreateSHAHash(string value)
+        {
+            using (var sha = SHA256.Create())
+            {
+                return BitConverter.ToString(sha.ComputeHash(Encoding.UTF8.GetBytes(value ?? string.Empty))).Replace("-", string.Empty);
+            }
+        }
+
         public static string GibberishAesEncrypt(string plainText, string passPhrase)
         {
             var salt = new byte[8];

@@ -1,5 +1,8 @@
 using Xunit;
 
+// The program keeps its state (options, the open data source, the UI service) in static classes: tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace RemoteDesktopManager.Tests
 {
     /// <summary>

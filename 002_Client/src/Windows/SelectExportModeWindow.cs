@@ -8,6 +8,7 @@ using Daldevel.Utils;
 using Client.Views.Controls;
 using Gtk;
 using Client.Helpers;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 
 namespace Client.Windows
 {

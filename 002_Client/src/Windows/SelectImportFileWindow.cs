@@ -7,6 +7,7 @@ using Daldevel.RemoteDesktopManager.Windows;
 using Daldevel.Utils;
 using Gtk;
 using Client.Helpers;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 
 namespace Client.Windows
 {

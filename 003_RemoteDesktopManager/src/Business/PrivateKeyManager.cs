@@ -70,7 +70,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 || connection.Credentials.CredentialType == CredentialResolverConnectionType.PedmRdmDynamic)
                 && connection.Credentials.SecretServerCredentialMode == SecretServerCredentialMode.Password
                 || (connection.Credentials.CredentialType == CredentialResolverConnectionType.KeeperSdk
-                && connection.Credentials.KeeperPrivateKeyType != DataKeeperType.DomainHost));
+                && connection.Credentials.KeeperPrivateKeyType != KeeperPrivateKeyType.DomainHost));
         }
 
         public static DataPrivateKey ResolvePrivateKey(Connection connection)
@@ -98,6 +98,10 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             return ResolvePrivateKey(EngineCurrencyManager.DataSourceEngine.FindConnection(privateKeyConnectionId));
         }
+
+        public static PrivateKeyType[] GetExludedKeyTypes(bool isPrivate) => CredentialTypeService.GetExcludedPrivateKeyTypes(isPrivate);
+
+        public static void RefreshExternalCredentials(bool showErrors, bool logToFile) => CredentialTypeService.RefreshExternalCredentials(showErrors, logToFile);
 
         public static bool SupportPrivateKey(Connection connection)
         {

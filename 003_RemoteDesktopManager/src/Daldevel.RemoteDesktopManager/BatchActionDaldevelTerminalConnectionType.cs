@@ -2,5 +2,6 @@ namespace Daldevel.RemoteDesktopManager
 {
     public enum BatchActionDaldevelTerminalConnectionType
     {
+        Default,
     }
 }

@@ -11,5 +11,6 @@ namespace Daldevel.RemoteDesktopManager
         StoredInDatabase,
         StoredInDataSource,
         Web,
+        Base64Binary
     }
 }

@@ -4,5 +4,8 @@ namespace Daldevel.RemoteDesktopManager
     {
         SixDigit,
         EightDigit,
+        Default = SixDigit,
+        D6 = SixDigit,
+        SixDigits = SixDigit,
     }
 }

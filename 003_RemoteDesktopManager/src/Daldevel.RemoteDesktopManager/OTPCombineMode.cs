@@ -5,5 +5,8 @@ namespace Daldevel.RemoteDesktopManager
         UseConnectionSetting,
         Inherit,
         OTPTrue,
+        AsPreviouslyConfigured,
+        JIT,
+        ISC,
     }
 }

@@ -5,5 +5,6 @@ namespace Daldevel.RemoteDesktopManager
         SHA1,
         SHA256,
         SHA512,
+        Default = SHA1,
     }
 }

@@ -9,5 +9,18 @@ namespace Daldevel.RemoteDesktopManager
         ReadLiveWriteOffline = 7,
         All = ReadLiveWriteOffline,
         Unknown = 8,
+        NotAvailable = 16,
+        Disable = 32,
+        Enable = 64,
+        IfAvailable = 32,
+        Mixed = 128,
+        NotSpecified = 256,
+        Automatic = 512,
+        Disabled = Disable,
+        ReadOnly = ReadOffline,
+        Online = 1024,
+        Ping = 2048,
+        Reconnect = 4096,
+        OfflineStatusRestore = 8192
     }
 }

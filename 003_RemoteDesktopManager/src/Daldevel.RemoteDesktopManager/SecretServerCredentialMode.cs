@@ -3,5 +3,6 @@ namespace Daldevel.RemoteDesktopManager
     public enum SecretServerCredentialMode
     {
         Password,
+        PrivateKey,
     }
 }

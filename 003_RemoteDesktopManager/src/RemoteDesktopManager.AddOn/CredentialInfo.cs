@@ -5,6 +5,8 @@ namespace RemoteDesktopManager.AddOn
     [Serializable]
     public class CredentialInfo
     {
+        public string Description { get; set; }
+
         public string Domain { get; set; }
 
         public bool IsEmpty => string.IsNullOrEmpty(this.Domain) && string.IsNullOrEmpty(this.UserName) && string.IsNullOrEmpty(this.Password);
@@ -12,6 +14,26 @@ namespace RemoteDesktopManager.AddOn
         public string Password { get; set; }
 
         public string UserName { get; set; }
+
+        public string AssociatedEmail { get; set; }
+
+        public bool CanUseInsecure { get; set; }
+
+        public bool CanUsePassword { get; set; }
+
+        public string PrivateKeyConnectionID { get; set; }
+
+        public string PrivateKeyData { get; set; }
+
+        public string PrivateKeyFileName { get; set; }
+
+        public string PrivateKeyPassPhrase { get; set; }
+
+        public bool PrivateKeyPromptForPassPhrase { get; set; }
+
+        public Daldevel.RemoteDesktopManager.DataPrivateKeyType PrivateKeyType { get; set; }
+
+        public string UPN { get; set; }
 
         public bool CanViewPassword { get; set; }
 

@@ -8,6 +8,7 @@ using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;
 using Gtk;
+using ActionButton = Client.Views.Controls.ActionButton;
 
 namespace Client.Menus
 {

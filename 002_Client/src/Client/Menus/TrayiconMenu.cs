@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using Client.Helpers;
 using Daldevel.RemoteDesktopManager.Managers;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 
 namespace Client.Menus
 {

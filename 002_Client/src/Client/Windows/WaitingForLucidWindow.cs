@@ -4,6 +4,7 @@ using Daldevel.RemoteDesktopManager.Managers;
 using Gtk;
 using System;
 using System.Timers;
+using Action = System.Action;
 
 namespace Client.Windows
 {

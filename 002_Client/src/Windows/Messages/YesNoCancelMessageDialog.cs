@@ -16,7 +16,7 @@ namespace Client.Windows.Messages
         [Builder.Object] private readonly Gtk.Label lblMessage;
         [Builder.Object] private readonly Gtk.Label lblInformative;
 		
-        public YesNoCancelMessageDialog(Image image, string message, string yesText, string noText, string cancelText, string informativeText) : this(image, message, yesText, noText, cancelText, informativeText, BuilderHelper.CreateBuilder()) { }
+        public YesNoCancelMessageDialog(Image image, string message, string yesText, string noText, string cancelText, string informativeText = null) : this(image, message, yesText, noText, cancelText, informativeText, BuilderHelper.CreateBuilder()) { }
 
         public YesNoCancelMessageDialog(Image image, string message) : this(image, message, null, null, null, string.Empty, BuilderHelper.CreateBuilder()) { }
 

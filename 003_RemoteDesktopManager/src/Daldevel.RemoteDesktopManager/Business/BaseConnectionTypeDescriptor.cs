@@ -3,7 +3,7 @@ using System;
 namespace Daldevel.RemoteDesktopManager.Business
 {
     [Serializable]
-    public class BaseConnectionTypeDescriptor
+    public class BaseConnectionTypeDescriptor : IConnectionTypeDescriptor
     {
         #region Properties
         public ConnectionType ConnectionType { get; protected set; }
@@ -13,6 +13,8 @@ namespace Daldevel.RemoteDesktopManager.Business
         public Managers.ImagePaletteType ImagePaletteType { get; protected set; } = Managers.ImagePaletteType.Full;
 
         public string Name { get; protected set; }
+
+        public string SubType { get; protected set; }
 
         public bool SupportConnectionOverrides { get; protected set; }
 
@@ -26,12 +28,21 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public bool SupportHostRepository { get; protected set; }
 
+        public bool SupportPAMCredential { get; protected set; }
+
         public bool SupportPrivateKey { get; protected set; }
 
         public string SvgName { get; protected set; }
+
+        public virtual int TypeValue => (int)this.ConnectionType;
         #endregion
 
         #region Methods
+        public virtual Daldevel.Drawing.Image GetLargeImage()
+        {
+            return Daldevel.RemoteDesktopManager.Managers.ImageResources.GetSvgLargeImage(this.SvgName, this.ImagePaletteType);
+        }
+
         public virtual string GetHost(Connection connection)
         {
             return null;

@@ -11,9 +11,19 @@ namespace Daldevel.RemoteDesktopManager.Business
     /// Groups are kept in <see cref="Group"/> as paths separated by '\'; several groups by ';'.
     /// </summary>
     [Serializable]
-    public class Connection
+    public partial class Connection
     {
+        #region Constants
+        private static readonly HashSet<Guid> StaticCredentialIDs = new HashSet<Guid> { new Guid("56EDBCA3-E76A-457B-8F6A-6B78F3D084CE") };
+        #endregion
+
         #region Properties
+        public DisplayMonitor DisplayMonitor { get; set; }
+
+        public EmbeddedDataInfo EmbeddedDataInfo { get; set; }
+
+        public bool Encrypt { get; set; }
+
         public Guid ID { get; set; } = Guid.NewGuid();
 
         public string Name { get; set; }
@@ -46,7 +56,16 @@ namespace Daldevel.RemoteDesktopManager.Business
         public bool IsTemplate { get; set; }
 
         [XmlIgnore]
+        public Daldevel.Drawing.Image LargeImage => Kernel.ImageService.GetLargeImage(this);
+
+        public Daldevel.Drawing.Image SmallImage => Kernel.ImageService.GetSmallImage(this);
+
+        [XmlIgnore]
         public string NameFormatted => this.Name;
+
+        public string PasswordAgoLabel { get; set; }
+
+        public string PrivateKeySearchString { get; set; }
 
         public string RepositoryID { get; set; }
 
@@ -62,15 +81,39 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public CredentialsConnection Credentials { get; set; } = new CredentialsConnection();
 
+        public SolroTiarkDashboardConnection SolroTiarkDashboard { get; set; } = new SolroTiarkDashboardConnection();
+
+        public int SubMode { get; set; }
+
         public VPNConnection VPN { get; set; } = new VPNConnection();
 
         public ConnectionTools Tools { get; set; } = new ConnectionTools();
+
+        public string CredentialDynamicValue { get; set; }
+
+        public FtpConnection Ftp { get; set; } = new FtpConnection();
+
+        public PuttyConnection Putty { get; set; } = new PuttyConnection();
+
+        public RDPConnection RDP { get; set; } = new RDPConnection();
+
+        public ScpConnection Scp { get; set; } = new ScpConnection();
+
+        public WebDavConnection WebDav { get; set; } = new WebDavConnection();
 
         public ConnectionMetaInformation MetaInformation { get; set; } = new ConnectionMetaInformation();
 
         public DataEntryConnection DataEntry { get; set; } = new DataEntryConnection();
 
         public bool AllowViewPasswordAction { get; set; }
+
+        public bool ExcludeFromNotifications { get; set; }
+
+        /// <summary>
+        /// Whether the user's own settings for the entry are left out when it opens.
+        /// </summary>
+        [System.Xml.Serialization.XmlIgnore]
+        public bool DisableUserSpecificSettings { get; set; }
 
         public IDracConnection IDrac { get; set; } = new IDracConnection();
 
@@ -87,6 +130,18 @@ namespace Daldevel.RemoteDesktopManager.Business
         public TerminalConnection Terminal { get; set; } = new TerminalConnection();
 
         public TerminalConnection TerminalMac { get; set; } = new TerminalConnection();
+
+        public TeamViewerConnection TeamViewer { get; set; } = new TeamViewerConnection();
+
+        public bool UseHostRepository { get; set; }
+
+        public VNCConnection VNC { get; set; } = new VNCConnection();
+
+        public CmdConnection Cmd { get; set; } = new CmdConnection();
+
+        public string WakeOnLANBroadcastIPAddress { get; set; }
+
+        public int WakeOnLANPort { get; set; } = 7;
 
         public string UserName { get; set; }
 
@@ -141,6 +196,9 @@ namespace Daldevel.RemoteDesktopManager.Business
         public Connection[] ChildrenSorted => this.Children.OrderBy(c => c.Name, StringComparer.CurrentCultureIgnoreCase).ToArray();
 
         [XmlIgnore]
+        public int ChildrenCount => this.Children.Count;
+
+        [XmlIgnore]
         public bool HasChildren => this.Children.Count > 0;
 
         [XmlIgnore]
@@ -153,7 +211,11 @@ namespace Daldevel.RemoteDesktopManager.Business
         /// The first of the entry's groups.
         /// </summary>
         [XmlIgnore]
-        public string GroupMain => this.Group?.Split(';')[0];
+        public string GroupMain
+        {
+            get => this.Group?.Split(';')[0];
+            set => this.Group = value;
+        }
 
         /// <summary>
         /// Each of the entry's groups.
@@ -185,7 +247,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public string CreatedBy { get; set; }
 
-        public DateTime CreationDateTime { get; set; }
+        public DateTime? CreationDateTime { get; set; }
 
         public string CredentialConnectionGroup { get; set; }
 
@@ -271,6 +333,19 @@ namespace Daldevel.RemoteDesktopManager.Business
         /// <summary>
         /// A group path and each of its parents: "A\B" gives "A" and "A\B".
         /// </summary>
+        /// <summary>
+        /// Whether the credential ID names one of the fixed credential choices rather than a credential entry.
+        /// </summary>
+        public static bool IsStaticCredentialID(string credentialID)
+        {
+            if (string.IsNullOrEmpty(credentialID))
+            {
+                return false;
+            }
+
+            return !Guid.TryParse(credentialID, out Guid id) || StaticCredentialIDs.Contains(id);
+        }
+
         public static string[] SplitGroup(string group)
         {
             if (string.IsNullOrEmpty(group))
@@ -403,6 +478,22 @@ namespace Daldevel.RemoteDesktopManager.Business
         }
 
         /// <summary>
+        /// Sets the domain that the entry connects with.
+        /// </summary>
+        public void SetDomain(string domain)
+        {
+            this.Domain = domain;
+        }
+
+        /// <summary>
+        /// Sets the host that the entry connects to.
+        /// </summary>
+        public void SetHost(string host)
+        {
+            this.Host = host;
+        }
+
+        /// <summary>
         /// Sets the user name that the entry connects with, where its kind keeps it.
         /// </summary>
         public void SetUserName(string userName)
@@ -485,5 +576,141 @@ namespace Daldevel.RemoteDesktopManager.Business
             return clone;
         }
         #endregion
+
+        public bool AllowClipboard { get; set; }
+
+        public AlternateHostMode AlternateHostMode { get; set; }
+
+        public string Color { get; set; }
+
+        public string ColorMode { get; set; }
+
+        public string CredentialDynamicDescription { get; set; }
+
+        public string CredentialPrivateVaultSearchString { get; set; }
+
+        public Guid DataSourceID { get; set; }
+
+        public ConnectionDisplayMode DisplayMode { get; set; }
+
+        public GroupDetails GroupDetails { get; set; } = new GroupDetails();
+
+        public HubConnection Hub { get; set; } = new HubConnection();
+
+        [XmlIgnore]
+        public bool IsQuickConnect { get; set; }
+
+        [XmlIgnore]
+        public bool IsReadOnly { get; set; }
+
+        public ShortcutConnection Shortcut { get; set; } = new ShortcutConnection();
+
+        public DateTime? UpdateDateTime { get; set; }
+
+        public string UpdatedBy { get; set; }
+
+        public string AlternateShell { get; set; }
+
+        public SolroTiarkPSMConnection SolroTiarkPSM { get; set; } = new SolroTiarkPSMConnection();
+
+        public CredentialInheritedMode CredentialInheritedMode { get; set; }
+
+        public DomainOverrideType DomainOverrideType { get; set; }
+
+        public string PamCredentialID { get; set; }
+
+        public string PamCredentialName { get; set; }
+
+        public string GroupTab { get; set; }
+
+        public bool IsExternalRepository { get; set; }
+
+        public ReconnectMode ReconnectMode { get; set; }
+
+        public ConnectionRecording Recording { get; set; } = new ConnectionRecording();
+
+        public Guid SecurityGroup { get; set; }
+
+        public ConnectionStats Stats { get; set; } = new ConnectionStats();
+
+        public string TabGroupMode { get; set; }
+
+        public string TabTitle { get; set; }
+
+        public string UserNameFormat { get; set; }
+
+        public WebBrowserApplication WebBrowserApplication { get; set; }
+
+        public string WebBrowserUrl { get; set; }
+
+        public string ImportSource { get; set; }
+
+        public global::RemoteDesktopManager.AddOn.CredentialInfo ExtractCredentials(bool applyCredentials, bool resolve)
+        {
+            return Kernel.ConnectionService.ExtractCredentials(this, applyCredentials, resolve);
+        }
+
+        public string ExtractDomain(bool applyCredentials)
+        {
+            return Kernel.ConnectionService.ExtractDomain(this, applyCredentials);
+        }
+
+        public string ExtractHostName(bool applyCredentials)
+        {
+            return Kernel.ConnectionService.ExtractHostName(this, applyCredentials);
+        }
+
+        public string ExtractPassword(bool applyCredentials)
+        {
+            return Kernel.ConnectionService.ExtractPassword(this, applyCredentials);
+        }
+
+        /// <summary>
+        /// The address of the entry: a data entry's URL, a web session's address, otherwise its host.
+        /// </summary>
+        public string ExtractUrl(bool applyCredentials)
+        {
+            if (this.ConnectionType == ConnectionType.DataEntry && !string.IsNullOrEmpty(this.DataEntry.Url))
+            {
+                return this.DataEntry.Url;
+            }
+
+            if (!string.IsNullOrEmpty(this.WebBrowserUrl))
+            {
+                return this.WebBrowserUrl;
+            }
+
+            return this.ExtractHostName(applyCredentials);
+        }
+
+        public string ExtractUserName(bool applyCredentials)
+        {
+            return Kernel.ConnectionService.ExtractUserName(this, applyCredentials);
+        }
+
+        /// <summary>
+        /// Adds a folder to the folders the entry stands in (a shortcut), once.
+        /// </summary>
+        public void MergeMultiGroups(string group)
+        {
+            if (this.Groups.Any(g => string.Equals(g, group ?? string.Empty, StringComparison.OrdinalIgnoreCase)))
+            {
+                return;
+            }
+
+            this.Group = string.IsNullOrEmpty(this.Group) ? group : this.Group + ";" + group;
+        }
+
+        public Connection Prepare(bool applyCredentials, bool openOffline = false)
+        {
+            return Kernel.ConnectionService.Prepare(this, applyCredentials, true, !openOffline);
+        }
+
+        /// <summary>
+        /// The formatted name is worked out from the name each time; nothing is kept to forget.
+        /// </summary>
+        public void ResetNameFormatted()
+        {
+        }
     }
 }

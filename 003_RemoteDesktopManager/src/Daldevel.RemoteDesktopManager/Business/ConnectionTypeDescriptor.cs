@@ -30,5 +30,7 @@ namespace Daldevel.RemoteDesktopManager.Business
             }
         }
         #endregion
+
+        public bool SupportReconnectEmbedded { get; protected set; }
     }
 }

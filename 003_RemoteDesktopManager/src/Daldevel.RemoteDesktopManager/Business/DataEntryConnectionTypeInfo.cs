@@ -9,5 +9,7 @@ namespace Daldevel.RemoteDesktopManager.Business
     public class DataEntryConnectionTypeInfo
     {
         public DataEntryConnectionType DataEntryConnectionType { get; set; }
+
+        public string SubConnectionType { get; set; }
     }
 }

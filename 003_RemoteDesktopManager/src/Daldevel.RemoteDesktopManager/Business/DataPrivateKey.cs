@@ -1,4 +1,5 @@
 using System;
+using System.Xml.Serialization;
 
 namespace Daldevel.RemoteDesktopManager.Business
 {
@@ -10,6 +11,16 @@ namespace Daldevel.RemoteDesktopManager.Business
     {
         public string Data { get; set; }
 
+        public string PrivateKeyConnectionID { get; set; }
+
+        public string PrivateKeyFileName { get => this.FileName; set => this.FileName = value; }
+
+        public string PrivateKeyOverrideDomain { get; set; }
+
+        public string PrivateKeyOverridePassword { get; set; }
+
+        public string PrivateKeyOverrideUsername { get; set; }
+
         public string FileName { get; set; }
 
         public string PassPhrase { get; set; }
@@ -17,5 +28,17 @@ namespace Daldevel.RemoteDesktopManager.Business
         public bool PromptForPassPhrase { get; set; }
 
         public PrivateKeyType Type { get; set; }
+
+        [XmlIgnore]
+        public string PrivateKeyData { get => this.Data; set => this.Data = value; }
+
+        [XmlIgnore]
+        public string PrivateKeyPassPhrase { get => this.PassPhrase; set => this.PassPhrase = value; }
+
+        [XmlIgnore]
+        public bool PrivateKeyPromptForPassPhrase { get => this.PromptForPassPhrase; set => this.PromptForPassPhrase = value; }
+
+        [XmlIgnore]
+        public PrivateKeyType PrivateKeyType { get => this.Type; set => this.Type = value; }
     }
 }

@@ -9,11 +9,29 @@ namespace Daldevel.RemoteDesktopManager.Business
     public class DocumentConnection
     {
         #region Properties
+        public bool AllowExport { get; set; }
+
+        public bool ReadOnly { get; set; }
+
+        public bool AllowPreview { get; set; }
+
         public string ConnectionSubType { get; set; }
+
+        public byte[] Data { get; set; }
 
         public DocumentDataMode DocumentDataMode { get; set; }
 
+        public string EmbeddedDataID { get; set; }
+
+        public string Filename { get; set; }
+
+        public PDFViewerType PDFViewer { get; set; }
+
         public long Size { get; set; }
+
+        public bool UseWebDefaultCredentials { get; set; }
         #endregion
+
+        public DocumentConnectionType DocumentType { get; set; }
     }
 }

@@ -4,6 +4,11 @@ namespace Daldevel.RemoteDesktopManager.Business
     {
         None,
         PasswordTemplate,
-        CustomRequirements
+        CustomRequirements,
+        Template,
+        Custom,
+        Strong8char,
+        EnterpriseTemplate,
+        NISTTemplate
     }
 }

@@ -9,13 +9,31 @@ namespace Daldevel.RemoteDesktopManager.Business
     public class PasswordConfiguration
     {
         #region Properties
+        public string CustomCharacters { get; set; }
+
+        public int CustomCharactersMin { get; set; }
+
         public int DigitsMin { get; set; }
 
+        public string ExcludeCharacters { get; set; }
+
         public string ID { get; set; } = Guid.NewGuid().ToString();
+
+        public bool IncludeDigits { get; set; }
+
+        public bool IncludeLowerCase { get; set; }
+
+        public bool IncludeSpecialChar { get; set; }
+
+        public bool IncludeUpperCase { get; set; }
 
         public int Length { get; set; }
 
         public int LowerCaseMin { get; set; }
+
+        public PasswordGeneratorMode Mode { get; set; }
+
+        public string Name { get; set; }
 
         public int Symbols { get; set; }
 

@@ -1,5 +1,8 @@
 namespace Daldevel.RemoteDesktopManager.Business
 {
+    /// <summary>
+    /// A binding list that can be sorted in place.
+    /// </summary>
     public class SortableBindingList<T> : System.ComponentModel.BindingList<T>
     {
         public SortableBindingList()
@@ -9,6 +12,12 @@ namespace Daldevel.RemoteDesktopManager.Business
         public SortableBindingList(System.Collections.Generic.IEnumerable<T> items)
             : base(new System.Collections.Generic.List<T>(items))
         {
+        }
+
+        public void Sort(System.Comparison<T> comparison)
+        {
+            ((System.Collections.Generic.List<T>)this.Items).Sort(comparison);
+            this.ResetBindings();
         }
     }
 }

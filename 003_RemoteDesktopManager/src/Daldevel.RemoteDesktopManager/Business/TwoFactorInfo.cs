@@ -29,5 +29,12 @@ namespace Daldevel.RemoteDesktopManager.Business
             this.Key = null;
             this.ValidationCode = null;
         }
+
+        public bool IsSOLROTIATwoFactor { get; set; }
+
+        public TwoFactorInfo Clone()
+        {
+            return (TwoFactorInfo)this.MemberwiseClone();
+        }
     }
 }

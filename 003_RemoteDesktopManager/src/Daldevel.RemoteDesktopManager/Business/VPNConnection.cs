@@ -5,6 +5,10 @@ namespace Daldevel.RemoteDesktopManager.Business
     [Serializable]
     public class VPNConnection
     {
+        public string VPNLinkMacID { get; set; }
+
+        public string VPNLinkWindowsID { get; set; }
+
         public AddOnConnection AddOn { get; set; } = new AddOnConnection();
 
         public VPNApplication Application { get; set; }
@@ -25,6 +29,8 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public string SonicUserName { get; set; }
 
+        public bool UseDynamicPort { get; set; }
+
         public bool UseUnifiedVPN { get; set; }
 
         public string UserName { get; set; }
@@ -36,6 +42,22 @@ namespace Daldevel.RemoteDesktopManager.Business
         public VPNMode Mode { get; set; }
 
         public string VPNCredentialConnectionID { get; set; }
+
+        public bool ForceAllowMultipleConnections { get; set; }
+
+        public DefaultBoolean ForceLocalhostWithDynamicPort { get; set; }
+
+        public bool OverrideParent { get; set; }
+
+        public bool OverrideVisibility { get; set; }
+
+        public bool UseOverSecureGateway { get; set; }
+
+        public bool UsePrivateLinkedSession { get; set; }
+
+        public DefaultBoolean Visibility { get; set; }
+
+        public string WaykBastionID { get; set; }
 
         /// <summary>
         /// The name that the messages give the VPN: its own name, or else its application.
@@ -52,5 +74,9 @@ namespace Daldevel.RemoteDesktopManager.Business
                 return (VPNConnection)serializer.Deserialize(stream);
             }
         }
+
+        public string CredentialDynamicValue { get; set; }
+
+        public string PersonalConnectionID { get; set; }
     }
 }

@@ -12,6 +12,8 @@ namespace Daldevel.RemoteDesktopManager.Kernel
 
         public static IApplicationDescriptor Descriptor { get; set; } = new ApplicationDescriptor();
 
+        public static bool IsClosing { get; set; }
+
         public static bool IsDVLSConsole => false;
 
         public static bool IsLauncher => false;

@@ -23,6 +23,19 @@ namespace Daldevel.RemoteDesktopManager.Kernel
             return Descriptors.FirstOrDefault(d => d.ConnectionType == connection.ConnectionType);
         }
 
+        /// <summary>
+        /// Whether sessions of the kind can be shown full screen: those that the program can show embedded.
+        /// </summary>
+        public static bool SupportFullScreen(ConnectionType connectionType, string subType)
+        {
+            return Find(connectionType, subType)?.SupportEmbedded ?? false;
+        }
+
+        public static ConnectionTypeDescriptor Find(ConnectionType connectionType, string subType)
+        {
+            return DescriptorService.Find(Descriptors, (int)connectionType, subType) ?? Descriptors.FirstOrDefault(d => d.ConnectionType == connectionType);
+        }
+
         public static BaseConnectionTypeDescriptor GetDescriptor(Connection connection)
         {
             return Find(connection);
@@ -107,10 +120,95 @@ namespace Daldevel.RemoteDesktopManager.Kernel
             terminal.PrivateKeyType = privateKey?.Type ?? default(PrivateKeyType);
         }
 
+        /// <summary>
+        /// Whether the program knows how to open entries of the type: a descriptor stands for it.
+        /// </summary>
+        /// <summary>
+        /// Whether sessions of the type can be recorded: the sessions that the program draws itself (remote desktops and terminals).
+        /// </summary>
+        public static bool SupportSessionRecording(ConnectionType connectionType, string connectionSubType)
+        {
+            switch (connectionType)
+            {
+                case ConnectionType.RDPConfigured:
+                case ConnectionType.VNC:
+                case ConnectionType.Terminal:
+                case ConnectionType.Telnet:
+                case ConnectionType.Putty:
+                case ConnectionType.NativeSshTunnel:
+                    return true;
+                default:
+                    return false;
+            }
+        }
+
+        public static bool SupportOpen(ConnectionType connectionType, string connectionSubType)
+        {
+            return Descriptors.Any(d => d.ConnectionType == connectionType);
+        }
+
         public static bool SupportNavigateTo(Connection connection)
         {
             return !string.IsNullOrEmpty(GetHost(connection));
         }
+
+        /// <summary>
+        /// Whether a session of the type can reach its host through the SSH session it uses as VPN: the sessions that the program opens itself to a host port.
+        /// </summary>
+        public static bool SupportSecureGatewayUsage(ConnectionType connectionType, bool isExternal)
+        {
+            if (isExternal)
+            {
+                return false;
+            }
+
+            switch (connectionType)
+            {
+                case ConnectionType.RDPConfigured:
+                case ConnectionType.VNC:
+                case ConnectionType.SSHShell:
+                    return true;
+                default:
+                    return false;
+            }
+        }
+
+        /// <summary>
+        /// How the closing of an embedded session of the type can be logged; no session type reports its closing yet.
+        /// </summary>
+        public static ConnectionLogCloseMode SupportLogCloseEmbedded(ConnectionType connectionType, string connectionSubType)
+        {
+            return ConnectionLogCloseMode.None;
+        }
+
+        /// <summary>
+        /// How the closing of an external session of the type can be logged: the program does not see external sessions close.
+        /// </summary>
+        public static ConnectionLogCloseMode SupportLogCloseExternal(ConnectionType connectionType, string connectionSubType)
+        {
+            return ConnectionLogCloseMode.None;
+        }
         #endregion
+
+        /// <summary>
+        /// The root of the tree that shows the entry; entries all stand under the data source's root.
+        /// </summary>
+        public static ConnectionRootType GetConnectionRootType(Connection connection)
+        {
+            return ConnectionRootType.None;
+        }
+
+        /// <summary>
+        /// Whether the program handles entries of this kind: a session type it has a descriptor for, or an information entry.
+        /// </summary>
+        public static bool IsSupported(Connection connection)
+        {
+            if (connection == null || connection.ConnectionType == ConnectionType.None)
+            {
+                return false;
+            }
+
+            return !ConnectionDefinitionService.IsSessionType(connection) || Find(connection) != null;
+        }
     }
 }

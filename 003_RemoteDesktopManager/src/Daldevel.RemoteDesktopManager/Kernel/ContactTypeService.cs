@@ -14,5 +14,18 @@ namespace Daldevel.RemoteDesktopManager.Kernel
         #region Properties
         public static ContactTypeDescriptor[] Descriptors => descriptors ?? (descriptors = DescriptorService.CreateAll<ContactTypeDescriptor>());
         #endregion
+
+        public static ContactTypeDescriptor Find(int contactType, string subType)
+        {
+            return DescriptorService.Find(Descriptors, contactType, subType);
+        }
+
+        /// <summary>
+        /// Lets the user see, or change, the credentials of a contact.
+        /// </summary>
+        public static void EditContactCredentials(global::RemoteDesktopManager.AddOn.CredentialInfo credentialInfo, bool isViewMode)
+        {
+            UIService.EditContactCredentials(credentialInfo, isViewMode);
+        }
     }
 }

@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
-using Daldevel.RemoteDesktopManager.Properties;
 
 namespace Daldevel.RemoteDesktopManager.Kernel
 {
@@ -15,7 +14,6 @@ namespace Daldevel.RemoteDesktopManager.Kernel
     public static class DataSourceService
     {
         #region Members
-        private static readonly List<BaseConnectionDataSource> dataSources = new List<BaseConnectionDataSource>();
         private static readonly List<DataSourceSessionState> sessionStates = new List<DataSourceSessionState>();
         private static BaseConnectionDataSource dataSource;
         private static DataSourceUserSettings userSettings;
@@ -32,16 +30,20 @@ namespace Daldevel.RemoteDesktopManager.Kernel
             set => dataSource = value;
         }
 
+        /// <summary>
+        /// The data sources of the sensitive options; the local data source is put there when there is none, as on first start.
+        /// </summary>
         public static BaseConnectionDataSource[] DataSources
         {
             get
             {
-                if (dataSources.Count == 0)
+                var options = OptionService.OptionSensitive;
+                if (options.DataSources.Length == 0)
                 {
-                    dataSources.Add(new SQLiteConnectionDataSource { Name = UIResources.gbLocalDataSource, Database = Path.Combine(FileService.ApplicationDirectory, "Connections.db") });
+                    options.InitializeOptionsSensitive();
                 }
 
-                return dataSources.ToArray();
+                return options.DataSources;
             }
         }
 
@@ -151,5 +153,87 @@ namespace Daldevel.RemoteDesktopManager.Kernel
             }
         }
         #endregion
+
+        /// <summary>
+        /// While set, a change of the current data source doesn't reload the main window.
+        /// </summary>
+        public static bool DisableDataSourceChanged { get; set; }
+
+        /// <summary>
+        /// Secrets kept apart from the entries, by key: an entry's field may hold the key of its value instead of the value.
+        /// </summary>
+        public static System.Collections.Generic.Dictionary<string, string> AccountStore { get; } = new System.Collections.Generic.Dictionary<string, string>();
+
+        public static string ResolvePassword(string value)
+        {
+            return !string.IsNullOrEmpty(value) && AccountStore.TryGetValue(value, out string secret) ? secret : value;
+        }
+
+        public static void ResolvePasswords(Connection connection, AttachmentItem attachment)
+        {
+            ResolvePasswords(connection);
+            if (attachment != null)
+            {
+                attachment.Password = ResolvePassword(attachment.Password);
+            }
+        }
+
+        public static void ResolvePasswords(Connection connection)
+        {
+            if (connection == null)
+            {
+                return;
+            }
+
+            connection.Password = ResolvePassword(connection.Password);
+            connection.DataEntry.Password = ResolvePassword(connection.DataEntry.Password);
+            connection.DataEntry.WebPassword = ResolvePassword(connection.DataEntry.WebPassword);
+        }
+
+        public static string ResolveSensitiveOrPassword(string value)
+        {
+            return ResolvePassword(value);
+        }
+
+        public static string ResolveSensitiveOrPassword(Connection connection, string value)
+        {
+            return ResolvePassword(value);
+        }
+
+        /// <summary>
+        /// Puts back the values of the entry's secret fields that are kept apart.
+        /// </summary>
+        public static void ResolveSensitives(Connection connection)
+        {
+            if (connection == null)
+            {
+                return;
+            }
+
+            var dataEntry = connection.DataEntry;
+            dataEntry.EmailIMAPPassword = ResolvePassword(dataEntry.EmailIMAPPassword);
+            dataEntry.EmailPOP3Password = ResolvePassword(dataEntry.EmailPOP3Password);
+            dataEntry.EmailSMTPPassword = ResolvePassword(dataEntry.EmailSMTPPassword);
+            dataEntry.SoftwareSerial = ResolvePassword(dataEntry.SoftwareSerial);
+            dataEntry.WifiBaseStationPassword = ResolvePassword(dataEntry.WifiBaseStationPassword);
+            dataEntry.WifiWirelessNetworkPassword = ResolvePassword(dataEntry.WifiWirelessNetworkPassword);
+            dataEntry.BankPin = ResolvePassword(dataEntry.BankPin);
+        }
+
+        /// <summary>
+        /// Whether the current data source manages this part of its security in its web interface rather than in the application.
+        /// </summary>
+        public static bool IsWebUISupported(SecurityManagementOpenMode mode)
+        {
+            return DataSource?.Security?.IsWebUISupported(mode) ?? false;
+        }
+
+        /// <summary>
+        /// Whether the password of the data source may be kept in its configuration: not where the policy forbids it.
+        /// </summary>
+        public static bool CanSaveDataSourcePassword(BaseConnectionDataSource dataSource)
+        {
+            return dataSource != null && !PolicyService.Policy.DisableSaveDataSourcePassword;
+        }
     }
 }

@@ -17,5 +17,13 @@ namespace Daldevel.RemoteDesktopManager.Kernel
                 .ToArray();
         }
         #endregion
+
+        /// <summary>
+        /// The descriptor of a kind of entry and its sub type (no sub type matches an empty one).
+        /// </summary>
+        internal static T Find<T>(T[] descriptors, int typeValue, string subType) where T : Business.BaseConnectionTypeDescriptor
+        {
+            return descriptors.FirstOrDefault(d => d.TypeValue == typeValue && string.Equals(d.SubType ?? string.Empty, subType ?? string.Empty, StringComparison.OrdinalIgnoreCase));
+        }
     }
 }

@@ -20,6 +20,8 @@ namespace Daldevel.RemoteDesktopManager.Kernel
         #region Properties
         public static string ApplicationDirectory => EnsureDirectory(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), ApplicationFolderName));
 
+        public static string ApplicationHomeDirectory => ApplicationDirectory;
+
         public static string LocalApplicationDirectory => EnsureDirectory(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), ApplicationFolderName));
 
         public static string CurrentDataSourceDirectory => GetDataSourceDirectory(DataSourceService.DataSource);
@@ -29,6 +31,8 @@ namespace Daldevel.RemoteDesktopManager.Kernel
         public static string DataSourceDefaultDirectory => EnsureDirectory(Path.Combine(LocalApplicationDirectory, "DataSources"));
 
         public static string DefaultConfigurationFileName => Path.Combine(ApplicationDirectory, "RemoteDesktopManager.default.cfg");
+
+        public static string ExecutablePath => typeof(FileService).Assembly.Location;
 
         public static string OfflineDataDirectory => EnsureDirectory(Path.Combine(LocalApplicationDirectory, "Offline"));
 
@@ -102,5 +106,25 @@ namespace Daldevel.RemoteDesktopManager.Kernel
             return directory;
         }
         #endregion
+
+        /// <summary>
+        /// Opens the folder in the desktop's file manager.
+        /// </summary>
+        public static void BrowseFolder(string folder)
+        {
+            if (!string.IsNullOrEmpty(folder) && Directory.Exists(folder))
+            {
+                System.Diagnostics.Process.Start("xdg-open", "\"" + folder + "\"");
+            }
+        }
+
+        /// <summary>
+        /// A file name made from a folder path: its last folder, without the characters a file name can't hold.
+        /// </summary>
+        public static string GetFileName(string group)
+        {
+            var parts = (group ?? string.Empty).Split(new[] { '\\' }, StringSplitOptions.RemoveEmptyEntries);
+            return ReplaceInvalidChars(parts.Length > 0 ? parts[parts.Length - 1] : group ?? string.Empty);
+        }
     }
 }

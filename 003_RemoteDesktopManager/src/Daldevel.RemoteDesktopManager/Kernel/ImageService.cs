@@ -47,6 +47,11 @@ namespace Daldevel.RemoteDesktopManager.Kernel
             return connection?.Image;
         }
 
+        public static Image GetSmallImage(Connection connection)
+        {
+            return connection?.Image;
+        }
+
         /// <summary>
         /// Whether the entry shows the image of its type in a colour of its own rather than an image of its own.
         /// </summary>

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Security;
@@ -42,6 +43,22 @@ namespace Daldevel.RemoteDesktopManager.Kernel
             return connection;
         }
 
+        /// <summary>
+        /// The names of the entries of the current data source that already point to the host (or its IP address), one per line; empty when there are none.
+        /// </summary>
+        public static string ExistList(string host, string ipAddress)
+        {
+            if (string.IsNullOrEmpty(host) && string.IsNullOrEmpty(ipAddress))
+            {
+                return string.Empty;
+            }
+
+            Connection[] connections = ConnectionService.Connections ?? new Connection[0];
+            return string.Join(Environment.NewLine, connections
+                .Where(c => !string.IsNullOrEmpty(c.Host) && (string.Equals(c.Host, host, StringComparison.OrdinalIgnoreCase) || string.Equals(c.Host, ipAddress, StringComparison.OrdinalIgnoreCase)))
+                .Select(c => c.Name));
+        }
+
         public static void ExportToRDMFile(string fileName, Connection[] connections, bool includeCredentials, bool logExport, bool includeRelated, SecureString masterKey = null, bool removeAllGroups = false, bool includeSecurityGroups = false, bool excludeShortcuts = false, SerializationFormat serializationFormat = SerializationFormat.Json, RDMExportVersion version = RDMExportVersion.V2022_1)
         {
             File.WriteAllText(fileName, ExportToRDMString(connections, includeCredentials, logExport, includeRelated, masterKey, removeAllGroups, includeSecurityGroups, excludeShortcuts, false, serializationFormat, version));
@@ -79,6 +96,31 @@ namespace Daldevel.RemoteDesktopManager.Kernel
             }
 
             return masterKey == null ? content : ProtectedPrefix + Protect(content, StringUtils.FromSecureString(masterKey));
+        }
+
+        /// <summary>
+        /// Whether the content of an export is protected by a master key.
+        /// </summary>
+        public static bool IsProtected(string content)
+        {
+            return content != null && content.StartsWith(ProtectedPrefix, StringComparison.Ordinal);
+        }
+
+        /// <summary>
+        /// The entries of an export (JSON or XML, protected by <paramref name="masterKey"/> or not).
+        /// </summary>
+        public static Connection[] ImportFromRDMString(string content, string masterKey = null)
+        {
+            string clear = Unprotect(content, masterKey).TrimStart();
+            if (clear.StartsWith("[", StringComparison.Ordinal))
+            {
+                return JsonConvert.DeserializeObject<Connection[]>(clear) ?? new Connection[0];
+            }
+
+            using (var reader = new StringReader(clear))
+            {
+                return (Connection[])new XmlSerializer(typeof(Connection[])).Deserialize(reader);
+            }
         }
 
         /// <summary>
@@ -127,5 +169,31 @@ namespace Daldevel.RemoteDesktopManager.Kernel
             }
         }
         #endregion
+
+        /// <summary>
+        /// Writes an RDP file that opens the entry's remote desktop: its host, user and gateway.
+        /// </summary>
+        public static void ExportToRDPFile(Connection connection, string fileName)
+        {
+            var lines = new List<string>
+            {
+                "full address:s:" + ConnectionTypeService.GetHost(connection),
+                "username:s:" + (ConnectionTypeService.GetHostUserName(connection) ?? string.Empty),
+            };
+
+            var domain = ConnectionTypeService.GetHostDomain(connection);
+            if (!string.IsNullOrEmpty(domain))
+            {
+                lines.Add("domain:s:" + domain);
+            }
+
+            if (!string.IsNullOrEmpty(connection.RDP.GatewayHostname))
+            {
+                lines.Add("gatewayhostname:s:" + connection.RDP.GatewayHostname);
+                lines.Add("gatewayusagemethod:i:1");
+            }
+
+            File.WriteAllLines(fileName, lines);
+        }
     }
 }

@@ -12,6 +12,8 @@ namespace Daldevel.RemoteDesktopManager.Kernel
         #region Properties
         public static CultureInfo OriginalCultureInfo { get; } = CultureInfo.CurrentUICulture;
 
+        public static CultureInfo UICulture => CultureInfo.CurrentUICulture;
+
         public static LocalizationSource Source { get; } = new LocalizationSource();
         #endregion
 
@@ -24,5 +26,42 @@ namespace Daldevel.RemoteDesktopManager.Kernel
             return Regex.Replace(enumValue.ToString(), "(?<=[a-z])(?=[A-Z])", " ");
         }
         #endregion
+
+        /// <summary>
+        /// The languages that the program offers: the system's, and English, which the resources hold.
+        /// </summary>
+        public static string[] LanguageCultureNames { get; } = { string.Empty, "en" };
+
+        /// <summary>
+        /// The culture name of the language chosen in the options; empty for the system's language.
+        /// </summary>
+        public static string CurrentLanguage => OptionService.Options.CurrentLanguage ?? string.Empty;
+
+        /// <summary>
+        /// The culture that the program started with: the language of the options when it was first asked for.
+        /// </summary>
+        public static CultureInfo InitialCultureInfo => initialCultureInfo ?? (initialCultureInfo = CreateCultureInfo(CurrentLanguage));
+
+        private static CultureInfo initialCultureInfo;
+
+        /// <summary>
+        /// The culture of the name; the system's culture for an empty or unknown name.
+        /// </summary>
+        public static CultureInfo CreateCultureInfo(string cultureName)
+        {
+            if (string.IsNullOrEmpty(cultureName))
+            {
+                return OriginalCultureInfo;
+            }
+
+            try
+            {
+                return CultureInfo.GetCultureInfo(cultureName);
+            }
+            catch (CultureNotFoundException)
+            {
+                return OriginalCultureInfo;
+            }
+        }
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Xml.Serialization;
 using Daldevel.RemoteDesktopManager.Business.Options;
@@ -12,6 +13,7 @@ namespace Daldevel.RemoteDesktopManager.Kernel
     public static class OptionService
     {
         #region Members
+        private static readonly Dictionary<Type, XmlSerializer> Serializers = new Dictionary<Type, XmlSerializer>();
         private static EventHandler beforeSaveAllOptionExtension;
         #endregion
 
@@ -23,6 +25,8 @@ namespace Daldevel.RemoteDesktopManager.Kernel
         public static IOption Options { get; private set; } = new Option();
 
         public static bool DisableExecuteTypingMacroBalloon => Options.DisableExecuteTypingMacroBalloon;
+
+        public static OptionSensitive OptionSensitive { get; private set; } = new OptionSensitive();
 
         public static bool OptionsLoaded { get; set; }
 
@@ -52,6 +56,17 @@ namespace Daldevel.RemoteDesktopManager.Kernel
             Options = new Option();
         }
 
+        public static void LoadOptions()
+        {
+            Options = Load<Option>(FileService.CurrentOptionFileName);
+            OptionEncryption = Load<OptionEncryption>(OptionEncryptionFileName);
+            OptionExtension = Load<OptionExtension>(OptionExtensionFileName);
+            OptionSensitive = Load<OptionSensitive>(OptionSensitiveFileName);
+            OptionSensitive.InitializeOptionsSensitive();
+            OptionSensitive.IsLoaded = true;
+            OptionsLoaded = true;
+        }
+
         public static void SaveOptionExtension()
         {
             beforeSaveAllOptionExtension?.Invoke(OptionExtension, EventArgs.Empty);
@@ -67,6 +82,29 @@ namespace Daldevel.RemoteDesktopManager.Kernel
             }
         }
 
+        public static void SaveOptionsSensitive()
+        {
+            Save(OptionSensitive, OptionSensitiveFileName);
+        }
+
+        /// <summary>
+        /// A serializer made at run time: the option classes name a pre-generated serializer assembly
+        /// (XmlSerializerAssembly) that the program doesn't ship, and a serializer with overrides doesn't look for it.
+        /// </summary>
+        private static XmlSerializer GetSerializer(Type type)
+        {
+            lock (Serializers)
+            {
+                if (!Serializers.TryGetValue(type, out var serializer))
+                {
+                    serializer = new XmlSerializer(type, new XmlAttributeOverrides());
+                    Serializers[type] = serializer;
+                }
+
+                return serializer;
+            }
+        }
+
         private static T Load<T>(string fileName) where T : new()
         {
             if (!File.Exists(fileName))
@@ -76,7 +114,7 @@ namespace Daldevel.RemoteDesktopManager.Kernel
 
             using (var stream = File.OpenRead(fileName))
             {
-                return (T)new XmlSerializer(typeof(T)).Deserialize(stream);
+                return (T)GetSerializer(typeof(T)).Deserialize(stream);
             }
         }
 
@@ -85,7 +123,7 @@ namespace Daldevel.RemoteDesktopManager.Kernel
             var temporaryFileName = fileName + ".tmp";
             using (var stream = File.Create(temporaryFileName))
             {
-                new XmlSerializer(typeof(T)).Serialize(stream, value);
+                GetSerializer(typeof(T)).Serialize(stream, value);
             }
 
             File.Copy(temporaryFileName, fileName, true);

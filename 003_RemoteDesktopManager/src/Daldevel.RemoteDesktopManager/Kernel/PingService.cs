@@ -11,6 +11,30 @@ namespace Daldevel.RemoteDesktopManager.Kernel
     public static class PingService
     {
         #region Methods
+        /// <summary>
+        /// The IPv4 address (else the first address) that the host name resolves to; false when it does not resolve.
+        /// </summary>
+        public static bool GetResolvedConnetionIPAddress(string host, out System.Net.IPAddress ipAddress)
+        {
+            ipAddress = null;
+            if (string.IsNullOrEmpty(host))
+            {
+                return false;
+            }
+
+            try
+            {
+                System.Net.IPAddress[] addresses = System.Net.Dns.GetHostAddresses(host);
+                ipAddress = System.Array.Find(addresses, a => a.AddressFamily == System.Net.Sockets.AddressFamily.InterNetwork) ?? (addresses.Length > 0 ? addresses[0] : null);
+            }
+            catch (System.Net.Sockets.SocketException)
+            {
+                ipAddress = null;
+            }
+
+            return ipAddress != null;
+        }
+
         public static bool IsOnline(IsOnlineParameter parameters)
         {
             try

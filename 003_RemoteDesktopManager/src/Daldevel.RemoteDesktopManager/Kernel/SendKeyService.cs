@@ -39,6 +39,27 @@ namespace Daldevel.RemoteDesktopManager.Kernel
         #endregion
 
         #region Methods
+        /// <summary>
+        /// Types the macros one after the other into the terminal session that has the focus, each after its own delay.
+        /// </summary>
+        public static void SendToTerminal(TerminalMacro[] macros, int commandDelay, Connection connection, bool allowPassword)
+        {
+            foreach (TerminalMacro macro in macros ?? new TerminalMacro[0])
+            {
+                if (macro == null)
+                {
+                    continue;
+                }
+
+                if (macro.Delay > 0)
+                {
+                    Thread.Sleep(macro.Delay);
+                }
+
+                Send(macro.Macro, 0, commandDelay, connection, allowPassword);
+            }
+        }
+
         public static void Send(string macro, int delay, int commandDelay, Connection connection, bool allowPassword)
         {
             if (string.IsNullOrEmpty(macro))

@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 
 namespace Daldevel.RemoteDesktopManager.Kernel
 {
@@ -13,7 +12,10 @@ namespace Daldevel.RemoteDesktopManager.Kernel
 
         public static string DotNetRunTime => Environment.Version.ToString();
 
-        public static bool IsDevelopmentComputer => Debugger.IsAttached;
+        /// <summary>
+        /// The program never runs as on the maker's development computers.
+        /// </summary>
+        public static bool IsDevelopmentComputer => false;
 
         public static string RunningArchitectureBit => Environment.Is64BitProcess ? "64-bit" : "32-bit";
         #endregion

@@ -77,6 +77,23 @@ namespace Daldevel.RemoteDesktopManager.Kernel
         /// <summary>
         /// A new entry made from the template of <paramref name="id"/>, or null when there is no such template.
         /// </summary>
+        /// <summary>
+        /// A credential entry holding the user's own credentials (his "My Personal Credentials"), with the password or without it.
+        /// </summary>
+        public static Connection CreateMyPersonalCredentials(bool includePassword)
+        {
+            var settings = DataSourceService.UserSettings;
+            return new Connection
+            {
+                ID = new Guid("9F3C3BCF-068A-4927-B996-CA52154CAE3B"),
+                ConnectionType = ConnectionType.Credential,
+                Name = Properties.UIResources.lblMyPersonalCredentials,
+                UserName = settings.MyPersonalCredentialsUserName,
+                Domain = settings.MyPersonalCredentialsDomain,
+                Password = includePassword ? settings.MyPersonalCredentialsPassword : null
+            };
+        }
+
         public static Connection CreateFromTemplate(string id)
         {
             var template = FindTemplate(id);
@@ -92,6 +109,11 @@ namespace Daldevel.RemoteDesktopManager.Kernel
             return connection;
         }
 
+        public static Connection FindLocalTemplate(string id)
+        {
+            return LocalTemplates.FirstOrDefault(t => string.Equals(t.ID.ToString(), id, StringComparison.OrdinalIgnoreCase));
+        }
+
         public static Connection FindTemplate(string id)
         {
             return LocalTemplates.Concat(SharedTemplates()).FirstOrDefault(t => string.Equals(t.ID.ToString(), id, StringComparison.OrdinalIgnoreCase));
@@ -100,6 +122,42 @@ namespace Daldevel.RemoteDesktopManager.Kernel
         /// <summary>
         /// The first of <paramref name="templatesID"/> that is a shared template, else a local one when they are allowed.
         /// </summary>
+        /// <summary>
+        /// The templates that the current data source shares; none without a data source.
+        /// </summary>
+        public static Connection[] GetSharedTemplates()
+        {
+            return DataSourceService.DataSource == null ? new Connection[0] : SharedTemplates();
+        }
+
+        /// <summary>
+        /// Lets the user pick one of the templates given (by default the shared ones, with the local ones when allowed) and gives a copy of it,
+        /// with a new ID unless keepId; none when the user cancels.
+        /// </summary>
+        public static Connection SelectTemplate(bool keepId = false, Connection[] templates = null, bool allowLocalTemplates = false, bool isOpenWithParameters = false)
+        {
+            Connection[] candidates = templates ?? (allowLocalTemplates ? GetSharedTemplates().Concat(LocalTemplates).ToArray() : GetSharedTemplates());
+            Core.ISelectTemplateResult result = UIService.ShowSelectTemplate(candidates, false, false, isOpenWithParameters);
+            if (result == null || result.Result != System.Windows.Forms.DialogResult.OK)
+            {
+                return null;
+            }
+
+            Connection template = candidates.FirstOrDefault(t => string.Equals(t.ID.ToString(), result.TemplateId, StringComparison.OrdinalIgnoreCase)) ?? FindTemplate(result.TemplateId);
+            if (template == null)
+            {
+                return null;
+            }
+
+            Connection connection = template.Copy();
+            if (!keepId)
+            {
+                connection.ID = Guid.NewGuid();
+            }
+
+            return connection;
+        }
+
         public static Connection SelectHostConnectorTemplate(Guid[] templatesID, bool allowLocalTemplates)
         {
             var candidates = allowLocalTemplates ? SharedTemplates().Concat(LocalTemplates) : SharedTemplates();
@@ -139,5 +197,50 @@ namespace Daldevel.RemoteDesktopManager.Kernel
             return DataSourceService.DataSource.GetConnections().Where(c => c.SharedTemplate).ToArray();
         }
         #endregion
+
+        public static string PersonalCredentialsFileName => System.IO.Path.Combine(FileService.ApplicationDirectory, "PersonalCredentials.xml");
+
+        public static string PersonalPrivateKeyFileName => System.IO.Path.Combine(FileService.ApplicationDirectory, "PersonalPrivateKey.xml");
+
+        /// <summary>
+        /// A new data entry of the given kind, in the folder given.
+        /// </summary>
+        public static Connection CreateDefaultTypeTemplate(DataEntryConnectionType dataEntryType, string group, bool useDefaultSettings, string name)
+        {
+            var connection = ConnectionService.CreateConnectionInstance(ConnectionType.DataEntry, useDefaultSettings);
+            connection.DataEntry.ConnectionTypes.Add(new DataEntryConnectionTypeInfo { DataEntryConnectionType = dataEntryType });
+            connection.Group = group;
+            connection.Name = name;
+            return connection;
+        }
+
+        /// <summary>
+        /// Edits the user's own credentials, kept in a file of the user's application folder.
+        /// </summary>
+        public static void EditMyPersonalCredentials()
+        {
+            EditPersonalEntry(PersonalCredentialsFileName, ConnectionType.Credential, "My Personal Credentials");
+        }
+
+        public static void EditMyPersonalPrivateKey()
+        {
+            EditPersonalEntry(PersonalPrivateKeyFileName, ConnectionType.PrivateKey, "My Private Key");
+        }
+
+        private static void EditPersonalEntry(string fileName, ConnectionType connectionType, string name)
+        {
+            var connection = System.IO.File.Exists(fileName) ? Managers.SerializationManager.LoadObjectFromFile(fileName, typeof(Connection)) as Connection : null;
+            if (connection == null)
+            {
+                connection = ConnectionService.CreateConnectionInstance(connectionType);
+                connection.Name = name;
+            }
+
+            var result = UIService.ShowConnectionEditor(new ConnectionEditorParameters { Connection = connection, IsNew = !System.IO.File.Exists(fileName) });
+            if (result != null && result.Edited)
+            {
+                Managers.SerializationManager.SaveObjectToFile(fileName, connection);
+            }
+        }
     }
 }

@@ -1,5 +1,7 @@
+using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Reflection;
 
 namespace Daldevel.RemoteDesktopManager.Localizations
 {
@@ -9,43 +11,61 @@ namespace Daldevel.RemoteDesktopManager.Localizations
     public class LocalizationSource
     {
         #region Variables
+        private static readonly Type[] ResourceTypes =
+        {
+            typeof(Properties.UIResources),
+            typeof(Properties.MsgResources),
+            typeof(Properties.BusinessResources)
+        };
+
         private readonly Dictionary<string, string> texts = new Dictionary<string, string>();
         #endregion
 
         #region Methods
         /// <summary>
-        /// The text kept under the name, or null when none is. The program speaks English only: every culture gets the English text.
+        /// The text of the resource of that name (UIResources, MsgResources, BusinessResources), or null when there is none.
+        /// The program speaks English only: every culture gets the English text.
         /// </summary>
         public string GetTranslationWithNull(string name, CultureInfo culture)
         {
-            if (name == null)
+            if (string.IsNullOrEmpty(name))
             {
                 return null;
             }
 
             lock (this.texts)
             {
-                return this.texts.TryGetValue(name, out string text) ? text : null;
+                if (!this.texts.TryGetValue(name, out string text))
+                {
+                    text = FindResourceText(name);
+                    this.texts.Add(name, text);
+                }
+
+                return text;
             }
         }
 
         /// <summary>
-        /// Keeps the text of a name (a widget's name in the Glade files), the first one given.
+        /// The text of the resource of that name, or the name itself when there is none.
         /// </summary>
-        public void AddTranslation(string name, string text)
+        public string GetTranslation(string name)
         {
-            if (name == null || text == null)
-            {
-                return;
-            }
+            return this.GetTranslationWithNull(name, CultureInfo.CurrentUICulture) ?? name;
+        }
 
-            lock (this.texts)
+        private static string FindResourceText(string name)
+        {
+            foreach (Type resourceType in ResourceTypes)
             {
-                if (!this.texts.ContainsKey(name))
+                PropertyInfo property = resourceType.GetProperty(name, BindingFlags.Public | BindingFlags.Static);
+
+                if (property != null && property.PropertyType == typeof(string))
                 {
-                    this.texts.Add(name, text);
+                    return (string)property.GetValue(null);
                 }
             }
+
+            return null;
         }
         #endregion
     }

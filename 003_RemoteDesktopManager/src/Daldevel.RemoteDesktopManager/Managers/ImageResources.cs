@@ -44,6 +44,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
             return GetCustomSvgRaw(svgName, GetPaletteColor(paletteType));
         }
 
+        public static Image GetSvgLargeImage(string svgName)
+        {
+            return GetSvgLargeImage(svgName, ImagePaletteType.Full);
+        }
+
         public static Image GetSvgLargeImage(string svgName, ImagePaletteType paletteType)
         {
             return new Image();
@@ -77,5 +82,48 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             return paletteType == ImagePaletteType.HighContrastBlack ? "#000000" : "currentColor";
         }
+        public static Image ApplicationRDMLarge => new Image();
+        public static Image RibbonCopyDomainLarge => new Image();
+        public static Image RibbonCopyPasswordLarge => new Image();
+        public static Image RibbonCopyUrlLarge => new Image();
+        public static Image RibbonCopyUserNameLarge => new Image();
+        public static Image RibbonCopyUserNamePasswordLarge => new Image();
+        public static Image ErrorLarge => new Image();
+        public static Image CredentialKasperskyLarge => new Image();
+        public static Image CredentialDefaultSmall => new Image();
+        public static Image CredentialKeeperSmall => new Image();
+        public static Image CredentialPMProSmall => new Image();
+        public static Image CredentialSolroTiarkSmall => new Image();
+        public static Image CredentialTeampassSmall => new Image();
+        public static Image DashboardDuoLarge => new Image();
+        public static Image DashboardGoogleAuthenticatorLarge => new Image();
+        public static Image DashboardMailLarge => new Image();
+        public static Image DashboardMicrosoftAuthenticatorLarge => new Image();
+        public static Image DashboardYubikeyLarge => new Image();
+        public static Image GroupFolderSmall => new Image();
+        public static Image GroupRootSmall => new Image();
+        public static Image NavAllSmall => new Image();
+        public static Image RibbonCredentialsSmall => new Image();
+        public static Image RibbonInformationLarge => new Image();
+        public static Image RibbonRDMOBackupExecuteLarge => new Image();
+        public static Image RibbonContactLarge => new Image();
+        public static Image GetSectionImage(string svgName) => new Image();
+        public static Image GroupFolderLarge => new Image();
+        public static Image RibbonCredentialsLarge => new Image();
+        public static Image RibbonDocumentLarge => new Image();
+        public static Image RibbonEditSmall => new Image();
+        public static Image RibbonRefreshSmall => new Image();
+        public static Image RibbonSaveSmall => new Image();
+        public static Image RibbonTwoFactorLarge => new Image();
+        public static Image UserLarge => new Image();
+        public static Image UserSmall => new Image();
+        public static Image UserAdministratorSmall => new Image();
+        public static Image SecurityGroupSmall => new Image();
+        public static Image StatusSuccessSmall => new Image();
+        public static Image StatusCheckSmall => new Image();
+        public static Image WarningSmall => new Image();
+        public static Image RibbonRenameLarge => new Image();
+        public static Image RibbonChangePasswordLarge => new Image();
+        public static Image RepositorySmall => new Image();
     }
 }

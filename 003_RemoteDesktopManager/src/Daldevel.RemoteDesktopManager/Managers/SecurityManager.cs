@@ -14,6 +14,10 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         public static CustomSecurity CustomSecurity => SecurityService.CustomSecurity;
 
+        public static string[] CurrentRoles => SecurityService.CurrentRoles;
+
+        public static string CurrentWindowsUserName => SecurityService.CurrentWindowsUserName;
+
         public static bool IsAdministrator => SecurityService.IsAdministrator;
 
         public static Timer TimeBasedAccessTimer => SecurityService.TimeBasedAccessTimer;
@@ -27,6 +31,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
             return SecurityService.CanAddInGroup(group);
         }
 
+        public static CanSaveResult CanEditInGroup(string group)
+        {
+            return SecurityService.CanEditInGroup(group);
+        }
+
         public static CanSaveResult CanEdit(Connection connection)
         {
             return SecurityService.CanEdit(connection);
@@ -35,6 +44,16 @@ namespace Daldevel.RemoteDesktopManager.Managers
         public static SecurityInfo GetOfflineSecurityInfo()
         {
             return SecurityService.GetOfflineSecurityInfo();
+        }
+
+        public static bool LoadOfflineSecurity(BaseConnectionDataSource dataSource)
+        {
+            return OfflineManager.LoadSecurity(dataSource);
+        }
+
+        public static void ApplyDataSourceSettings(ConnectionEngine engine)
+        {
+            SecurityService.ApplyDataSourceSettings(engine);
         }
 
         public static void SetOfflineSecurityInfo(SecurityInfo securityInfo)
@@ -47,5 +66,59 @@ namespace Daldevel.RemoteDesktopManager.Managers
             return SecurityService.VerifyUserTimeBasedAccess(user);
         }
         #endregion
+
+        public static bool CanMove => SecurityService.CanMove;
+
+        public static bool AllowAdd => SecurityService.AllowAdd;
+
+        public static ISecurityManager DefaultManager => SecurityService.DefaultManager;
+
+        public static bool CanExport => SecurityService.CanExport;
+
+        public static bool CanViewInformations => SecurityService.CanViewInformations;
+
+        public static string ConnectionUnsafePassword => SecurityService.ConnectionUnsafePassword;
+
+        public static System.Guid UserInfoID => SecurityService.UserInfoID;
+
+        public static bool AllowRevealPassword(Connection connection)
+        {
+            return SecurityService.AllowRevealPassword(connection);
+        }
+
+        public static CanSaveResult CanDelete(Connection connection)
+        {
+            return SecurityService.CanDelete(connection);
+        }
+
+        public static bool CanViewPassword(Connection connection)
+        {
+            return SecurityService.CanViewPassword(connection);
+        }
+
+        public static bool EnableAdd(Connection connection)
+        {
+            return SecurityService.EnableAdd(connection);
+        }
+
+        public static bool CanImport => SecurityService.CanImport;
+
+        public static bool EnableAdd(Connection connection, bool isRootSelected) => SecurityService.EnableAdd(connection, isRootSelected);
+
+        public static bool EnableDelete(Connection connection) => SecurityService.EnableDelete(connection);
+
+        public static bool EnableEdit(Connection connection)
+        {
+            return SecurityService.EnableEdit(connection);
+        }
+
+        public static bool HasSecurityManagement()
+        {
+            return SecurityService.HasSecurityManagement();
+        }
+
+        public static string CurrentLoggedUserName => SecurityService.CurrentLoggedUserName;
+
+        public static UserEntity GetCurrentLoggedInUser() => SecurityService.GetCurrentLoggedInUser();
     }
 }

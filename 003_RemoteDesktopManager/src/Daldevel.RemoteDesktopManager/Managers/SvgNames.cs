@@ -5,6 +5,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
     /// </summary>
     public static class SvgNames
     {
+        public const string Host = "Host";
+        public const string Hub = "Hub";
         public const string ActiveDirectoryConsole = "ActiveDirectoryConsole";
         public const string AppleVPN = "AppleVPN";
         public const string Cisco = "Cisco";
@@ -24,5 +26,37 @@ namespace Daldevel.RemoteDesktopManager.Managers
         public const string SharedLog = "SharedLog";
         public const string SQLPermission = "SQLPermission";
         public const string VPN = "VPN";
+        public const string Advanced = "Advanced";
+        public const string Asset = "Asset";
+        public const string CustomField = "CustomField";
+        public const string Description = "Description";
+        public const string Events = "Events";
+        public const string General = "General";
+        public const string Home = "Home";
+        public const string Log = "Log";
+        public const string OTP = "OTP";
+        public const string Options = "Options";
+        public const string PasswordManagement = "PasswordManagement";
+        public const string SecurityPermissions = "SecurityPermissions";
+        public const string SecuritySettings = "SecuritySettings";
+        public const string SessionRecording = "SessionRecording";
+        public const string SubConnection = "SubConnection";
+        public const string UserInterface = "UserInterface";
+        public const string WakeOnLan = "WakeOnLan";
+        public const string Accept = "Accept";
+        public const string Certificates = "Certificates";
+        public const string CheckIn = "CheckIn";
+        public const string CheckOut = "CheckOut";
+        public const string Delete = "Delete";
+        public const string Expired = "Expired";
+        public const string Expiring = "Expiring";
+        public const string PrivilegedAccount = "PrivilegedAccount";
+        public const string Root = "Root";
+        public const string TemporaryAccess = "TemporaryAccess";
+        public const string Vault = "Vault";
+
+        public const string PowerShell = "PowerShell";
+
+        public const string SOLROTIA = "SOLROTIA";
     }
 }

@@ -23,6 +23,8 @@ using Connection = Daldevel.RemoteDesktopManager.Business.Connection;
 
 namespace Daldevel.RemoteDesktopManager.Managers
 {
+    using Log = Daldevel.Hub.Clients.Log;
+
     public static class DaldevelHubDataSourceManager
     {
         private const int TRANSACTION_STATES_MIN_OFFSET_MS = 1000;

@@ -9,6 +9,7 @@ using Daldevel.Utils;
 using Daldevel.TypeRegister.Business;
 using Daldevel.RemoteDesktopManager.Dialogs.SolroTiark;
 using Daldevel.RemoteDesktopManager.Services;
+using UIService = Daldevel.RemoteDesktopManager.Kernel.UIService;
 
 namespace Daldevel.RemoteDesktopManager.Managers
 {

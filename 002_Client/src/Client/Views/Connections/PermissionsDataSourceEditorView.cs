@@ -15,6 +15,7 @@ using Daldevel.Utils;
 using GLib;
 using Gtk;
 using UI = Gtk.Builder.ObjectAttribute;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 
 namespace Client.Views.Connections
 {

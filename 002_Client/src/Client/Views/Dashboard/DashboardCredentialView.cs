@@ -7,6 +7,7 @@ using Daldevel.RemoteDesktopManager.Services;
 using Gtk;
 using System.Collections.Generic;
 using UI = Gtk.Builder.ObjectAttribute;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 
 namespace Client.Views.Dashboard
 {

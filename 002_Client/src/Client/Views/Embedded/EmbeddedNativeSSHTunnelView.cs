@@ -17,6 +17,7 @@ using Gtk;
 using Action = System.Action;
 using DialogResult = System.Windows.Forms.DialogResult;
 using Environment=System.Environment;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 
 namespace Client.Views.Embedded
 {
@@ -133,7 +134,7 @@ namespace Client.Views.Embedded
                 {
                     try
                     {
-                        var root = Path.GetPathRoot(logPath);
+                        var root = System.IO.Path.GetPathRoot(logPath);
                         if (string.IsNullOrEmpty(root) || !Directory.Exists(root))
                         {
                             UIManager.ShowErrorMessage(MsgResources.UnableToResolveTheLogPathPleaseMakeSureTheDriveExists);
@@ -332,7 +333,7 @@ namespace Client.Views.Embedded
                 return;
             }
 
-            var directory = Path.GetDirectoryName(patch);
+            var directory = System.IO.Path.GetDirectoryName(patch);
 
             if (string.IsNullOrEmpty(directory))
             {

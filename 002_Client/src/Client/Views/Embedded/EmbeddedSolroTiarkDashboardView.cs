@@ -11,6 +11,7 @@ namespace Client.Views.Embedded
 	using System.Timers;
 	using Client.Helpers;
 	using Client.Windows.Select;
+	using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 
 	public class EmbeddedSolroTiarkDashboardView : BaseEmbeddedView
 	{

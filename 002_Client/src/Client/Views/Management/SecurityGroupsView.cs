@@ -12,6 +12,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 
 #pragma warning disable 109
 

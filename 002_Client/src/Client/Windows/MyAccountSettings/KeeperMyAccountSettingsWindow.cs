@@ -4,6 +4,7 @@ using Gtk;
 using System;
 using Client.Helpers;
 using Client.Views.Controls;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 
 namespace Client.Windows.MyAccountSettings
 {

@@ -3,6 +3,7 @@ using Client.Views.Controls;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using System;
 
 namespace Client.Windows.MyAccountSettings

@@ -8,6 +8,7 @@ using Daldevel.RemoteDesktopManager.Services;
 using Gtk;
 using System;
 using System.Collections.Generic;
+using UIService = Daldevel.RemoteDesktopManager.Kernel.UIService;
 
 namespace Client.Windows.MyAccountSettings
 {

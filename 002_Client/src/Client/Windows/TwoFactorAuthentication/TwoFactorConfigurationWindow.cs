@@ -12,6 +12,7 @@ using Daldevel.RemoteDesktopManager.Services;
 using Gtk;
 using System;
 using TreeModel = Gtk.TreeModel;
+using UIService = Daldevel.RemoteDesktopManager.Kernel.UIService;
 
 namespace Client.Windows.TwoFactorAuthentication
 {

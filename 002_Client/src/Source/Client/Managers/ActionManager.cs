@@ -10,14 +10,14 @@ using Daldevel.RemoteDesktopManager.Business.Connectors.Results;
 using Daldevel.RemoteDesktopManager.Business.Entities;
 using Daldevel.RemoteDesktopManager.Business.Predefined.Plugins.Tools;
 using Daldevel.RemoteDesktopManager.Business.Results;
-using Daldevel.RemoteDesktopManager.Client.Interfaces;
-using Daldevel.RemoteDesktopManager.Client.Windows;
-using Daldevel.RemoteDesktopManager.Client.Windows.ConnectionSettings;
-using Daldevel.RemoteDesktopManager.Client.Windows.DataSource;
-using Daldevel.RemoteDesktopManager.Client.Windows.Management;
-using Daldevel.RemoteDesktopManager.Client.Windows.Result;
-using Daldevel.RemoteDesktopManager.Client.Windows.Select;
-using Daldevel.RemoteDesktopManager.Client.Windows.TemporaryAccess;
+using Client.Interfaces;
+using Client.Windows;
+using Client.Windows.ConnectionSettings;
+using Client.Windows.DataSource;
+using Client.Windows.Management;
+using Client.Windows.Result;
+using Client.Windows.Select;
+using Client.Windows.TemporaryAccess;
 using Daldevel.RemoteDesktopManager.Data;
 using Daldevel.RemoteDesktopManager.Data.MySql;
 using Daldevel.RemoteDesktopManager.Data.SQLServer;
@@ -29,8 +29,6 @@ using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Services;
 using Daldevel.RemoteDesktopManager.Settings;
 using Daldevel.RemoteDesktopManager.Structure;
-using Daldevel.RemoteDesktopManager.Utils;
-using Daldevel.RemoteDesktopManager.Utils.StructureExtension;
 using Daldevel.Utils;
 using global::RemoteDesktopManager.AddOn;
 using System.Threading;
@@ -40,8 +38,9 @@ using Daldevel.RemoteDesktopManager.Predefined.ConnectionType;
 using Daldevel.RemoteDesktopManager.Data.Cloud;
 using Daldevel.RemoteDesktopManager.Online.SDK;
 using System.Collections.Concurrent;
-using Daldevel.RemoteDesktopManager.Client.Windows.Credentials;
+using Client.Windows.Credentials;
 using Gtk;
+using UIService = Daldevel.RemoteDesktopManager.Kernel.UIService;
 
 namespace Daldevel.RemoteDesktopManager.Managers
 {
@@ -2064,7 +2063,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             }
         }
 
-        public static void ExportAllConnections(SerializationFormat serializationFormat)
+        public static void ExportAllConnections(SerializationFormat serializationFormat = SerializationFormat.Json)
         {
             List<Connection> connections = PrivateConnectionManager.IsCurrent ? PrivateConnectionManager.Connections.ToList() : ConnectionManager.Connections.Where(c => ActionManager.CanViewPassword(c, false) && SecurityManager.EnableEdit(c)).ToList();
 
@@ -2104,7 +2103,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             }, false);
         }
 
-        public static void ExportCurrentConnections(IConnectionSource source, SerializationFormat serializationFormat)
+        public static void ExportCurrentConnections(IConnectionSource source, SerializationFormat serializationFormat = SerializationFormat.Json)
         {
             if (source.CurrentConnectionsWithGroups.IsNullOrEmpty())
             {
@@ -2257,7 +2256,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             }
         }
 
-        public static ConnectionResult OpenConnections(Connection[] currentConnections, OpenConnectionMode openConnectionMode, IConnectionSource source, bool checkOpenedConnection = false)
+        public static ConnectionResult OpenConnections(Connection[] currentConnections, OpenConnectionMode openConnectionMode = OpenConnectionMode.Default, IConnectionSource source = null, bool checkOpenedConnection = false)
         {
             using (new SetControlStatesDisabler())
             {

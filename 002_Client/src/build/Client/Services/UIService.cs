@@ -61,6 +61,10 @@ using Client.Utils;
 using Daldevel.RemoteDesktopManager.KeeperSecurity;
 using RemoteClient = Client.Native.Generic.RemoteClient;
 using Client.Windows.ITGlue;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
+using SecretServerCredential = Daldevel.RemoteDesktopManager.Business.PasswordManagers.SecretServer.SecretServerCredential;
+using SecretServerEntry = Daldevel.RemoteDesktopManager.Business.SecretServer.SecretServerEntry;
+using ISecretServerReader = Daldevel.RemoteDesktopManager.Business.SecretServer.ISecretServerReader;
 
 #pragma warning disable CS0067
 #pragma warning disable CS1591

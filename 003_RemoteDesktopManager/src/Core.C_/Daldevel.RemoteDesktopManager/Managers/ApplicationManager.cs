@@ -13,6 +13,12 @@ namespace Daldevel.RemoteDesktopManager.Managers
         internal static IApplicationDescriptor Descriptor
             => ApplicationService.Descriptor;
 
+        internal static bool IsClosing
+        {
+            get => ApplicationService.IsClosing;
+            set => ApplicationService.IsClosing = value;
+        }
+
         internal static bool IsDVLSConsole =>
             ApplicationService.IsDVLSConsole;
 

@@ -23,6 +23,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         internal static string DataSourceID => ConnectionService.DataSourceID;
 
+        internal static bool IsExcludedType(BaseConnectionTypeDescriptor descriptor) => ConnectionService.IsExcludedType(descriptor);
+
         internal static DataSourceSettings DataSourceSettings { get => ConnectionService.DataSourceSettings; }
 
         internal static bool IsReady
@@ -41,6 +43,14 @@ namespace Daldevel.RemoteDesktopManager.Managers
             ConnectionService.AddConnection(dataSource, connection, isSharedTemplate, forceSharedConnection,
                 skipPrivateVaultDataSourceCheck);
         }
+
+        internal static bool CanCloseConnection(Connection connection) => ConnectionService.CanCloseConnection(connection);
+
+        internal static void UpdateDocument(Connection connection, string fileName) => ConnectionService.UpdateDocument(connection, fileName);
+
+        internal static bool CanFocusConnection(Connection connection) => ConnectionService.CanFocusConnection(connection);
+
+        internal static bool CanFocusConnection(Connection[] connections, bool any) => ConnectionService.CanFocusConnection(connections, any);
 
         internal static Connection[] ChangeConnectionsIDs(Connection[] connections,
             out Dictionary<string, string> idMapping)
@@ -72,6 +82,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             return ConnectionService.DeleteConnection(connectionDataSource, connection);
         }
+
+        internal static bool DeleteConnection(BaseConnectionDataSource connectionDataSource, Connection connection, ConnectionDataSourceDestination destination) => ConnectionService.DeleteConnection(connectionDataSource, connection, destination);
 
         internal static void DoMergeConnections(ConnectionEngine engine, Connection[] connectionList,
             bool mergeToOffline = true)
@@ -105,6 +117,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
             return ConnectionService.ExtractUserName(connection, applyCredentials);
         }
 
+        internal static void FocusConnection(Connection connection) => ConnectionService.FocusConnection(connection);
+
         internal static string FormatCopyName(string connectionName, ConnectionType connectionType,
             string destinationGroup, ConnectionEngine engine = null)
         {
@@ -134,6 +148,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
         internal static void Logoff()
             => ConnectionService.Logoff();
 
+        internal static void OpenConnection(Connection connection) => ConnectionService.OpenConnection(connection);
+
         internal static ConnectionResult OpenConnection(Connection connection,
             OpenConnectionMode mode)
             => ConnectionService.OpenConnection(connection, mode);
@@ -150,6 +166,10 @@ namespace Daldevel.RemoteDesktopManager.Managers
             return ConnectionService.Prepare(connection, applyCredentials, applyAlternate, applyVPN, copy,
                 applyOverrideCredentials, isOverrideCredentials, credentialResolveMode);
         }
+
+        internal static Business.Results.RefreshConnectionResult RefreshConnections(Connection connection) => ConnectionService.RefreshConnection(connection);
+
+        internal static string FormatCopyName(Connection connection, string destinationGroup) => ConnectionService.FormatCopyName(connection.Name, connection.ConnectionType, destinationGroup);
 
         internal static bool RefreshConnections(
             ConnectionEngine engine = null)
@@ -169,6 +189,10 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             return ConnectionService.RemoveConnectionsInGroup(connectionGroup, result, dispose);
         }
+
+        internal static void ResetCache() => ConnectionService.ResetCache();
+
+        internal static void ResetCache(BaseConnectionDataSource dataSource) => ConnectionService.ResetCache(dataSource);
 
         internal static void RestoreConnections(Connection[] newConnections,
             ConnectionEngine engine = null)
@@ -191,5 +215,25 @@ namespace Daldevel.RemoteDesktopManager.Managers
         }
 
         #endregion
+
+        internal static Connection CloneConnection(Connection connection, bool cloneSubConnections) => ConnectionService.CloneConnection(connection, cloneSubConnections);
+
+        internal static void CloseConnection(Connection connection) => ConnectionService.CloseConnection(connection);
+
+        internal static Connection[] ConnectionsNoMultiGroup() => ConnectionService.ConnectionsNoMultiGroup();
+
+        internal static Connection CreateNewConnection(string group, string name, ConnectionType connectionType) => ConnectionService.CreateNewConnection(group, name, connectionType);
+
+        internal static void DeleteConnectionShortcut(BaseConnectionDataSource dataSource, Connection connection) => ConnectionService.DeleteConnectionShortcut(dataSource, connection);
+
+        internal static OpenSessionComment GetMessageOpenSession(Connection connection) => ConnectionService.GetMessageOpenSession(connection);
+
+        internal static OpenSessionComment GetMessagePasswordViewed(Connection connection) => ConnectionService.GetMessagePasswordViewed(connection);
+
+        internal static void LoadConnectionsFromOffline(ConnectionEngine engine) => ConnectionService.LoadConnectionsFromOffline(engine);
+
+        internal static ConnectionResult OpenConnections(Connection[] connections, OpenConnectionParameter parameter) => ConnectionService.OpenConnections(connections, parameter);
+
+        internal static void ResetServerInfo() => ConnectionService.ResetServerInfo();
     }
 }

@@ -15,6 +15,12 @@ namespace Daldevel.RemoteDesktopManager.Managers
             return ConnectionTypeService.Find(connection);
         }
 
+        internal static ConnectionTypeDescriptor Find(ConnectionType connectionType, string subType) => ConnectionTypeService.Find(connectionType, subType);
+
+        internal static bool SupportFullScreen(ConnectionType connectionType, string subType) => ConnectionTypeService.SupportFullScreen(connectionType, subType);
+
+        internal static bool SupportSessionRecording(ConnectionType connectionType, string subType) => ConnectionTypeService.SupportSessionRecording(connectionType, subType);
+
         internal static BaseConnectionTypeDescriptor GetDescriptor(Connection connection)
         {
             return ConnectionTypeService.GetDescriptor(connection);
@@ -55,6 +61,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
             return ConnectionTypeService.GetPrivateKey(connection, resolving);
         }
 
+        internal static bool SupportSecureGatewayUsage(ConnectionType connectionType, bool isExternal)
+        {
+            return ConnectionTypeService.SupportSecureGatewayUsage(connectionType, isExternal);
+        }
+
         internal static string GetTypeName(Connection connection)
         {
             return ConnectionTypeService.GetTypeName(connection);
@@ -63,6 +74,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
         internal static void SetPrivateKey(Connection connection, DataPrivateKey privateKey)
         {
             ConnectionTypeService.SetPrivateKey(connection, privateKey);
+        }
+
+        internal static bool SupportOpen(ConnectionType connectionType, string connectionSubType)
+        {
+            return ConnectionTypeService.SupportOpen(connectionType, connectionSubType);
         }
 
         internal static bool SupportNavigateTo(Connection connection)

@@ -18,5 +18,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             DataEntryConnectionTypeService.TouchLoginCredentials(connection, prompt);
         }
+
+        internal static DataEntryConnectionTypeDescriptor Find(DataEntryConnectionType dataEntryType, string subType) => DataEntryConnectionTypeService.Find(dataEntryType, subType);
+
+        internal static void TouchCopyDomain(Connection connection, OpenSessionComment comment) => DataEntryConnectionTypeService.TouchCopyDomain(connection, comment);
+
+        internal static void TouchCopyOneTimePassword(Connection connection, OpenSessionComment comment) => DataEntryConnectionTypeService.TouchCopyOneTimePassword(connection, comment);
     }
 }

@@ -8,6 +8,8 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
     public class OfflineSubDataSource : SubDataSource
     {
         #region Properties
+        public virtual bool ClearOfflineOnLoad => true;
+
         public bool IsLocked { get; set; }
         #endregion
 

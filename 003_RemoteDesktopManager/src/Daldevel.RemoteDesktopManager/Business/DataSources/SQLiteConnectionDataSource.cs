@@ -25,6 +25,24 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         #region Properties
         public string Database { get; set; }
 
+        /// <summary>
+        /// The database file's path with its environment variables and "~" replaced.
+        /// </summary>
+        [XmlIgnore]
+        public string DatabasePathExpanded
+        {
+            get
+            {
+                string path = Environment.ExpandEnvironmentVariables(this.Database ?? string.Empty);
+                if (path == "~" || path.StartsWith("~/", StringComparison.Ordinal))
+                {
+                    path = Environment.GetFolderPath(Environment.SpecialFolder.UserProfile) + path.Substring(1);
+                }
+
+                return path;
+            }
+        }
+
         public override DataSourceType DataSourceType => DataSourceType.SQLite;
         #endregion
 

@@ -7,6 +7,12 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
     {
         #region Properties
         public BaseConnectionDataSource DataSource { get; set; }
+
+        public BaseConnectionDataSource Parent
+        {
+            get { return this.DataSource; }
+            set { this.DataSource = value; }
+        }
         #endregion
     }
 }

@@ -8,7 +8,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
     {
         public Guid ID { get; set; }
 
-        public Guid ConnectionID { get; set; }
+        public Guid? ConnectionID { get; set; }
 
         public string ConnectionName { get; set; }
 
@@ -44,5 +44,27 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
 
         [XmlIgnore]
         public TimeSpan? Duration => this.EndDateTime - this.StartDateTime;
+
+        public string Application { get; set; }
+
+        public string Comment { get; set; }
+
+        public string HostName { get; set; }
+
+        public bool? IsEmbedded { get; set; }
+
+        public string ManualClosedBy { get; set; }
+
+        public DateTime? ManualEndDateTime { get; set; }
+
+        public int? MessageType { get; set; }
+
+        public string Version { get; set; }
+
+        public bool CanModify { get; set; }
+
+        public DateTime? CreationDate { get; set; }
+
+        public Guid? RepositoryID { get; set; }
     }
 }

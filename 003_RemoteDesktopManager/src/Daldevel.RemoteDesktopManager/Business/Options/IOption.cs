@@ -21,6 +21,8 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
 
         int SynchronizerAutomaticRefreshTimer { get; set; }
 
+        int MRUMaxItem { get; set; }
+
         bool SynchronizerEnableExecution { get; set; }
 
         bool SynchronizerForceAutomaticRefresh { get; set; }
@@ -37,7 +39,39 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
 
         bool AutoLockOnMinimize { get; set; }
 
+        SecureString ApplicationPassword { get; set; }
+
+        bool ApplicationPasswordEncrypt { get; set; }
+
+        bool ContextMenuIncludeProperties { get; set; }
+
+        CredentialCopyOptionMode CredentialCopyOption { get; set; }
+
+        string DaldevelAccountUsername { get; set; }
+
+        bool DisableLicensesWarnings { get; set; }
+
+        bool DisableLockFileMenu { get; set; }
+
+        string RDMOUserName { get; set; }
+
+        int NotificationExpiringDays { get; set; }
+
+        UIElementVisibility TrayiconVisibility { get; set; }
+
         LinuxUITheme LinuxTheme { get; set; }
+
+        bool UseClassicDashboardOverview { get; set; }
+
+        bool EnableSessionLogging { get; set; }
+
+        bool EnableDaldevelTerminalLogging { get; set; }
+
+        TerminalOption Terminal { get; }
+
+        bool AutoCloseTabOnDisconnect { get; set; }
+
+        bool RDPLogOffWhenDisconnecting { get; set; }
 
         LocalLogRecordType LocalLogRecord { get; set; }
 
@@ -50,5 +84,117 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
         System.DateTime? UserAccessStartDate { get; set; }
 
         bool IsDebugLevel(DebugLevel level);
+
+        bool AllowMultipleConnectionPerSession { get; set; }
+
+        bool AutoFocusTabOnItemSelect { get; set; }
+
+        bool CheckCheckedOutConnectionOnClose { get; set; }
+
+        bool CheckOpenedConnectionOnClose { get; set; }
+
+        bool ClearFilterOnOpenConnection { get; set; }
+
+        bool ConfirmExit { get; set; }
+
+        bool ForceFullReconnectWithRDPGateway { get; set; }
+
+        ReconnectMode RDPReconnectMode { get; set; }
+
+        bool ReOpenLastDatasource { get; set; }
+
+        bool RefreshBeforeEdit { get; set; }
+
+        bool ExpandSelectionTreeView { get; set; }
+
+        bool ResolvePMProURLIntoIPAddress { get; set; }
+
+        string TrueKeyDeviceID { get; set; }
+
+        string TrueKeyDeviceToken { get; set; }
+
+        string DefaultMailToBody { get; set; }
+
+        string DefaultMailToSubject { get; set; }
+
+        bool AllowMultiInstance { get; set; }
+
+        bool AlwaysRestoreWhenOpeningExternal { get; set; }
+
+        bool AutoFocusDashboard { get; set; }
+
+        bool AutoFocusItemOnTabSelect { get; set; }
+
+        bool AutoLockOnIdle { get; set; }
+
+        int AutoLockTimeOut { get; set; }
+
+        string CurrentLanguage { get; set; }
+
+        bool DisableDragAndDrop { get; set; }
+
+        bool DisableHttpLinker { get; set; }
+
+        bool DisableHttpLinkerPrivateVault { get; set; }
+
+        string DuplicateEntryStartAtFormat { get; set; }
+
+        string DuplicateEntrySuffix { get; set; }
+
+        DuplicateEntrySuffixMethod DuplicateEntrySuffixMethod { get; set; }
+
+        string EncryptionInfo { get; set; }
+
+        string GoogleAuthenticatorAccountNameOverride { get; set; }
+
+        int HttpBrowserLinkerRDMPort { get; set; }
+
+        JumpDisplayClue JumpDisplayClue { get; set; }
+
+        bool MinimizeOnClose { get; set; }
+
+        bool SaveViewPasswordMaskPasswordState { get; set; }
+
+        ShortcutOverlayMode ShortcutOverlayMode { get; set; }
+
+        bool ShowCredentialInTrayIcon { get; set; }
+
+        bool ShowFavoriteInConnectionList { get; set; }
+
+        bool ShowOnlyFavoriteInTrayIcon { get; set; }
+
+        UIElementVisibility TaskbarVisibility { get; set; }
+
+        bool TrayiconIncludeAdhocRDP { get; set; }
+
+        bool TrayiconIncludeDataSources { get; set; }
+
+        bool TrayiconIncludeExternalTools { get; set; }
+
+        bool TrayiconIncludeMaximize { get; set; }
+
+        bool TrayiconIncludeMRU { get; set; }
+
+        bool TrayiconIncludeOpenedSessions { get; set; }
+
+        bool TrayiconIncludePlayList { get; set; }
+
+        bool TrayiconIncludeQuickConnect { get; set; }
+
+        bool TrayiconIncludeRestore { get; set; }
+
+        bool TrayiconIncludeSessions { get; set; }
+
+        bool TrayiconIncludeVaults { get; set; }
+
+        string[] GetDwlData();
+
+        void RemoveDwlKey(string id);
+
+        bool ApplicationPasswordIntegrated { get; set; }
+
+        string LockGoogleAuthenticatorKey { get; set; }
+
+        string LockYubikey { get; set; }
     }
 }

@@ -8,8 +8,18 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
     [Serializable]
     public class OptionExtension
     {
+        public string[] ExpandedGroups { get; set; } = new string[0];
+
+        public int MainWindowHeight { get; set; }
+
+        public int MainWindowWidth { get; set; }
+
         public MruList LastClosePromptMru { get; set; } = new MruList();
 
         public MruList LastOpenPromptMru { get; set; } = new MruList();
+
+        public bool FrmSelectTemplateUseCredentialsFromTemplate { get; set; }
+
+        public string HttpBrowserLinkerApplicationKey { get; set; }
     }
 }

@@ -7,6 +7,7 @@ using Daldevel.RemoteDesktopManager.Business.SecretServer;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.SSWebService101;
+using SecretSummary = Daldevel.RemoteDesktopManager.SSWebService101.SecretSummary;
 using Daldevel.Utils;
 using Daldevel.RemoteDesktopManager.Kernel;
 

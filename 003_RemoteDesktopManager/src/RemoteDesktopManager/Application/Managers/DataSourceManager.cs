@@ -74,9 +74,32 @@ namespace Daldevel.RemoteDesktopManager.Managers
             DataSourceService.RemoveSessionState(dataSourceId);
         }
 
+        internal static void SaveUserSettings()
+        {
+            DataSourceService.SaveUserSettings();
+        }
+
         internal static void SaveDataSourceSettings(BaseConnectionDataSource dataSource, DataSourceSettings newDataSourceSettings)
         {
             DataSourceService.SaveDataSourceSettings(dataSource, newDataSourceSettings);
         }
+
+        internal static bool DisableDataSourceChanged { get => DataSourceService.DisableDataSourceChanged; set => DataSourceService.DisableDataSourceChanged = value; }
+
+        internal static string ResolvePassword(string value) => DataSourceService.ResolvePassword(value);
+
+        internal static void ResolvePasswords(Connection connection) => DataSourceService.ResolvePasswords(connection);
+
+        internal static void ResolvePasswords(Connection connection, AttachmentItem attachment) => DataSourceService.ResolvePasswords(connection, attachment);
+
+        internal static string ResolveSensitiveOrPassword(string value) => DataSourceService.ResolveSensitiveOrPassword(value);
+
+        internal static string ResolveSensitiveOrPassword(Connection connection, string value) => DataSourceService.ResolveSensitiveOrPassword(connection, value);
+
+        internal static void ResolveSensitives(Connection connection) => DataSourceService.ResolveSensitives(connection);
+
+        internal static bool IsWebUISupported(SecurityManagementOpenMode mode) => DataSourceService.IsWebUISupported(mode);
+
+        internal static bool CanSaveDataSourcePassword(BaseConnectionDataSource dataSource) => DataSourceService.CanSaveDataSourcePassword(dataSource);
     }
 }

@@ -7,9 +7,12 @@ namespace Daldevel.RemoteDesktopManager.Managers
     internal static class FileManager
     {
         internal static string ApplicationDirectory => FileService.ApplicationDirectory;
+        internal static string ApplicationHomeDirectory => FileService.ApplicationHomeDirectory;
         internal static string CurrentDataSourceDirectory => FileService.CurrentDataSourceDirectory;
         internal static string CurrentOptionFileName => FileService.CurrentOptionFileName;
         internal static string DataSourceDefaultDirectory => FileService.DataSourceDefaultDirectory;
+        internal static string ExecutablePath => FileService.ExecutablePath;
+        internal static string LogFileName => LogService.LogFileName;
         internal static string DefaultConfigurationFileName => FileService.DefaultConfigurationFileName;
         internal static string LocalApplicationDirectory => FileService.LocalApplicationDirectory;
         internal static string OfflineDataDirectory => FileService.OfflineDataDirectory;
@@ -55,5 +58,9 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             return FileService.ReplaceInvalidChars(name);
         }
+
+        internal static void BrowseFolder(string folder) => FileService.BrowseFolder(folder);
+
+        internal static string GetFileName(string group) => FileService.GetFileName(group);
     }
 }

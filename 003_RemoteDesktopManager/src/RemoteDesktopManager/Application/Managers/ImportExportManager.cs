@@ -26,5 +26,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             return ImportExportService.Unprotect(content, masterKey);
         }
+
+        internal static void ExportToRDPFile(Connection connection, string fileName) => ImportExportService.ExportToRDPFile(connection, fileName);
     }
 }

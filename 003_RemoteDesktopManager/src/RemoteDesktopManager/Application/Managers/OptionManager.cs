@@ -23,6 +23,16 @@ namespace Daldevel.RemoteDesktopManager.Managers
             OptionService.BackupCurrentOptionFileName();
         }
 
+        internal static void LoadOptions()
+        {
+            OptionService.LoadOptions();
+        }
+
+        internal static void SaveOptionExtension()
+        {
+            OptionService.SaveOptionExtension();
+        }
+
         internal static void LoadDefaultOption()
         {
             OptionService.LoadDefaultOption();

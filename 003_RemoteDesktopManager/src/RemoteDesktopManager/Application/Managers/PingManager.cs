@@ -5,6 +5,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
 {
     internal static class PingManager
     {
+        internal static bool GetResolvedConnetionIPAddress(string host, out System.Net.IPAddress ipAddress)
+        {
+            return PingService.GetResolvedConnetionIPAddress(host, out ipAddress);
+        }
+
         internal static bool IsOnline(IsOnlineParameter parameters)
         {
             return PingService.IsOnline(parameters);

@@ -8,6 +8,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
         internal static bool IsEnabled => ProfileService.IsEnabled;
         internal static bool IsRemoteEnabled => ProfileService.IsRemoteEnabled;
 
+        internal static void ShowViewer()
+        {
+            ProfileService.ShowViewer();
+        }
+
         internal static bool IsProfilerLevel(ProfilerLevel level)
         {
             return ProfileService.IsProfilerLevel(level);

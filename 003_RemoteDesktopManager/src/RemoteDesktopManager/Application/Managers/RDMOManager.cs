@@ -6,7 +6,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 {
     internal static class RDMOManager
     {
-        internal static bool DisableGoOfflineFromLucidLogin => RDMOService.DisableGoOfflineFromLucidLogin;
+        internal static bool DisableGoOfflineFromLucidLogin { get => RDMOService.DisableGoOfflineFromLucidLogin; set => RDMOService.DisableGoOfflineFromLucidLogin = value; }
         internal static bool IsLogged => RDMOService.IsLogged;
         internal static string LoggedUserName => RDMOService.LoggedUserName;
         internal static IRDMOClient WebProxy => RDMOService.WebProxy;
@@ -15,6 +15,10 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             return RDMOService.Login(forcePromptLucid, isFirstLogin);
         }
+
+        internal static bool Login(bool forcePromptLucid) => RDMOService.Login(forcePromptLucid, false);
+
+        internal static bool OpenTicket(string subject) => RDMOService.OpenTicket(subject);
 
         internal static void Logout(bool reset)
         {

@@ -6,5 +6,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
     internal static class SessionToolTypeManager
     {
         internal static SessionToolConnectionTypeDescriptor[] Descriptors => SessionToolTypeService.Descriptors;
+
+        internal static SessionToolConnectionTypeDescriptor Find(SessionToolConnectionType connectionType, string subType) => SessionToolTypeService.Find(connectionType, subType);
     }
 }

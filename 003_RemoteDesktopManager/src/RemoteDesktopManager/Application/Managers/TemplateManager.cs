@@ -18,6 +18,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
             return TemplateService.CreateFromTemplate(id);
         }
 
+        internal static Connection FindLocalTemplate(string id)
+        {
+            return TemplateService.FindLocalTemplate(id);
+        }
+
         internal static Connection FindTemplate(string id)
         {
             return TemplateService.FindTemplate(id);
@@ -27,5 +32,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             return TemplateService.SelectHostConnectorTemplate(templatesID, allowLocalTemplates);
         }
+
+        internal static Connection CreateDefaultTypeTemplate(DataEntryConnectionType dataEntryType, string group, bool useDefaultSettings, string name) => TemplateService.CreateDefaultTypeTemplate(dataEntryType, group, useDefaultSettings, name);
+
+        internal static void EditMyPersonalCredentials() => TemplateService.EditMyPersonalCredentials();
+
+        internal static void EditMyPersonalPrivateKey() => TemplateService.EditMyPersonalPrivateKey();
     }
 }

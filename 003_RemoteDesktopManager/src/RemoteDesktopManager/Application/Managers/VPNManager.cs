@@ -1,3 +1,4 @@
+using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.VPNTypeDescriptors;
 using Daldevel.RemoteDesktopManager.Kernel;
 
@@ -7,9 +8,24 @@ namespace Daldevel.RemoteDesktopManager.Managers
     {
         internal static VPNTypeDescriptor[] Descriptors => VPNService.Descriptors;
 
+        internal static bool CloseVPN(Connection connection, bool forceClose = false)
+        {
+            return VPNService.CloseVPN(connection, forceClose);
+        }
+
+        internal static VpnResult OpenVPN(Connection connection, OpenConnectionParameter parameter = null)
+        {
+            return VPNService.OpenVPN(connection, parameter);
+        }
+
         internal static VPNTypeDescriptor Find(VPNApplication vpnApplication, string applicationSubType)
         {
             return VPNService.Find(vpnApplication, applicationSubType);
+        }
+
+        internal static bool IsLinkableVPN(Connection connection)
+        {
+            return VPNService.IsLinkableVPN(connection);
         }
     }
 }

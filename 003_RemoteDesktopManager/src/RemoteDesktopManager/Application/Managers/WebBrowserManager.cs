@@ -7,6 +7,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
 {
     internal static class WebBrowserManager
     {
+        internal static void FillAutoLogin(Client.Controls.WebView webView, IWebConnection webConnection, Connection connection, bool alreadySubmitted, out bool submitted)
+        {
+            WebBrowserService.FillAutoLogin(webView.RunJavaScript, webConnection, connection, alreadySubmitted, out submitted);
+        }
+
         internal static Connection FindOTPPrivateVaultSearch(IWebConnection webConnection)
         {
             return WebBrowserService.FindOTPPrivateVaultSearch(webConnection);

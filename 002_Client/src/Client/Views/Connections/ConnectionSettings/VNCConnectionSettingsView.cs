@@ -11,6 +11,7 @@ using Daldevel.RemoteDesktopManager.Shared;
 using Gtk;
 using System;
 using Builder = Gtk.Builder;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 
 namespace Client.Views.Connections.ConnectionSettings
 {
@@ -213,12 +214,12 @@ namespace Client.Views.Connections.ConnectionSettings
 			new PasswordVisibilityButton(showpswd);
 			new PasswordVisibilityButton(showpswdvnc);
 
-			txtPassword = new PasswordEntry(builder.GetRawOwnedObject("txtPassword"), showpswd as Button)
+			txtPassword = new PasswordEntry(builder.GetRawOwnedObject("txtPassword"), builder.GetObject("butShowPassword") as Button)
 			{
 				TouchConnection = this.connection
 			};
 
-			txtVNCPassword = new PasswordEntry(builder.GetRawOwnedObject("txtVNCPassword"), showpswdvnc as Button)
+			txtVNCPassword = new PasswordEntry(builder.GetRawOwnedObject("txtVNCPassword"), builder.GetObject("butShowPasswordVNC") as Button)
 			{
 				TouchConnection = this.connection
 			};

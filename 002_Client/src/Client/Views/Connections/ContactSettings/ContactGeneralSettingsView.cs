@@ -11,6 +11,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Daldevel.Utils;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 
 namespace Client.Views.Connections.ContactSettings
 {

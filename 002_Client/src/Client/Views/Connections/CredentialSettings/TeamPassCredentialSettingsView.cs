@@ -9,6 +9,7 @@ using Client.Views.Controls;
 using Daldevel.RemoteDesktopManager.Kernel;
 using Gdk;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 
 namespace Client.Views.Connections.CredentialSettings
 {

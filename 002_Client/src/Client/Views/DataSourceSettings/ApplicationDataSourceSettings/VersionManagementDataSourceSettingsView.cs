@@ -7,6 +7,7 @@ using Daldevel.RemoteDesktopManager.Properties;
 using Gtk;
 using System;
 using UI = Gtk.Builder.ObjectAttribute;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 
 namespace Client.Views.DataSourceSettings.ApplicationDataSourceSettings
 {

@@ -13,6 +13,7 @@ using Client.Helpers;
 using Client.Windows.Management.User;
 using static Daldevel.RemoteDesktopManager.Business.DataSources.SecuritySubDataSource;
 using Daldevel.RemoteDesktopManager;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 
 namespace Client.Views.Management.User
 {

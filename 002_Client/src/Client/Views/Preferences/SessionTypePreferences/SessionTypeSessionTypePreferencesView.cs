@@ -6,6 +6,7 @@ using Gtk;
 using System;
 using System.Text.RegularExpressions;
 using UIR = Daldevel.RemoteDesktopManager.Properties.UIResources;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 
 namespace Client.Views.Preferences.SessionTypePreferences
 {

@@ -6,6 +6,7 @@ using Daldevel.RemoteDesktopManager.Forms;
 using Daldevel.RemoteDesktopManager.Managers;
 using Gtk;
 using UI = Gtk.Builder.ObjectAttribute;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 
 namespace Client.Views.Dashboard
 {

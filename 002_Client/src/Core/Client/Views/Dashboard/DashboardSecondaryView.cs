@@ -11,6 +11,7 @@ using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Gtk;
 using UI = Gtk.Builder.ObjectAttribute;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 
 namespace Client.Views.Dashboard
 {

@@ -9,6 +9,7 @@ using Gtk;
 using Client.Controls;
 using Client.Views.Controls;
 using Daldevel.RemoteDesktopManager.Properties;
+using UIService = Daldevel.RemoteDesktopManager.Kernel.UIService;
 
 namespace Client.Windows.Login
 {

@@ -9,6 +9,7 @@ using Daldevel.RemoteDesktopManager.Business.DataSources;
 using Gtk;
 using System;
 using Action = System.Action;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 
 namespace Client.Windows.RDMS
 {

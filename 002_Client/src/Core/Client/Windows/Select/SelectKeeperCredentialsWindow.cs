@@ -1,6 +1,6 @@
 using Client.Helpers;
 using Daldevel.RemoteDesktopManager.Business;
-using Daldevel.RemoteDesktopManager.Business.Managers;
+using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Services;
@@ -13,6 +13,7 @@ using System.Linq;
 using Action = System.Action;
 using KeeperRecord = Daldevel.RemoteDesktopManager.Business.KeeperRecord;
 using LoginType = Daldevel.RemoteDesktopManager.KeeperLoginType;
+using UIService = Daldevel.RemoteDesktopManager.Kernel.UIService;
 
 namespace Client.Windows.Select
 {

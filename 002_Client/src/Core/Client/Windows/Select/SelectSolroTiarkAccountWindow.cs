@@ -1,6 +1,6 @@
 using Client.Helpers;
 using Daldevel.RemoteDesktopManager.Business;
-using Daldevel.RemoteDesktopManager.Business.Managers;
+using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Services;
 using Daldevel.RemoteDesktopManager.Support.Gtk;

@@ -13,6 +13,7 @@ using Daldevel.Utils;
 using Gtk;
 using Builder = Gtk.Builder;
 using UI = Gtk.Builder.ObjectAttribute;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using UIResources = Daldevel.RemoteDesktopManager.Properties.UIResources;
 
 namespace Client.Windows.TwoFactorAuthentication

@@ -46,7 +46,7 @@ namespace Client.Views.Embedded
             webView = new WebView(ptr, WebView.webview_get_view(ptr));
 
             var mainBox = new global::Gtk.Box(global::Gtk.Orientation.Vertical, 5)
-            { Fill = true, Expand = true, Hexpand = true, Vexpand = true, BorderWidth = 5 };
+            { Expand = true, Hexpand = true, Vexpand = true, BorderWidth = 5 };
             webView.Vexpand = true;
 
             Add(mainBox);

@@ -11,6 +11,7 @@ using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Services;
 using Gdk;
 using Timer = System.Timers.Timer;
+using UIService = Daldevel.RemoteDesktopManager.Kernel.UIService;
 
 namespace Client.Views.Embedded
 {

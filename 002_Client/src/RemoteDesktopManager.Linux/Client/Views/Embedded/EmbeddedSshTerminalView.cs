@@ -16,6 +16,7 @@ using Client.Windows;
 using Gdk;
 using Gtk;
 using UIResources = Daldevel.RemoteDesktopManager.Properties.UIResources;
+using UIService = Daldevel.RemoteDesktopManager.Kernel.UIService;
 
 namespace Client.Views.Embedded
 {
@@ -149,7 +150,7 @@ namespace Client.Views.Embedded
             if (string.IsNullOrEmpty(logPath))
                 return;
 
-            var path = Path.GetDirectoryName(logPath);
+            var path = System.IO.Path.GetDirectoryName(logPath);
 
             if (string.IsNullOrEmpty(path))
                 return;

@@ -8,7 +8,7 @@ using Daldevel.RemoteDesktopManager.Business.Actions;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
 using Daldevel.RemoteDesktopManager.Business.Entities;
 using Daldevel.RemoteDesktopManager.Business.Licenses;
-using Daldevel.RemoteDesktopManager.Business.Managers;
+using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Business.SecurityRoles;
 using Daldevel.RemoteDesktopManager.Images;
 using Daldevel.RemoteDesktopManager.Properties;

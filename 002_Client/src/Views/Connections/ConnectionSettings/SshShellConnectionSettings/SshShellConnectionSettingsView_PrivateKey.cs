@@ -10,6 +10,7 @@ using Gtk;
 using System;
 using System.IO;
 using System.Linq;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 
 namespace Client.Views.Connections.ConnectionSettings.SshShellConnectionSettings
 {

@@ -6,6 +6,7 @@ using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.Utils;
 using Gtk;
 using System;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 
 namespace Client.Views.Connections.ConnectionSettings.SshShellConnectionSettings
 {

@@ -8,7 +8,7 @@ using System.Linq;
 using System.Timers;
 using System.Windows.Forms;
 using MsgResources = Daldevel.RemoteDesktopManager.Properties.MsgResources;
-using static Daldevel.RemoteDesktopManager.Kernel;
+using UIService = Daldevel.RemoteDesktopManager.Kernel.UIService;
 
 namespace Daldevel.RemoteDesktopManager.Managers
 {

@@ -5,6 +5,8 @@ using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Utils;
 using System;
 using System.Threading.Tasks;
+using CredentialRepositoryDestination = Daldevel.RemoteDesktopManager.CredentialRepositoryDestination;
+using CredentialResolveMode = Daldevel.RemoteDesktopManager.CredentialResolveMode;
 
 namespace Core
 {

@@ -10,6 +10,8 @@ using System.Linq;
 
 namespace Daldevel.RemoteDesktopManager.Business.DataSources
 {
+    using Hub = global::Daldevel.Hub;
+
     public class HubPrivateConnectionDataSource : BaseConnectionDataSource, IHubApiExceptionHandler
     {
 

@@ -6,6 +6,8 @@ using System.Security.Cryptography;
 
 namespace Daldevel.RemoteDesktopManager.Business.DataSources
 {
+    using Hub = global::Daldevel.Hub;
+
     public class HubPrivateSecuritySubDataSource : HubSecuritySubDataSource
     {
         public override UserEntity GetUser()

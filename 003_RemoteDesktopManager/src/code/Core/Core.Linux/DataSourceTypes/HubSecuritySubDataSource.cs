@@ -8,6 +8,8 @@ using System.Linq;
 
 namespace Daldevel.RemoteDesktopManager.Business.DataSources
 {
+    using Hub = global::Daldevel.Hub;
+
 
 
     public class HubSecuritySubDataSource : SecuritySubDataSource

@@ -4,6 +4,8 @@ using System.Collections.Generic;
 
 namespace Daldevel.RemoteDesktopManager.Business.DataSources
 {
+    using Hub = global::Daldevel.Hub;
+
     public class TimestampTransactionStates : TransactionStates
     {
         public TimestampTransactionStates()

@@ -14,6 +14,7 @@ using System.Linq;
 using Builder = Gtk.Builder;
 using UI = Gtk.Builder.ObjectAttribute;
 using Widget = Gtk.Widget;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 
 namespace Client.Views.Management.License
 {

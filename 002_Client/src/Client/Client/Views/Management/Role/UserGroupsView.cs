@@ -16,6 +16,8 @@ using System.Linq;
 using Builder = Gtk.Builder;
 using UI = Gtk.Builder.ObjectAttribute;
 using Widget = Gtk.Widget;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
+using UIService = Daldevel.RemoteDesktopManager.Kernel.UIService;
 
 namespace Client.Views.Management.Role
 {

@@ -11,6 +11,7 @@ using Daldevel.Utils;
 using Client.Helpers;
 using Client.Interfaces;
 using Client.Views.Controls;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 
 namespace Client.Views.Connections.ConnectionSettings
 {

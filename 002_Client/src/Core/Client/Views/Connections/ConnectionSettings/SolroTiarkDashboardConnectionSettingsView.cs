@@ -14,6 +14,7 @@ using Daldevel.RemoteDesktopManager.Services;
 using Daldevel.Resources;
 using Daldevel.Utils;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 
 namespace Client.Views.Connections.ConnectionSettings {
 	[EditorForTypeDescriptor(typeof(SolroTiarkDashboardConnectionTypeDescriptor))]

@@ -16,6 +16,7 @@ using Client.Main;
 using Daldevel.Utils;
 using Client.Views.Controls;
 using Client.Windows;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 
 namespace Client.Views.Connections.ConnectionSettings
 {

@@ -11,6 +11,7 @@ using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Services;
 using Gtk;
+using UIService = Daldevel.RemoteDesktopManager.Kernel.UIService;
 
 namespace Client.Views.Connections.CredentialSettings
 {

@@ -14,6 +14,7 @@ using Gtk;
 using Button = Gtk.Button;
 using Image = Daldevel.Drawing.Image;
 using UserControl = Gtk.Bin;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 
 namespace Client.Views.Connections.CredentialSettings
 {

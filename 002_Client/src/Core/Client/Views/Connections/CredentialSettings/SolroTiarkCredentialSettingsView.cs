@@ -21,6 +21,8 @@ using Widget = Gtk.Widget;
 using Client.Views.Controls;
 
 using Predicate = System.Predicate<Daldevel.RemoteDesktopManager.SolroTiarkDomainSearchMethod>;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
+using UIService = Daldevel.RemoteDesktopManager.Kernel.UIService;
 
 namespace Client.Views.Connections.CredentialSettings
 {

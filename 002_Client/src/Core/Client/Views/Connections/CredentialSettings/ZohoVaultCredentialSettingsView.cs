@@ -11,6 +11,8 @@ using Gtk;
 using PasswordManagerAccess.ZohoVault;
 using Client.Helpers;
 using Client.Views.Controls;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
+using UIService = Daldevel.RemoteDesktopManager.Kernel.UIService;
 
 namespace Client.Views.Connections.CredentialSettings
 {

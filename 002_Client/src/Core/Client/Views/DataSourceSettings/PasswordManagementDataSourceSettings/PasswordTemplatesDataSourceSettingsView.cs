@@ -109,7 +109,7 @@ namespace Client.Views.DataSourceSettings.PasswordManagementDataSourceSettings
             }
         }
 
-        private void LoadPasswordTemplates(DataSourceSettings dataSourceSettings)
+        private void LoadPasswordTemplates(Daldevel.RemoteDesktopManager.Business.DataSourceSettings dataSourceSettings)
         {
             if (!(cbDefaultPasswordTemplate.Model is ListStore store))
             {

@@ -14,6 +14,8 @@ using Daldevel.RemoteDesktopManager.Services;
 using Daldevel.Utils;
 using Gtk;
 using Action = System.Action;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
+using UIService = Daldevel.RemoteDesktopManager.Kernel.UIService;
 
 namespace Client.Views.Management.User
 {
@@ -442,7 +444,7 @@ namespace Client.Views.Management.User
 
             if (this.isNew && this.CurrentAuthenticationType == ServerUserType.Local)
             {
-                DataSourceSettings dss = ConnectionManager.DataSourceSettings;
+                Daldevel.RemoteDesktopManager.Business.DataSourceSettings dss = ConnectionManager.DataSourceSettings;
                 if (dss.CustomUserPasswordTemplateUsage != PasswordComplexityTemplateUsage.None)
                 {
                     PasswordComplexity policyCheck = new PasswordComplexity();

@@ -15,6 +15,7 @@ using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.Connectors.Results;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Services;
+using OpenConnectionMode = Daldevel.RemoteDesktopManager.OpenConnectionMode;
 
 namespace Client.Views.Embedded
 {

@@ -15,6 +15,7 @@ using Daldevel.Protocols;
 using Daldevel.Utils;
 
 using Client.Interfaces;
+using UIService = Daldevel.RemoteDesktopManager.Kernel.UIService;
 
 namespace Client.Views.Embedded
 {
@@ -215,7 +216,7 @@ namespace Client.Views.Embedded
                 return;
             }
 
-            string path = Path.GetDirectoryName(logFile);
+            string path = System.IO.Path.GetDirectoryName(logFile);
 
             if (string.IsNullOrEmpty(path))
             {

@@ -42,7 +42,7 @@ namespace Client.Windows.Select
             treeVault.OnDoubleClick += OnDoubleClick;
         }
 
-        public void LoadConnectionList(string group, Connection[] connections, bool showSessionGroupOnly, bool showCredentialGroupOnly, bool showCurrentGroupButton = true)
+        public void LoadConnectionList(string group, Connection[] connections, bool showSessionGroupOnly = false, bool showCredentialGroupOnly = false, bool showCurrentGroupButton = true)
         {
             treeVault.ShowSessionGroupOnly = showSessionGroupOnly;
             treeVault.ShowCredentialGroupOnly = showCredentialGroupOnly;

@@ -11,6 +11,7 @@ namespace Daldevel.RemoteDesktopManager.Business.SecretServer
     using RestSharp.Authenticators;
     using System;
     using System.Collections.Generic;
+    using UIService = Daldevel.RemoteDesktopManager.Kernel.UIService;
 
     public class SecretServerTokenReader : ISecretServerReader
     {

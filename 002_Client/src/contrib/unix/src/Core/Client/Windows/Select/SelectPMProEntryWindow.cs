@@ -3,6 +3,7 @@ using Daldevel.RemoteDesktopManager.Services;
 using Gtk;
 using Client.Helpers;
 using Client.Windows;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 
 namespace Client.Windows.Select
 {

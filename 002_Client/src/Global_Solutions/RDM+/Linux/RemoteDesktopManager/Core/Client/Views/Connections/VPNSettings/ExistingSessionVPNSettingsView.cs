@@ -10,6 +10,7 @@ using Daldevel.RemoteDesktopManager.Services;
 using Client.Helpers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 
 namespace Client.Views.Connections.VPNSettings
 {

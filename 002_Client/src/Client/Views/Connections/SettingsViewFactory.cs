@@ -1,0 +1,51 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using Daldevel.RemoteDesktopManager.Business;
+
+namespace Client.Views.Connections
+{
+    /// <summary>
+    /// Makes the settings view of an entry's type: the view marked as the editor of its type descriptor ([EditorForTypeDescriptor]).
+    /// </summary>
+    public class SettingsViewFactory
+    {
+        #region Fields
+        private Dictionary<Type, Type> editors;
+        #endregion
+
+        #region Methods
+        public Gtk.Widget Create(IConnectionTypeDescriptor descriptor, Connection connection)
+        {
+            if (descriptor == null)
+            {
+                return null;
+            }
+
+            if (this.editors == null)
+            {
+                this.editors = new Dictionary<Type, Type>();
+
+                foreach (Type viewType in typeof(SettingsViewFactory).Assembly.GetTypes().Where(t => typeof(Gtk.Widget).IsAssignableFrom(t) && !t.IsAbstract))
+                {
+                    foreach (EditorForTypeDescriptorAttribute attribute in viewType.GetCustomAttributes<EditorForTypeDescriptorAttribute>(false))
+                    {
+                        this.editors[attribute.TypeDescriptorType] = viewType;
+                    }
+                }
+            }
+
+            for (Type descriptorType = descriptor.GetType(); descriptorType != null; descriptorType = descriptorType.BaseType)
+            {
+                if (this.editors.TryGetValue(descriptorType, out Type viewType))
+                {
+                    return (Gtk.Widget)Activator.CreateInstance(viewType, connection);
+                }
+            }
+
+            return null;
+        }
+        #endregion
+    }
+}

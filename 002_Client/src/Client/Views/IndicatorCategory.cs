@@ -1,0 +1,7 @@
+namespace Client.Views
+{
+    public enum IndicatorCategory
+    {
+        ApplicationStatus,
+    }
+}

@@ -1,0 +1,8 @@
+namespace Client.Views
+{
+    public enum IndicatorStatus
+    {
+        Passive,
+        Active,
+    }
+}

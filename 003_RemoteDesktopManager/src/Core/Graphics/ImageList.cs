@@ -1,0 +1,6 @@
+namespace Core.Graphics
+{
+    public class ImageList
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace Core
+{
+    public interface IHubOfflinePasswordResult
+    {
+        bool Canceled { get; }
+
+        byte[] PrivateKeyBytes { get; }
+    }
+}

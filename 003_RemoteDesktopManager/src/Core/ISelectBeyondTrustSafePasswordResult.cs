@@ -1,0 +1,9 @@
+namespace Core
+{
+    public interface ISelectBeyondTrustSafePasswordResult
+    {
+        Daldevel.RemoteDesktopManager.Business.BeyondTrustPasswordSafeConsoleAccount Account { get; set; }
+
+        bool Canceled { get; set; }
+    }
+}

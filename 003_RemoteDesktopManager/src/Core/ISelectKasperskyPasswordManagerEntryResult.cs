@@ -1,0 +1,11 @@
+namespace Core
+{
+    public interface ISelectKasperskyPasswordManagerEntryResult
+    {
+        bool Canceled { get; }
+
+        PasswordManagerAccess.Kaspersky.Account SelectedAccount { get; }
+
+        PasswordManagerAccess.Kaspersky.Credentials SelectedCredentials { get; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace Core
+{
+    public interface ISelectKeeperEntry
+    {
+        bool Canceled { get; }
+
+        Daldevel.RemoteDesktopManager.Business.KeeperRecord SelectedEntry { get; }
+    }
+}

@@ -1,0 +1,11 @@
+namespace Core
+{
+    public interface ISelectPleasantPasswordServerEntry
+    {
+        bool Canceled { get; }
+
+        string ID { get; }
+
+        string Name { get; }
+    }
+}

@@ -1,0 +1,11 @@
+namespace Core
+{
+    public interface ISelectStickyPasswordEntryResult
+    {
+        long AccountId { get; }
+
+        bool Canceled { get; }
+
+        string CredentialUsername { get; }
+    }
+}

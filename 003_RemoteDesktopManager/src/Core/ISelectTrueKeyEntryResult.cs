@@ -1,0 +1,9 @@
+namespace Core
+{
+    public interface ISelectTrueKeyEntryResult
+    {
+        bool Canceled { get; }
+
+        PasswordManagerAccess.TrueKey.Account SelectedAccount { get; }
+    }
+}

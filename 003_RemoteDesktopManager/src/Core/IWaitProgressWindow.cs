@@ -1,0 +1,7 @@
+namespace Core
+{
+    public interface IWaitProgressWindow
+    {
+        void SetProgress(int value);
+    }
+}

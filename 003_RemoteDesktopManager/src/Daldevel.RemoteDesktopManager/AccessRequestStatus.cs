@@ -1,0 +1,12 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum AccessRequestStatus
+    {
+        Requested,
+        Approved,
+        Denied,
+        Cancelled,
+        Expired,
+        Procesing,
+    }
+}

@@ -1,0 +1,17 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum AddConnectionType
+    {
+        All,
+        Automatic,
+        Connection,
+        Credential,
+        CredentialEntry,
+        Credentials,
+        DataEntries,
+        DataEntry,
+        Document,
+        Group,
+        WebBrowser,
+    }
+}

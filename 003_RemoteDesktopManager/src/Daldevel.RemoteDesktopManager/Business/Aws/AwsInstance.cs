@@ -1,0 +1,6 @@
+namespace Daldevel.RemoteDesktopManager.Business.Aws
+{
+    public class AwsInstance
+    {
+    }
+}

@@ -1,0 +1,18 @@
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    /// <summary>
+    /// A managed system of a BeyondTrust Password Safe console.
+    /// </summary>
+    public class BeyondTrustPasswordSafeConsoleManagedSystem
+    {
+        public string DNSName { get; set; }
+
+        public string IPAddress { get; set; }
+
+        public string Port { get; set; }
+
+        public string SystemID { get; set; }
+
+        public string SystemName { get; set; }
+    }
+}

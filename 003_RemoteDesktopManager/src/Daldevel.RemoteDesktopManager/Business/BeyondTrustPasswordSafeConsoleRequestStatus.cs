@@ -1,0 +1,10 @@
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    public enum BeyondTrustPasswordSafeConsoleRequestStatus
+    {
+        Pending,
+        Granted,
+        NotApproved,
+        SessionLocked
+    }
+}

@@ -1,0 +1,17 @@
+using System;
+
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    [Serializable]
+    public class CertificateDocumentTypeDescriptor : DocumentTypeDescriptor
+    {
+        #region Constructors
+        public CertificateDocumentTypeDescriptor()
+        {
+            this.Name = "Certificate";
+            this.ConnectionType = ConnectionType.Document;
+            this.SvgName = "DocumentCertificate";
+        }
+        #endregion
+    }
+}

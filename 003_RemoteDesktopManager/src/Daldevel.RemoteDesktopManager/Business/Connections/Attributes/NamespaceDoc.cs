@@ -1,0 +1,9 @@
+namespace Daldevel.RemoteDesktopManager.Business.Connections.Attributes
+{
+    /// <summary>
+    /// The entry attributes namespace: DaldevelHubDataSourceManager imports it and uses none of its types, so it holds only this marker.
+    /// </summary>
+    internal static class NamespaceDoc
+    {
+    }
+}

@@ -1,0 +1,16 @@
+using System;
+
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    [Serializable]
+    public class ContactTypeCompanyDescriptor : ContactTypeDescriptor
+    {
+        #region Constructors
+        public ContactTypeCompanyDescriptor()
+        {
+            this.Name = "Company";
+            this.ConnectionType = ConnectionType.Contact;
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,16 @@
+using System;
+
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    [Serializable]
+    public class ContactTypeCustomerDescriptor : ContactTypeDescriptor
+    {
+        #region Constructors
+        public ContactTypeCustomerDescriptor()
+        {
+            this.Name = "Customer";
+            this.ConnectionType = ConnectionType.Contact;
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,16 @@
+using System;
+
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    [Serializable]
+    public class ContactTypeEmployeeDescriptor : ContactTypeDescriptor
+    {
+        #region Constructors
+        public ContactTypeEmployeeDescriptor()
+        {
+            this.Name = "Employee";
+            this.ConnectionType = ConnectionType.Contact;
+        }
+        #endregion
+    }
+}

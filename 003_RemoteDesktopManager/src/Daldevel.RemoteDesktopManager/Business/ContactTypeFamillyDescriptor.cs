@@ -1,0 +1,16 @@
+using System;
+
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    [Serializable]
+    public class ContactTypeFamillyDescriptor : ContactTypeDescriptor
+    {
+        #region Constructors
+        public ContactTypeFamillyDescriptor()
+        {
+            this.Name = "Family";
+            this.ConnectionType = ConnectionType.Contact;
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,16 @@
+using System;
+
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    [Serializable]
+    public class ContactTypeSupplierDescriptor : ContactTypeDescriptor
+    {
+        #region Constructors
+        public ContactTypeSupplierDescriptor()
+        {
+            this.Name = "Supplier";
+            this.ConnectionType = ConnectionType.Contact;
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,16 @@
+using System;
+
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    [Serializable]
+    public class ContactTypeSupportDescriptor : ContactTypeDescriptor
+    {
+        #region Constructors
+        public ContactTypeSupportDescriptor()
+        {
+            this.Name = "Support";
+            this.ConnectionType = ConnectionType.Contact;
+        }
+        #endregion
+    }
+}

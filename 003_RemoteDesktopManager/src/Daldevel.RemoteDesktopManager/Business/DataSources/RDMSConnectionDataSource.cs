@@ -1,0 +1,164 @@
+using System;
+
+namespace Daldevel.RemoteDesktopManager.Business.DataSources
+{
+    /// <summary>
+    /// Entries kept by a Remote Desktop Manager Server.
+    /// </summary>
+    [Serializable]
+    public class RDMSConnectionDataSource : BaseConnectionDataSource
+    {
+        public override DataSourceType DataSourceType => DataSourceType.RDMS;
+
+        [System.Xml.Serialization.XmlIgnore]
+        public RDMSWebApiClient Client { get; set; }
+
+        [System.Xml.Serialization.XmlIgnore]
+        public Entities.RDMSLoginInfo LoginInfo { get; set; }
+
+        public bool IsDVLSCredentialMode { get; set; }
+
+        public string Server { get; set; }
+
+        public bool UseAzureADAuthentication { get; set; }
+
+        public bool UseWindowsAuthentication { get; set; }
+
+        public string UserName { get; set; }
+
+        [System.Xml.Serialization.XmlIgnore]
+        public string Password { get; set; }
+
+        /// <summary>
+        /// Asks the server to send the user a new two factor validation code; false when the server cannot be reached.
+        /// </summary>
+        public bool SendValidationCode()
+        {
+            if (this.Client == null)
+            {
+                this.Client = new RDMSWebApiClient(this.Server);
+            }
+
+            return this.Client.SendValidationCode();
+        }
+
+        /// <summary>
+        /// The user name, domain and password of a credential entry of this server, signing in first when not signed in yet.
+        /// </summary>
+        public global::RemoteDesktopManager.AddOn.CredentialInfo GetCredentialEntryDetails(Guid entryID)
+        {
+            if (this.Client == null)
+            {
+                this.Client = new RDMSWebApiClient(this.Server);
+            }
+
+            if (string.IsNullOrEmpty(this.Client.Token) && !this.Client.Login(this.UserName, this.Password))
+            {
+                return null;
+            }
+
+            return this.Client.GetCredentialEntryDetails(this.RepositoryID, entryID);
+        }
+
+        /// <summary>
+        /// The privileged-account checkouts of the server that are active or wait for an approval; none when the server cannot be reached.
+        /// </summary>
+        public Daldevel.Server.Pam.Dto.PamCheckout[] GetActivePendingPamCheckouts()
+        {
+            if (this.Client == null)
+            {
+                this.Client = new RDMSWebApiClient(this.Server);
+            }
+
+            try
+            {
+                if (string.IsNullOrEmpty(this.Client.Token) && !this.Client.Login(this.UserName, this.Password))
+                {
+                    return null;
+                }
+
+                return this.Client.GetActivePendingPamCheckouts();
+            }
+            catch (System.Net.WebException e)
+            {
+                Managers.LogManager.LogError(e);
+                return null;
+            }
+        }
+
+                public override Entities.TwoFactorEntity GetBaseUserTwoFactorEntity(Guid userID, TwoFactorAuthenticationType authenticationType)
+        {
+            return this.Client?.GetUserTwoFactorEntity(userID, authenticationType);
+        }
+
+        [System.Xml.Serialization.XmlIgnore]
+        public string LoggedUserName { get; set; }
+
+        public bool UseOffice365Authentication { get; set; }
+
+        /// <summary>
+        /// A user signed in with Azure AD uses the Office 365 sign-in when the name is an e-mail address.
+        /// </summary>
+        public void ValidateUseOffice365Authentication(string userName)
+        {
+            this.UseOffice365Authentication = this.UseAzureADAuthentication && !string.IsNullOrEmpty(userName) && userName.Contains("@");
+        }
+
+        public const string DefaultServerName = "https://localhost/dvls";
+
+        public bool AutoGoOffline { get; set; }
+
+        public AzureInteractiveMode AzureInteractiveMode { get; set; } = AzureInteractiveMode.WindowsCurrentUserLogin;
+
+        public PingOnlineMethod PingOnlineMethod { get; set; }
+
+        public bool PromptForOfflineMode { get; set; }
+
+        public bool PromptForPassword { get; set; }
+
+        public bool PromptForUserName { get; set; }
+
+        public int Timeout { get; set; } = 5;
+
+        /// <summary>
+        /// The offline cache no longer matches the data source when its server, user or repository changed since the old copy.
+        /// </summary>
+        public void OfflineCacheDirty(BaseConnectionDataSource oldDataSource)
+        {
+            if (oldDataSource is RDMSConnectionDataSource old
+                && (!string.Equals(old.Server, this.Server, StringComparison.OrdinalIgnoreCase)
+                    || !string.Equals(old.UserName, this.UserName, StringComparison.OrdinalIgnoreCase)
+                    || old.RepositoryID != this.RepositoryID))
+            {
+                this.IsOfflineCacheDirty = true;
+            }
+        }
+
+        /// <summary>
+        /// Signs in to the server with the data source's user; the message says why it failed, and serverReached whether the server answered at all.
+        /// </summary>
+        public bool TestConnection(out string message, out bool serverReached)
+        {
+            message = string.Empty;
+            serverReached = false;
+            try
+            {
+                var client = new RDMSWebApiClient(this.Server);
+                var loggedIn = client.Login(this.UserName, this.Password);
+                serverReached = true;
+                if (!loggedIn)
+                {
+                    message = Properties.MsgResources.TheUserIsInvalid;
+                }
+
+                return loggedIn;
+            }
+            catch (System.Net.WebException ex)
+            {
+                serverReached = ex.Response != null;
+                message = ex.Message;
+                return false;
+            }
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace Daldevel.RemoteDesktopManager.Business.Entities
+{
+    public class RDMSLoginInfo
+    {
+        public ServerLoginResult Result { get; set; }
+
+        public TwoFactorEntity TwoFactorEntity { get; set; }
+    }
+}

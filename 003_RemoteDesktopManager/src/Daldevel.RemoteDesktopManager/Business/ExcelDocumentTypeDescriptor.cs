@@ -1,0 +1,17 @@
+using System;
+
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    [Serializable]
+    public class ExcelDocumentTypeDescriptor : DocumentTypeDescriptor
+    {
+        #region Constructors
+        public ExcelDocumentTypeDescriptor()
+        {
+            this.Name = "Excel";
+            this.ConnectionType = ConnectionType.Document;
+            this.SvgName = "DocumentExcel";
+        }
+        #endregion
+    }
+}

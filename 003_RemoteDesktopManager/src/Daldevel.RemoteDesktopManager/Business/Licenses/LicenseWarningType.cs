@@ -1,0 +1,10 @@
+namespace Daldevel.RemoteDesktopManager.Business.Licenses
+{
+    public enum LicenseWarningType
+    {
+        RdmLicenseExpired,
+        RdmLicenseExpiring,
+        DataSourceLicenseExpired,
+        DataSourceLicenseExpiring,
+    }
+}

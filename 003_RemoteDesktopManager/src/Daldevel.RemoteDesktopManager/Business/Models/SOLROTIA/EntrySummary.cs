@@ -1,0 +1,7 @@
+namespace Daldevel.RemoteDesktopManager.Business.Models.SOLROTIA
+{
+    public class EntrySummary
+    {
+        public System.Guid Id { get; set; }
+    }
+}

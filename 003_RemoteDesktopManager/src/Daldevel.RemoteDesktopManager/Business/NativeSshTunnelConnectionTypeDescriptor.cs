@@ -1,0 +1,17 @@
+using System;
+
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    [Serializable]
+    public class NativeSshTunnelConnectionTypeDescriptor : ConnectionTypeDescriptor
+    {
+        #region Constructors
+        public NativeSshTunnelConnectionTypeDescriptor()
+        {
+            this.Name = "SSH Tunnel";
+            this.ConnectionType = ConnectionType.NativeSshTunnel;
+            this.SvgName = "NativeSshTunnel";
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,17 @@
+using System;
+
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    [Serializable]
+    public class NativeTelnetConnectionTypeDescriptor : ConnectionTypeDescriptor
+    {
+        #region Constructors
+        public NativeTelnetConnectionTypeDescriptor()
+        {
+            this.Name = "Telnet";
+            this.ConnectionType = ConnectionType.Telnet;
+            this.SvgName = "NativeTelnet";
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,11 @@
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    public class OnePasswordManagement
+    {
+        #region Nested types
+        public class Keychain
+        {
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,17 @@
+using System;
+
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    [Serializable]
+    public class PDFDocumentTypeDescriptor : DocumentTypeDescriptor
+    {
+        #region Constructors
+        public PDFDocumentTypeDescriptor()
+        {
+            this.Name = "PDF";
+            this.ConnectionType = ConnectionType.Document;
+            this.SvgName = "DocumentPDF";
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,9 @@
+namespace Daldevel.RemoteDesktopManager.Business.Predefined.Plugins.Tools
+{
+    /// <summary>
+    /// The Daldevel.RemoteDesktopManager.Business.Predefined.Plugins.Tools namespace: ActionManager imports it and uses none of its types, so it holds only this marker.
+    /// </summary>
+    internal static class NamespaceDoc
+    {
+    }
+}

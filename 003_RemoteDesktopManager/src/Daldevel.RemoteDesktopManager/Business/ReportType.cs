@@ -1,0 +1,11 @@
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    public enum ReportType
+    {
+        PasswordAnalyzer,
+        SharedConnectionLog,
+        SQLPermissionReport,
+        UserActivity,
+        VPNEntryUsage
+    }
+}

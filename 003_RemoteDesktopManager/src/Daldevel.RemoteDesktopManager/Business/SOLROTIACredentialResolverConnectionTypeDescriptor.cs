@@ -1,0 +1,17 @@
+using System;
+
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    [Serializable]
+    public class SOLROTIACredentialResolverConnectionTypeDescriptor : CredentialResolverConnectionTypeDescriptor
+    {
+        #region Constructors
+        public SOLROTIACredentialResolverConnectionTypeDescriptor()
+        {
+            this.Name = "SOLROTIA";
+            this.ConnectionType = ConnectionType.Credential;
+            this.SvgName = "CredentialSOLROTIA";
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,10 @@
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    public enum SOLROTIAMethod
+    {
+        Default,
+        NameFiltering,
+        Regex,
+        PromptSearch,
+    }
+}

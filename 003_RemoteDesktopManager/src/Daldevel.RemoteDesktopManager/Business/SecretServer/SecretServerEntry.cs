@@ -1,0 +1,27 @@
+namespace Daldevel.RemoteDesktopManager.Business.SecretServer
+{
+    public class SecretServerEntry
+    {
+        public SecretServerEntry(int secretId, int folderId, string secretName, int secretTypeId, string secretTypeName, string folderName)
+        {
+            this.SecretId = secretId;
+            this.FolderId = folderId;
+            this.SecretName = secretName;
+            this.SecretTypeId = secretTypeId;
+            this.SecretTypeName = secretTypeName;
+            this.FolderName = folderName;
+        }
+
+        public int FolderId { get; set; }
+
+        public string FolderName { get; set; }
+
+        public int SecretId { get; set; }
+
+        public string SecretName { get; set; }
+
+        public int SecretTypeId { get; set; }
+
+        public string SecretTypeName { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    public class SolroTiarkSafe
+    {
+        public string SafeName { get; set; }
+    }
+}

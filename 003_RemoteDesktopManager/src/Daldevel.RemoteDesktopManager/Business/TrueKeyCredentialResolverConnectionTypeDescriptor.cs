@@ -1,0 +1,17 @@
+using System;
+
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    [Serializable]
+    public class TrueKeyCredentialResolverConnectionTypeDescriptor : CredentialResolverConnectionTypeDescriptor
+    {
+        #region Constructors
+        public TrueKeyCredentialResolverConnectionTypeDescriptor()
+        {
+            this.Name = "True Key";
+            this.ConnectionType = ConnectionType.Credential;
+            this.SvgName = "CredentialTrueKey";
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    [Serializable]
+    public class VNCConnectionTypeDescriptor : ConnectionTypeDescriptor
+    {
+    }
+}

@@ -1,0 +1,17 @@
+using System;
+
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    [Serializable]
+    public class VideoDocumentTypeDescriptor : DocumentTypeDescriptor
+    {
+        #region Constructors
+        public VideoDocumentTypeDescriptor()
+        {
+            this.Name = "Video";
+            this.ConnectionType = ConnectionType.Document;
+            this.SvgName = "DocumentVideo";
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,17 @@
+using System;
+
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    [Serializable]
+    public class WordDocumentTypeDescriptor : DocumentTypeDescriptor
+    {
+        #region Constructors
+        public WordDocumentTypeDescriptor()
+        {
+            this.Name = "Word";
+            this.ConnectionType = ConnectionType.Document;
+            this.SvgName = "DocumentWord";
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,14 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum ConnectionDataSourceDestination
+    {
+        Default,
+        None,
+        Private,
+        PrivateSourceData,
+        DataSource,
+        DataSourceOnly,
+        BaseConnectionDataSourcePrivateOnly,
+        BaseConnectionDataSourceRootOnly,
+    }
+}

@@ -1,0 +1,17 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum ConnectionDisplayMode
+    {
+        Normal,
+        Embedded,
+        External,
+        EmbeddedOrExternal,
+        Undocked,
+        Full,
+        Integrated,
+        DataEntry,
+        DistinctInstance,
+        SingleInstance,
+        EmbeddedExternalTool,
+    }
+}

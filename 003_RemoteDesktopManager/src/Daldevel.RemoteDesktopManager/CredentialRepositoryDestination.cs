@@ -1,0 +1,14 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum CredentialRepositoryDestination
+    {
+        Unspecified,
+        Default,
+        Session,
+        VpnTab,
+        DataEntryTab,
+        GatewayTab,
+        ToolsTab,
+        RDGateway,
+    }
+}

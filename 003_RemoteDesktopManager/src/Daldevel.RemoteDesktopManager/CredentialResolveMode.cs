@@ -1,0 +1,17 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum CredentialResolveMode
+    {
+        None,
+        Resolving,
+        Disabled,
+        Enabled,
+        Mandatory,
+        DialogBox,
+        Command,
+        OTP,
+        Cancel,
+        DisplayResultOnFailure,
+        TerminateSessionOnFailure,
+    }
+}

@@ -1,0 +1,17 @@
+using System;
+
+namespace Daldevel.RemoteDesktopManager
+{
+    [Flags]
+    public enum Days
+    {
+        None = 0,
+        Monday = 1,
+        Tuesday = 2,
+        Wednesday = 4,
+        Thursday = 8,
+        Friday = 16,
+        Saturday = 32,
+        Sunday = 64
+    }
+}

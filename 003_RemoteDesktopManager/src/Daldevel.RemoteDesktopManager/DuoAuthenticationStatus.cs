@@ -1,0 +1,11 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum DuoAuthenticationStatus
+    {
+        Waiting,
+        Allow,
+        Deny,
+        Success,
+        Failure
+    }
+}

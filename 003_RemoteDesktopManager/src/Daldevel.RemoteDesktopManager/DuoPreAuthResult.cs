@@ -1,0 +1,10 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum DuoPreAuthResult
+    {
+        Auth,
+        Allow,
+        Deny,
+        EnrollRequired
+    }
+}

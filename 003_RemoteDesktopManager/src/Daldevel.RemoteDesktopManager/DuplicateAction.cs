@@ -1,0 +1,12 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum DuplicateAction
+    {
+        Add,
+        AddAll,
+        Cancel,
+        Ignore,
+        Overwrite,
+        OverwriteAll,
+    }
+}

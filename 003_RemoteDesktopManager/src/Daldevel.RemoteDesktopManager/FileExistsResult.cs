@@ -1,0 +1,10 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum FileExistsResult
+    {
+        Overwrite,
+        Rename,
+        Skip,
+        Cancel
+    }
+}

@@ -1,0 +1,9 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum LicenseEditMethod
+    {
+        Unknown,
+        ModifyLicenseOnServer,
+        Product
+    }
+}

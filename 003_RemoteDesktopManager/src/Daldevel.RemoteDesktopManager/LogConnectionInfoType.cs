@@ -1,0 +1,13 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum LogConnectionInfoType
+    {
+        ConnectionOpened,
+        ConnectionClosed,
+        ConnectionInformation,
+        VPNConnected,
+        VPNDisconnected,
+        MacroScriptToolExecution,
+        CredentialsSentToPlugin,
+    }
+}

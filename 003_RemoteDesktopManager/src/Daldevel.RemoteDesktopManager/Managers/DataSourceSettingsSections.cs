@@ -1,0 +1,12 @@
+namespace Daldevel.RemoteDesktopManager.Managers
+{
+    /// <summary>
+    /// The sections of the data source settings.
+    /// </summary>
+    public enum DataSourceSettingsSections
+    {
+        Sessions,
+        BackupSettings,
+        SystemSettings,
+    }
+}

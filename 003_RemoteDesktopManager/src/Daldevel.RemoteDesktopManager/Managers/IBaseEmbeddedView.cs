@@ -1,0 +1,7 @@
+namespace Daldevel.RemoteDesktopManager.Managers
+{
+    public interface IBaseEmbeddedView
+    {
+        void LogOffMacro();
+    }
+}

@@ -1,0 +1,10 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum OTPCredentialSourceMode
+    {
+        None,
+        LocalEntryText,
+        LocalVault,
+        PrivateVault,
+    }
+}

@@ -1,0 +1,10 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum OverrideMode
+    {
+        All,
+        Override,
+        CopyPaste,
+        TokenEnvironmentVariable,
+    }
+}

@@ -1,0 +1,11 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum PasswordComplexityUsage
+    {
+        Unspecified,
+        MasterPasswordOnly,
+        ChangePasswordOnly,
+        AlwaysUsePasswordTemplate,
+        AlwaysUsePasswordTemplateOnly
+    }
+}

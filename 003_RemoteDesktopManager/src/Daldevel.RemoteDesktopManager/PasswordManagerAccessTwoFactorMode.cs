@@ -1,0 +1,11 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum PasswordManagerAccessTwoFactorMode
+    {
+        Duo,
+        Email,
+        GoogleAuthenticator,
+        MicrosoftAuthenticator,
+        YubiKey,
+    }
+}

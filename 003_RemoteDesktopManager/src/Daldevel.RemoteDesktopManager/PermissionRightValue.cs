@@ -1,0 +1,17 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum PermissionRightValue
+    {
+        Default,
+        Allowed,
+        Forbidden,
+        Enabled,
+        Yes,
+        No,
+        True,
+        False,
+        Inherit,
+        InheritFromParent,
+        NotSet
+    }
+}

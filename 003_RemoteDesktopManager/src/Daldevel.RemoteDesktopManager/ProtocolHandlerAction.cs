@@ -1,0 +1,30 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum ProtocolHandlerAction
+    {
+        None,
+        Open,
+        Find,
+        View,
+        Edit,
+        Select,
+        Approve,
+        CheckIn,
+        Link,
+        Launch,
+        RunMacroScript,
+        OpenEntry,
+        OpenUrl,
+        VaultSelection,
+        AccessRequestSelection,
+        ApproveAccessRequest,
+        RejectAccessRequest,
+        ApprovePamCheckout,
+        DismissPamCheckout,
+        DismissWarning,
+        ManageDataSource,
+        PasswordAnalyzer,
+        SecurityGroup,
+        ShowLicenses,
+    }
+}

@@ -1,0 +1,10 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum ProxyMode
+    {
+        GlobalProxySettings,
+        LinkedProxy,
+        CustomProxy,
+        Specify,
+    }
+}

@@ -1,0 +1,7 @@
+namespace Daldevel.RemoteDesktopManager.RDMOProxy
+{
+    public enum SubscriptionProductType
+    {
+        None
+    }
+}

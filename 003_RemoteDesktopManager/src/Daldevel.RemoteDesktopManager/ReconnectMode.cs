@@ -1,0 +1,11 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    /// <summary>
+    /// How a session is reconnected.
+    /// </summary>
+    public enum ReconnectMode
+    {
+        Default,
+        Standalone
+    }
+}

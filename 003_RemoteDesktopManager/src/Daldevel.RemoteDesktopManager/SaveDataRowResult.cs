@@ -1,0 +1,12 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum SaveDataRowResult
+    {
+        None,
+        Added,
+        Created,
+        Updated,
+        Error,
+        Failure
+    }
+}

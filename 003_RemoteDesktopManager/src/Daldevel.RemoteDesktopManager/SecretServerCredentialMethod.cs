@@ -1,0 +1,11 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum SecretServerCredentialMethod
+    {
+        Template,
+        Search,
+        Browse,
+        Secret,
+        UserInput,
+    }
+}

@@ -1,0 +1,17 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum SecurityManagementOpenMode
+    {
+        None,
+        Users,
+        Roles,
+        Role,
+        Groups,
+        UserGroups,
+        SecurityGroups,
+        Repositories,
+        Vaults,
+        License,
+        Licenses
+    }
+}

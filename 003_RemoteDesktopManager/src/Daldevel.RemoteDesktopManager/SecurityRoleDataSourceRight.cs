@@ -1,0 +1,39 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum SecurityRoleDataSourceRight
+    {
+        Report,
+        ManageUsers,
+        ManageEntryTemplates,
+        ManagePasswordTemplates,
+        ForceCheckIn,
+        License,
+        SecurityGroup,
+        SecurityRole,
+        Settings,
+        User,
+        UserGroup,
+        CheckInOutForceRight,
+        EditRootRight,
+        ReportRight,
+        RoleRight,
+        SecurityGroupRight,
+        SecurityRight,
+        UserRight,
+        ViewLicense,
+        AllowAccessToLog,
+        ViewUsers,
+        ManageRoles,
+        ViewRoles,
+        ViewGenericCredentials,
+        ManageGenericCredentials,
+        ViewGlobalLogs,
+        ExportPermissions,
+        ImportPermissions,
+        Manage,
+        ManageGroups,
+        Permissions,
+        Repository,
+        Role
+    }
+}

@@ -1,0 +1,34 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum SecurityRoleRight
+    {
+        View,
+        Add,
+        Edit,
+        Delete,
+        Execute,
+        Export,
+        Launch,
+        Owner,
+        AllowOverride,
+        EditInformation,
+        EditSecurity,
+        ManageAttachment,
+        ManageHandbook,
+        ViewHistory,
+        ViewLog,
+        ViewPassword,
+        ViewPasswordHistory,
+        ViewSensitive,
+        AddConnection,
+        DeleteConnection,
+        ExecuteConnection,
+        ModifyConnection,
+        ModifyConnectionInformation,
+        ModifyType,
+        ViewConnectionHistory,
+        AllowAccessToConnectionLog,
+        ExecuteInventoryReport,
+        ExecuteRemoteTools
+    }
+}

@@ -1,0 +1,13 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum ServerLoginResult
+    {
+        Success2FADuoRequired,
+        Succeed,
+        Failed,
+        Cancel,
+        TwoFactorRequired,
+        TwoFactorDenied,
+        TwoFactorTimedOut
+    }
+}

@@ -1,0 +1,7 @@
+namespace Daldevel.RemoteDesktopManager.Services
+{
+    public interface ILogService
+    {
+        void LogDebug(string message, DebugLevel level);
+    }
+}

@@ -1,0 +1,7 @@
+namespace Daldevel.RemoteDesktopManager.Services
+{
+    public interface IProfilerService
+    {
+        void LogDebug(string text, ProfilerLevel level);
+    }
+}

@@ -1,0 +1,13 @@
+namespace Daldevel.RemoteDesktopManager.Services
+{
+    public interface IRDMS2FLoginResult
+    {
+        bool Canceled { get; set; }
+
+        bool GoOffline { get; set; }
+
+        bool IsTwoFactor { get; set; }
+
+        string ValidationCode { get; set; }
+    }
+}

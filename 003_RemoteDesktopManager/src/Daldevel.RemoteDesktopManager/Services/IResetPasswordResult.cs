@@ -1,0 +1,6 @@
+namespace Daldevel.RemoteDesktopManager.Services
+{
+    public interface IResetPasswordResult
+    {
+    }
+}

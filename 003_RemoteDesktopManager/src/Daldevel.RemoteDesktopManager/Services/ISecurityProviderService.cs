@@ -1,0 +1,7 @@
+namespace Daldevel.RemoteDesktopManager.Services
+{
+    public interface ISecurityProviderService
+    {
+        void EncryptPassphraseFiles(bool force);
+    }
+}

@@ -1,0 +1,11 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    /// <summary>
+    /// Who records a session.
+    /// </summary>
+    public enum SessionRecordingMode
+    {
+        Default,
+        Personal
+    }
+}

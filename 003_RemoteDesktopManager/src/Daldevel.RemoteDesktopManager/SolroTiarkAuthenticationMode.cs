@@ -1,0 +1,10 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum SolroTiarkAuthenticationMode
+    {
+        CyberArk,
+        LDAP,
+        RADIUS,
+        Windows
+    }
+}

@@ -1,0 +1,12 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum SolroTiarkDashboardAuthenticationMode
+    {
+        Automatic,
+        InteractiveUsernamePassword,
+        InteractiveSSO,
+        MyAccountSettings,
+        UseAAM,
+        UseAAMUserVault
+    }
+}

@@ -1,0 +1,9 @@
+namespace Daldevel.RemoteDesktopManager.Tasks
+{
+    /// <summary>
+    /// What a task is given when it runs.
+    /// </summary>
+    public class TaskContext
+    {
+    }
+}

@@ -1,0 +1,12 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum TerminalLogMode
+    {
+        LogAndPrintOutput,
+        Append,
+        Overwrite,
+        Device,
+        Buffered,
+        Unbuffered,
+    }
+}

@@ -1,0 +1,11 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum TerminalLogOverwriteMode
+    {
+        Default,
+        UseOption,
+        Ask,
+        Append,
+        Overwrite,
+    }
+}

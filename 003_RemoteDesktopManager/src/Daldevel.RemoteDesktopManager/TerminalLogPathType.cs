@@ -1,0 +1,11 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum TerminalLogPathType
+    {
+        CustomLogPath,
+        CustomFileName,
+        AutomaticName,
+        CustomPath,
+        CustomFilename,
+    }
+}

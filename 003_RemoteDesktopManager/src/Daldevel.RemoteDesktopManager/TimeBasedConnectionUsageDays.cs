@@ -1,0 +1,10 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum TimeBasedConnectionUsageDays
+    {
+        AllTheTime,
+        Workweek,
+        Weekend,
+        SelectedDays
+    }
+}

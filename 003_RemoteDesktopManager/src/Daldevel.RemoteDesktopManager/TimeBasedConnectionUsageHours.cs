@@ -1,0 +1,10 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum TimeBasedConnectionUsageHours
+    {
+        AllTheTimes,
+        Workhours,
+        AfterHours,
+        SelectedTimes
+    }
+}

@@ -1,0 +1,11 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum TwoFactorUsageMode
+    {
+        Login,
+        UserLogin,
+        OnlyServerMfaProvider,
+        ConnectionDataSource,
+        ServerView
+    }
+}

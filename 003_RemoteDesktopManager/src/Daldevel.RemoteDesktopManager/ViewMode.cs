@@ -1,0 +1,11 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum ViewMode
+    {
+        All,
+        Favorites,
+        Opened,
+        Private,
+        Recent,
+    }
+}

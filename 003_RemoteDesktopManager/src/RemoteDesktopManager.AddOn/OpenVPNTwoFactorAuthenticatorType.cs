@@ -1,0 +1,8 @@
+namespace RemoteDesktopManager.AddOn
+{
+    public enum OpenVPNTwoFactorAuthenticatorType
+    {
+        None,
+        OTPQRCode,
+    }
+}
