@@ -27,6 +27,7 @@ namespace Client
         {
             OptionManager.LoadOptions();
             ConnectionManager.DataSource = DataSourceManager.GetDefaultDataSource();
+            Daldevel.RemoteDesktopManager.Kernel.UIService.Register(new Daldevel.RemoteDesktopManager.Services.UIService());
 
             var window = new MainWindow();
             UIManager.FrmMain = window;

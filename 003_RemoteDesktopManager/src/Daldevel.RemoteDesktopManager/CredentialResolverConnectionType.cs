@@ -22,5 +22,10 @@ namespace Daldevel.RemoteDesktopManager
         SelectiveOTPMultitier,
         SolroTiarkAAM,
         ExternalPlatform,
+        SOLROTIA,
+        TeamPass,
+        TrueKey,
+        ZohoVault,
+        WebFormFiller,
     }
 }

@@ -3,5 +3,18 @@ namespace PasswordManagerAccess.OnePassword.Ui
 {
     public class Passcode
     {
+        public Passcode()
+        {
+        }
+
+        public Passcode(string code, bool rememberMe)
+        {
+            this.Code = code;
+            this.RememberMe = rememberMe;
+        }
+
+        public string Code { get; }
+
+        public bool RememberMe { get; }
     }
 }

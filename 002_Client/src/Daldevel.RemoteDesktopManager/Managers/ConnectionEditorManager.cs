@@ -22,7 +22,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         public static BaseConnectionSettingsWindow GetEditor(Connection connection, ConnectionEditMode editMode, bool isNew, bool showGeneral, bool canChangeType)
         {
-            IConnectionTypeDescriptor descriptor = ConnectionTypeService.Find(connection);
+            IConnectionTypeDescriptor descriptor = FindDescriptor(connection);
 
             switch (connection.ConnectionType)
             {
@@ -38,6 +38,28 @@ namespace Daldevel.RemoteDesktopManager.Managers
                     return new ConnectionDataEntrySettingsWindow(connection, descriptor, editMode, isNew, showGeneral, canChangeType);
                 default:
                     return new ConnectionSessionSettingsWindow(connection, descriptor, editMode, isNew, showGeneral, canChangeType);
+            }
+        }
+
+        /// <summary>
+        /// The descriptor of the entry's kind, found as ActionManager finds it: folders, data entries, contacts, credentials and documents have their own.
+        /// </summary>
+        private static IConnectionTypeDescriptor FindDescriptor(Connection connection)
+        {
+            switch (connection.ConnectionType)
+            {
+                case ConnectionType.Group:
+                    return GroupConnectionTypeManager.Find(connection.GroupDetails.GroupType, connection.GroupDetails.ConnectionSubType);
+                case ConnectionType.Credential:
+                    return CredentialTypeManager.Find(connection.Credentials.CredentialType, connection.Credentials.ConnectionSubType);
+                case ConnectionType.Document:
+                    return DocumentTypeService.Find(connection.Document.DocumentType, connection.Document.ConnectionSubType);
+                case ConnectionType.Contact:
+                    return ContactTypeManager.Find(connection.MetaInformation.ContactType, connection.MetaInformation.ConnectionSubType);
+                case ConnectionType.DataEntry:
+                    return DataEntryConnectionTypeManager.Find(connection.DataEntry.CommonConnectionType(), connection.DataEntry.CommonConnectionSubType());
+                default:
+                    return ConnectionTypeService.Find(connection);
             }
         }
         #endregion

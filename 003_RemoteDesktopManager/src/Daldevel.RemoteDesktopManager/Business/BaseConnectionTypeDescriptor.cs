@@ -5,6 +5,20 @@ namespace Daldevel.RemoteDesktopManager.Business
     [Serializable]
     public class BaseConnectionTypeDescriptor : IConnectionTypeDescriptor
     {
+        #region Constructors
+        public BaseConnectionTypeDescriptor()
+        {
+        }
+
+        /// <summary>
+        /// A descriptor that only names the kind: for the entries that open no session (folders, credentials, documents, contacts).
+        /// </summary>
+        public BaseConnectionTypeDescriptor(ConnectionType connectionType)
+        {
+            this.ConnectionType = connectionType;
+        }
+        #endregion
+
         #region Properties
         public ConnectionType ConnectionType { get; protected set; }
 

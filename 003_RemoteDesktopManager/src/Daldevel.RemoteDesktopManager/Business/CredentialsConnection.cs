@@ -39,6 +39,8 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public System.Collections.Generic.List<PasswordListItem> PasswordList { get; set; } = new System.Collections.Generic.List<PasswordListItem>();
 
+        public string PasswordSafeDatabase { get; set; }
+
         public DataPrivateKeyType PrivateKeyType { get; set; }
 
         public bool PromptForCredential { get; set; }
@@ -103,11 +105,17 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public bool SOLROTIAAlwaysAskPassword { get; set; }
 
+        public Constants.ClientCertificateAuthentication SOLROTIAClientCertificateAuthentication { get; set; }
+
         public string SOLROTIAClientCertificateThumbprint { get; set; }
 
         public string SOLROTIACredentialName { get; set; }
 
         public string SOLROTIAFilter { get; set; }
+
+        public DefaultBoolean SOLROTIANameFilteringCaseSensitive { get; set; }
+
+        public Constants.SolrotiaNameFilteringMode SOLROTIANameFilteringMode { get; set; }
 
         public string SOLROTIAPassword { get; set; }
 

@@ -31,7 +31,15 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public string BankSWIFT { get; set; }
 
-        public DataEntryConnectionTypeInfo[] ConnectionTypeInfos { get; set; }
+        /// <summary>
+        /// The data entry's types as an array: the same list as ConnectionTypes, kept once.
+        /// </summary>
+        [System.Xml.Serialization.XmlIgnore]
+        public DataEntryConnectionTypeInfo[] ConnectionTypeInfos
+        {
+            get => this.ConnectionTypes.ToArray();
+            set => this.ConnectionTypes = new List<DataEntryConnectionTypeInfo>(value ?? new DataEntryConnectionTypeInfo[0]);
+        }
 
         public List<DataEntryConnectionTypeInfo> ConnectionTypes { get; set; } = new List<DataEntryConnectionTypeInfo>();
 

@@ -1,3 +1,7 @@
+using System;
+using Daldevel.RemoteDesktopManager.Kernel;
+using Daldevel.RemoteDesktopManager.Managers;
+
 namespace Daldevel.RemoteDesktopManager.Business
 {
     /// <summary>
@@ -7,6 +11,22 @@ namespace Daldevel.RemoteDesktopManager.Business
     {
         #region Properties
         public static string AccountName { get; set; }
+
+        public override TwoFactorAuthenticationType AuthenticationType => TwoFactorAuthenticationType.Google;
+        #endregion
+
+        #region Methods
+        public override bool Configure(TwoFactorInfo info, ISecurityManager manager, Guid userInfoID)
+        {
+            AccountName = info.AccountName;
+
+            if (this.IsPreConfigured(info))
+            {
+                return UIService.Service?.ConfigureGoogleAuthenticatorPreconfigured(info, info.AccountName) ?? false;
+            }
+
+            return UIService.Service?.ConfigureGoogleAuthenticator(info, this.CanConfigureLater) ?? false;
+        }
         #endregion
     }
 }

@@ -24,7 +24,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public string QRCodeApplicationName { get; set; }
 
-        public CredentialSourceMode SourceMode { get; set; } = CredentialSourceMode.NoOTP;
+        public CredentialSourceMode SourceMode { get; set; } = CredentialSourceMode.Inherit;
 
         public int TimeStep { get; set; } = 30;
     }

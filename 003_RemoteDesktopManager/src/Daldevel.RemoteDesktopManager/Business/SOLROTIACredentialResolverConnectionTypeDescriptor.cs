@@ -11,6 +11,7 @@ namespace Daldevel.RemoteDesktopManager.Business
             this.Name = "SOLROTIA";
             this.ConnectionType = ConnectionType.Credential;
             this.SvgName = "CredentialSOLROTIA";
+            this.CredentialType = CredentialResolverConnectionType.SOLROTIA;
         }
         #endregion
     }

@@ -8,6 +8,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         #region Constructors
         public TeamPassCredentialResolverConnectionTypeDescriptor()
         {
+            this.CredentialType = CredentialResolverConnectionType.TeamPass;
             this.Name = "TeamPass";
             this.ConnectionType = ConnectionType.Credential;
             this.SvgName = "CredentialTeamPass";

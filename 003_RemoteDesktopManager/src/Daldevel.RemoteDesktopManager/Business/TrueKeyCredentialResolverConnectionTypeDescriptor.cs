@@ -8,6 +8,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         #region Constructors
         public TrueKeyCredentialResolverConnectionTypeDescriptor()
         {
+            this.CredentialType = CredentialResolverConnectionType.TrueKey;
             this.Name = "True Key";
             this.ConnectionType = ConnectionType.Credential;
             this.SvgName = "CredentialTrueKey";

@@ -8,5 +8,9 @@ namespace Daldevel.RemoteDesktopManager.Business
     [Serializable]
     public class WebFormFillerCredentialResolverConnectionTypeDescriptor : CredentialResolverConnectionTypeDescriptor
     {
+        public WebFormFillerCredentialResolverConnectionTypeDescriptor()
+        {
+            this.CredentialType = CredentialResolverConnectionType.WebFormFiller;
+        }
     }
 }

@@ -8,6 +8,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         #region Constructors
         public ZohoVaultCredentialResolverConnectionTypeDescriptor()
         {
+            this.CredentialType = CredentialResolverConnectionType.ZohoVault;
             this.Name = "Zoho Vault";
             this.ConnectionType = ConnectionType.Credential;
             this.SvgName = "CredentialZohoVault";

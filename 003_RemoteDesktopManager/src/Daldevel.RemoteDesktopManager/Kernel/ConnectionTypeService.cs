@@ -36,9 +36,12 @@ namespace Daldevel.RemoteDesktopManager.Kernel
             return DescriptorService.Find(Descriptors, (int)connectionType, subType) ?? Descriptors.FirstOrDefault(d => d.ConnectionType == connectionType);
         }
 
+        /// <summary>
+        /// The descriptor of the entry's kind; for a kind that opens no session and has no session descriptor, one that only names the kind.
+        /// </summary>
         public static BaseConnectionTypeDescriptor GetDescriptor(Connection connection)
         {
-            return Find(connection);
+            return Find(connection) ?? (ConnectionDefinitionService.IsSessionType(connection) ? null : new BaseConnectionTypeDescriptor(connection.ConnectionType));
         }
 
         public static string GetHost(Connection connection)

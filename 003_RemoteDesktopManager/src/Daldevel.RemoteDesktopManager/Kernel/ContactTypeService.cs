@@ -1,3 +1,4 @@
+using System.Linq;
 using Daldevel.RemoteDesktopManager.Business;
 
 namespace Daldevel.RemoteDesktopManager.Kernel
@@ -17,7 +18,7 @@ namespace Daldevel.RemoteDesktopManager.Kernel
 
         public static ContactTypeDescriptor Find(int contactType, string subType)
         {
-            return DescriptorService.Find(Descriptors, contactType, subType);
+            return DescriptorService.Find(Descriptors, contactType, subType) ?? Descriptors.OfType<ContactTypeDefaultDescriptor>().FirstOrDefault();
         }
 
         /// <summary>

@@ -11,6 +11,10 @@ namespace Daldevel.RemoteDesktopManager.Kernel
     /// </summary>
     public static class GroupConnectionTypeService
     {
+        #region Fields
+        private static readonly ConnectionTypeDescriptor FolderDescriptor = new ConnectionTypeDescriptor("Folder", ConnectionType.Group, "Group");
+        #endregion
+
         #region Methods
         public static Connection[] GetInheritedGroups(Connection connection, bool includeParent)
         {
@@ -83,7 +87,7 @@ namespace Daldevel.RemoteDesktopManager.Kernel
         /// </summary>
         public static ConnectionTypeDescriptor Find(GroupConnectionType groupType, string subType)
         {
-            return ConnectionTypeService.Descriptors.FirstOrDefault(d => d.ConnectionType == ConnectionType.Group);
+            return ConnectionTypeService.Descriptors.FirstOrDefault(d => d.ConnectionType == ConnectionType.Group) ?? FolderDescriptor;
         }
     }
 }

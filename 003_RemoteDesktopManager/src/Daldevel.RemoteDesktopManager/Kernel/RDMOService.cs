@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
 using Daldevel.RemoteDesktopManager.Business.Entities;
 using Daldevel.RemoteDesktopManager.Business.WebAuthentication;
 using Daldevel.RemoteDesktopManager.Managers;
@@ -27,6 +29,27 @@ namespace Daldevel.RemoteDesktopManager.Kernel
         #endregion
 
         #region Methods
+        /// <summary>
+        /// The names (URL-encoded) of the backup destinations of the signed-in account; null when not signed in or the backups can't be read.
+        /// </summary>
+        public static string[] GetBackupDataSources()
+        {
+            if (!IsLogged || !BackupService.EnsureReady())
+            {
+                return null;
+            }
+
+            try
+            {
+                return Directory.GetDirectories(BackupService.BackupDirectory).Select(Path.GetFileName).OrderBy(n => n, StringComparer.OrdinalIgnoreCase).Select(Uri.EscapeDataString).ToArray();
+            }
+            catch (Exception e)
+            {
+                LogManager.LogSilentError(e);
+                return null;
+            }
+        }
+
         public static bool Login(bool forcePromptLucid, bool isFirstLogin)
         {
             var username = OptionService.Options.DaldevelAccountUsername;

@@ -9,12 +9,27 @@ namespace Daldevel.RemoteDesktopManager.Kernel
     /// </summary>
     public static class RepositoryService
     {
+        #region Variables
+        private static RepositoryEntity[] repositories;
+        #endregion
+
         #region Properties
         public static Guid DefaultRepositoryID => Guid.Empty;
 
         public static Guid GlobalRepositoryID { get; } = new Guid("00000000-0000-0000-0000-000000000001");
 
-        public static RepositoryEntity[] Repositories { get; private set; }
+        /// <summary>
+        /// The repositories of the current data source, read on first use.
+        /// </summary>
+        public static RepositoryEntity[] Repositories
+        {
+            get
+            {
+                Refresh(false);
+                return repositories;
+            }
+            private set => repositories = value;
+        }
 
         /// <summary>
         /// The repository that stands for "no repository": the data source's entries outside every vault.
@@ -74,7 +89,7 @@ namespace Daldevel.RemoteDesktopManager.Kernel
 
         public static void Refresh(bool force)
         {
-            if (!force && Repositories != null)
+            if (!force && repositories != null)
             {
                 return;
             }

@@ -9,11 +9,12 @@ namespace Daldevel.RemoteDesktopManager.Kernel
     {
         #region Methods
         /// <summary>
-        /// Whether the kind is known here and its sessions can be opened, embedded or in their own program.
+        /// Whether the kind is known here and, for a kind that opens sessions, its sessions can be opened, embedded or in their own program.
         /// </summary>
         public static bool IsSupported(BaseConnectionTypeDescriptor descriptor)
         {
-            return descriptor != null && (descriptor.SupportEmbedded || descriptor.SupportExternal);
+            return descriptor != null && (descriptor.SupportEmbedded || descriptor.SupportExternal
+                || !ConnectionDefinitionService.IsSessionType(new Connection { ConnectionType = descriptor.ConnectionType }));
         }
         #endregion
     }

@@ -1,3 +1,4 @@
+using System.Linq;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
 using Daldevel.RemoteDesktopManager.Managers;
@@ -9,7 +10,41 @@ namespace Daldevel.RemoteDesktopManager.Kernel
     /// </summary>
     public static class TwoFactorService
     {
+        #region Properties
+        public static BaseTwoFactorDescriptor[] Descriptors { get; } =
+        {
+            new BaseTwoFactorDescriptor(),
+            new EmailTwoFactorDescriptor(),
+            new GoogleAuthenticatorTwoFactorDescriptor(),
+            new YubikeyTwoFactorDescriptor(),
+            new SmsTwoFactorDescriptor(),
+            new DuoTwoFactorDescriptor(),
+            new ThalesTwoFactorDescriptor()
+        };
+        #endregion
+
         #region Methods
+        /// <summary>
+        /// The descriptor of a kind of second factor; the other names of a kind (GoogleAuthenticator, DuoWeb, EMail) find the same one.
+        /// </summary>
+        public static BaseTwoFactorDescriptor Find(TwoFactorAuthenticationType authenticationType)
+        {
+            switch (authenticationType)
+            {
+                case TwoFactorAuthenticationType.GoogleAuthenticator:
+                    authenticationType = TwoFactorAuthenticationType.Google;
+                    break;
+                case TwoFactorAuthenticationType.DuoWeb:
+                    authenticationType = TwoFactorAuthenticationType.Duo;
+                    break;
+                case TwoFactorAuthenticationType.EMail:
+                    authenticationType = TwoFactorAuthenticationType.Email;
+                    break;
+            }
+
+            return Descriptors.FirstOrDefault(d => d.AuthenticationType == authenticationType);
+        }
+
         /// <summary>
         /// The code checked for a data source's own two-factor settings; Duo asks the Duo service that the data source names.
         /// </summary>

@@ -355,5 +355,14 @@ namespace Daldevel.RemoteDesktopManager.Properties
         public static string YouHaveReachedTheMaximumUserCount => "You have reached the maximum user count.";
         public static string TheSerialIsRequired => "The serial is required.";
         public static string DoYouReallyWantToDeleteTheLicenseX => "Do you really want to delete the license {0}?";
+        public static string InvalidCode => "The code is invalid.";
+        public static string DownloadFreeEdition => "This feature is available in the Free edition: download it from the Remote Desktop Manager web site.";
+        public static string FreeUpgradePeriodOver => "Your free upgrade period is over.";
+        public static string UpgradeNotAvailable => "The upgrade of the data source is not available.";
+        public static string VPNAutocloseConfirmation => "Do you want to close the VPN of {0}?";
+        public static string PromptForCertificate => "The certificate of {0} is not trusted.\nSubject: {1}\nIssuer: {2}\nDo you want to continue?";
+        public static string SSHServerAuthentication => "The server's host key is not known (fingerprint {0}). Do you trust this host?";
+        public static string ConvertEntryConfirmation => "Do you want to convert {0}?";
+        public static string PackDataSourceConfirmation => "Do you want to pack the data source?";
     }
 }

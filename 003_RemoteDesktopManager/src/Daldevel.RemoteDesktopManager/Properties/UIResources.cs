@@ -300,5 +300,11 @@ namespace Daldevel.RemoteDesktopManager.Properties
         public static string lblTheSpaceCharacterIsNotSupported => "The space character is not supported";
         public static string lblWindows => "Windows";
         public static string lblDisconnected => "Disconnected";
+        public static string butYesAll => "Yes to All";
+        public static string butRetry => "Retry";
+        public static string lblReason => "Reason";
+        public static string lblTicketNumber => "Ticket number";
+        public static string lblFileName => "File name";
+        public static string lblComment => "Comment";
     }
 }

@@ -2,5 +2,8 @@ namespace Daldevel.RemoteDesktopManager.Services
 {
     public interface ISelectRepositoryResult
     {
+        bool Canceled { get; }
+
+        Business.Entities.RepositoryEntity Repository { get; }
     }
 }

@@ -47,7 +47,6 @@ using PasswordManagerAccess.Bitwarden.Ui;
 using PasswordManagerAccess.OnePassword;
 using Client.Windows.PMPro;
 using System.Security.Cryptography.X509Certificates;
-using Hub = Daldevel.RemoteDesktopManager.Managers.Hub;
 using Client.Windows.TemporaryAccess;
 using PasswordManagerAccess.OnePassword.Ui;
 using Daldevel.Server.Pam.Dto;
@@ -58,7 +57,6 @@ using KeeperSecurity.Authentication;
 using Client;
 using KeeperSecurity.Vault;
 using Client.Utils;
-using Daldevel.RemoteDesktopManager.KeeperSecurity;
 using RemoteClient = Client.Native.Generic.RemoteClient;
 using Client.Windows.ITGlue;
 using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
@@ -71,7 +69,7 @@ using ISecretServerReader = Daldevel.RemoteDesktopManager.Business.SecretServer.
 
 namespace Daldevel.RemoteDesktopManager.Services
 {
-    public class UIService : IUIService, IService
+    public partial class UIService : IUIService, IService
     {
         public bool AllPhasesInitialized => UIManager.AllPhasesInitialized;
 

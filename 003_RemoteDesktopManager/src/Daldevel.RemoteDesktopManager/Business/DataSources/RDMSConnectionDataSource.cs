@@ -16,6 +16,30 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         [System.Xml.Serialization.XmlIgnore]
         public Entities.RDMSLoginInfo LoginInfo { get; set; }
 
+        /// <summary>
+        /// Whether the server can be reached and lets its users sign in with Azure AD.
+        /// </summary>
+        [System.Xml.Serialization.XmlIgnore]
+        public bool AuthenticationWithAzureAD
+        {
+            get
+            {
+                try
+                {
+                    return new RDMSWebApiClient(this.Server).IsAzureADAuthenticationEnabled();
+                }
+                catch (System.Net.WebException e)
+                {
+                    Managers.LogManager.LogError(e);
+                    return false;
+                }
+            }
+        }
+
+        public Constants.ClientCertificateAuthentication ClientCertificateAuthentication { get; set; }
+
+        public string ClientCertificateThumbprint { get; set; }
+
         public bool IsDVLSCredentialMode { get; set; }
 
         public string Server { get; set; }
@@ -40,6 +64,62 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             }
 
             return this.Client.SendValidationCode();
+        }
+
+        /// <summary>
+        /// The credential entries of a repository of the server, signing in first when not signed in yet.
+        /// </summary>
+        public Models.SOLROTIA.EntrySummary[] GetCredentialEntries(Guid repositoryID)
+        {
+            if (!this.EnsureSignedIn())
+            {
+                return new Models.SOLROTIA.EntrySummary[0];
+            }
+
+            return this.Client.GetCredentialEntries(repositoryID) ?? new Models.SOLROTIA.EntrySummary[0];
+        }
+
+        /// <summary>
+        /// Lets the user choose one of the repositories of the server (signing in first when <paramref name="signIn"/> or not signed in yet); null when he cancels.
+        /// </summary>
+        public Entities.RepositoryEntity SelectRepository(bool signIn)
+        {
+            if (this.Client == null || signIn)
+            {
+                this.Client = this.CreateClient();
+            }
+
+            if (!this.EnsureSignedIn())
+            {
+                throw new UnauthorizedAccessException(Properties.MsgResources.TheUserIsInvalid);
+            }
+
+            var repositories = this.Client.GetRepositories() ?? new Entities.RepositoryEntity[0];
+            if (repositories.Length == 0)
+            {
+                return null;
+            }
+
+            var result = Kernel.UIService.Service?.ShowSelectRepository(repositories);
+            return result == null || result.Canceled ? null : result.Repository;
+        }
+
+        private RDMSWebApiClient CreateClient()
+        {
+            return new RDMSWebApiClient(this.Server)
+            {
+                ClientCertificateThumbprint = this.ClientCertificateAuthentication == Constants.ClientCertificateAuthentication.ThumbPrint ? this.ClientCertificateThumbprint : null
+            };
+        }
+
+        private bool EnsureSignedIn()
+        {
+            if (this.Client == null)
+            {
+                this.Client = this.CreateClient();
+            }
+
+            return !string.IsNullOrEmpty(this.Client.Token) || this.Client.Login(this.UserName, this.Password);
         }
 
         /// <summary>

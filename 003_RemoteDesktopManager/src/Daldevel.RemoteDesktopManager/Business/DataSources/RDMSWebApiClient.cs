@@ -1,5 +1,6 @@
 using System;
 using System.Net;
+using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using Daldevel.RemoteDesktopManager.Business.Entities;
 using Newtonsoft.Json;
@@ -19,12 +20,33 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         #endregion
 
         #region Properties
+        /// <summary>
+        /// The client certificate (from the personal store of the user) that the requests show the server; none when empty.
+        /// </summary>
+        public string ClientCertificateThumbprint { get; set; }
+
         public string ServerUrl { get; }
 
         public string Token { get; set; }
         #endregion
 
         #region Methods
+        /// <summary>
+        /// The credential entries of the repository <paramref name="repositoryID"/>.
+        /// </summary>
+        public Models.SOLROTIA.EntrySummary[] GetCredentialEntries(Guid repositoryID)
+        {
+            return this.Post<Models.SOLROTIA.EntrySummary[]>("api/repository/" + repositoryID + "/credentials", new { });
+        }
+
+        /// <summary>
+        /// The repositories (vaults) that the signed-in user may open.
+        /// </summary>
+        public RepositoryEntity[] GetRepositories()
+        {
+            return this.Post<RepositoryEntity[]>("api/repositories", new { });
+        }
+
         public TwoFactorEntity GetUserTwoFactorEntity(Guid userID, TwoFactorAuthenticationType authenticationType)
         {
             return this.Post<TwoFactorEntity>("api/security/user/" + userID + "/twofactor", new { AuthenticationType = authenticationType });
@@ -82,6 +104,14 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         }
 
         /// <summary>
+        /// Whether the server lets its users sign in with Azure AD.
+        /// </summary>
+        public bool IsAzureADAuthenticationEnabled()
+        {
+            return this.Post<bool>("api/authentication/azuread", new { });
+        }
+
+        /// <summary>
         /// Signs in with a user name and a password and keeps the token that the server gives.
         /// </summary>
         public bool Login(string userName, string password)
@@ -92,7 +122,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
         private T Post<T>(string path, object body)
         {
-            using (WebClient webClient = new WebClient { Encoding = Encoding.UTF8 })
+            using (WebClient webClient = new CertificateWebClient(this.ClientCertificateThumbprint) { Encoding = Encoding.UTF8 })
             {
                 webClient.Headers[HttpRequestHeader.ContentType] = "application/json";
                 if (!string.IsNullOrEmpty(this.Token))
@@ -102,6 +132,38 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
                 string answer = webClient.UploadString(this.ServerUrl + "/" + path, JsonConvert.SerializeObject(body));
                 return JsonConvert.DeserializeObject<T>(answer);
+            }
+        }
+        #endregion
+
+        #region Nested types
+        private class CertificateWebClient : WebClient
+        {
+            private readonly string thumbprint;
+
+            public CertificateWebClient(string thumbprint)
+            {
+                this.thumbprint = thumbprint;
+            }
+
+            protected override WebRequest GetWebRequest(Uri address)
+            {
+                var request = base.GetWebRequest(address);
+                if (request is HttpWebRequest httpRequest && !string.IsNullOrEmpty(this.thumbprint))
+                {
+                    var store = new X509Store(StoreName.My, StoreLocation.CurrentUser);
+                    try
+                    {
+                        store.Open(OpenFlags.ReadOnly);
+                        httpRequest.ClientCertificates.AddRange(store.Certificates.Find(X509FindType.FindByThumbprint, this.thumbprint, false));
+                    }
+                    finally
+                    {
+                        store.Close();
+                    }
+                }
+
+                return request;
             }
         }
         #endregion

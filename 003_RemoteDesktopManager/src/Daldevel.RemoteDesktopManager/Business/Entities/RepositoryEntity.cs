@@ -8,6 +8,9 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
 
         public System.Guid ID { get; set; }
 
+        [System.Xml.Serialization.XmlIgnore]
+        public string IDString => this.ID.ToString();
+
         public bool IsAllowedOffline { get; set; } = true;
 
         /// <summary>

@@ -20,6 +20,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         internal static bool OpenTicket(string subject) => RDMOService.OpenTicket(subject);
 
+        internal static string[] GetBackupDataSources() => RDMOService.GetBackupDataSources();
+
         internal static void Logout(bool reset)
         {
             RDMOService.Logout(reset);

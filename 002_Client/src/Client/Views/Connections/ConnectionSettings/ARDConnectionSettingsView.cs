@@ -8,7 +8,7 @@ namespace Client.Views.Connections.ConnectionSettings
 	using Connections;
 	using Windows.Select;
 	using Daldevel.RemoteDesktopManager;
-	using Daldevel.RemoteDesktopManager.Source;
+	using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 	using Daldevel.RemoteDesktopManager.Business;
 	using Daldevel.RemoteDesktopManager.Properties;
 	using Daldevel.RemoteDesktopManager.Managers;
@@ -17,7 +17,7 @@ namespace Client.Views.Connections.ConnectionSettings
 	using System.Linq;
 
 	[EditorForTypeDescriptor(typeof(AppleRemoteDesktopConnectionTypeDescriptor))]
-	public class ARDConnectionSettingsView : BaseConnectionSettingsView, IOptionChangeAware
+	public partial class ARDConnectionSettingsView : BaseConnectionSettingsView, IOptionChangeAware
 	{
 		#region  Constants
 

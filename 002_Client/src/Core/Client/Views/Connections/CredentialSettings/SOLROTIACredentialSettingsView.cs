@@ -15,6 +15,7 @@ using Button = Gtk.Button;
 using Image = Daldevel.Drawing.Image;
 using UserControl = Gtk.Bin;
 using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
+using DefaultBoolean = Daldevel.RemoteDesktopManager.DefaultBoolean;
 
 namespace Client.Views.Connections.CredentialSettings
 {

@@ -6,6 +6,8 @@ using Daldevel.Utils;
 using Client.Helpers;
 using Client.Views.TextEditor.Markdown;
 using Console = Daldevel.Log.Log;
+using DocumentDataMode = Daldevel.RemoteDesktopManager.DocumentDataMode;
+using PrivateAttachmentType = Daldevel.RemoteDesktopManager.PrivateAttachmentType;
 
 namespace Client.Views.Connections.DocumentSettings
 {

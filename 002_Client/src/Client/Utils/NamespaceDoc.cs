@@ -1,0 +1,9 @@
+namespace Client.Utils
+{
+    /// <summary>
+    /// The Client.Utils namespace: UIService imports it and uses none of its types, so it holds only this marker.
+    /// </summary>
+    internal static class NamespaceDoc
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace Core
+{
+    public interface IAuthAnvilEntryResult
+    {
+        Daldevel.RemoteDesktopManager.Business.CredentialDynamicParameterBrowseResult CredentialDynamicParameter { get; set; }
+
+        bool IsConnected { get; set; }
+    }
+}

@@ -1,0 +1,8 @@
+namespace Daldevel.RemoteDesktopManager.Constants
+{
+    public enum SolrotiaNameFilteringMode
+    {
+        Contains,
+        Equal,
+    }
+}
