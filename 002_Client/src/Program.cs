@@ -31,6 +31,7 @@ namespace Client
 
             var window = new MainWindow();
             UIManager.FrmMain = window;
+            UIManager.RegisterModalWindow(window);
             window.RefreshDataSources();
             window.ShowAll();
             UIManager.AllPhasesInitialized = true;

@@ -41,6 +41,7 @@ namespace RemoteDesktopManager.Tests.Client
             finally
             {
                 Daldevel.RemoteDesktopManager.Kernel.UIService.Register(null);
+                Daldevel.RemoteDesktopManager.Managers.UIManager.UnregisterModalWindow();
                 Daldevel.RemoteDesktopManager.Managers.UIManager.FrmMain = null;
                 Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", null);
                 Environment.SetEnvironmentVariable("XDG_DATA_HOME", null);

@@ -28,6 +28,7 @@ namespace RemoteDesktopManager.Tests.Client
         {
             UIManager.FrmMain = null;
             Daldevel.RemoteDesktopManager.Kernel.UIService.Register(null);
+            Daldevel.RemoteDesktopManager.Managers.UIManager.UnregisterModalWindow();
             DataSourceService.DataSource = null;
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", null);
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", null);

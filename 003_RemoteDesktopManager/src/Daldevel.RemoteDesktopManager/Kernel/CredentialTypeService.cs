@@ -103,6 +103,21 @@ namespace Daldevel.RemoteDesktopManager.Kernel
                 case CredentialResolverConnectionType.KeeperSdk:
                     resolver = new CredentialKeeperResolver(credentialsConnection);
                     break;
+                case CredentialResolverConnectionType.SolroTiarkAAM:
+                    resolver = new CredentialSolroTiarkResolver(credentialsConnection);
+                    break;
+                case CredentialResolverConnectionType.SOLROTIA:
+                    resolver = new CredentialSOLROTIAResolver(credentialsConnection);
+                    break;
+                case CredentialResolverConnectionType.TeamPass:
+                    resolver = new CredentialTeamPassResolver(credentialsConnection);
+                    break;
+                case CredentialResolverConnectionType.TrueKey:
+                    resolver = new CredentialTrueKeyResolver(credentialsConnection);
+                    break;
+                case CredentialResolverConnectionType.ZohoVault:
+                    resolver = new CredentialZohoVaultResolver(credentialsConnection);
+                    break;
                 default:
                     return null;
             }
