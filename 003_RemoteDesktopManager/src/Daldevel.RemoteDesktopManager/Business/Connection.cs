@@ -445,6 +445,26 @@ namespace Daldevel.RemoteDesktopManager.Business
         }
 
         /// <summary>
+        /// Whether entries of the kind keep their host and credentials in their terminal settings (SSH, Telnet, terminals).
+        /// </summary>
+        internal static bool IsTerminalType(ConnectionType connectionType)
+        {
+            switch (connectionType)
+            {
+                case ConnectionType.SSHShell:
+                case ConnectionType.SSHShellScript:
+                case ConnectionType.SSHTunnel:
+                case ConnectionType.NativeSshTunnel:
+                case ConnectionType.Telnet:
+                case ConnectionType.TelnetRLogin:
+                case ConnectionType.Terminal:
+                    return true;
+                default:
+                    return false;
+            }
+        }
+
+        /// <summary>
         /// Sets the password that the entry connects with, where its kind keeps it; false for the root and groups, which keep none.
         /// </summary>
         public bool SetPassword(string password)
@@ -460,17 +480,16 @@ namespace Daldevel.RemoteDesktopManager.Business
                 case ConnectionType.VPN:
                     this.VPN.Password = password;
                     break;
-                case ConnectionType.SSHShell:
-                case ConnectionType.SSHShellScript:
-                case ConnectionType.SSHTunnel:
-                case ConnectionType.NativeSshTunnel:
-                case ConnectionType.Telnet:
-                case ConnectionType.TelnetRLogin:
-                case ConnectionType.Terminal:
-                    this.Terminal.Password = password;
-                    break;
                 default:
-                    this.Password = password;
+                    if (IsTerminalType(this.ConnectionType))
+                    {
+                        this.Terminal.Password = password;
+                    }
+                    else
+                    {
+                        this.Password = password;
+                    }
+
                     break;
             }
 
@@ -506,17 +525,16 @@ namespace Daldevel.RemoteDesktopManager.Business
                 case ConnectionType.VPN:
                     this.VPN.UserName = userName;
                     break;
-                case ConnectionType.SSHShell:
-                case ConnectionType.SSHShellScript:
-                case ConnectionType.SSHTunnel:
-                case ConnectionType.NativeSshTunnel:
-                case ConnectionType.Telnet:
-                case ConnectionType.TelnetRLogin:
-                case ConnectionType.Terminal:
-                    this.Terminal.Username = userName;
-                    break;
                 default:
-                    this.UserName = userName;
+                    if (IsTerminalType(this.ConnectionType))
+                    {
+                        this.Terminal.Username = userName;
+                    }
+                    else
+                    {
+                        this.UserName = userName;
+                    }
+
                     break;
             }
         }

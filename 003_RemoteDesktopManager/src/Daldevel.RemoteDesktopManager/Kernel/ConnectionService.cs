@@ -72,19 +72,7 @@ namespace Daldevel.RemoteDesktopManager.Kernel
         /// </summary>
         public static string ExtractDomain(Connection connection, bool applyCredentials)
         {
-            var source = GetCredentialSource(connection, applyCredentials);
-            switch (source.ConnectionType)
-            {
-                case ConnectionType.Credential:
-                case ConnectionType.CredentialEntry:
-                    return source.Credentials.Domain;
-                case ConnectionType.DataEntry:
-                    return source.DataEntry.Domain;
-                case ConnectionType.VPN:
-                    return source.VPN.Domain;
-                default:
-                    return IsTerminal(source) ? source.Terminal.Domain : source.Domain;
-            }
+            return CredentialsOf(GetCredentialSource(connection, applyCredentials)).Domain;
         }
 
         /// <summary>
@@ -92,21 +80,7 @@ namespace Daldevel.RemoteDesktopManager.Kernel
         /// </summary>
         public static string ExtractPassword(Connection connection, bool applyCredentials)
         {
-            var source = GetCredentialSource(connection, applyCredentials);
-            switch (source.ConnectionType)
-            {
-                case ConnectionType.Credential:
-                case ConnectionType.CredentialEntry:
-                    return source.Credentials.Password;
-                case ConnectionType.DataEntry:
-                    return source.DataEntry.Password;
-                case ConnectionType.ProxyTunnel:
-                    return source.ProxyTunnel.Password;
-                case ConnectionType.VPN:
-                    return source.VPN.Password;
-                default:
-                    return IsTerminal(source) ? source.Terminal.Password : source.Password;
-            }
+            return CredentialsOf(GetCredentialSource(connection, applyCredentials)).Password;
         }
 
         /// <summary>
@@ -114,21 +88,7 @@ namespace Daldevel.RemoteDesktopManager.Kernel
         /// </summary>
         public static string ExtractUserName(Connection connection, bool applyCredentials)
         {
-            var source = GetCredentialSource(connection, applyCredentials);
-            switch (source.ConnectionType)
-            {
-                case ConnectionType.Credential:
-                case ConnectionType.CredentialEntry:
-                    return source.Credentials.UserName;
-                case ConnectionType.DataEntry:
-                    return source.DataEntry.UserName;
-                case ConnectionType.ProxyTunnel:
-                    return source.ProxyTunnel.Username;
-                case ConnectionType.VPN:
-                    return source.VPN.UserName;
-                default:
-                    return IsTerminal(source) ? source.Terminal.Username : source.UserName;
-            }
+            return CredentialsOf(GetCredentialSource(connection, applyCredentials)).UserName;
         }
 
         /// <summary>
@@ -528,20 +488,26 @@ namespace Daldevel.RemoteDesktopManager.Kernel
             return EngineCurrencyManager.DataSourceEngine?.FindConnection(connection.CredentialConnectionID) ?? connection;
         }
 
-        private static bool IsTerminal(Connection connection)
+        /// <summary>
+        /// The user name, password and domain of an entry, from where its kind keeps them.
+        /// </summary>
+        private static (string UserName, string Password, string Domain) CredentialsOf(Connection source)
         {
-            switch (connection.ConnectionType)
+            switch (source.ConnectionType)
             {
-                case ConnectionType.SSHShell:
-                case ConnectionType.SSHShellScript:
-                case ConnectionType.SSHTunnel:
-                case ConnectionType.NativeSshTunnel:
-                case ConnectionType.Telnet:
-                case ConnectionType.TelnetRLogin:
-                case ConnectionType.Terminal:
-                    return true;
+                case ConnectionType.Credential:
+                case ConnectionType.CredentialEntry:
+                    return (source.Credentials.UserName, source.Credentials.Password, source.Credentials.Domain);
+                case ConnectionType.DataEntry:
+                    return (source.DataEntry.UserName, source.DataEntry.Password, source.DataEntry.Domain);
+                case ConnectionType.ProxyTunnel:
+                    return (source.ProxyTunnel.Username, source.ProxyTunnel.Password, source.Domain);
+                case ConnectionType.VPN:
+                    return (source.VPN.UserName, source.VPN.Password, source.VPN.Domain);
                 default:
-                    return false;
+                    return Connection.IsTerminalType(source.ConnectionType)
+                        ? (source.Terminal.Username, source.Terminal.Password, source.Terminal.Domain)
+                        : (source.UserName, source.Password, source.Domain);
             }
         }
         #endregion
