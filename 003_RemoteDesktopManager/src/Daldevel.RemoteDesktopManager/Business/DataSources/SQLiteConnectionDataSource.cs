@@ -20,6 +20,11 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         #region Members
         private static readonly XmlSerializer ConnectionSerializer = new XmlSerializer(typeof(Connection));
         private static readonly XmlSerializer SettingsSerializer = new XmlSerializer(typeof(DataSourceSettings));
+
+        /// <summary>
+        /// The files whose tables this process has already created.
+        /// </summary>
+        private static readonly HashSet<string> CreatedDatabases = new HashSet<string>();
         #endregion
 
         #region Properties
@@ -125,17 +130,28 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         /// </summary>
         private SqliteCommand CreateCommand(string sql)
         {
-            var directory = Path.GetDirectoryName(this.Database);
+            var database = this.DatabasePathExpanded;
+            var directory = Path.GetDirectoryName(database);
             if (!string.IsNullOrEmpty(directory))
             {
                 Directory.CreateDirectory(directory);
             }
 
-            var connection = new SqliteConnection($"Data Source={this.Database};Version=3");
-            connection.Open();
-            using (var create = new SqliteCommand(CreateTables, connection))
+            bool createTables;
+            lock (CreatedDatabases)
             {
-                create.ExecuteNonQuery();
+                createTables = !File.Exists(database) || !CreatedDatabases.Contains(database);
+                CreatedDatabases.Add(database);
+            }
+
+            var connection = new SqliteConnection($"Data Source={database};Version=3");
+            connection.Open();
+            if (createTables)
+            {
+                using (var create = new SqliteCommand(CreateTables, connection))
+                {
+                    create.ExecuteNonQuery();
+                }
             }
 
             var command = new SqliteCommand(sql, connection);
