@@ -1,7 +1,9 @@
 using System;
 using System.IO;
-using System.Reflection;
+using System.Linq;
+using Client.Menus;
 using Client.Windows;
+using Client.Windows.ConnectionSettings;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
@@ -10,98 +12,186 @@ using Xunit;
 namespace RemoteDesktopManager.Tests.Client
 {
     /// <summary>
-    /// The actions of the main window's menu: their enabled state follows the selection; delete, run from the GTK main
-    /// loop as a click runs it and confirmed, takes the entry out of the data source.
+    /// The actions of the main window's menus, run from the GTK main loop as a click runs them, their windows answered: their
+    /// enabled state follows the selection; add, edit, rename and delete are carried out on the data source.
     /// </summary>
     [Collection("Gtk")]
-    public class ActionTests
+    public class ActionTests : IDisposable
     {
+        private readonly string home = Path.Combine(Path.GetTempPath(), "rdm-actions-" + Guid.NewGuid());
+
+        public ActionTests()
+        {
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(this.home, "config"));
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(this.home, "data"));
+        }
+
+        private string Database => Path.Combine(this.home, "data", "RemoteDesktopManager", "Connections.db");
+
+        public void Dispose()
+        {
+            Daldevel.RemoteDesktopManager.Kernel.UIService.Register(null);
+            Daldevel.RemoteDesktopManager.Managers.UIManager.UnregisterModalWindow();
+            Daldevel.RemoteDesktopManager.Managers.UIManager.FrmMain = null;
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", null);
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", null);
+            if (Directory.Exists(this.home))
+            {
+                Directory.Delete(this.home, true);
+            }
+        }
+
         [Fact]
         public void EditAndDeleteAreEnabledOnlyWhileAnEntryIsSelected()
         {
-            var home = Path.Combine(Path.GetTempPath(), "rdm-actions-" + Guid.NewGuid());
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(home, "config"));
-            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(home, "data"));
-            try
-            {
-                var entry = new Connection { Name = "Build server", Group = "Servers", Host = "build01", ConnectionType = ConnectionType.SSHShell };
-                new SQLiteConnectionDataSource { Database = Path.Combine(home, "data", "RemoteDesktopManager", "Connections.db") }.SaveConnection(entry);
-                var window = global::Client.Program.Start();
-                var edit = Menu(window, "mnuEdit");
-                var delete = Menu(window, "mnuDelete");
+            var entry = Server("Build server");
+            var window = this.Start(entry);
+            var edit = Menu(window, "mnuEdit");
+            var delete = Menu(window, "mnuDelete");
 
-                Assert.False(edit.Sensitive);
-                Assert.False(delete.Sensitive);
-                window.SelectConnection(entry);
+            Assert.False(edit.Sensitive);
+            Assert.False(delete.Sensitive);
+            window.SelectConnection(entry);
 
-                Assert.True(edit.Sensitive);
-                Assert.True(delete.Sensitive);
-                window.Destroy();
-            }
-            finally
-            {
-                Daldevel.RemoteDesktopManager.Kernel.UIService.Register(null);
-                Daldevel.RemoteDesktopManager.Managers.UIManager.UnregisterModalWindow();
-                Daldevel.RemoteDesktopManager.Managers.UIManager.FrmMain = null;
-                Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", null);
-                Environment.SetEnvironmentVariable("XDG_DATA_HOME", null);
-                if (Directory.Exists(home))
-                {
-                    Directory.Delete(home, true);
-                }
-            }
+            Assert.True(edit.Sensitive);
+            Assert.True(delete.Sensitive);
+            window.Destroy();
         }
 
         [Fact]
         public void DeleteFromTheMenuTakesTheSelectedEntryOutOfTheDataSourceOnceConfirmed()
         {
-            var home = Path.Combine(Path.GetTempPath(), "rdm-actions-" + Guid.NewGuid());
-            var database = Path.Combine(home, "data", "RemoteDesktopManager", "Connections.db");
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(home, "config"));
-            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(home, "data"));
-            try
-            {
-                var entry = new Connection { Name = "Old server", Group = "Servers", Host = "old01", ConnectionType = ConnectionType.SSHShell };
-                var kept = new Connection { Name = "New server", Group = "Servers", Host = "new01", ConnectionType = ConnectionType.SSHShell };
-                new SQLiteConnectionDataSource { Database = database }.SaveConnection(entry);
-                new SQLiteConnectionDataSource { Database = database }.SaveConnection(kept);
-                var window = global::Client.Program.Start();
-                window.SelectConnection(entry);
+            var entry = Server("Old server");
+            var kept = Server("New server");
+            var window = this.Start(entry, kept);
+            window.SelectConnection(entry);
 
-                GLib.Idle.Add(() =>
-                {
-                    ModalAnswer.Answering<Gtk.MessageDialog>(dialog => dialog.Respond(Gtk.ResponseType.Yes), () => Menu(window, "mnuDelete").Activate());
-                    Gtk.Application.Quit();
-                    return false;
-                });
-                GLib.Timeout.Add(20000, () =>
-                {
-                    Gtk.Application.Quit();
-                    return false;
-                });
-                Gtk.Application.Run();
+            RunInMainLoop(() => ModalAnswer.Answering<Gtk.MessageDialog>(dialog => dialog.Respond(Gtk.ResponseType.Yes), () => Menu(window, "mnuDelete").Activate()));
 
-                var left = Assert.Single(new SQLiteConnectionDataSource { Database = database }.GetConnections());
-                Assert.Equal(kept.ID, left.ID);
-                window.Destroy();
-            }
-            finally
+            var left = Assert.Single(this.Stored());
+            Assert.Equal(kept.ID, left.ID);
+            window.Destroy();
+        }
+
+        [Fact]
+        public void AddCredentialFromTheMenuSavesTheEntryNamedInItsSettingsWindow()
+        {
+            var window = this.Start();
+
+            RunInMainLoop(() => ModalAnswer.Answering<AddConnectionWindow, ConnectionCredentialsSettingsWindow>(
+                add => add.Respond(Gtk.ResponseType.Accept),
+                settings => Save(settings, "Domain admin"),
+                () => Menu(window, "mnuAddCredential").Activate()));
+
+            var added = Assert.Single(this.Stored());
+            Assert.Equal("Domain admin", added.Name);
+            Assert.Equal(ConnectionType.Credential, added.ConnectionType);
+            window.Destroy();
+        }
+
+        [Fact]
+        public void EditFromTheMenuSavesTheChangedSettings()
+        {
+            var entry = new Connection { Name = "Domain admin", Group = "Servers", ConnectionType = ConnectionType.Credential };
+            entry.Credentials.CredentialType = CredentialResolverConnectionType.Default;
+            var window = this.Start(entry);
+            window.SelectConnection(entry);
+
+            RunInMainLoop(() => ModalAnswer.Answering<ConnectionCredentialsSettingsWindow>(settings => Save(settings, "Local admin"), () => Menu(window, "mnuEdit").Activate()));
+
+            Assert.Equal("Local admin", Assert.Single(this.Stored()).Name);
+            window.Destroy();
+        }
+
+        [Fact]
+        public void RenameFromTheSessionMenuSavesTheNameTypedInTheTree()
+        {
+            var entry = Server("Build server");
+            var window = this.Start(entry);
+            window.SelectConnection(entry);
+
+            RunInMainLoop(() =>
             {
-                Daldevel.RemoteDesktopManager.Kernel.UIService.Register(null);
-                Daldevel.RemoteDesktopManager.Managers.UIManager.UnregisterModalWindow();
-                Daldevel.RemoteDesktopManager.Managers.UIManager.FrmMain = null;
-                Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", null);
-                Environment.SetEnvironmentVariable("XDG_DATA_HOME", null);
-                if (Directory.Exists(home))
+                var menu = new SessionMenu(window);
+                ModalAnswer.Field<Gtk.MenuItem>(menu, "mnuRenameConnection").Activate();
+                var name = ModalAnswer.Field<Gtk.TreeView>(window, "tvConnections").Children.OfType<Gtk.Entry>().Single();
+                name.Text = "Build01";
+                name.Activate();
+                menu.Destroy();
+            });
+
+            Assert.Equal("Build01", Assert.Single(this.Stored()).Name);
+            window.Destroy();
+        }
+
+        private static Connection Server(string name)
+        {
+            return new Connection { Name = name, Group = "Servers", Host = "build01", ConnectionType = ConnectionType.SSHShell };
+        }
+
+        private static void Save(BaseConnectionSettingsWindow settings, string name)
+        {
+            EntrySettingsWindowTests.NameField(settings).Text = name;
+            ((Gtk.Button)settings.DefaultWidget).Click();
+        }
+
+        /// <summary>
+        /// Runs the action as a click runs it, from the GTK main loop; what it throws, there or in a signal handler, fails the test.
+        /// </summary>
+        private static void RunInMainLoop(Action action)
+        {
+            Exception error = null;
+            GLib.UnhandledExceptionHandler unhandled = args =>
+            {
+                error = error ?? args.ExceptionObject as Exception;
+                args.ExitApplication = false;
+            };
+            GLib.ExceptionManager.UnhandledException += unhandled;
+            GLib.Idle.Add(() =>
+            {
+                try
                 {
-                    Directory.Delete(home, true);
+                    action();
                 }
+                catch (Exception exception)
+                {
+                    error = error ?? exception;
+                }
+
+                Gtk.Application.Quit();
+                return false;
+            });
+            GLib.Timeout.Add(20000, () =>
+            {
+                Gtk.Application.Quit();
+                return false;
+            });
+            Gtk.Application.Run();
+            GLib.ExceptionManager.UnhandledException -= unhandled;
+            if (error != null)
+            {
+                System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(error).Throw();
             }
         }
 
         private static Gtk.MenuItem Menu(MainWindow window, string name)
         {
-            return (Gtk.MenuItem)typeof(MainWindow).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(window);
+            return ModalAnswer.Field<Gtk.MenuItem>(window, name);
+        }
+
+        private MainWindow Start(params Connection[] entries)
+        {
+            foreach (var entry in entries)
+            {
+                new SQLiteConnectionDataSource { Database = this.Database }.SaveConnection(entry);
+            }
+
+            return global::Client.Program.Start();
+        }
+
+        private Connection[] Stored()
+        {
+            return new SQLiteConnectionDataSource { Database = this.Database }.GetConnections();
         }
     }
 }

@@ -95,7 +95,7 @@ namespace RemoteDesktopManager.Tests.Client
             return (edited, ConnectionEditorManager.GetEditor(edited, ConnectionEditMode.Default, false, true, false));
         }
 
-        private static Gtk.Entry NameField(BaseConnectionSettingsWindow window)
+        internal static Gtk.Entry NameField(BaseConnectionSettingsWindow window)
         {
             var stack = (Gtk.Stack)typeof(BaseConnectionSettingsWindow).GetField("settingsStack", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(window);
             var view = stack.Children.OfType<IGeneralSettingsView>().Single();

@@ -1,20 +1,47 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 
 namespace RemoteDesktopManager.Tests.Client
 {
     /// <summary>
-    /// Answers a modal window that the code under test runs itself (its Run() turns a nested main loop) while <c>run</c>
-    /// runs: when a visible window of type T comes up, <c>answer</c> drives it once; any other dialog (a message) and any
-    /// dialog still open after five seconds gets Cancel, so that a test never waits on a dialog.
+    /// Answers the modal windows that the code under test runs itself (their Run() turns a nested main loop) while <c>run</c>
+    /// runs: each answer drives, once and in turn, the first visible window of its type; any other dialog (a message), any
+    /// dialog still open after five seconds and one whose answer failed get Cancel, so that a test never waits on a dialog;
+    /// the failure is thrown once run returns.
     /// </summary>
     internal static class ModalAnswer
     {
         public static void Answering<T>(Action<T> answer, Action run) where T : Gtk.Dialog
         {
+            Answering(run, Answer(answer));
+        }
+
+        public static void Answering<T1, T2>(Action<T1> first, Action<T2> second, Action run) where T1 : Gtk.Dialog where T2 : Gtk.Dialog
+        {
+            Answering(run, Answer(first), Answer(second));
+        }
+
+        private static Func<Gtk.Dialog, bool> Answer<T>(Action<T> answer) where T : Gtk.Dialog
+        {
+            return dialog =>
+            {
+                if (!(dialog is T window))
+                {
+                    return false;
+                }
+
+                answer(window);
+                return true;
+            };
+        }
+
+        private static void Answering(Action run, params Func<Gtk.Dialog, bool>[] answers)
+        {
             var running = true;
-            var answered = false;
+            var answered = new HashSet<Gtk.Dialog>();
+            Exception error = null;
             var ticks = 0;
             GLib.Timeout.Add(50, () =>
             {
@@ -25,15 +52,25 @@ namespace RemoteDesktopManager.Tests.Client
 
                 foreach (var dialog in Gtk.Window.ListToplevels().OfType<Gtk.Dialog>().Where(d => d.Visible))
                 {
-                    if (!answered && dialog is T window)
+                    if (answered.Contains(dialog) && ticks <= 100)
                     {
-                        answered = true;
-                        answer(window);
+                        continue;
                     }
-                    else if (!(dialog is T) || ticks > 100)
+
+                    try
                     {
-                        dialog.Respond(Gtk.ResponseType.Cancel);
+                        if (!answered.Contains(dialog) && answered.Count < answers.Length && answers[answered.Count](dialog))
+                        {
+                            answered.Add(dialog);
+                            continue;
+                        }
                     }
+                    catch (Exception exception)
+                    {
+                        error = error ?? exception;
+                    }
+
+                    dialog.Respond(Gtk.ResponseType.Cancel);
                 }
 
                 return true;
@@ -46,6 +83,11 @@ namespace RemoteDesktopManager.Tests.Client
             finally
             {
                 running = false;
+            }
+
+            if (error != null)
+            {
+                System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(error).Throw();
             }
         }
 

@@ -76,6 +76,7 @@ namespace Client.Windows
 
         private readonly List<ActionButton> actionButtons = new List<ActionButton>();
         private readonly EmbeddedDashboardView dashboard = new EmbeddedDashboardView();
+        private readonly CellRendererText nameRenderer = new CellRendererText();
         private readonly TreeStore store = new TreeStore(typeof(string), typeof(Connection), typeof(string));
         private bool setControlStatesEnabled = true;
         #endregion
@@ -91,7 +92,9 @@ namespace Client.Windows
             BuilderHelper.Translate(this);
 
             this.tvConnections.Model = this.store;
-            this.tvConnections.AppendColumn(string.Empty, new CellRendererText(), "text", 0);
+            this.tvConnections.AppendColumn(string.Empty, this.nameRenderer, "text", 0);
+            this.nameRenderer.Edited += this.OnNameEdited;
+            this.nameRenderer.EditingCanceled += (sender, args) => this.nameRenderer.Editable = false;
             this.tvConnections.Selection.Changed += (sender, args) => this.RefreshDashboard();
             this.tvConnections.ButtonPressEvent += this.OnTreeButtonPress;
             this.boxDashboard.PackStart(this.dashboard, true, true, 0);
@@ -305,10 +308,15 @@ namespace Client.Windows
         }
 
         /// <summary>
-        /// The tree has no in-place editing: an entry is renamed in its settings.
+        /// Starts editing the name of the selected entry or folder in the tree; OnNameEdited saves the name typed in.
         /// </summary>
         public void BeginRename()
         {
+            if (this.CurrentConnectionWithGroup != null && this.tvConnections.Selection.GetSelected(out var iter))
+            {
+                this.nameRenderer.Editable = true;
+                this.tvConnections.SetCursor(this.store.GetPath(iter), this.tvConnections.Columns[0], true);
+            }
         }
 
         public void NotifyCurrentConnectionListChanged()
@@ -353,6 +361,36 @@ namespace Client.Windows
         private void OnFilterChanged(object sender, EventArgs args)
         {
             this.ApplyFilter();
+        }
+
+        /// <summary>
+        /// Saves the new name of an entry to the data source; a folder is renamed with everything in it (ActionManager.RenameGroup).
+        /// </summary>
+        private void OnNameEdited(object sender, EditedArgs args)
+        {
+            this.nameRenderer.Editable = false;
+            var connection = this.CurrentConnectionWithGroup;
+            if (connection == null || string.IsNullOrWhiteSpace(args.NewText) || !this.store.GetIterFromString(out var iter, args.Path) || args.NewText == (string)this.store.GetValue(iter, 0))
+            {
+                return;
+            }
+
+            if (this.IsGroupSelected)
+            {
+                var oldGroup = this.CurrentGroup;
+                var separator = oldGroup.LastIndexOf('\\');
+                var newGroup = (separator < 0 ? string.Empty : oldGroup.Substring(0, separator + 1)) + args.NewText;
+                connection.Name = args.NewText;
+                ActionManager.RenameGroup(oldGroup, newGroup, Guid.Empty);
+                this.LoadAllConnectionView(true);
+                this.SelectGroup(newGroup, ConnectionRootType.None);
+                return;
+            }
+
+            var before = connection.Clone(true);
+            connection.Name = args.NewText;
+            ConnectionManager.SaveConnection(ConnectionManager.DataSource, connection, before, ConnectionDataSourceDestination.Default);
+            this.RefreshView(true);
         }
 
         private void OnMainWindowDeleteEvent(object sender, DeleteEventArgs args)

@@ -59,7 +59,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 case ConnectionType.DataEntry:
                     return DataEntryConnectionTypeManager.Find(connection.DataEntry.CommonConnectionType(), connection.DataEntry.CommonConnectionSubType());
                 default:
-                    return ConnectionTypeService.Find(connection);
+                    return ConnectionTypeService.GetDescriptor(connection);
             }
         }
         #endregion

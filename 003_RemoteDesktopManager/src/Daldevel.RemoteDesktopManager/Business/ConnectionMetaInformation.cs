@@ -144,6 +144,6 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public ContactMode ContactMode { get; set; }
 
-        public string Keywords { get; set; }
+        public string Keywords { get; set; } = string.Empty;
     }
 }

@@ -129,7 +129,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public string ConnectionUnsafePassword { get; set; }
 
-        public string DefaultTags { get; set; }
+        public string DefaultTags { get; set; } = string.Empty;
 
         public bool AllowClipboardPassword { get; set; }
 

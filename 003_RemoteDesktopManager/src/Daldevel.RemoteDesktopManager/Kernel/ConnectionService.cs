@@ -59,12 +59,16 @@ namespace Daldevel.RemoteDesktopManager.Kernel
         /// </summary>
         public static Connection CreateConnectionInstance(ConnectionType connectionType = ConnectionType.Web, bool useDefaultSettings = false)
         {
-            return new Connection
+            var connection = new Connection
             {
                 ConnectionType = connectionType,
                 CreatedBy = System.Environment.UserName,
                 CreationDateTime = System.DateTime.Now,
             };
+
+            // A new credential entry holds a user name and password (the default kind) until another kind is chosen.
+            connection.Credentials.CredentialType = connectionType == ConnectionType.Credential ? CredentialResolverConnectionType.Default : connection.Credentials.CredentialType;
+            return connection;
         }
 
         /// <summary>

@@ -27,7 +27,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
         public string Name { get; set; }
 
-        public virtual string RepositoryID { get; set; }
+        public virtual string RepositoryID { get; set; } = RepositoryManager.DefaultRepositoryIDString;
 
         [XmlIgnore]
         public abstract DataSourceType DataSourceType { get; }
