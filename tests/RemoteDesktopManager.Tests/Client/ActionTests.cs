@@ -92,14 +92,13 @@ namespace RemoteDesktopManager.Tests.Client
         [Fact]
         public void EditFromTheMenuSavesTheChangedSettings()
         {
-            var entry = new Connection { Name = "Domain admin", Group = "Servers", ConnectionType = ConnectionType.Credential };
-            entry.Credentials.CredentialType = CredentialResolverConnectionType.Default;
+            var entry = Server("Build server");
             var window = this.Start(entry);
             window.SelectConnection(entry);
 
-            RunInMainLoop(() => ModalAnswer.Answering<ConnectionCredentialsSettingsWindow>(settings => Save(settings, "Local admin"), () => Menu(window, "mnuEdit").Activate()));
+            RunInMainLoop(() => ModalAnswer.Answering<ConnectionSessionSettingsWindow>(settings => Save(settings, "Build server 2"), () => Menu(window, "mnuEdit").Activate()));
 
-            Assert.Equal("Local admin", Assert.Single(this.Stored()).Name);
+            Assert.Equal("Build server 2", Assert.Single(this.Stored()).Name);
             window.Destroy();
         }
 

@@ -3,6 +3,7 @@ using System.Linq;
 using Client.Helpers;
 using Client.Interfaces;
 using Client.Windows.Select;
+using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
@@ -13,7 +14,7 @@ using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 namespace Client.Views.Connections.DataEntrySettings
 {
     /// <summary>
-    /// The general page of a data entry's settings: its name and the folder it is in.
+    /// The general page of a data entry's or a session entry's settings: its name and the folder it is in.
     /// </summary>
     public class DataEntryGeneralSettingsView : BaseConnectionSettingsView, IGeneralSettingsView
     {
@@ -63,7 +64,7 @@ namespace Client.Views.Connections.DataEntrySettings
         {
             if (string.IsNullOrWhiteSpace(this.txtName.Text))
             {
-                UIManager.ShowErrorMessage(MsgResources.TheDataEntryNameIsRequired);
+                UIManager.ShowErrorMessage(this.connection.ConnectionType == ConnectionType.DataEntry ? MsgResources.TheDataEntryNameIsRequired : MsgResources.TheEntryNameIsRequired);
                 return false;
             }
 
