@@ -109,23 +109,46 @@ namespace RemoteDesktopManager.Tests.Client
             var window = this.Start(entry);
             window.SelectConnection(entry);
 
-            RunInMainLoop(() =>
-            {
-                var menu = new SessionMenu(window);
-                ModalAnswer.Field<Gtk.MenuItem>(menu, "mnuRenameConnection").Activate();
-                var name = ModalAnswer.Field<Gtk.TreeView>(window, "tvConnections").Children.OfType<Gtk.Entry>().Single();
-                name.Text = "Build01";
-                name.Activate();
-                menu.Destroy();
-            });
+            RunInMainLoop(() => RenameFromTheSessionMenu(window, "Build01"));
 
             Assert.Equal("Build01", Assert.Single(this.Stored()).Name);
+            window.Destroy();
+        }
+
+        [Fact]
+        public void RenamingAFolderMovesTheEntriesAndSubfoldersInIt()
+        {
+            var folder = new Connection { Name = "Servers", Group = "Servers", ConnectionType = ConnectionType.Group };
+            var inside = Server("Build server");
+            var below = new Connection { Name = "Old server", Group = "Servers\\Old", Host = "old01", ConnectionType = ConnectionType.SSHShell };
+            var window = this.Start(folder, inside, below);
+            window.SelectGroup("Servers", ConnectionRootType.None);
+
+            RunInMainLoop(() => RenameFromTheSessionMenu(window, "Hosts"));
+
+            var stored = this.Stored().ToDictionary(c => c.ID, c => c.Group);
+            Assert.Equal("Hosts", stored[folder.ID]);
+            Assert.Equal("Hosts", stored[inside.ID]);
+            Assert.Equal("Hosts\\Old", stored[below.ID]);
             window.Destroy();
         }
 
         private static Connection Server(string name)
         {
             return new Connection { Name = name, Group = "Servers", Host = "build01", ConnectionType = ConnectionType.SSHShell };
+        }
+
+        /// <summary>
+        /// Rename of the session menu (a right click on the tree), then the new name typed in the tree's editor and Enter.
+        /// </summary>
+        private static void RenameFromTheSessionMenu(MainWindow window, string name)
+        {
+            var menu = new SessionMenu(window);
+            ModalAnswer.Field<Gtk.MenuItem>(menu, "mnuRenameConnection").Activate();
+            var editor = ModalAnswer.Field<Gtk.TreeView>(window, "tvConnections").Children.OfType<Gtk.Entry>().Single();
+            editor.Text = name;
+            editor.Activate();
+            menu.Destroy();
         }
 
         private static void Save(BaseConnectionSettingsWindow settings, string name)

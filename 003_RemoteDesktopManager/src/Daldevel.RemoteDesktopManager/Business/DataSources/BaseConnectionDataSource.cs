@@ -661,8 +661,12 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
         public bool IsOfflineCacheDirty { get; set; }
 
+        /// <summary>
+        /// Whether the store itself moves the entries of a folder whose folder entry is renamed; the stores here don't, so
+        /// ActionManager.RenameGroup saves each of them under the new path.
+        /// </summary>
         [XmlIgnore]
-        public virtual bool SupportsChildGroupRename => !this.IsReadOnly;
+        public virtual bool SupportsChildGroupRename => false;
 
         /// <summary>
         /// Lets go of the entries and parts that the data source holds in memory.
