@@ -378,8 +378,8 @@ namespace Client.Windows
             if (this.IsGroupSelected)
             {
                 var oldGroup = this.CurrentGroup;
-                var separator = oldGroup.LastIndexOf('\\');
-                var newGroup = (separator < 0 ? string.Empty : oldGroup.Substring(0, separator + 1)) + args.NewText;
+                var parent = GroupConnectionTypeManager.GetParentGroup(oldGroup);
+                var newGroup = string.IsNullOrEmpty(parent) ? args.NewText : parent + "\\" + args.NewText;
                 connection.Name = args.NewText;
                 ActionManager.RenameGroup(oldGroup, newGroup, Guid.Empty);
                 this.LoadAllConnectionView(true);

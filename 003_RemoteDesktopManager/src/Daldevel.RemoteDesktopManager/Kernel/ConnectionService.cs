@@ -67,7 +67,11 @@ namespace Daldevel.RemoteDesktopManager.Kernel
             };
 
             // A new credential entry holds a user name and password (the default kind) until another kind is chosen.
-            connection.Credentials.CredentialType = connectionType == ConnectionType.Credential ? CredentialResolverConnectionType.Default : connection.Credentials.CredentialType;
+            if (connectionType == ConnectionType.Credential)
+            {
+                connection.Credentials.CredentialType = CredentialResolverConnectionType.Default;
+            }
+
             return connection;
         }
 

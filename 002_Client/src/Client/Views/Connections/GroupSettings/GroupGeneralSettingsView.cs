@@ -32,7 +32,7 @@ namespace Client.Views.Connections.GroupSettings
         #region Constructors
         public GroupGeneralSettingsView(Connection connection, bool isNew) : this(connection, BuilderHelper.CreateBuilder())
         {
-            this.LoadGroups(GetParentGroup(connection.Group));
+            this.LoadGroups(GroupConnectionTypeManager.GetParentGroup(connection.Group));
             this.cbFolderList.Sensitive = isNew;
         }
 
@@ -72,17 +72,6 @@ namespace Client.Views.Connections.GroupSettings
             string parent = this.CurrentGroup;
             this.connection.Group = string.IsNullOrEmpty(parent) ? this.connection.Name : parent + "\\" + this.connection.Name;
             return true;
-        }
-
-        private static string GetParentGroup(string group)
-        {
-            if (string.IsNullOrEmpty(group))
-            {
-                return string.Empty;
-            }
-
-            int index = group.LastIndexOf('\\');
-            return index < 0 ? string.Empty : group.Substring(0, index);
         }
 
         private void LoadGroups(string selectedGroup)
