@@ -1,12 +1,10 @@
 using System;
-using System.IO;
 using System.Linq;
 using Client.Menus;
 using Client.Windows;
 using Client.Windows.ConnectionSettings;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
-using Daldevel.RemoteDesktopManager.Business.DataSources;
 using Xunit;
 
 namespace RemoteDesktopManager.Tests.Client
@@ -18,34 +16,18 @@ namespace RemoteDesktopManager.Tests.Client
     [Collection("Gtk")]
     public class ActionTests : IDisposable
     {
-        private readonly string home = Path.Combine(Path.GetTempPath(), "rdm-actions-" + Guid.NewGuid());
-
-        public ActionTests()
-        {
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(this.home, "config"));
-            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(this.home, "data"));
-        }
-
-        private string Database => Path.Combine(this.home, "data", "RemoteDesktopManager", "Connections.db");
+        private readonly ProgramHome home = new ProgramHome();
 
         public void Dispose()
         {
-            Daldevel.RemoteDesktopManager.Kernel.UIService.Register(null);
-            Daldevel.RemoteDesktopManager.Managers.UIManager.UnregisterModalWindow();
-            Daldevel.RemoteDesktopManager.Managers.UIManager.FrmMain = null;
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", null);
-            Environment.SetEnvironmentVariable("XDG_DATA_HOME", null);
-            if (Directory.Exists(this.home))
-            {
-                Directory.Delete(this.home, true);
-            }
+            this.home.Dispose();
         }
 
         [Fact]
         public void EditAndDeleteAreEnabledOnlyWhileAnEntryIsSelected()
         {
             var entry = Server("Build server");
-            var window = this.Start(entry);
+            var window = this.home.Start(entry);
             var edit = Menu(window, "mnuEdit");
             var delete = Menu(window, "mnuDelete");
 
@@ -63,12 +45,12 @@ namespace RemoteDesktopManager.Tests.Client
         {
             var entry = Server("Old server");
             var kept = Server("New server");
-            var window = this.Start(entry, kept);
+            var window = this.home.Start(entry, kept);
             window.SelectConnection(entry);
 
             RunInMainLoop(() => ModalAnswer.Answering<Gtk.MessageDialog>(dialog => dialog.Respond(Gtk.ResponseType.Yes), () => Menu(window, "mnuDelete").Activate()));
 
-            var left = Assert.Single(this.Stored());
+            var left = Assert.Single(this.home.Stored());
             Assert.Equal(kept.ID, left.ID);
             window.Destroy();
         }
@@ -76,14 +58,14 @@ namespace RemoteDesktopManager.Tests.Client
         [Fact]
         public void AddCredentialFromTheMenuSavesTheEntryNamedInItsSettingsWindow()
         {
-            var window = this.Start();
+            var window = this.home.Start();
 
             RunInMainLoop(() => ModalAnswer.Answering<AddConnectionWindow, ConnectionCredentialsSettingsWindow>(
                 add => add.Respond(Gtk.ResponseType.Accept),
                 settings => Save(settings, "Domain admin"),
                 () => Menu(window, "mnuAddCredential").Activate()));
 
-            var added = Assert.Single(this.Stored());
+            var added = Assert.Single(this.home.Stored());
             Assert.Equal("Domain admin", added.Name);
             Assert.Equal(ConnectionType.Credential, added.ConnectionType);
             window.Destroy();
@@ -93,12 +75,12 @@ namespace RemoteDesktopManager.Tests.Client
         public void EditFromTheMenuSavesTheChangedSettings()
         {
             var entry = Server("Build server");
-            var window = this.Start(entry);
+            var window = this.home.Start(entry);
             window.SelectConnection(entry);
 
             RunInMainLoop(() => ModalAnswer.Answering<ConnectionSessionSettingsWindow>(settings => Save(settings, "Build server 2"), () => Menu(window, "mnuEdit").Activate()));
 
-            Assert.Equal("Build server 2", Assert.Single(this.Stored()).Name);
+            Assert.Equal("Build server 2", Assert.Single(this.home.Stored()).Name);
             window.Destroy();
         }
 
@@ -106,12 +88,12 @@ namespace RemoteDesktopManager.Tests.Client
         public void RenameFromTheSessionMenuSavesTheNameTypedInTheTree()
         {
             var entry = Server("Build server");
-            var window = this.Start(entry);
+            var window = this.home.Start(entry);
             window.SelectConnection(entry);
 
             RunInMainLoop(() => RenameFromTheSessionMenu(window, "Build01"));
 
-            Assert.Equal("Build01", Assert.Single(this.Stored()).Name);
+            Assert.Equal("Build01", Assert.Single(this.home.Stored()).Name);
             window.Destroy();
         }
 
@@ -121,12 +103,12 @@ namespace RemoteDesktopManager.Tests.Client
             var folder = new Connection { Name = "Servers", Group = "Servers", ConnectionType = ConnectionType.Group };
             var inside = Server("Build server");
             var below = new Connection { Name = "Old server", Group = "Servers\\Old", Host = "old01", ConnectionType = ConnectionType.SSHShell };
-            var window = this.Start(folder, inside, below);
+            var window = this.home.Start(folder, inside, below);
             window.SelectGroup("Servers", ConnectionRootType.None);
 
             RunInMainLoop(() => RenameFromTheSessionMenu(window, "Hosts"));
 
-            var stored = this.Stored().ToDictionary(c => c.ID, c => c.Group);
+            var stored = this.home.Stored().ToDictionary(c => c.ID, c => c.Group);
             Assert.Equal("Hosts", stored[folder.ID]);
             Assert.Equal("Hosts", stored[inside.ID]);
             Assert.Equal("Hosts\\Old", stored[below.ID]);
@@ -199,21 +181,6 @@ namespace RemoteDesktopManager.Tests.Client
         private static Gtk.MenuItem Menu(MainWindow window, string name)
         {
             return ModalAnswer.Field<Gtk.MenuItem>(window, name);
-        }
-
-        private MainWindow Start(params Connection[] entries)
-        {
-            foreach (var entry in entries)
-            {
-                new SQLiteConnectionDataSource { Database = this.Database }.SaveConnection(entry);
-            }
-
-            return global::Client.Program.Start();
-        }
-
-        private Connection[] Stored()
-        {
-            return new SQLiteConnectionDataSource { Database = this.Database }.GetConnections();
         }
     }
 }
