@@ -23,6 +23,11 @@ namespace RemoteDesktopManager.Tests.Client
             Answering(run, Answer(first), Answer(second));
         }
 
+        public static void Answering<T1, T2, T3>(Action<T1> first, Action<T2> second, Action<T3> third, Action run) where T1 : Gtk.Dialog where T2 : Gtk.Dialog where T3 : Gtk.Dialog
+        {
+            Answering(run, Answer(first), Answer(second), Answer(third));
+        }
+
         private static Func<Gtk.Dialog, bool> Answer<T>(Action<T> answer) where T : Gtk.Dialog
         {
             return dialog =>

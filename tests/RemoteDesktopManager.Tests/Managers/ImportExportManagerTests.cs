@@ -32,13 +32,23 @@ namespace RemoteDesktopManager.Tests.Managers
         }
 
         [Fact]
-        public void AnRdpFileBecomesAnEntry()
+        public void AnEntryExportedToAnRdpFileImportsBackTheSame()
         {
-            var entry = ImportExportManager.BuildRDPConnection("screen mode id:i:2\r\nfull address:s:host01:3390\r\nusername:s:alice\r\n");
+            var entry = new Connection { Name = "Desktop", Host = "host01:3390", UserName = "alice", Domain = "corp", ConnectionType = ConnectionType.RDPConfigured };
+            entry.RDP.GatewayHostname = "gateway01";
+            var file = System.IO.Path.GetTempFileName();
+            try
+            {
+                ImportExportManager.ExportToRDPFile(entry, file);
+                var read = ImportExportManager.BuildRDPConnection(System.IO.File.ReadAllText(file));
 
-            Assert.Equal(ConnectionType.RDPConfigured, entry.ConnectionType);
-            Assert.Equal("host01:3390", entry.Host);
-            Assert.Equal("alice", entry.UserName);
+                Assert.Equal(ConnectionType.RDPConfigured, read.ConnectionType);
+                Assert.Equal(new[] { "host01:3390", "alice", "corp", "gateway01" }, new[] { read.Host, read.UserName, read.Domain, read.RDP.GatewayHostname });
+            }
+            finally
+            {
+                System.IO.File.Delete(file);
+            }
         }
     }
 }

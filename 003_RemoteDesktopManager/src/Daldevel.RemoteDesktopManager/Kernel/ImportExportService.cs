@@ -13,7 +13,7 @@ using Newtonsoft.Json;
 namespace Daldevel.RemoteDesktopManager.Kernel
 {
     /// <summary>
-    /// Exports entries to the RDM format (JSON or XML of the entries), protected by a master key when one is given,
+    /// Exports entries to the RDM format (JSON or XML of the entries), protected by a master key when one is given (an empty key is none),
     /// and builds an entry from the content of an .rdp file.
     /// </summary>
     public static class ImportExportService
@@ -33,13 +33,17 @@ namespace Daldevel.RemoteDesktopManager.Kernel
 
             settings.TryGetValue("full address", out var host);
             settings.TryGetValue("username", out var userName);
+            settings.TryGetValue("domain", out var domain);
+            settings.TryGetValue("gatewayhostname", out var gateway);
             var connection = new Connection
             {
                 ConnectionType = ConnectionType.RDPConfigured,
-                Name = host,
                 Host = host,
+                Domain = domain,
             };
             connection.UserName = userName;
+            connection.RDP.GatewayHostname = gateway;
+            connection.RDP.GatewayUsageMethod = string.IsNullOrEmpty(gateway) ? RDPGatewayUsageMethod.Default : RDPGatewayUsageMethod.CustomSettings;
             return connection;
         }
 
@@ -95,7 +99,7 @@ namespace Daldevel.RemoteDesktopManager.Kernel
                 }
             }
 
-            return masterKey == null ? content : ProtectedPrefix + Protect(content, StringUtils.FromSecureString(masterKey));
+            return masterKey == null || masterKey.Length == 0 ? content : ProtectedPrefix + Protect(content, StringUtils.FromSecureString(masterKey));
         }
 
         /// <summary>
@@ -171,25 +175,21 @@ namespace Daldevel.RemoteDesktopManager.Kernel
         #endregion
 
         /// <summary>
-        /// Writes an RDP file that opens the entry's remote desktop: its host, user and gateway.
+        /// Writes an RDP file that opens the entry's remote desktop with the fields that <see cref="BuildRDPConnection"/> reads back:
+        /// its host, user, domain and gateway (the entry's name is the file's).
         /// </summary>
         public static void ExportToRDPFile(Connection connection, string fileName)
         {
-            var lines = new List<string>
+            var fields = new[]
             {
-                "full address:s:" + ConnectionTypeService.GetHost(connection),
-                "username:s:" + (ConnectionTypeService.GetHostUserName(connection) ?? string.Empty),
+                new[] { "full address", ConnectionTypeService.GetHost(connection) },
+                new[] { "username", ConnectionTypeService.GetHostUserName(connection) },
+                new[] { "domain", ConnectionTypeService.GetHostDomain(connection) },
+                new[] { "gatewayhostname", connection.RDP.GatewayHostname },
             };
-
-            var domain = ConnectionTypeService.GetHostDomain(connection);
-            if (!string.IsNullOrEmpty(domain))
-            {
-                lines.Add("domain:s:" + domain);
-            }
-
+            var lines = fields.Where(field => !string.IsNullOrEmpty(field[1])).Select(field => field[0] + ":s:" + field[1]).ToList();
             if (!string.IsNullOrEmpty(connection.RDP.GatewayHostname))
             {
-                lines.Add("gatewayhostname:s:" + connection.RDP.GatewayHostname);
                 lines.Add("gatewayusagemethod:i:1");
             }
 

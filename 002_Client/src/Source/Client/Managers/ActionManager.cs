@@ -2075,7 +2075,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             connections.ForEach(c => { c.AllowPasswordVariable = false; });
 
-            UIService.ShowSelectExportMode(serializationFormat, string.Empty, (result) =>
+            UIService.ShowSelectExportMode(serializationFormat, FileManager.ReplaceInvalidChars(ConnectionManager.DataSource.Name) + (serializationFormat == SerializationFormat.Json ? ApplicationManager.Descriptor.DefaultExtension : ".xml"), (result) =>
             {
                 if (result.Canceled)
                 {
@@ -2121,10 +2121,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
             switch (serializationFormat)
             {
                 case SerializationFormat.Json:
-                    filename = fileReturn + ".json";
+                    filename = fileReturn + ApplicationManager.Descriptor.DefaultExtension;
                     break;
 
                 case SerializationFormat.Xml:
+                case SerializationFormat.OldXml:
                     filename = fileReturn + ".xml";
                     break;
 

@@ -1258,7 +1258,7 @@ namespace Daldevel.RemoteDesktopManager.Services
                 var validExtensions = serializationFormat switch
                 {
                     SerializationFormat.Json => FilterConsts.JSON_FILTER,
-                    SerializationFormat.Xml => FilterConsts.XML_CONNECTION_FILTER,
+                    SerializationFormat.Xml or SerializationFormat.OldXml => FilterConsts.XML_CONNECTION_FILTER,
                     _ => ApplicationManager.Descriptor.DefaultFilter
                 };
 
@@ -1277,7 +1277,7 @@ namespace Daldevel.RemoteDesktopManager.Services
                         return;
                     }
 
-                    var fullFilePath = validExtensions.Any(extension => fileChooser.Filename.EndsWith(extension, StringComparison.CurrentCultureIgnoreCase))
+                    var fullFilePath = validExtensions.Any(extension => fileChooser.Filename.EndsWith("." + extension, StringComparison.CurrentCultureIgnoreCase))
                         ? fileChooser.Filename
                         : Path.ChangeExtension(fileChooser.Filename, validExtensions[0]);
 
