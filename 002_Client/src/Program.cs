@@ -1,4 +1,5 @@
 using System;
+using Client.IPC;
 using Client.Managers;
 using Client.Windows;
 using Daldevel.RemoteDesktopManager.Managers;
@@ -7,7 +8,8 @@ namespace Client
 {
     /// <summary>
     /// The program's start: GTK, the options, the default data source and its entries, the main window and the
-    /// tray icon, then the GTK main loop.
+    /// tray icon, then the GTK main loop; the command line (an rdm:// link or the switches of ConsoleManager) is carried
+    /// out in the main window, or handed over to the instance already running.
     /// </summary>
     public static class Program
     {
@@ -16,8 +18,21 @@ namespace Client
         public static void Main(string[] args)
         {
             Gtk.Application.Init();
+            if (RDMProxyChannel.Send(args))
+            {
+                return;
+            }
+
             Start();
+            var proxy = new RDMProxy();
+            RDMProxyChannel.Listen(proxy);
+            GLib.Idle.Add(() =>
+            {
+                proxy.Open(args);
+                return false;
+            });
             Gtk.Application.Run();
+            RDMProxyChannel.Stop();
         }
 
         /// <summary>

@@ -106,8 +106,15 @@ namespace Client.IPC
 
 				if (!ArrayUtils.IsNullOrEmpty(runParameters))
 				{
-					ConsoleManager.Reset();
-					ConsoleManager.Run(runParameters);
+					if (runParameters.Length == 1 && runParameters[0].StartsWith("rdm://", StringComparison.OrdinalIgnoreCase))
+					{
+						ProtocolHandlerManager.Process(runParameters[0]);
+					}
+					else
+					{
+						ConsoleManager.Reset();
+						ConsoleManager.Run(runParameters);
+					}
 					AutoOpenManager.Process();
 				}
 
