@@ -62,6 +62,17 @@ namespace Client.Views.Connections
             butPort.Label = port == DEFAULT_PORT ? LocalizationManager.Source.GetTranslationWithNull(butPort.Name, LocalizationManager.UICulture) : port.ToString();
         }
 
+        private void OnSelectAdapter(object sender, System.EventArgs args)
+        {
+            var frm = new SelectNetworkAdapterWindow();
+            if (frm.Run() == (int)ResponseType.Ok)
+            {
+                txtLanBroadcastIp.Text = Daldevel.RemoteDesktopManager.Kernel.NetworkService.GetBroadcastAddress(frm.AdapterName) ?? txtLanBroadcastIp.Text;
+            }
+
+            frm.Destroy();
+        }
+
         private void OnSelectPort(object sender, System.EventArgs args)
         {
             var frm = new PortSelectionWindow(DEFAULT_PORT, port);

@@ -149,6 +149,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             protected override WebRequest GetWebRequest(Uri address)
             {
                 var request = base.GetWebRequest(address);
+                Managers.ProxyManager.ApplyProxy(request);
                 if (request is HttpWebRequest httpRequest && !string.IsNullOrEmpty(this.thumbprint))
                 {
                     var store = new X509Store(StoreName.My, StoreLocation.CurrentUser);
