@@ -24,11 +24,18 @@ namespace RemoteDesktopManager.Tests.Client
                 RDMProxyChannel.Listen(new RDMProxy());
                 var sent = false;
                 var link = $"rdm://view?DataSource={DataSourceManager.DBID}&Session={entry.ID}";
-                new Thread(() =>
+                new Thread(() => sent = RDMProxyChannel.Send(new[] { link })).Start();
+                var ticks = 0;
+                GLib.Timeout.Add(50, () =>
                 {
-                    sent = RDMProxyChannel.Send(new[] { link });
-                    Gtk.Application.Invoke((sender, args) => Gtk.Application.Quit());
-                }).Start();
+                    var done = window.CurrentConnection?.ID == entry.ID || ++ticks > 100;
+                    if (done)
+                    {
+                        Gtk.Application.Quit();
+                    }
+
+                    return !done;
+                });
                 Gtk.Application.Run();
                 RDMProxyChannel.Stop();
 

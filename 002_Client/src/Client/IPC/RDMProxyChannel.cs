@@ -53,7 +53,7 @@ namespace Client.IPC
 
             try
             {
-                using (var client = new TcpClient())
+                using (var client = new TcpClient { ReceiveTimeout = 10000 })
                 {
                     client.Connect(IPAddress.Loopback, port);
                     using (var writer = new StreamWriter(client.GetStream()))
@@ -65,7 +65,7 @@ namespace Client.IPC
                     }
                 }
             }
-            catch (SocketException)
+            catch (Exception exception) when (exception is SocketException || exception is IOException)
             {
                 return false;
             }
@@ -102,6 +102,8 @@ namespace Client.IPC
                     try
                     {
                         var parameters = JsonConvert.DeserializeObject<string[]>(reader.ReadLine() ?? "null");
+                        writer.WriteLine("OK");
+                        writer.Flush();
                         if (parameters == null || parameters.Length == 0)
                         {
                             proxy.Open();
@@ -110,8 +112,6 @@ namespace Client.IPC
                         {
                             proxy.Open(parameters);
                         }
-
-                        writer.WriteLine("OK");
                     }
                     catch (Exception exception) when (exception is IOException || exception is JsonException)
                     {
