@@ -9,7 +9,7 @@ namespace Client
     /// <summary>
     /// The program's start: GTK, the options, the default data source and its entries, the main window and the
     /// tray icon, then the GTK main loop; the command line (an rdm:// link or the switches of ConsoleManager) is carried
-    /// out in the main window, or handed over to the instance already running.
+    /// out in the main window, or handed over to the instance already running unless the options allow several.
     /// </summary>
     public static class Program
     {
@@ -18,7 +18,8 @@ namespace Client
         public static void Main(string[] args)
         {
             Gtk.Application.Init();
-            if (RDMProxyChannel.Send(args))
+            OptionManager.LoadOptions();
+            if (!OptionManager.Options.AllowMultiInstance && RDMProxyChannel.Send(args))
             {
                 return;
             }
