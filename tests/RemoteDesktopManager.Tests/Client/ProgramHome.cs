@@ -48,6 +48,7 @@ namespace RemoteDesktopManager.Tests.Client
             Daldevel.RemoteDesktopManager.Managers.UIManager.UnregisterModalWindow();
             Daldevel.RemoteDesktopManager.Managers.UIManager.FrmMain = null;
             DataSourceService.DataSource = null;
+            ApplicationService.IsClosing = false;
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", null);
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", null);
             if (Directory.Exists(this.home))

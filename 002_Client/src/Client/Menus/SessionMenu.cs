@@ -126,7 +126,7 @@ namespace Client.Menus
 			actionButtons.Add(new ActionButton((MenuItem)builder.GetObject("mnuExportRDP"), true) { ActionState = ActionStateManager.ExportRDPState });
 			actionButtons.Add(new ActionButton((MenuItem)builder.GetObject("mnuExportSelectionXml"), true) { ActionState = ActionStateManager.ExportSelectionXmlState });
 			actionButtons.Add(new ActionButton((MenuItem)builder.GetObject("mnuExportAll"), true) { ActionState = ActionStateManager.ExportAllConnectionsState });
-			actionButtons.Add(new ActionButton((MenuItem)builder.GetObject("mnuExportAllXml"), true) { ActionState = ActionStateManager.ExportAllConnectionsState });
+			actionButtons.Add(new ActionButton((MenuItem)builder.GetObject("mnuExportAllXml"), true) { ActionState = ActionStateManager.ExportAllConnectionsXmlState });
 			actionButtons.Add(new ActionButton((MenuItem)builder.GetObject("mnuOpenExternalConnection"), true) { ActionState = ActionStateManager.OpenExternalState });
 			actionButtons.Add(new ActionButton((MenuItem)builder.GetObject("mnuExpandAll"), true) { ActionState = ActionStateManager.ExpandAllState });
 			actionButtons.Add(new ActionButton((MenuItem)builder.GetObject("mnuCollapseAll"), true) { ActionState = ActionStateManager.CollapseAllState });

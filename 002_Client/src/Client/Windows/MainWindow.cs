@@ -5,6 +5,7 @@ using Client.Helpers;
 using Client.Menus;
 using Client.Views.Controls;
 using Client.Views.Embedded;
+using Client.Windows.Login;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Forms;
@@ -66,6 +67,12 @@ namespace Client.Windows
         readonly MenuItem mnuRefresh;
 
         [Builder.Object]
+        readonly MenuBar mnuMain;
+
+        [Builder.Object]
+        readonly Paned panMain;
+
+        [Builder.Object]
         readonly Box boxDashboard;
 
         [Builder.Object]
@@ -79,6 +86,7 @@ namespace Client.Windows
         private readonly CellRendererText nameRenderer = new CellRendererText();
         private readonly TreeStore store = new TreeStore(typeof(string), typeof(Connection), typeof(string));
         private bool setControlStatesEnabled = true;
+        private ApplicationLoginWindow loginWindow;
         #endregion
 
         #region Constructors
@@ -97,6 +105,8 @@ namespace Client.Windows
             this.nameRenderer.EditingCanceled += (sender, args) => this.nameRenderer.Editable = false;
             this.tvConnections.Selection.Changed += (sender, args) => this.RefreshDashboard();
             this.tvConnections.ButtonPressEvent += this.OnTreeButtonPress;
+            this.tvConnections.RowActivated += this.OnTreeRowActivated;
+            this.Shown += (sender, args) => this.SetControlStates();
             this.boxDashboard.PackStart(this.dashboard, true, true, 0);
             if (OptionManager.OptionExtension.MainWindowWidth > 0 && OptionManager.OptionExtension.MainWindowHeight > 0)
             {
@@ -117,6 +127,64 @@ namespace Client.Windows
             this.Bind(this.mnuCollapseAll, ActionStateManager.CollapseAllState);
             this.Bind(this.mnuPasswordGenerator, ActionStateManager.PasswordGeneratorState);
             this.Bind(this.mnuAbout, ActionStateManager.AboutState);
+
+            this.Bind(builder, "mnuDataSources", ActionStateManager.DataSourcesState);
+            this.Bind(builder, "mnuGoOffline", ActionStateManager.GoOfflineState);
+            this.Bind(builder, "mnuGoOnline", ActionStateManager.GoOnlineState);
+            this.Bind(builder, "mnuMyAccountSettings", ActionStateManager.MyAccountInfoState);
+            this.Bind(builder, "mnuMyPersonalCredentials", ActionStateManager.MyPersonalCredentialsState);
+            this.Bind(builder, "mnuDaldevelPasswordHub", ActionStateManager.DaldevelPasswordHubState);
+            this.Bind(builder, "mnuAzureKeyVaultMyAccountSettings", ActionStateManager.AzureKeyVaultMyAccountSettingsState);
+            this.Bind(builder, "mnuBitwardenMyAccountSettings", ActionStateManager.BitwardenMyAccountSettingsState);
+            this.Bind(builder, "mnuDashlaneMyAccountSettings", ActionStateManager.DashlaneMyAccountSettingsState);
+            this.Bind(builder, "mnuGoogleDriveMyAccountSettings", ActionStateManager.GoogleDriveMyAccountSettingsState);
+            this.Bind(builder, "mnuKasperskyMyAccountSettings", ActionStateManager.KasperskyMyAccountSettingsState);
+            this.Bind(builder, "mnuKeeperMyAccountSettings", ActionStateManager.KeeperMyAccountSettingsState);
+            this.Bind(builder, "mnuOnePasswordMyAccountSettings", ActionStateManager.OnePasswordMyAccountSettingsState);
+            this.Bind(builder, "mnuPasswordStateMyAccountSettings", ActionStateManager.PasswordStateMyAccountSettingsState);
+            this.Bind(builder, "mnuPleasantPasswordMyAccountSettings", ActionStateManager.PleasantPasswordMyAccountSettingsState);
+            this.Bind(builder, "mnuPMProMyAccountSettings", ActionStateManager.PMProMyAccountSettingsState);
+            this.Bind(builder, "mnuSecretServerMyAccountSettings", ActionStateManager.SecretServerMyAccountSettingsState);
+            this.Bind(builder, "mnuSolroTiarkMyAccountSettings", ActionStateManager.SolroTiarkMyAccountSettingsState);
+            this.Bind(builder, "mnuSolroTiarkAimMyAccountSettings", ActionStateManager.SolroTiarkAimMyAccountSettingsState);
+            this.Bind(builder, "mnuSOLROTIAMyAccountSettings", ActionStateManager.SOLROTIAMyAccountSettingsState);
+            this.Bind(builder, "mnuTeamPassMyAccountSettings", ActionStateManager.TeamPassMyAccountSettingsState);
+            this.Bind(builder, "mnuImport", ActionStateManager.ImportState);
+            this.Bind(builder, "mnuImportConnection", ActionStateManager.ImportConnectionState);
+            this.Bind(builder, "mnuImportRDP", ActionStateManager.ImportRDPState);
+            this.Bind(builder, "mnuExport", ActionStateManager.ExportState);
+            this.Bind(builder, "mnuExportAll", ActionStateManager.ExportAllConnectionsState);
+            this.Bind(builder, "mnuExportAllXml", ActionStateManager.ExportAllConnectionsXmlState);
+            this.Bind(builder, "mnuBackup", ActionStateManager.BackupState);
+            this.Bind(builder, "mnuBackupLogin", ActionStateManager.BackupLoginState);
+            this.Bind(builder, "mnuBackupLogout", ActionStateManager.BackupLogoutState);
+            this.Bind(builder, "mnuBackupViewSubscription", ActionStateManager.BackupViewSubscriptionState);
+            this.Bind(builder, "mnuBackupExecute", ActionStateManager.BackupExecuteState);
+            this.Bind(builder, "mnuBackupViewHistory", ActionStateManager.BackupViewHistoryState);
+            this.Bind(builder, "mnuBackupRestore", ActionStateManager.BackupRestoreState);
+            this.Bind(builder, "mnuClipboardUrl", ActionStateManager.ClipboardUrlState);
+            this.Bind(builder, "mnuAllConnections", ActionStateManager.AllConnectionState);
+            this.Bind(builder, "mnuFavoriteConnections", ActionStateManager.FavoriteConnectionState);
+            this.Bind(builder, "mnuOpenedConnections", ActionStateManager.OpenedConnectionState);
+            this.Bind(builder, "mnuPersonalConnections", ActionStateManager.PersonalConnectionState);
+            this.Bind(builder, "mnuResetLayout", ActionStateManager.ResetLayoutState);
+            this.Bind(builder, "mnuOptions", ActionStateManager.OptionsState);
+            this.Bind(builder, "mnuQuickConnect", ActionStateManager.ShowQuickConnectState);
+            this.Bind(builder, "mnuReports", ActionStateManager.ReportsState);
+            this.Bind(builder, "mnuViewLog", ActionStateManager.ViewLogState);
+            this.Bind(builder, "mnuUsers", ActionStateManager.UsersState);
+            this.Bind(builder, "mnuUserGroups", ActionStateManager.UserGroupsState);
+            this.Bind(builder, "mnuSecurityGroups", ActionStateManager.SecurityGroupsState);
+            this.Bind(builder, "mnuLicenses", ActionStateManager.LicensesState);
+            this.Bind(builder, "mnuDatabasePermissions", ActionStateManager.DatabasePermissionsState);
+            this.Bind(builder, "mnuChangePassword", ActionStateManager.ChangePasswordState);
+            this.Bind(builder, "mnuChangeMasterKey", ActionStateManager.ChangeMasterKeyState);
+            this.Bind(builder, "mnuHelpOnline", ActionStateManager.HelpOnlineState);
+            this.Bind(builder, "mnuForum", ActionStateManager.ForumState);
+            this.Bind(builder, "mnuHomePage", ActionStateManager.HomePageState);
+            this.Bind(builder, "mnuEmailSupport", ActionStateManager.EmailSupportState);
+            this.Bind(builder, "mnuCheckVersion", ActionStateManager.CheckVersionState);
+            this.Bind(builder, "mnuRegisterVersion", ActionStateManager.RegisterVersionState);
         }
         #endregion
 
@@ -200,10 +268,13 @@ namespace Client.Windows
             this.RefreshView(false);
         }
 
+        /// <summary>
+        /// Hides the entries and disables the menus until Unlock's login window unlocks the application.
+        /// </summary>
         public void Lock()
         {
-            this.tvConnections.Sensitive = false;
-            this.boxDashboard.Visible = false;
+            this.mnuMain.Sensitive = false;
+            this.panMain.Visible = false;
         }
 
         public void RefreshDashboard()
@@ -224,7 +295,8 @@ namespace Client.Windows
         }
 
         /// <summary>
-        /// Fills the tree from the engine: the data source at the root, the groups by path, each entry under its main group.
+        /// Fills the tree with what the view mode (UIManager.ViewMode) shows: the data source at the root, the groups by path,
+        /// each entry under its main group. The data source's root entry is the root row, not an entry of its own.
         /// </summary>
         public void RefreshView(bool keepSelection)
         {
@@ -233,8 +305,9 @@ namespace Client.Windows
 
             var root = this.store.AppendValues(ConnectionManager.DataSource?.Name ?? string.Empty, null, null);
             var groups = new Dictionary<string, TreeIter>(StringComparer.OrdinalIgnoreCase);
-            var connections = EngineCurrencyManager.DataSourceEngine.Connections
-                .Where(c => !c.SharedTemplate && (string.IsNullOrEmpty(this.Filter) || c.ConnectionType == ConnectionType.Group || (c.Name ?? string.Empty).IndexOf(this.Filter, StringComparison.CurrentCultureIgnoreCase) >= 0))
+            PrivateConnectionService.IsCurrent = UIManager.ViewMode == ViewMode.Private;
+            var connections = this.ViewModeConnections()
+                .Where(c => c.ConnectionType != ConnectionType.Root && !c.SharedTemplate && (string.IsNullOrEmpty(this.Filter) || c.ConnectionType == ConnectionType.Group || (c.Name ?? string.Empty).IndexOf(this.Filter, StringComparison.CurrentCultureIgnoreCase) >= 0))
                 .ToArray();
 
             TreeIter GroupNode(string path)
@@ -346,16 +419,49 @@ namespace Client.Windows
             this.dashboard.SetControlStates();
         }
 
+        /// <summary>
+        /// Asks for the unlock through the application login window: the window stays locked (false) until the login
+        /// unlocks LockService, then shows the entries again.
+        /// </summary>
         public bool Unlock()
         {
-            this.tvConnections.Sensitive = true;
-            this.boxDashboard.Visible = true;
-            return true;
+            if (!LockService.IsLocked)
+            {
+                this.ShowUnlocked();
+                return true;
+            }
+
+            if (this.loginWindow == null)
+            {
+                this.loginWindow = new ApplicationLoginWindow(this.ShowUnlocked) { TransientFor = this };
+            }
+
+            this.loginWindow.Show();
+            this.loginWindow.Present();
+            return false;
         }
 
         private void Bind(MenuItem item, ActionState state)
         {
             this.actionButtons.Add(new ActionButton(item) { ActionState = state });
+        }
+
+        private void Bind(Builder builder, string name, ActionState state)
+        {
+            this.Bind((MenuItem)builder.GetObject(name), state);
+        }
+
+        private void OnMenuOpened(object sender, EventArgs args)
+        {
+            this.SetControlStates();
+        }
+
+        private void ShowUnlocked()
+        {
+            this.loginWindow?.Destroy();
+            this.loginWindow = null;
+            this.mnuMain.Sensitive = true;
+            this.panMain.Visible = true;
         }
 
         private void OnFilterChanged(object sender, EventArgs args)
@@ -406,7 +512,54 @@ namespace Client.Windows
         {
             if (args.Event.Button == 3)
             {
+                if (this.tvConnections.GetPathAtPos((int)args.Event.X, (int)args.Event.Y, out var path))
+                {
+                    this.tvConnections.Selection.SelectPath(path);
+                }
+
                 new SessionMenu(this).Popup();
+                args.RetVal = true;
+            }
+        }
+
+        /// <summary>
+        /// A double click (or Enter) on an entry opens it as the dashboard's Open Session does; on a folder it opens or closes the folder.
+        /// </summary>
+        private void OnTreeRowActivated(object sender, RowActivatedArgs args)
+        {
+            if (this.IsGroupSelected)
+            {
+                if (!this.tvConnections.CollapseRow(args.Path))
+                {
+                    this.tvConnections.ExpandRow(args.Path, false);
+                }
+
+                return;
+            }
+
+            var states = new ConnectionControlStates(this);
+            if (ActionStateManager.OpenSessionState.Visible(this, states) && ActionStateManager.OpenSessionState.Enabled(this, states))
+            {
+                ActionStateManager.OpenSessionState.Command(this);
+            }
+        }
+
+        /// <summary>
+        /// The entries of the view mode: all of them, the local favourites, the opened ones, or those of the private vault.
+        /// </summary>
+        private IEnumerable<Connection> ViewModeConnections()
+        {
+            var connections = EngineCurrencyManager.DataSourceEngine.Connections;
+            switch (UIManager.ViewMode)
+            {
+                case ViewMode.Favorites:
+                    return connections.Where(FavoriteManager.IsLocalFavorite);
+                case ViewMode.Opened:
+                    return connections.Where(c => c.ConnectionType != ConnectionType.Group && OpenedConnectionManager.IsOpened(c, false));
+                case ViewMode.Private:
+                    return PrivateConnectionManager.Connections;
+                default:
+                    return connections;
             }
         }
 

@@ -154,13 +154,16 @@ namespace Daldevel.RemoteDesktopManager.Kernel
         }
 
         /// <summary>
-        /// Saves a new entry in the data source and adds it to the data source's entries.
+        /// Saves a new entry in the data source and adds it to the data source's entries; the root entry is the engine's root, not one of them.
         /// </summary>
         public static void AddConnection(BaseConnectionDataSource dataSource, Connection connection, bool isSharedTemplate, bool forceSharedConnection = false, bool skipPrivateVaultDataSourceCheck = false)
         {
             connection.SharedTemplate = isSharedTemplate;
             dataSource.SaveConnection(connection);
-            dataSource.Engine.InternalConnectionList.Add(connection);
+            if (connection.ConnectionType != ConnectionType.Root)
+            {
+                dataSource.Engine.InternalConnectionList.Add(connection);
+            }
         }
 
         /// <summary>
@@ -346,7 +349,7 @@ namespace Daldevel.RemoteDesktopManager.Kernel
         }
 
         /// <summary>
-        /// Reads the data source's entries into its engine, its settings too, and marks it ready.
+        /// Reads the data source's entries into its engine (its root entry as the engine's root), its settings too, and marks it ready.
         /// </summary>
         public static bool LoadConnections(BaseConnectionDataSource dataSource)
         {
@@ -355,6 +358,12 @@ namespace Daldevel.RemoteDesktopManager.Kernel
             engine.Reset(true, true, false);
             foreach (var connection in connections)
             {
+                if (connection.ConnectionType == ConnectionType.Root)
+                {
+                    engine.RootConnection = connection;
+                    continue;
+                }
+
                 engine.InternalConnectionList.Add(connection);
             }
 
@@ -476,6 +485,11 @@ namespace Daldevel.RemoteDesktopManager.Kernel
         public static void SaveConnection(BaseConnectionDataSource connectionDataSource, Connection connection, Connection original = null, ConnectionDataSourceDestination destination = ConnectionDataSourceDestination.Private, bool refreshTreeWhenOffline = true, bool skipDataSourceDestination = false)
         {
             connectionDataSource.SaveConnection(connection);
+            if (connection.ConnectionType == ConnectionType.Root)
+            {
+                return;
+            }
+
             var list = connectionDataSource.Engine.InternalConnectionList;
             list.Remove(connection);
             list.Add(connection);

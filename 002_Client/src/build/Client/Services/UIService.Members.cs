@@ -85,8 +85,18 @@ namespace Daldevel.RemoteDesktopManager.Services
             this.ShowFeatureNotSupported();
         }
 
+        /// <summary>
+        /// Asks, through ActionManager.QuitApplication, whether to quit; once the application is closing (its Shutdown,
+        /// after the answer), ends the GTK main loop.
+        /// </summary>
         public void ExitApplication()
         {
+            if (ApplicationManager.IsClosing)
+            {
+                Gtk.Application.Quit();
+                return;
+            }
+
             ActionManager.QuitApplication();
         }
 
