@@ -12,7 +12,8 @@ namespace RemoteDesktopManager.Tests.Client
 {
     /// <summary>
     /// The started main window's menu bar: an action bound only there opens its window, Exit ends the program, Lock
-    /// Application locks until the login unlocks; the data source's stored root entry is the root, not an entry.
+    /// Application locks until the login unlocks, a view mode shows what it selects; the data source's stored root entry is
+    /// the root, not an entry.
     /// </summary>
     [Collection("Gtk")]
     public class MainWindowMenuTests : IDisposable
@@ -78,6 +79,30 @@ namespace RemoteDesktopManager.Tests.Client
             Assert.False(LockService.IsLocked);
             Assert.True(menuBar.Sensitive);
             window.Destroy();
+        }
+
+        [Fact]
+        public void TheFavoritesViewShowsOnlyTheFavoriteEntries()
+        {
+            var favorite = new Connection { Name = "Build server", Host = "build01", ConnectionType = ConnectionType.SSHShell };
+            var window = this.home.Start(favorite, new Connection { Name = "Old server", Host = "old01", ConnectionType = ConnectionType.SSHShell });
+            var tree = ModalAnswer.Field<Gtk.TreeView>(window, "tvConnections");
+            FavoriteManager.AddToFavorite(favorite, string.Empty);
+            try
+            {
+                MenuItem(window, "Favorites").Activate();
+
+                tree.Model.GetIterFirst(out var rootRow);
+                tree.Model.IterChildren(out var row, rootRow);
+                Assert.Equal(1, tree.Model.IterNChildren(rootRow));
+                Assert.Equal("Build server", tree.Model.GetValue(row, 0));
+            }
+            finally
+            {
+                FavoriteManager.RemoveFromFavorite(favorite);
+                UIManager.ViewMode = ViewMode.All;
+                window.Destroy();
+            }
         }
 
         [Fact]

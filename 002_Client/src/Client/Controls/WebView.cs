@@ -86,6 +86,14 @@ namespace Client.Controls
         /// </summary>
         public static IntPtr NewWebView()
         {
+            // WebKitGTK's DMA-BUF renderer draws the page over the windows above it where no compositor runs (an X display
+            // without a window manager): a dialog over the dashboard looked as if it were under the main window. The
+            // shared-memory renderer draws within the view; a value set by the user is kept.
+            if (Environment.GetEnvironmentVariable("WEBKIT_DISABLE_DMABUF_RENDERER") == null)
+            {
+                Environment.SetEnvironmentVariable("WEBKIT_DISABLE_DMABUF_RENDERER", "1");
+            }
+
             try
             {
                 return webkit_web_view_new();

@@ -540,7 +540,7 @@ namespace Client.Windows
             var states = new ConnectionControlStates(this);
             if (ActionStateManager.OpenSessionState.Visible(this, states) && ActionStateManager.OpenSessionState.Enabled(this, states))
             {
-                ActionStateManager.OpenSessionState.Command(this);
+                ActionManager.OpenConnections(OpenConnectionMode.Normal, this);
             }
         }
 
