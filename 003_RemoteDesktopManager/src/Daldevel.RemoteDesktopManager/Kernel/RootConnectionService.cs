@@ -1,5 +1,6 @@
 using System;
 using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Managers;
 
 namespace Daldevel.RemoteDesktopManager.Kernel
 {
@@ -33,10 +34,20 @@ namespace Daldevel.RemoteDesktopManager.Kernel
         /// </summary>
         public static bool HasRootConnection => DataSourceService.DataSource != null;
 
+        /// <summary>
+        /// The root entry of the open data source's engine (the one Vault Settings edits and the data source keeps); a
+        /// root of the repository where the engine has none.
+        /// </summary>
         public static Connection RootConnection
         {
             get
             {
+                var engineRoot = EngineCurrencyManager.DataSourceEngine?.RootConnection;
+                if (engineRoot != null)
+                {
+                    return engineRoot;
+                }
+
                 var repositoryID = DataSourceService.DataSource?.RepositoryID;
                 if (rootConnection == null || rootConnection.RepositoryID != repositoryID)
                 {
