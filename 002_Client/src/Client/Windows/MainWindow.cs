@@ -305,7 +305,6 @@ namespace Client.Windows
 
             var root = this.store.AppendValues(ConnectionManager.DataSource?.Name ?? string.Empty, null, null);
             var groups = new Dictionary<string, TreeIter>(StringComparer.OrdinalIgnoreCase);
-            PrivateConnectionService.IsCurrent = UIManager.ViewMode == ViewMode.Private;
             var connections = this.ViewModeConnections()
                 .Where(c => c.ConnectionType != ConnectionType.Root && !c.SharedTemplate && (string.IsNullOrEmpty(this.Filter) || c.ConnectionType == ConnectionType.Group || (c.Name ?? string.Empty).IndexOf(this.Filter, StringComparison.CurrentCultureIgnoreCase) >= 0))
                 .ToArray();
@@ -545,12 +544,19 @@ namespace Client.Windows
         }
 
         /// <summary>
-        /// The entries of the view mode: all of them, the local favourites, the opened ones, or those of the private vault.
+        /// The entries of the view mode: all of them, the local favourites, the opened ones, or those of the private vault;
+        /// the actions read which of them the tree shows from the services' IsCurrent.
         /// </summary>
         private IEnumerable<Connection> ViewModeConnections()
         {
+            var mode = UIManager.ViewMode;
+            FavoriteService.IsCurrent = mode == ViewMode.Favorites;
+            OpenedConnectionManager.IsCurrent = mode == ViewMode.Opened;
+            MRUConnectionService.IsCurrent = mode == ViewMode.Recent;
+            PrivateConnectionService.IsCurrent = mode == ViewMode.Private;
+
             var connections = EngineCurrencyManager.DataSourceEngine.Connections;
-            switch (UIManager.ViewMode)
+            switch (mode)
             {
                 case ViewMode.Favorites:
                     return connections.Where(FavoriteManager.IsLocalFavorite);
