@@ -419,8 +419,8 @@ namespace Client.Windows
         }
 
         /// <summary>
-        /// Asks for the unlock through the application login window: the window stays locked (false) until the login
-        /// unlocks LockService, then shows the entries again.
+        /// Asks for the unlock through the application login window, which can't be closed but by its Unlock or its Cancel
+        /// (quit): the window stays locked (false) until the login unlocks LockService, then shows the entries again.
         /// </summary>
         public bool Unlock()
         {
@@ -433,6 +433,7 @@ namespace Client.Windows
             if (this.loginWindow == null)
             {
                 this.loginWindow = new ApplicationLoginWindow(this.ShowUnlocked) { TransientFor = this };
+                this.loginWindow.DeleteEvent += (sender, args) => args.RetVal = true;
             }
 
             this.loginWindow.Show();
