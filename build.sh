@@ -18,7 +18,7 @@ xvfb-run -a -s "-screen 0 1280x800x24" mono "$runner" tests/RemoteDesktopManager
 status=${PIPESTATUS[0]}
 set -e
 
-summary=$(grep -oE "Total: [0-9]+, Errors: [0-9]+, Failed: [0-9]+, Skipped: [0-9]+" /tmp/rdm-tests.log | tail -n 1)
+summary=$(grep -aoE "Total: [0-9]+, Errors: [0-9]+, Failed: [0-9]+, Skipped: [0-9]+" /tmp/rdm-tests.log | tail -n 1)
 read -r total errors failed skipped <<< "$(echo "$summary" | grep -oE "[0-9]+" | tr '\n' ' ')"
 echo "tests: $((total - errors - failed - skipped)) passed, $((errors + failed)) failed, ${skipped} skipped"
 if [ "$total" -eq 0 ]; then
