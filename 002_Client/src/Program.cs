@@ -33,10 +33,26 @@ namespace Client
             UIManager.FrmMain = window;
             UIManager.RegisterModalWindow(window);
             window.RefreshDataSources();
+            Daldevel.RemoteDesktopManager.Kernel.DataSourceService.DataSourceChanged -= OnDataSourceChanged;
+            Daldevel.RemoteDesktopManager.Kernel.DataSourceService.DataSourceChanged += OnDataSourceChanged;
             window.ShowAll();
             UIManager.AllPhasesInitialized = true;
             TrayiconManager.RefreshIndicator();
             return window;
+        }
+
+        /// <summary>
+        /// Another data source became the current one: it is remembered for the next start and the main window shows its entries.
+        /// </summary>
+        private static void OnDataSourceChanged(object sender, EventArgs e)
+        {
+            if (UIManager.FrmMain == null)
+            {
+                return;
+            }
+
+            OptionManager.SaveOptionExtension();
+            UIManager.FrmMain.RefreshDataSources();
         }
         #endregion
     }

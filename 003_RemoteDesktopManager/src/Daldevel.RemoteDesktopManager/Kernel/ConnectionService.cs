@@ -499,7 +499,7 @@ namespace Daldevel.RemoteDesktopManager.Kernel
         /// <summary>
         /// The user name, password and domain of an entry, from where its kind keeps them.
         /// </summary>
-        private static (string UserName, string Password, string Domain) CredentialsOf(Connection source)
+        internal static (string UserName, string Password, string Domain) CredentialsOf(Connection source)
         {
             switch (source.ConnectionType)
             {

@@ -19,15 +19,47 @@ namespace Daldevel.RemoteDesktopManager.Kernel
         private static DataSourceUserSettings userSettings;
         #endregion
 
+        #region Events
+        /// <summary>
+        /// Raised when another data source becomes the current one, unless DisableDataSourceChanged is set.
+        /// </summary>
+        public static event EventHandler DataSourceChanged;
+        #endregion
+
         #region Properties
         public static bool AllowDataSourceSettingsHistory => false;
 
         public static DataSourceSessionState CurrentSessionState => sessionStates.FirstOrDefault(s => s.DataSourceID == DataSource?.ID.ToString());
 
+        /// <summary>
+        /// The open data source. Once the list of the options is replaced (the data sources window), the one of the list with
+        /// the same ID takes its place; setting another one remembers it for the next start and raises DataSourceChanged.
+        /// </summary>
         public static BaseConnectionDataSource DataSource
         {
-            get => dataSource ?? (dataSource = GetDefaultDataSource());
-            set => dataSource = value;
+            get
+            {
+                if (dataSource != null && Array.IndexOf(OptionService.OptionSensitive.DataSources, dataSource) < 0)
+                {
+                    dataSource = FindDataSource(dataSource.ID) ?? dataSource;
+                }
+
+                return dataSource ?? (dataSource = GetDefaultDataSource());
+            }
+            set
+            {
+                dataSource = value;
+                if (value == null)
+                {
+                    return;
+                }
+
+                OptionService.OptionExtension.LastDataSourceID = value.ID.ToString();
+                if (!DisableDataSourceChanged)
+                {
+                    DataSourceChanged?.Invoke(null, EventArgs.Empty);
+                }
+            }
         }
 
         /// <summary>
@@ -110,9 +142,12 @@ namespace Daldevel.RemoteDesktopManager.Kernel
             return DataSource;
         }
 
+        /// <summary>
+        /// The data source open at the last run, else the first of the options.
+        /// </summary>
         public static BaseConnectionDataSource GetDefaultDataSource()
         {
-            return DataSources.FirstOrDefault();
+            return FindDataSourceByDataSourceID(OptionService.OptionExtension.LastDataSourceID) ?? DataSources.FirstOrDefault();
         }
 
         public static string ProcessDataSourceSettingSerial()
@@ -226,6 +261,22 @@ namespace Daldevel.RemoteDesktopManager.Kernel
         public static bool IsWebUISupported(SecurityManagementOpenMode mode)
         {
             return DataSource?.Security?.IsWebUISupported(mode) ?? false;
+        }
+
+        /// <summary>
+        /// Whether the entry's password is one of the forbidden passwords of the open data source's settings.
+        /// </summary>
+        public static bool IsForbiddenPassword(Connection connection)
+        {
+            string password = connection == null ? null : ConnectionService.CredentialsOf(connection).Password;
+            DataSourceSettings settings = DataSource?.Engine.DataSourceSettings;
+            if (string.IsNullOrEmpty(password) || settings?.ForbiddenPasswords == null)
+            {
+                return false;
+            }
+
+            var comparison = settings.ForbiddenPasswordsCaseSensitive ? StringComparison.Ordinal : StringComparison.OrdinalIgnoreCase;
+            return settings.ForbiddenPasswords.Any(forbidden => string.Equals(forbidden, password, comparison));
         }
 
         /// <summary>

@@ -58,6 +58,7 @@ namespace Daldevel.RemoteDesktopManager.Properties
         public static string TheNewPasswordIsInvalid => "The new password is invalid.";
         public static string TheNewPasswordIsTheSameAsTheOldPasswordPleaseEnterADifferentPassword => "The new password is the same as the old password. Please enter a different password.";
         public static string ThePasswordDoesNotMeetThePasswordTemplateRequirements => "The password does not meet the password template requirements.";
+        public static string ThisPasswordIsForbiddenPleaseChooseADifferentPassword => "This password is forbidden by the data source's password policy. Please choose a different password.";
         public static string ThisPasswordHasBeenPwnedPleaseChooseADifferentPassword => "This password has been pwned. Please choose a different password.";
         public static string UnableToCheckForPwnedPasswordPleaseCheckYourInternetSettingsOrDisableThePwnedCheck => "Unable to check for pwned password. Please check your internet settings or disable the pwned check.";
         public static string TheConfirmedPasswordDoesNotMatch => "The confirmed password does not match.";

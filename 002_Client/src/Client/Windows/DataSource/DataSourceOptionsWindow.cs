@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using Client.Helpers;
@@ -8,7 +9,8 @@ using Gtk;
 namespace Client.Windows.DataSource
 {
     /// <summary>
-    /// The list of the data sources: the one selected becomes the current one, a data source can be taken off the list.
+    /// The list of the data sources: the one selected becomes the current one; a data source of a kind that the program holds
+    /// (SQLite, Daldevel Server, Hub) is added or edited with the view of its kind, or taken off the list.
     /// </summary>
     public class DataSourceOptionsWindow : BaseModalDialog
     {
@@ -21,7 +23,18 @@ namespace Client.Windows.DataSource
         #region Variables
         [Builder.Object] private readonly ListStore storeDataSources;
         [Builder.Object] private readonly TreeView tvDataSources;
+        [Builder.Object] private readonly ComboBoxText cbType;
         private readonly List<BaseConnectionDataSource> dataSources;
+
+        /// <summary>
+        /// The kinds offered to add, in the order of the list of kinds.
+        /// </summary>
+        private static readonly Func<BaseConnectionDataSource>[] NewDataSources =
+        {
+            () => new SQLiteConnectionDataSource(),
+            () => new RDMSConnectionDataSource(),
+            () => new HubConnectionDataSource(),
+        };
         #endregion
 
         #region Constructors
@@ -37,7 +50,7 @@ namespace Client.Windows.DataSource
             this.dataSources = OptionManager.OptionSensitive.DataSourceList.Select(d => d.Clone()).ToList();
             foreach (BaseConnectionDataSource dataSource in this.dataSources)
             {
-                TreeIter iter = this.storeDataSources.AppendValues(dataSource.Name ?? string.Empty, dataSource.DataSourceType.ToString(), dataSource.ID.ToString());
+                TreeIter iter = this.storeDataSources.AppendValues(dataSource.Name ?? string.Empty, dataSource.TypeName, dataSource.ID.ToString());
                 if (DataSourceManager.DataSource != null && dataSource.ID == DataSourceManager.DataSource.ID)
                 {
                     this.tvDataSources.Selection.SelectIter(iter);
@@ -64,7 +77,57 @@ namespace Client.Windows.DataSource
         public BaseConnectionDataSource[] DataSources => this.dataSources.ToArray();
         #endregion
 
+        #region Methods
+        /// <summary>
+        /// Runs the window that edits the data source with the view of its kind; true once OK kept what was typed.
+        /// </summary>
+        private static bool Edit(BaseConnectionDataSource dataSource)
+        {
+            var window = new DataSourceEditWindow(dataSource);
+            try
+            {
+                return window.Run() == (int)ResponseType.Ok;
+            }
+            finally
+            {
+                window.Destroy();
+            }
+        }
+        #endregion
+
         #region Event Handlers
+        private void OnButAddClicked(object sender, EventArgs e)
+        {
+            if (this.cbType.Active < 0)
+            {
+                return;
+            }
+
+            BaseConnectionDataSource dataSource = NewDataSources[this.cbType.Active]();
+            if (!Edit(dataSource))
+            {
+                return;
+            }
+
+            this.dataSources.Add(dataSource);
+            TreeIter iter = this.storeDataSources.AppendValues(dataSource.Name ?? string.Empty, dataSource.TypeName, dataSource.ID.ToString());
+            this.tvDataSources.Selection.SelectIter(iter);
+        }
+
+        private void OnButEditClicked(object sender, EventArgs e)
+        {
+            BaseConnectionDataSource dataSource = this.CurrentDataSource;
+            if (dataSource == null || !DataSourceEditWindow.CanEdit(dataSource) || !this.tvDataSources.Selection.GetSelected(out TreeIter iter))
+            {
+                return;
+            }
+
+            if (Edit(dataSource))
+            {
+                this.storeDataSources.SetValue(iter, COLUMN_NAME, dataSource.Name ?? string.Empty);
+            }
+        }
+
         private void OnButDeleteClicked(object sender, System.EventArgs e)
         {
             BaseConnectionDataSource dataSource = this.CurrentDataSource;

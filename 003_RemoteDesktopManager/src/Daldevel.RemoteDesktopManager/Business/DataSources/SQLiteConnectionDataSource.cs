@@ -116,6 +116,14 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             }
         }
 
+        /// <summary>
+        /// The security of the local file: no users, the one who opens it is its administrator.
+        /// </summary>
+        protected override SecuritySubDataSource CreateSecuritySubDataSource()
+        {
+            return new SQLiteSecuritySubDataSource();
+        }
+
         private static string Serialize(XmlSerializer serializer, object value)
         {
             using (var text = new StringWriter())

@@ -21,5 +21,10 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
         public bool FrmSelectTemplateUseCredentialsFromTemplate { get; set; }
 
         public string HttpBrowserLinkerApplicationKey { get; set; }
+
+        /// <summary>
+        /// The ID of the data source open at the last run, opened again at the start.
+        /// </summary>
+        public string LastDataSourceID { get; set; }
     }
 }

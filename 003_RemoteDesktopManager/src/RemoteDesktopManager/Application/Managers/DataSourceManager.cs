@@ -101,5 +101,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         internal static bool IsWebUISupported(SecurityManagementOpenMode mode) => DataSourceService.IsWebUISupported(mode);
 
         internal static bool CanSaveDataSourcePassword(BaseConnectionDataSource dataSource) => DataSourceService.CanSaveDataSourcePassword(dataSource);
+
+        internal static bool IsForbiddenPassword(Connection connection) => DataSourceService.IsForbiddenPassword(connection);
     }
 }

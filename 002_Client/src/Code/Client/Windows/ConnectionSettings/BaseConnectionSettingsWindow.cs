@@ -348,6 +348,12 @@ namespace Client.Windows.ConnectionSettings
                 }
             }
 
+            if (!error && DataSourceManager.IsForbiddenPassword(Connection))
+            {
+                UIManager.ShowErrorMessage(MsgResources.ThisPasswordIsForbiddenPleaseChooseADifferentPassword);
+                error = true;
+            }
+
             if (!error)
             {
                 Respond(Gtk.ResponseType.Accept);

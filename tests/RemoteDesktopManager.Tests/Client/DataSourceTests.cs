@@ -1,0 +1,110 @@
+using System;
+using System.IO;
+using System.Linq;
+using Daldevel.RemoteDesktopManager.Managers;
+using Client.Windows;
+using Client.Views.DataSourceSettings.PasswordManagementDataSourceSettings;
+using Client.Windows.ConnectionSettings;
+using Client.Windows.DataSource;
+using Daldevel.RemoteDesktopManager;
+using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Business.DataSources;
+using Xunit;
+
+namespace RemoteDesktopManager.Tests.Client
+{
+    /// <summary>
+    /// The data sources window of the started program: a data source added there and chosen opens in the main window.
+    /// </summary>
+    [Collection("Gtk")]
+    public class DataSourceTests : IDisposable
+    {
+        private readonly ProgramHome home = new ProgramHome();
+        private readonly string folder = Path.Combine(Path.GetTempPath(), "rdm-sources-" + Guid.NewGuid());
+
+        public void Dispose()
+        {
+            this.home.Dispose();
+            if (Directory.Exists(this.folder))
+            {
+                Directory.Delete(this.folder, true);
+            }
+        }
+
+        [Fact]
+        public void ASecondSQLiteDataSourceAddedInTheWindowAndChosenShowsItsEntriesInTheMainWindow()
+        {
+            var database = Path.Combine(this.folder, "Other.db");
+            new SQLiteConnectionDataSource { Database = database }.SaveConnection(Server("Other server"));
+            var window = this.home.Start(Server("Local server"));
+
+            ActionTests.RunInMainLoop(() => ModalAnswer.Answering<DataSourceOptionsWindow, DataSourceEditWindow>(
+                list => GLib.Idle.Add(() =>
+                {
+                    ModalAnswer.Call(list, "OnButAddClicked");
+                    list.Respond(Gtk.ResponseType.Accept);
+                    return false;
+                }),
+                edit =>
+                {
+                    ModalAnswer.Field<Gtk.Entry>(edit.View, "txtName").Text = "Other";
+                    ModalAnswer.Field<Gtk.Entry>(edit.View, "txtDatabase").Text = database;
+                    ModalAnswer.Call(edit, "OnButOkClicked");
+                },
+                () => ActionStateManager.DataSourcesState.Command(window)));
+
+            Assert.StartsWith("Other - ", window.Title);
+            Assert.Equal(new[] { "Other server" }, EngineNames());
+            window.Destroy();
+            UIManager.FrmMain = null;
+            var restarted = global::Client.Program.Start();
+            Assert.StartsWith("Other - ", restarted.Title);
+            restarted.Destroy();
+        }
+
+        [Fact]
+        public void AForbiddenPasswordSavedInTheDataSourceSettingsKeepsAnEntryWithItFromBeingSaved()
+        {
+            var entry = new Connection { Name = "Build server", Group = "Servers", Host = "build01", ConnectionType = ConnectionType.SSHShell };
+            entry.Terminal.Password = "Summer2024";
+            var window = this.home.Start(entry);
+
+            ActionTests.RunInMainLoop(() => ModalAnswer.Answering<DataSourceSettingsWindow>(
+                settings =>
+                {
+                    var page = ModalAnswer.Field<System.Collections.Generic.List<global::Client.Interfaces.ISettingPage>>(settings, "pages").OfType<ForbiddenPasswordsDataSourceSettingsView>().Single();
+                    ModalAnswer.Field<Gtk.TextView>(page, "txtForbiddenPasswords").Buffer.Text = "summer2024";
+                    settings.Respond(Gtk.ResponseType.Ok);
+                },
+                () => ActionStateManager.DatabaseSettingsState.Command(window)));
+            window.SelectConnection(entry);
+            ActionTests.RunInMainLoop(() => ModalAnswer.Answering<BaseConnectionSettingsWindow>(
+                edit => GLib.Idle.Add(() =>
+                {
+                    EntrySettingsWindowTests.NameField(edit).Text = "Renamed";
+                    ((Gtk.Button)edit.DefaultWidget).Click();
+                    if (edit.Visible)
+                    {
+                        edit.Respond(Gtk.ResponseType.Cancel);
+                    }
+
+                    return false;
+                }),
+                () => ActionStateManager.EditConnectionState.Command(window)));
+
+            Assert.Equal(new[] { "summer2024" }, new SQLiteConnectionDataSource { Database = ((SQLiteConnectionDataSource)DataSourceManager.DataSource).Database }.GetDataSourceSettings().ForbiddenPasswords);
+            Assert.Equal("Build server", Assert.Single(this.home.Stored()).Name);
+            window.Destroy();
+        }
+
+        private static string[] EngineNames()
+        {
+            return EngineCurrencyManager.DataSourceEngine.Connections.Select(c => c.Name).ToArray();
+        }
+
+        private static Connection Server(string name)
+        {
+            return new Connection { Name = name, Host = "host", ConnectionType = ConnectionType.RDPConfigured };
+        }
+    }
+}
