@@ -94,7 +94,7 @@ namespace Client.Windows.DataSource
                     this.pages.Add(editor);
                 }
 
-                this.notebook.AppendPage(new ScrolledWindow { permissions }, new Label("Permissions"));
+                this.AppendScrolled(permissions, "Permissions");
             }
 
             this.notebook.ShowAll();
@@ -102,8 +102,18 @@ namespace Client.Windows.DataSource
 
         private void AddPage(Widget page, string title)
         {
-            this.notebook.AppendPage(page, new Label(title));
+            this.AppendScrolled(page, title);
             this.pages.Add((ISettingPage)page);
+        }
+
+        /// <summary>
+        /// A page in a scrolled window, so that a wide or long page doesn't make the window bigger than the screen.
+        /// </summary>
+        private void AppendScrolled(Widget page, string title)
+        {
+            var scrolled = new ScrolledWindow();
+            scrolled.Add(page);
+            this.notebook.AppendPage(scrolled, new Label(title));
         }
         #endregion
 
