@@ -159,7 +159,11 @@ namespace Daldevel.RemoteDesktopManager.Kernel
         public static void AddConnection(BaseConnectionDataSource dataSource, Connection connection, bool isSharedTemplate, bool forceSharedConnection = false, bool skipPrivateVaultDataSourceCheck = false)
         {
             connection.SharedTemplate = isSharedTemplate;
-            dataSource.SaveConnection(connection);
+            if (!SaveOffline(dataSource, connection, OfflineAction.Add))
+            {
+                dataSource.SaveConnection(connection);
+            }
+
             dataSource.Engine.InternalConnectionList.Add(connection);
         }
 
@@ -274,7 +278,7 @@ namespace Daldevel.RemoteDesktopManager.Kernel
 
         public static bool DeleteConnection(BaseConnectionDataSource connectionDataSource, Connection connection)
         {
-            var deleted = connectionDataSource.DeleteConnection(connection);
+            var deleted = SaveOffline(connectionDataSource, connection, OfflineAction.Delete) || connectionDataSource.DeleteConnection(connection);
             connectionDataSource.Engine.InternalConnectionList.Remove(connection);
             return deleted;
         }
@@ -351,14 +355,22 @@ namespace Daldevel.RemoteDesktopManager.Kernel
         public static bool LoadConnections(BaseConnectionDataSource dataSource)
         {
             var engine = dataSource.Engine;
-            var connections = dataSource.GetConnections();
+            var offline = dataSource.SupportOfflineMode && dataSource.IsOffline;
+            var connections = offline ? OfflineManager.PreloadConnections(dataSource)?.ToArray() ?? new Connection[0] : dataSource.GetConnections();
             engine.Reset(true, true, false);
             foreach (var connection in connections)
             {
                 engine.InternalConnectionList.Add(connection);
             }
 
-            engine.DataSourceSettings = dataSource.GetDataSourceSettings();
+            engine.DataSourceSettings = offline ? OfflineManager.GetDataSourceSettings(engine) ?? new DataSourceSettings() : dataSource.GetDataSourceSettings();
+            if (dataSource.SupportOfflineMode && !offline)
+            {
+                // The offline cache keeps a copy of what was read and of the user's security and settings, for going offline.
+                OfflineManager.Merge(engine, connections);
+                OfflineManager.Save(dataSource);
+            }
+
             engine.IsLoaded = true;
             dataSource.IsReady = true;
             return true;
@@ -475,7 +487,11 @@ namespace Daldevel.RemoteDesktopManager.Kernel
         /// </summary>
         public static void SaveConnection(BaseConnectionDataSource connectionDataSource, Connection connection, Connection original = null, ConnectionDataSourceDestination destination = ConnectionDataSourceDestination.Private, bool refreshTreeWhenOffline = true, bool skipDataSourceDestination = false)
         {
-            connectionDataSource.SaveConnection(connection);
+            if (!SaveOffline(connectionDataSource, connection, null))
+            {
+                connectionDataSource.SaveConnection(connection);
+            }
+
             var list = connectionDataSource.Engine.InternalConnectionList;
             list.Remove(connection);
             list.Add(connection);
@@ -494,6 +510,25 @@ namespace Daldevel.RemoteDesktopManager.Kernel
             }
 
             return EngineCurrencyManager.DataSourceEngine?.FindConnection(connection.CredentialConnectionID) ?? connection;
+        }
+
+        /// <summary>
+        /// While the data source is offline, the change goes to its offline cache, to be synced on going online; true when it did.
+        /// </summary>
+        private static bool SaveOffline(BaseConnectionDataSource dataSource, Connection connection, OfflineAction? action)
+        {
+            if (!dataSource.SupportOfflineMode || !dataSource.IsOffline || dataSource != DataSourceService.DataSource)
+            {
+                return false;
+            }
+
+            if (action.HasValue)
+            {
+                connection.OfflineAction = action.Value;
+            }
+
+            OfflineManager.SyncWithOffline(connection, dataSource);
+            return true;
         }
 
         /// <summary>
