@@ -356,8 +356,15 @@ namespace Daldevel.RemoteDesktopManager.Kernel
         {
             var engine = dataSource.Engine;
             var offline = dataSource.SupportOfflineMode && dataSource.IsOffline;
-            var connections = offline ? OfflineManager.PreloadConnections(dataSource)?.ToArray() ?? new Connection[0] : dataSource.GetConnections();
+            var connections = offline ? OfflineManager.PreloadConnections(dataSource)?.ToArray() : dataSource.GetConnections();
             engine.Reset(true, true, false);
+            if (connections == null)
+            {
+                // The data source couldn't be read (not reached, or the user cancelled): it shows no entries.
+                dataSource.IsReady = false;
+                return false;
+            }
+
             foreach (var connection in connections)
             {
                 engine.InternalConnectionList.Add(connection);
