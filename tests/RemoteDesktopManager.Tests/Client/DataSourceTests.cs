@@ -14,7 +14,8 @@ using Xunit;
 namespace RemoteDesktopManager.Tests.Client
 {
     /// <summary>
-    /// The data sources window of the started program: a data source added there and chosen opens in the main window.
+    /// The data sources of the started program: one added in the data sources window and chosen opens in the main window and
+    /// at the next start; a rule saved in the data source settings applies; changes made offline reach the data source online.
     /// </summary>
     [Collection("Gtk")]
     public class DataSourceTests : IDisposable

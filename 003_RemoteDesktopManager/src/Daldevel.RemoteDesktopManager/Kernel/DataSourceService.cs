@@ -39,7 +39,7 @@ namespace Daldevel.RemoteDesktopManager.Kernel
         {
             get
             {
-                if (dataSource != null && Array.IndexOf(OptionService.OptionSensitive.DataSources, dataSource) < 0)
+                if (dataSource != null && !OptionService.OptionSensitive.DataSourceList.Contains(dataSource))
                 {
                     dataSource = FindDataSource(dataSource.ID) ?? dataSource;
                 }
