@@ -138,6 +138,23 @@ namespace Client.Windows.DataSource
 
             this.dataSources.Remove(dataSource);
             this.storeDataSources.Remove(ref iter);
+
+            // The open data source stays chosen; once it is the one deleted, the first left takes its place.
+            string openID = DataSourceManager.DataSource?.ID.ToString();
+            TreeIter chosen = TreeIter.Zero;
+            this.storeDataSources.Foreach((model, path, row) =>
+            {
+                if (chosen.Equals(TreeIter.Zero) || (string)model.GetValue(row, COLUMN_ID) == openID)
+                {
+                    chosen = row;
+                }
+
+                return false;
+            });
+            if (!chosen.Equals(TreeIter.Zero))
+            {
+                this.tvDataSources.Selection.SelectIter(chosen);
+            }
         }
 
         private void OnTvDataSourcesRowActivated(object sender, RowActivatedArgs args)
