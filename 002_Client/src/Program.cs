@@ -38,7 +38,6 @@ namespace Client
             window.ShowAll();
             UIManager.AllPhasesInitialized = true;
             TrayiconManager.RefreshIndicator();
-            if (Environment.GetEnvironmentVariable("RDM_HANDCHECK") != null) { GLib.Timeout.Add(500, () => { foreach (var c in System.IO.Directory.GetFiles("/tmp/h19cmd")) { var t = System.IO.File.ReadAllText(c).Trim(); System.IO.File.Delete(c); if (t == "ds") Daldevel.RemoteDesktopManager.Managers.ActionStateManager.DataSourcesState.Command(window); if (t == "settings") Daldevel.RemoteDesktopManager.Managers.ActionManager.DataSourceSystemSettings(); if (t == "off") Daldevel.RemoteDesktopManager.Managers.ActionStateManager.GoOfflineState.Command(window); if (t == "on") Daldevel.RemoteDesktopManager.Managers.ActionStateManager.GoOnlineState.Command(window); } return true; }); }
             return window;
         }
 
