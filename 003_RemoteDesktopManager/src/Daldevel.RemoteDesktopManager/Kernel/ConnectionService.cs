@@ -159,7 +159,11 @@ namespace Daldevel.RemoteDesktopManager.Kernel
         public static void AddConnection(BaseConnectionDataSource dataSource, Connection connection, bool isSharedTemplate, bool forceSharedConnection = false, bool skipPrivateVaultDataSourceCheck = false)
         {
             connection.SharedTemplate = isSharedTemplate;
-            dataSource.SaveConnection(connection);
+            if (!SaveOffline(dataSource, connection, OfflineAction.Add))
+            {
+                dataSource.SaveConnection(connection);
+            }
+
             if (connection.ConnectionType != ConnectionType.Root)
             {
                 dataSource.Engine.InternalConnectionList.Add(connection);
@@ -277,7 +281,7 @@ namespace Daldevel.RemoteDesktopManager.Kernel
 
         public static bool DeleteConnection(BaseConnectionDataSource connectionDataSource, Connection connection)
         {
-            var deleted = connectionDataSource.DeleteConnection(connection);
+            var deleted = SaveOffline(connectionDataSource, connection, OfflineAction.Delete) || connectionDataSource.DeleteConnection(connection);
             connectionDataSource.Engine.InternalConnectionList.Remove(connection);
             return deleted;
         }
@@ -354,8 +358,16 @@ namespace Daldevel.RemoteDesktopManager.Kernel
         public static bool LoadConnections(BaseConnectionDataSource dataSource)
         {
             var engine = dataSource.Engine;
-            var connections = dataSource.GetConnections();
+            var offline = dataSource.SupportOfflineMode && dataSource.IsOffline;
+            var connections = offline ? OfflineManager.PreloadConnections(dataSource)?.ToArray() : dataSource.GetConnections();
             engine.Reset(true, true, false);
+            if (connections == null)
+            {
+                // The data source couldn't be read (not reached, or the user cancelled): it shows no entries.
+                dataSource.IsReady = false;
+                return false;
+            }
+
             foreach (var connection in connections)
             {
                 if (connection.ConnectionType == ConnectionType.Root)
@@ -367,7 +379,14 @@ namespace Daldevel.RemoteDesktopManager.Kernel
                 engine.InternalConnectionList.Add(connection);
             }
 
-            engine.DataSourceSettings = dataSource.GetDataSourceSettings();
+            engine.DataSourceSettings = offline ? OfflineManager.GetDataSourceSettings(engine) ?? new DataSourceSettings() : dataSource.GetDataSourceSettings();
+            if (dataSource.SupportOfflineMode && !offline)
+            {
+                // The offline cache keeps a copy of what was read and of the user's security and settings, for going offline.
+                OfflineManager.Merge(engine, connections);
+                OfflineManager.Save(dataSource);
+            }
+
             engine.IsLoaded = true;
             dataSource.IsReady = true;
             return true;
@@ -484,7 +503,11 @@ namespace Daldevel.RemoteDesktopManager.Kernel
         /// </summary>
         public static void SaveConnection(BaseConnectionDataSource connectionDataSource, Connection connection, Connection original = null, ConnectionDataSourceDestination destination = ConnectionDataSourceDestination.Private, bool refreshTreeWhenOffline = true, bool skipDataSourceDestination = false)
         {
-            connectionDataSource.SaveConnection(connection);
+            if (!SaveOffline(connectionDataSource, connection, null))
+            {
+                connectionDataSource.SaveConnection(connection);
+            }
+
             if (connection.ConnectionType == ConnectionType.Root)
             {
                 return;
@@ -511,9 +534,28 @@ namespace Daldevel.RemoteDesktopManager.Kernel
         }
 
         /// <summary>
+        /// While the data source is offline, the change goes to its offline cache, to be synced on going online; true when it did.
+        /// </summary>
+        private static bool SaveOffline(BaseConnectionDataSource dataSource, Connection connection, OfflineAction? action)
+        {
+            if (!dataSource.SupportOfflineMode || !dataSource.IsOffline || dataSource != DataSourceService.DataSource)
+            {
+                return false;
+            }
+
+            if (action.HasValue)
+            {
+                connection.OfflineAction = action.Value;
+            }
+
+            OfflineManager.SyncWithOffline(connection, dataSource);
+            return true;
+        }
+
+        /// <summary>
         /// The user name, password and domain of an entry, from where its kind keeps them.
         /// </summary>
-        private static (string UserName, string Password, string Domain) CredentialsOf(Connection source)
+        internal static (string UserName, string Password, string Domain) CredentialsOf(Connection source)
         {
             switch (source.ConnectionType)
             {
