@@ -94,7 +94,14 @@ namespace Daldevel.RemoteDesktopManager.Kernel
                 return;
             }
 
-            var repository = DataSourceService.DataSource?.Repository;
+            var dataSource = DataSourceService.DataSource;
+            if (dataSource != null && dataSource.IsLogged && dataSource.Security.IsRepositorySupported)
+            {
+                Repositories = dataSource.Security.GetRepositories() ?? new RepositoryEntity[0];
+                return;
+            }
+
+            var repository = dataSource?.Repository;
             Repositories = repository == null ? new RepositoryEntity[0] : new[] { repository };
         }
         #endregion

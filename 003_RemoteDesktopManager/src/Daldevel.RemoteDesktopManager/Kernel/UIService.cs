@@ -494,6 +494,16 @@ namespace Daldevel.RemoteDesktopManager.Kernel
                 return ShowSelectSecretServerEntry(credential, reader);
             }
         }
+
+        public static IRDMSLoginResult ShowRDMSLogin(string userName, string password, bool canChangeUserName)
+        {
+            return service?.ShowRDMSLogin(userName, password, canChangeUserName);
+        }
+
+        public static IRDMS2FLoginResult ShowRDMSTwoFactorLogin(TwoFactorInfo twoFactorInfo, bool showGoOffline, bool isTwoFactor, bool firstAttempt)
+        {
+            return service?.ShowRDMSTwoFactorLogin(twoFactorInfo, showGoOffline, isTwoFactor, firstAttempt);
+        }
         #endregion
 
         public static bool ControlPressed => service?.ControlPressed ?? false;

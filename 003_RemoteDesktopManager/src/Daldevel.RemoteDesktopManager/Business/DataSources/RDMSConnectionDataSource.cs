@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 
 namespace Daldevel.RemoteDesktopManager.Business.DataSources
 {
@@ -9,6 +10,17 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
     public class RDMSConnectionDataSource : BaseConnectionDataSource
     {
         public override DataSourceType DataSourceType => DataSourceType.RDMS;
+
+        public override bool IsAdvancedDataSource => true;
+
+        /// <summary>
+        /// Signed in: the server gave a token (after the two factor code where it asks for one).
+        /// </summary>
+        public override bool IsLogged => !string.IsNullOrEmpty(this.Client?.Token);
+
+        public override bool SupportLogOff => true;
+
+        public override bool SupportMyPersonalCredentials => true;
 
         [System.Xml.Serialization.XmlIgnore]
         public RDMSWebApiClient Client { get; set; }
@@ -166,7 +178,177 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             }
         }
 
-                public override Entities.TwoFactorEntity GetBaseUserTwoFactorEntity(Guid userID, TwoFactorAuthenticationType authenticationType)
+        /// <summary>
+        /// Signs in with the user name and password of the data source, asking for them (ShowRDMSLogin) where they are to be
+        /// prompted or missing, then for the two factor code (ShowRDMSTwoFactorLogin) when the server asks for one.
+        /// A refused sign-in says so and leaves the data source signed out; a cancelled one sets UserCancelled.
+        /// </summary>
+        public override void Login()
+        {
+            if (this.IsLogged || this.IsOffline)
+            {
+                return;
+            }
+
+            string userName = this.UserName;
+            string password = this.Password;
+            if (this.PromptForUserName || this.PromptForPassword || string.IsNullOrEmpty(userName) || string.IsNullOrEmpty(password))
+            {
+                var login = Kernel.UIService.ShowRDMSLogin(userName, password, this.PromptForUserName || string.IsNullOrEmpty(userName));
+                if (login == null || login.Canceled || login.GoOffline)
+                {
+                    this.UserCancelled = true;
+                    return;
+                }
+
+                userName = login.UserName;
+                password = login.Password;
+            }
+
+            this.Client = this.CreateClient();
+            if (!this.Client.Login(userName, password) && !(this.Client.LoginResult == ServerLoginResult.TwoFactorRequired && this.ValidateTwoFactor()))
+            {
+                if (!this.UserCancelled)
+                {
+                    Managers.UIManager.ShowErrorMessage(this.Client.LoginResult == ServerLoginResult.TwoFactorRequired ? Properties.MsgResources.TwoFactorValidationFailed : Properties.MsgResources.TheUserIsInvalid);
+                }
+
+                return;
+            }
+
+            this.UserCancelled = false;
+            this.LoggedUserName = userName;
+            if (!this.PromptForPassword)
+            {
+                this.Password = password;
+            }
+        }
+
+        public override void Logoff(bool resetCredentials = true)
+        {
+            try
+            {
+                if (this.IsLogged)
+                {
+                    this.Client.Logout();
+                }
+            }
+            catch (System.Net.WebException e)
+            {
+                Managers.LogManager.LogError(e);
+            }
+
+            this.Client = null;
+            this.LoggedUserName = null;
+            this.ResetUserCache();
+            if (resetCredentials && this.PromptForPassword)
+            {
+                this.Password = null;
+            }
+        }
+
+        /// <summary>
+        /// The entries of the current repository, signing in first; the repository is chosen when the one kept is not on the server.
+        /// </summary>
+        public override Connection[] GetConnections()
+        {
+            this.Login();
+            if (!this.IsLogged)
+            {
+                return new Connection[0];
+            }
+
+            var repository = this.ResolveRepository();
+            if (repository == null)
+            {
+                return new Connection[0];
+            }
+
+            var connections = this.Client.GetConnections(this.RepositoryID);
+            foreach (var connection in connections)
+            {
+                connection.RepositoryID = this.RepositoryID;
+            }
+
+            return connections;
+        }
+
+        public override bool? SaveConnection(Connection connection)
+        {
+            this.Login();
+            if (!this.IsLogged)
+            {
+                return false;
+            }
+
+            return this.Client.SaveConnection(this.RepositoryID, connection);
+        }
+
+        public override bool DeleteConnection(Connection connection)
+        {
+            this.Login();
+            return this.IsLogged && this.Client.DeleteConnection(this.RepositoryID, connection.ID);
+        }
+
+        protected override SecuritySubDataSource CreateSecuritySubDataSource()
+        {
+            return new RDMSSecuritySubDataSource();
+        }
+
+        /// <summary>
+        /// The repository of the server that RepositoryID names; when the server has no such repository, its only one, or the
+        /// one the user chooses among several (SelectRepositoryWindow); none when he cancels.
+        /// </summary>
+        private Entities.RepositoryEntity ResolveRepository()
+        {
+            var repositories = this.Client.GetRepositories() ?? new Entities.RepositoryEntity[0];
+            var repository = repositories.FirstOrDefault(r => string.Equals(r.ID.ToString(), this.RepositoryID, StringComparison.OrdinalIgnoreCase));
+            if (repository == null && repositories.Length == 1)
+            {
+                repository = repositories[0];
+            }
+            else if (repository == null && repositories.Length > 1)
+            {
+                var result = Kernel.UIService.Service?.ShowSelectRepository(repositories);
+                repository = result == null || result.Canceled ? null : result.Repository;
+            }
+
+            this.Repository = repository;
+            if (repository != null)
+            {
+                this.RepositoryID = repository.ID.ToString();
+            }
+
+            return repository;
+        }
+
+        /// <summary>
+        /// Asks for the two factor code until the server accepts one; false when the user cancels.
+        /// </summary>
+        private bool ValidateTwoFactor()
+        {
+            var twoFactorInfo = this.Client.TwoFactorInfo ?? new TwoFactorInfo();
+            bool firstAttempt = true;
+            while (true)
+            {
+                var answer = Kernel.UIService.ShowRDMSTwoFactorLogin(twoFactorInfo, false, true, firstAttempt);
+                if (answer == null || answer.Canceled)
+                {
+                    this.UserCancelled = true;
+                    return false;
+                }
+
+                twoFactorInfo.ValidationCode = answer.ValidationCode;
+                if (this.Client.Validate2fa(twoFactorInfo))
+                {
+                    return true;
+                }
+
+                firstAttempt = false;
+            }
+        }
+
+        public override Entities.TwoFactorEntity GetBaseUserTwoFactorEntity(Guid userID, TwoFactorAuthenticationType authenticationType)
         {
             return this.Client?.GetUserTwoFactorEntity(userID, authenticationType);
         }

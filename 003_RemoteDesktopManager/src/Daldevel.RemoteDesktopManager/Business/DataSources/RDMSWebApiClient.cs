@@ -1,8 +1,10 @@
 using System;
+using System.Linq;
 using System.Net;
 using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using Daldevel.RemoteDesktopManager.Business.Entities;
+using Daldevel.RemoteDesktopManager.Managers;
 using Newtonsoft.Json;
 
 namespace Daldevel.RemoteDesktopManager.Business.DataSources
@@ -28,6 +30,23 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         public string ServerUrl { get; }
 
         public string Token { get; set; }
+
+        /// <summary>
+        /// How the last sign-in ended: signed in, refused, or waiting for the two factor code.
+        /// </summary>
+        public ServerLoginResult LoginResult { get; private set; } = ServerLoginResult.Failed;
+
+        /// <summary>
+        /// The second factor that the server asks for after the password (its kind and the account it was sent to); none when it asks for none.
+        /// </summary>
+        public TwoFactorInfo TwoFactorInfo { get; private set; }
+        #endregion
+
+        #region Members
+        /// <summary>
+        /// The token of a sign-in that waits for its two factor code; it becomes <see cref="Token"/> once the code is accepted.
+        /// </summary>
+        private string twoFactorToken;
         #endregion
 
         #region Methods
@@ -59,7 +78,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         {
             try
             {
-                return this.Post<bool>("api/security/send2facode", new { });
+                return this.PostAs<bool>(this.twoFactorToken, "api/security/send2facode", new { });
             }
             catch (WebException)
             {
@@ -67,16 +86,27 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             }
         }
 
+        /// <summary>
+        /// Sends the two factor code of the sign-in that waits for it; the sign-in is complete (the token kept) when the server accepts it.
+        /// </summary>
         public bool Validate2fa(TwoFactorInfo twoFactorInfo)
         {
             try
             {
-                return this.Post<bool>("api/security/validate2fa", twoFactorInfo);
+                if (!this.PostAs<bool>(this.twoFactorToken, "api/security/validate2fa", twoFactorInfo))
+                {
+                    return false;
+                }
             }
             catch (WebException)
             {
                 return false;
             }
+
+            this.Token = this.twoFactorToken;
+            this.twoFactorToken = null;
+            this.LoginResult = ServerLoginResult.Succeed;
+            return true;
         }
 
         /// <summary>
@@ -116,18 +146,110 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         /// </summary>
         public bool Login(string userName, string password)
         {
-            this.Token = this.Post<string>("api/login", new { UserName = userName, Password = password });
+            this.Token = null;
+            this.twoFactorToken = null;
+            var answer = this.Post<LoginAnswer>("api/login", new { UserName = userName, Password = password });
+            this.LoginResult = answer?.Result ?? ServerLoginResult.Failed;
+            this.TwoFactorInfo = answer?.TwoFactor;
+            if (this.LoginResult == ServerLoginResult.TwoFactorRequired)
+            {
+                this.twoFactorToken = answer.Token;
+            }
+            else if (this.LoginResult == ServerLoginResult.Succeed)
+            {
+                this.Token = answer.Token;
+            }
+
             return !string.IsNullOrEmpty(this.Token);
+        }
+
+        /// <summary>
+        /// Ends the session on the server and forgets its token.
+        /// </summary>
+        public void Logout()
+        {
+            try
+            {
+                this.Post<bool>("api/logout", new { });
+            }
+            finally
+            {
+                this.Token = null;
+            }
+        }
+
+        /// <summary>
+        /// The entries of the repository <paramref name="repositoryID"/>.
+        /// </summary>
+        public Connection[] GetConnections(string repositoryID)
+        {
+            var entries = this.Post<string[]>("api/repository/" + repositoryID + "/connections", new { }) ?? new string[0];
+            return entries.Select(entry => (Connection)SerializationManager.LoadObjectFromString(entry, typeof(Connection))).ToArray();
+        }
+
+        /// <summary>
+        /// Adds or replaces the entry in the repository <paramref name="repositoryID"/>.
+        /// </summary>
+        public bool SaveConnection(string repositoryID, Connection connection)
+        {
+            return this.Post<bool>("api/repository/" + repositoryID + "/connection/save", new { ID = connection.ID, Data = SerializationManager.SaveObjectToString(connection) });
+        }
+
+        public bool DeleteConnection(string repositoryID, Guid connectionID)
+        {
+            return this.Post<bool>("api/repository/" + repositoryID + "/connection/" + connectionID + "/delete", new { });
+        }
+
+        /// <summary>
+        /// The signed-in user.
+        /// </summary>
+        public UserEntity GetCurrentUser()
+        {
+            return this.Post<UserAnswer>("api/security/me", new { })?.ToUser();
+        }
+
+        /// <summary>
+        /// The users of the server (an administrator's call).
+        /// </summary>
+        public UserEntity[] GetUsers()
+        {
+            return (this.Post<UserAnswer[]>("api/security/users", new { }) ?? new UserAnswer[0]).Select(user => user.ToUser()).ToArray();
+        }
+
+        /// <summary>
+        /// Adds (with its password) or updates the user; an empty password keeps the one it has.
+        /// </summary>
+        public bool SaveUser(UserEntity user, bool isUpdate, string password)
+        {
+            return this.Post<bool>("api/security/user/save", new
+            {
+                ID = user.ID,
+                Name = user.UserSecurity.Name,
+                IsAdministrator = user.UserSecurity.IsAdministrator,
+                IsUpdate = isUpdate,
+                Password = password,
+                Xml = SerializationManager.SaveObjectToString(user)
+            });
+        }
+
+        public bool DeleteUser(Guid userID)
+        {
+            return this.Post<bool>("api/security/user/" + userID + "/delete", new { });
         }
 
         private T Post<T>(string path, object body)
         {
+            return this.PostAs<T>(this.Token, path, body);
+        }
+
+        private T PostAs<T>(string token, string path, object body)
+        {
             using (WebClient webClient = new CertificateWebClient(this.ClientCertificateThumbprint) { Encoding = Encoding.UTF8 })
             {
                 webClient.Headers[HttpRequestHeader.ContentType] = "application/json";
-                if (!string.IsNullOrEmpty(this.Token))
+                if (!string.IsNullOrEmpty(token))
                 {
-                    webClient.Headers[HttpRequestHeader.Authorization] = "Bearer " + this.Token;
+                    webClient.Headers[HttpRequestHeader.Authorization] = "Bearer " + token;
                 }
 
                 string answer = webClient.UploadString(this.ServerUrl + "/" + path, JsonConvert.SerializeObject(body));
@@ -137,6 +259,37 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         #endregion
 
         #region Nested types
+        private class LoginAnswer
+        {
+            public ServerLoginResult Result { get; set; } = ServerLoginResult.Failed;
+
+            public string Token { get; set; }
+
+            public TwoFactorInfo TwoFactor { get; set; }
+        }
+
+        private class UserAnswer
+        {
+            public Guid ID { get; set; }
+
+            public bool IsAdministrator { get; set; }
+
+            public string Name { get; set; }
+
+            public string Xml { get; set; }
+
+            public UserEntity ToUser()
+            {
+                var user = string.IsNullOrEmpty(this.Xml) ? new UserEntity() : (UserEntity)SerializationManager.LoadObjectFromString(this.Xml, typeof(UserEntity));
+                user.UserSecurity.ID = this.ID;
+                user.UserAccount.ID = this.ID;
+                user.UserSecurity.Name = this.Name;
+                user.UserSecurity.IsAdministrator = this.IsAdministrator;
+                user.IsAdministrator = this.IsAdministrator;
+                return user;
+            }
+        }
+
         private class CertificateWebClient : WebClient
         {
             private readonly string thumbprint;

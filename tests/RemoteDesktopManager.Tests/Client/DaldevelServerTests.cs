@@ -1,0 +1,148 @@
+using System;
+using System.Linq;
+using Client.Views.Controls;
+using Client.Views.Management.User;
+using Client.Windows;
+using Client.Windows.ConnectionSettings;
+using Client.Windows.Management;
+using Client.Windows.Management.User;
+using Client.Windows.RDMS;
+using Daldevel.RemoteDesktopManager;
+using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Business.DataSources;
+using Daldevel.RemoteDesktopManager.Managers;
+using Newtonsoft.Json.Linq;
+using Xunit;
+using static RemoteDesktopManager.Tests.Client.ModalAnswer;
+
+namespace RemoteDesktopManager.Tests.Client
+{
+    /// <summary>
+    /// A Daldevel Server data source opened in the started program against the stand-in server (stubs/DaldevelServers).
+    /// </summary>
+    [Collection("Gtk")]
+    public class DaldevelServerTests : IDisposable
+    {
+        private static readonly string Repository = Guid.Empty.ToString();
+
+        private readonly ProgramHome home = new ProgramHome();
+        private StandInServer server;
+
+        public void Dispose()
+        {
+            this.home.Dispose();
+            this.server?.Dispose();
+        }
+
+        [Fact]
+        public void AnEntryAddedFromTheMenuIsSavedOnTheServerAndShownWhenTheDataSourceIsOpenedAgain()
+        {
+            var window = this.Open("admin", "Adm1n-pass");
+
+            ActionTests.RunInMainLoop(() => Answering<AddConnectionWindow, ConnectionCredentialsSettingsWindow>(
+                add => add.Respond(Gtk.ResponseType.Accept),
+                settings => ActionTests.Save(settings, "Domain admin"),
+                () => ActionTests.Menu(window, "mnuAddCredential").Activate()));
+
+            var stored = SerializationManager.LoadObjectFromString<Connection>((string)Assert.Single(this.server.Data["entries"][Repository].Values()));
+            Assert.Equal("Domain admin", stored.Name);
+            ConnectionManager.DataSource = new RDMSConnectionDataSource { Name = "Team server", Server = this.server.Url, UserName = "admin", Password = "Adm1n-pass" };
+            window.RefreshDataSources();
+            Assert.Contains(EngineCurrencyManager.DataSourceEngine.Connections, c => c.ID == stored.ID && c.Name == "Domain admin");
+            window.Destroy();
+        }
+
+        // The server asks jdoe for the code it "mails" (its outbox); a wrong code is asked for again, the right one signs in.
+        [Fact]
+        public void TheSignInWaitsForTheTwoFactorCodeThatTheServerSent()
+        {
+            this.server = new StandInServer("server", Data());
+            this.home.Start().Destroy();
+            var dataSource = new RDMSConnectionDataSource { Server = this.server.Url, UserName = "jdoe", Password = "Jd0e-pass" };
+            string code = null;
+
+            Answering<RDMS2FAWindow, RDMS2FAWindow>(
+                wrong =>
+                {
+                    code = (string)this.server.Data["outbox"].Last["Code"];
+                    wrong.ValidationCode = code == "000000" ? "111111" : "000000";
+                    Call(wrong, "OnOk");
+                },
+                right =>
+                {
+                    right.ValidationCode = code;
+                    Call(right, "OnOk");
+                },
+                dataSource.Login);
+
+            Assert.True(dataSource.IsLogged);
+            Assert.Equal("jdoe", dataSource.Security.GetUser().UserSecurity.Name);
+        }
+
+        [Fact]
+        public void AWrongPasswordLeavesTheDataSourceSignedOutWithoutEntries()
+        {
+            MainWindow window = null;
+            Answering<Gtk.MessageDialog>(message => message.Respond(Gtk.ResponseType.Ok), () => window = this.Open("admin", "wrong", new Connection { Name = "Build server" }));
+
+            Assert.False(ConnectionManager.DataSource.IsLogged);
+            Assert.Empty(EngineCurrencyManager.DataSourceEngine.Connections);
+            window.Destroy();
+        }
+
+        // The users page of the window is for a registered Enterprise edition (none here): Users opens the window without it;
+        // the users view itself lists the server's users and adds one there.
+        [Fact]
+        public void UsersOpensTheSecurityWindowWithoutItsEnterprisePageAndTheUsersViewAddsAUserOnTheServer()
+        {
+            var window = this.Open("admin", "Adm1n-pass");
+            Assert.True(SecurityManager.HasSecurityManagement());
+            Gtk.Widget[] pages = null;
+            Answering<UserAndSecurityManagementWindow>(security =>
+            {
+                pages = Field<Gtk.Stack>(security, "stack").Children;
+                security.Respond(Gtk.ResponseType.Cancel);
+            }, ActionManager.UsersManagement);
+            Assert.Empty(pages);
+
+            var view = new UsersView(new CurrentDataSourceSecurityManager());
+            Assert.Equal(2, Field<Gtk.ListStore>(view, "storeUsers").IterNChildren());
+            Answering<UserInfoWindow>(user =>
+            {
+                var general = Field<UserGeneralSettingsView>(user, "userGeneralSettingsView");
+                Field<Gtk.Entry>(general, "txtUserName").Text = "jsmith";
+                Field<PasswordEntry>(general, "txtPassword").Password = "Secret-123";
+                Call(user, "OnOk");
+            }, () => Field<Gtk.Button>(view, "butAddUser").Click());
+
+            Assert.Contains(this.server.Data["users"], u => (string)u["Name"] == "jsmith" && (string)u["Password"] == "Secret-123");
+            Assert.Equal(3, Field<Gtk.ListStore>(view, "storeUsers").IterNChildren());
+            view.Destroy();
+            window.Destroy();
+        }
+
+        private static JObject Data(params Connection[] entries)
+        {
+            return new JObject
+            {
+                ["users"] = new JArray(
+                    new JObject { ["ID"] = Guid.NewGuid().ToString(), ["Name"] = "admin", ["Password"] = "Adm1n-pass", ["IsAdministrator"] = true },
+                    new JObject { ["ID"] = Guid.NewGuid().ToString(), ["Name"] = "jdoe", ["Password"] = "Jd0e-pass", ["IsAdministrator"] = false, ["TwoFactor"] = "EMail" }),
+                ["repositories"] = new JArray(new JObject { ["ID"] = Repository, ["Name"] = "Default" }),
+                ["entries"] = new JObject { [Repository] = new JObject(entries.Select(e => new JProperty(e.ID.ToString(), SerializationManager.SaveObjectToString(e)))) }
+            };
+        }
+
+        /// <summary>
+        /// The started program switched to a Daldevel Server data source over the stand-in holding the entries.
+        /// </summary>
+        private MainWindow Open(string userName, string password, params Connection[] entries)
+        {
+            this.server = new StandInServer("server", Data(entries));
+            var window = this.home.Start();
+            ConnectionManager.DataSource = new RDMSConnectionDataSource { Name = "Team server", Server = this.server.Url, UserName = userName, Password = password };
+            window.RefreshDataSources();
+            return window;
+        }
+    }
+}
