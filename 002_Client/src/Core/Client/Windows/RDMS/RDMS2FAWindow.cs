@@ -89,7 +89,7 @@ namespace Client.Windows.RDMS
 
         private static void SendConfigurationTwoFactorEmail(TwoFactorInfo info)
         {
-            if (ConnectionManager.DataSource.DataSourceType != DataSourceType.RemoteDesktopManager)
+            if (ConnectionManager.DataSource.DataSourceType != DataSourceType.RDMS)
             {
                 return;
             }
