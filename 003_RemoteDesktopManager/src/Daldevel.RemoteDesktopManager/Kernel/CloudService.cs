@@ -36,11 +36,15 @@ namespace Daldevel.RemoteDesktopManager.Kernel
             return GetLoginParameters(true);
         }
 
+        /// <summary>
+        /// The sign-in parameters: the authority that the options give (CloudAuthority), else the maker's production or test one.
+        /// </summary>
         public static DaldevelLoginAuthenticationParameters GetLoginParameters(bool forProduction)
         {
+            var authority = OptionService.Options.CloudAuthority;
             return new DaldevelLoginAuthenticationParameters
             {
-                Authority = forProduction ? ProductionAuthority : TestAuthority,
+                Authority = !string.IsNullOrWhiteSpace(authority) ? authority.Trim() : forProduction ? ProductionAuthority : TestAuthority,
                 ClientId = ClientId
             };
         }

@@ -126,12 +126,8 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
         private bool EnsureSignedIn()
         {
-            if (this.Client == null)
-            {
-                this.Client = this.CreateClient();
-            }
-
-            return !string.IsNullOrEmpty(this.Client.Token) || this.Client.Login(this.UserName, this.Password);
+            this.Login();
+            return this.IsLogged;
         }
 
         /// <summary>
@@ -406,7 +402,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             try
             {
                 var client = new RDMSWebApiClient(this.Server);
-                var loggedIn = client.Login(this.UserName, this.Password);
+                var loggedIn = client.Login(this.UserName, this.Password) || client.LoginResult == ServerLoginResult.TwoFactorRequired;
                 serverReached = true;
                 if (!loggedIn)
                 {

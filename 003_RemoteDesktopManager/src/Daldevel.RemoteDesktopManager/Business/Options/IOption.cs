@@ -196,5 +196,10 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
         string LockGoogleAuthenticatorKey { get; set; }
 
         string LockYubikey { get; set; }
+
+        /// <summary>
+        /// The OpenID Connect authority of the Daldevel account sign-in; the maker's own when empty.
+        /// </summary>
+        string CloudAuthority { get; set; }
     }
 }

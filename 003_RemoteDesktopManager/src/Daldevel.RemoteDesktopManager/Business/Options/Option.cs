@@ -246,5 +246,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
         public string LockGoogleAuthenticatorKey { get; set; }
 
         public string LockYubikey { get; set; }
+
+        public string CloudAuthority { get; set; }
     }
 }
