@@ -90,6 +90,24 @@ namespace RemoteDesktopManager.Tests.Client
             window.Destroy();
         }
 
+        [Fact]
+        public void AServerThatCantBeReachedIsReportedAndLeavesTheProgramWithoutEntries()
+        {
+            var window = this.home.Start();
+            string message = null;
+            ConnectionManager.DataSource = new RDMSConnectionDataSource { Server = "http://127.0.0.1:1", UserName = "admin", Password = "Adm1n-pass" };
+            Answering<Gtk.MessageDialog>(dialog =>
+            {
+                message = dialog.Text;
+                dialog.Respond(Gtk.ResponseType.Ok);
+            }, window.RefreshDataSources);
+
+            Assert.False(string.IsNullOrEmpty(message));
+            Assert.False(ConnectionManager.DataSource.IsLogged);
+            Assert.Empty(EngineCurrencyManager.DataSourceEngine.Connections);
+            window.Destroy();
+        }
+
         // The users page of the window is for a registered Enterprise edition (none here): Users opens the window without it;
         // the users view itself lists the server's users and adds one there.
         [Fact]

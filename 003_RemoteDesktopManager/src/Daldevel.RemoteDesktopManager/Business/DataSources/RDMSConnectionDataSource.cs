@@ -202,7 +202,19 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             }
 
             this.Client = this.CreateClient();
-            if (!this.Client.Login(userName, password) && !(this.Client.LoginResult == ServerLoginResult.TwoFactorRequired && this.ValidateTwoFactor()))
+            bool loggedIn;
+            try
+            {
+                loggedIn = this.Client.Login(userName, password) || (this.Client.LoginResult == ServerLoginResult.TwoFactorRequired && this.ValidateTwoFactor());
+            }
+            catch (System.Net.WebException e)
+            {
+                Managers.LogManager.LogError(e);
+                Managers.UIManager.ShowErrorMessage(this.GetConnectionErrorMessage(e));
+                return;
+            }
+
+            if (!loggedIn)
             {
                 if (!this.UserCancelled)
                 {
@@ -254,13 +266,23 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                 return new Connection[0];
             }
 
-            var repository = this.ResolveRepository();
-            if (repository == null)
+            Connection[] connections;
+            try
             {
+                if (this.ResolveRepository() == null)
+                {
+                    return new Connection[0];
+                }
+
+                connections = this.Client.GetConnections(this.RepositoryID);
+            }
+            catch (System.Net.WebException e)
+            {
+                Managers.LogManager.LogError(e);
+                Managers.UIManager.ShowErrorMessage(this.GetConnectionErrorMessage(e));
                 return new Connection[0];
             }
 
-            var connections = this.Client.GetConnections(this.RepositoryID);
             foreach (var connection in connections)
             {
                 connection.RepositoryID = this.RepositoryID;
@@ -277,7 +299,16 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                 return false;
             }
 
-            return this.Client.SaveConnection(this.RepositoryID, connection);
+            try
+            {
+                return this.Client.SaveConnection(this.RepositoryID, connection);
+            }
+            catch (System.Net.WebException e)
+            {
+                Managers.LogManager.LogError(e);
+                Managers.UIManager.ShowErrorMessage(this.GetConnectionErrorMessage(e));
+                return false;
+            }
         }
 
         public override bool DeleteConnection(Connection connection)
