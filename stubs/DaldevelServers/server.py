@@ -3,7 +3,7 @@
 
 It is not the real server: it answers exactly the calls that RDMSWebApiClient makes (sign-in with an optional two
 factor code "sent by e-mail", that is written to the data file's outbox and to standard output; repositories; entries
-kept as the client's XML; users), listens on 127.0.0.1 only and keeps its data in one small JSON file.
+kept as the client's XML; users and their passwords), listens on 127.0.0.1 only and keeps its data in one small JSON file.
 
     python3 stubs/DaldevelServers/server.py server PORT DATA.json
 
@@ -129,6 +129,11 @@ def rdms(data, path, body, token):
         return True, entries.pop(match.group(3).lower(), None) is not None
     if path == "api/security/me":
         return False, public_user(me)
+    if path == "api/security/changepassword":
+        if not body.get("NewPassword") or me["Password"] != body.get("OldPassword"):
+            return False, False
+        me["Password"] = body["NewPassword"]
+        return True, True
     if not me["IsAdministrator"]:
         raise Refused(403)
     if path == "api/security/users":

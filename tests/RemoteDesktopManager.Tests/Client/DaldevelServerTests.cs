@@ -4,6 +4,7 @@ using Client.Views.Controls;
 using Client.Views.Management.User;
 using Client.Windows;
 using Client.Windows.ConnectionSettings;
+using Client.Windows.Login;
 using Client.Windows.Management;
 using Client.Windows.Management.User;
 using Client.Windows.RDMS;
@@ -136,6 +137,27 @@ namespace RemoteDesktopManager.Tests.Client
             Assert.Contains(this.server.Data["users"], u => (string)u["Name"] == "jsmith" && (string)u["Password"] == "Secret-123");
             Assert.Equal(3, Field<Gtk.ListStore>(view, "storeUsers").IterNChildren());
             view.Destroy();
+            window.Destroy();
+        }
+
+        // The old password is checked by the server; the new one is the one it then keeps. OK runs outside the answer, so that
+        // the message it shows ("your new password is now active") is answered too.
+        [Fact]
+        public void ChangePasswordChangesTheSignedInUsersPasswordOnTheServer()
+        {
+            var window = this.Open("admin", "Adm1n-pass");
+            Answering<ChangePasswordWindow>(change =>
+            {
+                Field<PasswordEntry>(change, "txtOldPassword").Password = "Adm1n-pass";
+                Field<PasswordEntry>(change, "txtNewPassword").Password = Field<PasswordEntry>(change, "txtConfirmPassword").Password = "N3w-Adm1n-pass";
+                GLib.Idle.Add(() =>
+                {
+                    Call(change, "OnOk");
+                    return false;
+                });
+            }, ActionManager.ChangePassword);
+
+            Assert.Equal("N3w-Adm1n-pass", (string)this.server.Data["users"].First(u => (string)u["Name"] == "admin")["Password"]);
             window.Destroy();
         }
 

@@ -30,12 +30,46 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
         public override bool IsResetPasswordAllowed => true;
 
+        public override bool IsChangePasswordAllowed => true;
+
         public override bool IsSystemAdministrator => this.GetUser()?.IsAdministrator ?? false;
 
         private RDMSConnectionDataSource Server => this.DataSource as RDMSConnectionDataSource;
         #endregion
 
         #region Methods
+        /// <summary>
+        /// Changes the password of the signed-in user (none given, or himself) after the server checks his old one; another
+        /// user's password is set anew by an administrator.
+        /// </summary>
+        public override bool ChangePassword(UserEntity user, System.Security.SecureString oldPassword, System.Security.SecureString newPassword, ref string message)
+        {
+            if (!this.SignedIn())
+            {
+                return false;
+            }
+
+            var current = this.GetUser();
+            var password = Daldevel.Utils.StringUtils.FromSecureString(newPassword);
+            if (user != null && user.ID != current?.ID)
+            {
+                return this.ResetPassword(user, password);
+            }
+
+            if (!this.Server.Client.ChangePassword(Daldevel.Utils.StringUtils.FromSecureString(oldPassword), password))
+            {
+                message = Properties.MsgResources.InvalidPasswordEntered;
+                return false;
+            }
+
+            if (!string.IsNullOrEmpty(this.Server.Password))
+            {
+                this.Server.Password = password;
+            }
+
+            return true;
+        }
+
         public override bool DeleteUser(UserEntity user)
         {
             return this.SignedIn() && this.Server.Client.DeleteUser(user.ID);

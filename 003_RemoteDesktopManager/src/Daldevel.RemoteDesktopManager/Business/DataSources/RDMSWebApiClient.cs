@@ -232,6 +232,14 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             });
         }
 
+        /// <summary>
+        /// Changes the signed-in user's own password; false when the old one is wrong.
+        /// </summary>
+        public bool ChangePassword(string oldPassword, string newPassword)
+        {
+            return this.Post<bool>("api/security/changepassword", new { OldPassword = oldPassword, NewPassword = newPassword });
+        }
+
         public bool DeleteUser(Guid userID)
         {
             return this.Post<bool>("api/security/user/" + userID + "/delete", new { });
