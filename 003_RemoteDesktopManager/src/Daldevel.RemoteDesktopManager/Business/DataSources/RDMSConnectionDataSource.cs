@@ -20,8 +20,6 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
         public override bool SupportLogOff => true;
 
-        public override bool SupportMyPersonalCredentials => true;
-
         [System.Xml.Serialization.XmlIgnore]
         public RDMSWebApiClient Client { get; set; }
 
