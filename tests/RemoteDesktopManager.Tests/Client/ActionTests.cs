@@ -133,7 +133,7 @@ namespace RemoteDesktopManager.Tests.Client
             menu.Destroy();
         }
 
-        private static void Save(BaseConnectionSettingsWindow settings, string name)
+        internal static void Save(BaseConnectionSettingsWindow settings, string name)
         {
             EntrySettingsWindowTests.NameField(settings).Text = name;
             ((Gtk.Button)settings.DefaultWidget).Click();
@@ -178,7 +178,7 @@ namespace RemoteDesktopManager.Tests.Client
             }
         }
 
-        private static Gtk.MenuItem Menu(MainWindow window, string name)
+        internal static Gtk.MenuItem Menu(MainWindow window, string name)
         {
             return ModalAnswer.Field<Gtk.MenuItem>(window, name);
         }
