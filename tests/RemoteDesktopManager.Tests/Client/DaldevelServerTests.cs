@@ -48,7 +48,6 @@ namespace RemoteDesktopManager.Tests.Client
             var stored = SerializationManager.LoadObjectFromString<Connection>((string)Assert.Single(this.server.Data["entries"][Repository].Values()));
             Assert.Equal("Domain admin", stored.Name);
             ConnectionManager.DataSource = new RDMSConnectionDataSource { Name = "Team server", Server = this.server.Url, UserName = "admin", Password = "Adm1n-pass" };
-            window.RefreshDataSources();
             Assert.Contains(EngineCurrencyManager.DataSourceEngine.Connections, c => c.ID == stored.ID && c.Name == "Domain admin");
             window.Destroy();
         }
@@ -96,12 +95,11 @@ namespace RemoteDesktopManager.Tests.Client
         {
             var window = this.home.Start();
             string message = null;
-            ConnectionManager.DataSource = new RDMSConnectionDataSource { Server = "http://127.0.0.1:1", UserName = "admin", Password = "Adm1n-pass" };
             Answering<Gtk.MessageDialog>(dialog =>
             {
                 message = dialog.Text;
                 dialog.Respond(Gtk.ResponseType.Ok);
-            }, window.RefreshDataSources);
+            }, () => ConnectionManager.DataSource = new RDMSConnectionDataSource { Server = "http://127.0.0.1:1", UserName = "admin", Password = "Adm1n-pass" });
 
             Assert.False(string.IsNullOrEmpty(message));
             Assert.False(ConnectionManager.DataSource.IsLogged);
@@ -181,7 +179,6 @@ namespace RemoteDesktopManager.Tests.Client
             this.server = new StandInServer("server", Data(entries));
             var window = this.home.Start();
             ConnectionManager.DataSource = new RDMSConnectionDataSource { Name = "Team server", Server = this.server.Url, UserName = userName, Password = password };
-            window.RefreshDataSources();
             return window;
         }
     }
