@@ -14,5 +14,7 @@ namespace Daldevel.RemoteDesktopManager
         Software,
         User,
         Wifi,
+        Bank,
+        Alarm,
     }
 }

@@ -117,7 +117,7 @@ namespace RemoteDesktopManager.Tests.Client
 
         private static Connection Server(string name)
         {
-            return new Connection { Name = name, Group = "Servers", Host = "build01", ConnectionType = ConnectionType.SSHShell };
+            return new Connection { Name = name, Group = "Servers", Terminal = { Host = "build01" }, ConnectionType = ConnectionType.SSHShell };
         }
 
         /// <summary>

@@ -63,6 +63,14 @@ namespace Client.Menus
 					mnuRenameConnection.Label = Daldevel.RemoteDesktopManager.Properties.UIResources.mnuRenameConnection;
 				}
 			}
+
+			var refactoringMenu = new RefactoringMenu(source, state);
+			if (refactoringMenu.Children.Length > 0)
+			{
+				var mnuRefactoring = new MenuItem(Daldevel.RemoteDesktopManager.Properties.UIResources.mnuRefactoring) { Name = "mnuRefactoring", Submenu = refactoringMenu };
+				mnuRefactoring.Show();
+				Append(mnuRefactoring);
+			}
 		}
 
 		[Builder.Object]

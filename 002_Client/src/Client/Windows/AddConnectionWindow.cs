@@ -73,8 +73,10 @@ namespace Client.Windows
                     return null;
                 }
 
-                var connectionType = (ConnectionType)Enum.Parse(typeof(ConnectionType), (string)this.storeTypes.GetValue(iter, COLUMN_TYPE));
+                string[] key = ((string)this.storeTypes.GetValue(iter, COLUMN_TYPE)).Split('|');
+                var connectionType = (ConnectionType)Enum.Parse(typeof(ConnectionType), key[0]);
                 Connection connection = ConnectionService.CreateConnectionInstance(connectionType, true);
+                KindDescriptors(connectionType).FirstOrDefault(d => key.Length > 1 && d.GetType().FullName == key[1])?.ApplyType(connection);
                 connection.Group = this.CurrentConnectionForTemplates?.ConnectionType == ConnectionType.Group ? this.CurrentConnectionForTemplates.Group : this.CurrentConnectionForTemplates?.GroupMain;
                 return connection;
             }
@@ -125,13 +127,50 @@ namespace Client.Windows
 
             foreach (ConnectionType connectionType in this.GetTypes().Distinct())
             {
-                this.storeTypes.AppendValues(connectionType.ToString(), connectionType.ToString());
+                BaseConnectionTypeDescriptor[] kinds = KindDescriptors(connectionType);
+
+                if (kinds.Length == 0)
+                {
+                    this.storeTypes.AppendValues(ConnectionTypeService.Find(connectionType, null)?.Name ?? connectionType.ToString(), connectionType.ToString());
+                }
+
+                foreach (BaseConnectionTypeDescriptor kind in kinds)
+                {
+                    this.storeTypes.AppendValues(connectionType + ": " + kind.Name, connectionType + "|" + kind.GetType().FullName);
+                }
             }
 
             if (this.storeTypes.GetIterFirst(out TreeIter iter))
             {
                 this.tvTypes.Selection.SelectIter(iter);
             }
+        }
+
+        /// <summary>
+        /// The kinds of credentials, documents, data entries and contacts that have a settings view, each offered on its own, the default kind first.
+        /// </summary>
+        private static BaseConnectionTypeDescriptor[] KindDescriptors(ConnectionType connectionType)
+        {
+            IEnumerable<BaseConnectionTypeDescriptor> family;
+            switch (connectionType)
+            {
+                case ConnectionType.Credential:
+                    family = CredentialTypeService.Descriptors;
+                    break;
+                case ConnectionType.Document:
+                    family = DocumentTypeService.Descriptors;
+                    break;
+                case ConnectionType.DataEntry:
+                    family = DataEntryConnectionTypeService.Descriptors;
+                    break;
+                case ConnectionType.Contact:
+                    family = ContactTypeService.Descriptors;
+                    break;
+                default:
+                    return new BaseConnectionTypeDescriptor[0];
+            }
+
+            return family.Where(d => !string.IsNullOrEmpty(d.Name) && Views.Connections.SettingsViewFactories.SettingsView.HasEditor(d)).OrderBy(d => d.GetType().Name.Contains("Default") ? 0 : 1).ThenBy(d => d.Name).ToArray();
         }
 
         private static IEnumerable<ConnectionType> SessionTypes()

@@ -22,7 +22,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         public static BaseConnectionSettingsWindow GetEditor(Connection connection, ConnectionEditMode editMode, bool isNew, bool showGeneral, bool canChangeType)
         {
-            IConnectionTypeDescriptor descriptor = FindDescriptor(connection);
+            IConnectionTypeDescriptor descriptor = FindDescriptor(connection) ?? new BaseConnectionTypeDescriptor(connection.ConnectionType);
 
             switch (connection.ConnectionType)
             {
@@ -43,6 +43,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         /// <summary>
         /// The descriptor of the entry's kind, found as ActionManager finds it: folders, data entries, contacts, credentials and documents have their own.
+        /// An entry of no known kind (a data entry that holds none) gets one that only names its type.
         /// </summary>
         private static IConnectionTypeDescriptor FindDescriptor(Connection connection)
         {

@@ -99,5 +99,15 @@ namespace Daldevel.RemoteDesktopManager.Business
         {
         }
         #endregion
+
+        #region Kind
+        /// <summary>
+        /// Gives the entry the kind that the descriptor stands for (a new entry chosen by this descriptor).
+        /// </summary>
+        public virtual void ApplyType(Connection connection)
+        {
+            connection.ConnectionType = this.ConnectionType;
+        }
+        #endregion
     }
 }

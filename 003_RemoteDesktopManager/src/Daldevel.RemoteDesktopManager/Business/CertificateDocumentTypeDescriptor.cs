@@ -11,6 +11,7 @@ namespace Daldevel.RemoteDesktopManager.Business
             this.Name = "Certificate";
             this.ConnectionType = ConnectionType.Document;
             this.SvgName = "DocumentCertificate";
+            this.DocumentType = DocumentConnectionType.Certificate;
         }
         #endregion
     }

@@ -26,9 +26,9 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public Guid ID { get; set; } = Guid.NewGuid();
 
-        public string Name { get; set; }
+        public string Name { get; set; } = string.Empty;
 
-        public string Group { get; set; }
+        public string Group { get; set; } = string.Empty;
 
         public string Host { get; set; }
 

@@ -10,6 +10,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         {
             this.Name = "Company";
             this.ConnectionType = ConnectionType.Contact;
+            this.SubType = "Company";
         }
         #endregion
     }

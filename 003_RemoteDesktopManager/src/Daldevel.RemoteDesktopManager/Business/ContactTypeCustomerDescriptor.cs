@@ -10,6 +10,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         {
             this.Name = "Customer";
             this.ConnectionType = ConnectionType.Contact;
+            this.SubType = "Customer";
         }
         #endregion
     }

@@ -10,6 +10,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         {
             this.Name = "Employee";
             this.ConnectionType = ConnectionType.Contact;
+            this.SubType = "Employee";
         }
         #endregion
     }

@@ -10,6 +10,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         {
             this.Name = "Family";
             this.ConnectionType = ConnectionType.Contact;
+            this.SubType = "Familly";
         }
         #endregion
     }

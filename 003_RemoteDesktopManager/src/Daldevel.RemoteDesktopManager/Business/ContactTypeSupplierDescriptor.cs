@@ -10,6 +10,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         {
             this.Name = "Supplier";
             this.ConnectionType = ConnectionType.Contact;
+            this.SubType = "Supplier";
         }
         #endregion
     }

@@ -10,6 +10,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         {
             this.Name = "Support";
             this.ConnectionType = ConnectionType.Contact;
+            this.SubType = "Support";
         }
         #endregion
     }

@@ -29,5 +29,12 @@ namespace Daldevel.RemoteDesktopManager.Business
         #endregion
 
         public bool SupportCopyCredentials { get; protected set; } = true;
+
+        public override void ApplyType(Connection connection)
+        {
+            base.ApplyType(connection);
+            connection.Credentials.CredentialType = this.CredentialType;
+            connection.Credentials.ConnectionSubType = this.SubType;
+        }
     }
 }

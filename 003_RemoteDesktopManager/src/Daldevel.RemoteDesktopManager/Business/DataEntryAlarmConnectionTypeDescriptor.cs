@@ -9,7 +9,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         public DataEntryAlarmConnectionTypeDescriptor()
         {
             this.Name = "Alarm";
-            this.ConnectionType = ConnectionType.DataEntry;
+            this.DataEntryType = DataEntryConnectionType.Alarm;
             this.SvgName = "DataEntryAlarm";
         }
         #endregion

@@ -9,7 +9,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         public DataEntryBankConnectionTypeDescriptor()
         {
             this.Name = "Bank";
-            this.ConnectionType = ConnectionType.DataEntry;
+            this.DataEntryType = DataEntryConnectionType.Bank;
             this.SvgName = "DataEntryBank";
         }
         #endregion

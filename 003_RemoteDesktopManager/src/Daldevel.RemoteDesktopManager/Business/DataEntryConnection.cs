@@ -149,7 +149,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public string CommonConnectionSubType()
         {
-            return this.ConnectionTypes.Count > 0 ? this.ConnectionTypes[0].DataEntryConnectionType.ToString() : string.Empty;
+            return this.ConnectionTypes.Count > 0 ? this.ConnectionTypes[0].SubConnectionType ?? string.Empty : string.Empty;
         }
     }
 }

@@ -13,5 +13,15 @@ namespace Daldevel.RemoteDesktopManager.Business
         /// </summary>
         public virtual bool SupportView => true;
         #endregion
+
+        #region Methods
+        public override void ApplyType(Connection connection)
+        {
+            base.ApplyType(connection);
+            connection.Document.DocumentType = this.DocumentType;
+            connection.Document.ConnectionSubType = this.SubType;
+            connection.ConnectionSubType = this.SubType;
+        }
+        #endregion
     }
 }

@@ -11,6 +11,7 @@ namespace Daldevel.RemoteDesktopManager.Business
             this.Name = "Email";
             this.ConnectionType = ConnectionType.Document;
             this.SvgName = "DocumentEmail";
+            this.SubType = "Email";
         }
         #endregion
     }

@@ -11,6 +11,7 @@ namespace Daldevel.RemoteDesktopManager.Business
             this.Name = "Excel";
             this.ConnectionType = ConnectionType.Document;
             this.SvgName = "DocumentExcel";
+            this.SubType = "Excel";
         }
         #endregion
     }

@@ -11,6 +11,7 @@ namespace Daldevel.RemoteDesktopManager.Business
             this.Name = "Html";
             this.ConnectionType = ConnectionType.Document;
             this.SvgName = "DocumentHtml";
+            this.DocumentType = DocumentConnectionType.HTML;
         }
         #endregion
     }

@@ -11,6 +11,7 @@ namespace Daldevel.RemoteDesktopManager.Business
             this.Name = "Html Editor";
             this.ConnectionType = ConnectionType.Document;
             this.SvgName = "DocumentHtmlEditor";
+            this.SubType = "HtmlEditor";
         }
         #endregion
     }

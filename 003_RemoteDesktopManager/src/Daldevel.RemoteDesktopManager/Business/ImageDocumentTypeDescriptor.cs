@@ -11,6 +11,7 @@ namespace Daldevel.RemoteDesktopManager.Business
             this.Name = "Image";
             this.ConnectionType = ConnectionType.Document;
             this.SvgName = "DocumentImage";
+            this.SubType = "Image";
         }
         #endregion
     }

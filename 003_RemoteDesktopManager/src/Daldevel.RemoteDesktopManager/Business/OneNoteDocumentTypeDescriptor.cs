@@ -11,6 +11,7 @@ namespace Daldevel.RemoteDesktopManager.Business
             this.Name = "One Note";
             this.ConnectionType = ConnectionType.Document;
             this.SvgName = "DocumentOneNote";
+            this.SubType = "OneNote";
         }
         #endregion
     }

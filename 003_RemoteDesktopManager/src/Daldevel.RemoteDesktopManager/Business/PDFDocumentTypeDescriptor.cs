@@ -11,6 +11,7 @@ namespace Daldevel.RemoteDesktopManager.Business
             this.Name = "PDF";
             this.ConnectionType = ConnectionType.Document;
             this.SvgName = "DocumentPDF";
+            this.SubType = "PDF";
         }
         #endregion
     }

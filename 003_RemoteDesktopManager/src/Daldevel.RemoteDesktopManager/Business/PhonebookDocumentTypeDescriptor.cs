@@ -11,6 +11,7 @@ namespace Daldevel.RemoteDesktopManager.Business
             this.Name = "Phonebook";
             this.ConnectionType = ConnectionType.Document;
             this.SvgName = "DocumentPhonebook";
+            this.DocumentType = DocumentConnectionType.Phonebook;
         }
         #endregion
     }

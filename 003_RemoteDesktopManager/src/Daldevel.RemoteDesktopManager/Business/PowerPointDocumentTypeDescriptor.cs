@@ -11,6 +11,7 @@ namespace Daldevel.RemoteDesktopManager.Business
             this.Name = "Power Point";
             this.ConnectionType = ConnectionType.Document;
             this.SvgName = "DocumentPowerPoint";
+            this.SubType = "PowerPoint";
         }
         #endregion
     }

@@ -11,6 +11,7 @@ namespace Daldevel.RemoteDesktopManager.Business
             this.Name = "RDD";
             this.ConnectionType = ConnectionType.Document;
             this.SvgName = "DocumentRDD";
+            this.SubType = "RDD";
         }
         #endregion
     }

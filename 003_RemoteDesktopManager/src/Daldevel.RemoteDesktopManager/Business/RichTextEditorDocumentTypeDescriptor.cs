@@ -11,6 +11,7 @@ namespace Daldevel.RemoteDesktopManager.Business
             this.Name = "Rich Text Editor";
             this.ConnectionType = ConnectionType.Document;
             this.SvgName = "DocumentRichTextEditor";
+            this.SubType = "RichTextEditor";
         }
         #endregion
     }

@@ -11,6 +11,7 @@ namespace Daldevel.RemoteDesktopManager.Business
             this.Name = "Spreadsheet";
             this.ConnectionType = ConnectionType.Document;
             this.SvgName = "DocumentSpreadsheet";
+            this.SubType = "Spreadsheet";
         }
         #endregion
     }

@@ -11,6 +11,7 @@ namespace Daldevel.RemoteDesktopManager.Business
             this.Name = "Text Editor";
             this.ConnectionType = ConnectionType.Document;
             this.SvgName = "DocumentTextEditor";
+            this.SubType = "TextEditor";
         }
         #endregion
     }

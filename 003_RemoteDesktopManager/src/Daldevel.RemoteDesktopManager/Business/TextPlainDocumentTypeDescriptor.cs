@@ -11,6 +11,7 @@ namespace Daldevel.RemoteDesktopManager.Business
             this.Name = "Text Plain";
             this.ConnectionType = ConnectionType.Document;
             this.SvgName = "DocumentTextPlain";
+            this.SubType = "TextPlain";
         }
         #endregion
     }

@@ -11,6 +11,7 @@ namespace Daldevel.RemoteDesktopManager.Business
             this.Name = "Text Rtf";
             this.ConnectionType = ConnectionType.Document;
             this.SvgName = "DocumentTextRtf";
+            this.SubType = "TextRtf";
         }
         #endregion
     }

@@ -11,6 +11,7 @@ namespace Daldevel.RemoteDesktopManager.Business
             this.Name = "Video";
             this.ConnectionType = ConnectionType.Document;
             this.SvgName = "DocumentVideo";
+            this.SubType = "Video";
         }
         #endregion
     }

@@ -11,6 +11,7 @@ namespace Daldevel.RemoteDesktopManager.Business
             this.Name = "Visio";
             this.ConnectionType = ConnectionType.Document;
             this.SvgName = "DocumentVisio";
+            this.SubType = "Visio";
         }
         #endregion
     }

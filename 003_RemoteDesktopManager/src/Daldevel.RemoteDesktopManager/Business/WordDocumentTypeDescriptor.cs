@@ -11,6 +11,7 @@ namespace Daldevel.RemoteDesktopManager.Business
             this.Name = "Word";
             this.ConnectionType = ConnectionType.Document;
             this.SvgName = "DocumentWord";
+            this.SubType = "Word";
         }
         #endregion
     }

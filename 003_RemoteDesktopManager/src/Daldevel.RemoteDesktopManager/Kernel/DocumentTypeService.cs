@@ -29,7 +29,7 @@ namespace Daldevel.RemoteDesktopManager.Kernel
         public static DocumentTypeDescriptor Find(DocumentConnectionType documentType, string subType)
         {
             return Descriptors.FirstOrDefault(d => !string.IsNullOrEmpty(subType) && string.Equals(d.SubType, subType, StringComparison.OrdinalIgnoreCase))
-                ?? Descriptors.FirstOrDefault(d => d.DocumentType == documentType)
+                ?? Descriptors.FirstOrDefault(d => d.DocumentType == documentType && string.IsNullOrEmpty(d.SubType))
                 ?? Descriptors.OfType<DefaultDocumentTypeDescriptor>().FirstOrDefault()
                 ?? new DefaultDocumentTypeDescriptor();
         }

@@ -306,5 +306,8 @@ namespace Daldevel.RemoteDesktopManager.Properties
         public static string lblTicketNumber => "Ticket number";
         public static string lblFileName => "File name";
         public static string lblComment => "Comment";
+        public static string gbSSHGateway => "SSH Gateway";
+        public static string gbAfterLoginCommands => "After Login Commands";
+        public static string mnuRefactoring => "Refactoring";
     }
 }

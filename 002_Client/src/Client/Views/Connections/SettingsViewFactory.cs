@@ -15,7 +15,49 @@ namespace Client.Views.Connections
         private Dictionary<Type, Type> editors;
         #endregion
 
+        #region Properties
+        /// <summary>
+        /// The view type that edits each descriptor type.
+        /// </summary>
+        private Dictionary<Type, Type> Editors
+        {
+            get
+            {
+                if (this.editors == null)
+                {
+                    this.editors = new Dictionary<Type, Type>();
+
+                    foreach (Type viewType in typeof(SettingsViewFactory).Assembly.GetTypes().Where(t => typeof(Gtk.Widget).IsAssignableFrom(t) && !t.IsAbstract))
+                    {
+                        foreach (EditorForTypeDescriptorAttribute attribute in viewType.GetCustomAttributes<EditorForTypeDescriptorAttribute>(false))
+                        {
+                            this.editors[attribute.TypeDescriptorType] = viewType;
+                        }
+                    }
+                }
+
+                return this.editors;
+            }
+        }
+        #endregion
+
         #region Methods
+        /// <summary>
+        /// Whether a settings view edits entries of the descriptor's kind.
+        /// </summary>
+        public bool HasEditor(IConnectionTypeDescriptor descriptor)
+        {
+            for (Type descriptorType = descriptor?.GetType(); descriptorType != null; descriptorType = descriptorType.BaseType)
+            {
+                if (this.Editors.ContainsKey(descriptorType))
+                {
+                    return true;
+                }
+            }
+
+            return false;
+        }
+
         public Gtk.Widget Create(IConnectionTypeDescriptor descriptor, Connection connection)
         {
             if (descriptor == null)
@@ -23,22 +65,9 @@ namespace Client.Views.Connections
                 return null;
             }
 
-            if (this.editors == null)
-            {
-                this.editors = new Dictionary<Type, Type>();
-
-                foreach (Type viewType in typeof(SettingsViewFactory).Assembly.GetTypes().Where(t => typeof(Gtk.Widget).IsAssignableFrom(t) && !t.IsAbstract))
-                {
-                    foreach (EditorForTypeDescriptorAttribute attribute in viewType.GetCustomAttributes<EditorForTypeDescriptorAttribute>(false))
-                    {
-                        this.editors[attribute.TypeDescriptorType] = viewType;
-                    }
-                }
-            }
-
             for (Type descriptorType = descriptor.GetType(); descriptorType != null; descriptorType = descriptorType.BaseType)
             {
-                if (this.editors.TryGetValue(descriptorType, out Type viewType))
+                if (this.Editors.TryGetValue(descriptorType, out Type viewType))
                 {
                     return (Gtk.Widget)Activator.CreateInstance(viewType, connection);
                 }

@@ -18,6 +18,7 @@ namespace Daldevel.RemoteDesktopManager.Business
             SmallImage = ImageResources.RibbonRefactorTemplateSmall;
 
             Text = UIResources.mnuConvertWithTemplate;
+            GroupName = GroupName_Template;
             TextRibbon = UIResources.pnlApply;
         }
         

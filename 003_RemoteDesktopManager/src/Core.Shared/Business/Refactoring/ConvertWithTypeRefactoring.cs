@@ -18,6 +18,7 @@ namespace Daldevel.RemoteDesktopManager.Business
             SmallImage = ImageResources.RibbonRefactorTypeSmall;
 
             Text = UIResources.mnuConvertWithType;
+            GroupName = GroupName_ConvertTo;
             TextRibbon = UIResources.pnlChangeType;
         }
 

@@ -14,6 +14,7 @@ namespace Daldevel.RemoteDesktopManager.Business
             SmallImage = ImageResources.RibbonExtractContactSmall;
 
             Text = UIResources.mnuExtractContact;
+            GroupName = GroupName_Extractors;
             TextRibbon = UIResources.gbContact;
         }
         

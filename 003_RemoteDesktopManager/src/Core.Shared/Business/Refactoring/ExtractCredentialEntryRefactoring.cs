@@ -16,6 +16,7 @@ namespace Daldevel.RemoteDesktopManager.Business
             SmallImage = ImageResources.RibbonExtractCredentialsSmall;
 
             Text = UIResources.mnuExtractCredentialEntry;
+            GroupName = GroupName_Extractors;
             TextRibbon = UIResources.pnlCredentialEntry;
         }
 

@@ -14,6 +14,7 @@ namespace Daldevel.RemoteDesktopManager.Business
             SmallImage = ImageResources.RibbonExtractVPNSmall;
 
             Text = UIResources.mnuExtractVPN;
+            GroupName = GroupName_Extractors;
             TextRibbon = UIResources.pnlHomeVPN;
         }
 

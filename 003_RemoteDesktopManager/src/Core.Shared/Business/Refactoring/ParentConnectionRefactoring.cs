@@ -17,6 +17,7 @@ namespace Daldevel.RemoteDesktopManager.Business
             SmallImage = ImageResources.RibbonRefactorParentSmall;
 
             Text = UIResources.lblParentConnection;
+            GroupName = GroupName_SubConnection;
             TextRibbon = UIResources.lblParent;
         }
 

@@ -17,6 +17,7 @@ namespace Daldevel.RemoteDesktopManager.Business
             SmallImage = ImageResources.RibbonRefactorUnParentLarge;
 
             Text = UIResources.lblUnParentConnection;
+            GroupName = GroupName_SubConnection;
             TextRibbon = UIResources.lblUnParent;
         }
 

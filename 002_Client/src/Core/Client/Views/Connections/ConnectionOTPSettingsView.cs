@@ -192,6 +192,7 @@ namespace Client.Views.Connections
 			this.connection.OTP.QRCodeAccountName = this.connection.OTP.SourceMode == CredentialSourceMode.CustomCredentials ? this.txtAccount.Text : string.Empty;
 			this.connection.MetaInformation.OTPRecoveryCodes = this.connection.OTP.SourceMode == CredentialSourceMode.CustomCredentials ? recoveryCodeItems : null;
 			this.connection.OTP.QRCodeApplicationName = this.connection.OTP.SourceMode == CredentialSourceMode.CustomCredentials ? this.txtApplication.Text : string.Empty;
+			this.connection.OTP.TimeStep = this.sbTimeStep.ValueAsInt;
 			this.connection.OTP.CodeSize = this.connection.OTP.SourceMode == CredentialSourceMode.CustomCredentials ? (OTPCodeSize)this.storeCodeSize.GetValue ( treeIterCodeSize, COMBOBOX_VALUE ) : OTPCodeSize.D6;
 			this.connection.OTP.HashAlgorithm = this.connection.OTP.SourceMode == CredentialSourceMode.CustomCredentials ? (OTPHashAlgorithm)this.storeHashAlgorithm.GetValue ( treeIterHashAlgorithm, COMBOBOX_VALUE ) : OTPHashAlgorithm.SHA1;
 

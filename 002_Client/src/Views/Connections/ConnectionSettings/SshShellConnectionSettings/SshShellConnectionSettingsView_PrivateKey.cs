@@ -163,7 +163,7 @@ namespace Client.Views.Connections.ConnectionSettings.SshShellConnectionSettings
 
 			cbPrivateKeyType.PopulateLocalized<PrivateKeyType>(value => value == this.connection.Terminal.PrivateKeyType, PrivateKeyManager.GetExludedKeyTypes(this.connection.IsPrivate));
 
-			PrivateConnectionManager.Engine.CredentialsWithSubConnections.Where(CredentialTypeManager.SupportPrivateKey).ForEach(value =>
+			(PrivateConnectionManager.Engine?.CredentialsWithSubConnections ?? new Connection[0]).Where(CredentialTypeManager.SupportPrivateKey).ForEach(value =>
 			{
 				var guid = vaultStore.AppendValues(value.NameFull, value);
 

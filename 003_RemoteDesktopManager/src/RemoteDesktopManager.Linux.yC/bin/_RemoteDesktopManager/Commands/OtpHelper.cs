@@ -734,6 +734,7 @@ namespace Daldevel.RemoteDesktopManager.Business
             switch (otpConnection.OTP.SourceMode)
             {
                 case CredentialSourceMode.DataSource:
+                case CredentialSourceMode.SharedCredentialRepository:
                     if (!string.IsNullOrEmpty(otpConnection.OTP.ConnectionID))
                     {
                         Connection credentialsConnection;
@@ -764,6 +765,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                     }
                     break;
                 case CredentialSourceMode.PrivateVault:
+                case CredentialSourceMode.PrivateVaultCredentialRepository:
                     if (!string.IsNullOrEmpty(otpConnection.OTP.ConnectionID))
                     {
 
@@ -851,6 +853,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                     }
                     break;
                 case CredentialSourceMode.Default:
+                case CredentialSourceMode.CustomCredentials:
                     otpInfo = new OTPInfo()
                     {
                         Key = otpConnection.OTP.Key,
