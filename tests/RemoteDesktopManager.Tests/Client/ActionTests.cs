@@ -142,7 +142,7 @@ namespace RemoteDesktopManager.Tests.Client
         /// <summary>
         /// Runs the action as a click runs it, from the GTK main loop; what it throws, there or in a signal handler, fails the test.
         /// </summary>
-        private static void RunInMainLoop(Action action)
+        internal static void RunInMainLoop(Action action)
         {
             Exception error = null;
             GLib.UnhandledExceptionHandler unhandled = args =>
@@ -178,7 +178,7 @@ namespace RemoteDesktopManager.Tests.Client
             }
         }
 
-        private static Gtk.MenuItem Menu(MainWindow window, string name)
+        internal static Gtk.MenuItem Menu(MainWindow window, string name)
         {
             return ModalAnswer.Field<Gtk.MenuItem>(window, name);
         }
