@@ -79,5 +79,7 @@ namespace Daldevel.RemoteDesktopManager
         SolroTiarkVaultPSMConfiguration,
         VPN,
         WaykDen,
+        AppleRemoteDesktop,
+        TeamViewer,
     }
 }

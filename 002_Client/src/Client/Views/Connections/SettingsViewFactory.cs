@@ -7,7 +7,7 @@ using Daldevel.RemoteDesktopManager.Business;
 namespace Client.Views.Connections
 {
     /// <summary>
-    /// Makes the settings view of an entry's type: the view marked as the editor of its type descriptor ([EditorForTypeDescriptor]).
+    /// Makes the settings view of an entry's type (or VPN type): the view marked as the editor of its type descriptor ([EditorForTypeDescriptor]).
     /// </summary>
     public class SettingsViewFactory
     {
@@ -45,7 +45,7 @@ namespace Client.Views.Connections
         /// <summary>
         /// Whether a settings view edits entries of the descriptor's kind.
         /// </summary>
-        public bool HasEditor(IConnectionTypeDescriptor descriptor)
+        public bool HasEditor(object descriptor)
         {
             for (Type descriptorType = descriptor?.GetType(); descriptorType != null; descriptorType = descriptorType.BaseType)
             {
@@ -58,7 +58,7 @@ namespace Client.Views.Connections
             return false;
         }
 
-        public Gtk.Widget Create(IConnectionTypeDescriptor descriptor, Connection connection)
+        public Gtk.Widget Create(object descriptor, Connection connection)
         {
             if (descriptor == null)
             {

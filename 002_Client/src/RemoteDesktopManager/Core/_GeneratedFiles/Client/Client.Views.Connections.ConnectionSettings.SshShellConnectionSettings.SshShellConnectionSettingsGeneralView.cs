@@ -128,7 +128,7 @@ namespace Client.Views.Connections.ConnectionSettings.SshShellConnectionSettings
         {
             this.txtHost.Text = connection.Terminal.Host;
             this.port = connection.Terminal.HostPort;
-            if (port != DEFAULT_PORT)
+            if (port != DEFAULT_PORT && port > 0)
             {
                 this.butPort.Label = connection.Terminal.HostPort.ToString();
             }
