@@ -13,5 +13,16 @@ namespace Daldevel.RemoteDesktopManager.Business
             this.SvgName = "DataEntryWeb";
         }
         #endregion
+
+        #region Methods
+        /// <summary>
+        /// A new web entry is a standalone one too: it keeps the user name, domain and password typed on its page.
+        /// </summary>
+        public override void ApplyType(Connection connection)
+        {
+            base.ApplyType(connection);
+            connection.DataEntry.ConnectionTypes.Add(new DataEntryConnectionTypeInfo { DataEntryConnectionType = DataEntryConnectionType.StandaloneWeb });
+        }
+        #endregion
     }
 }

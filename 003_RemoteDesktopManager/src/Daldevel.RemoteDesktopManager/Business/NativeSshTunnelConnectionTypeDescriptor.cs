@@ -11,6 +11,7 @@ namespace Daldevel.RemoteDesktopManager.Business
             this.Name = "SSH Tunnel";
             this.ConnectionType = ConnectionType.NativeSshTunnel;
             this.SvgName = "NativeSshTunnel";
+            this.SupportEmbedded = true;
         }
         #endregion
     }

@@ -11,6 +11,7 @@ namespace Daldevel.RemoteDesktopManager.Business
             this.Name = "Telnet";
             this.ConnectionType = ConnectionType.Telnet;
             this.SvgName = "NativeTelnet";
+            this.SupportEmbedded = true;
         }
         #endregion
     }

@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Text;
 using Daldevel.Utils;
 
@@ -25,47 +26,128 @@ namespace Daldevel.RemoteDesktopManager.Kernel
                 .AppendFormat("body {{ font-family: sans-serif; font-size: 10pt; background: {0}; color: {1}; }}\r\n", dark ? "#2b2b2b" : "#ffffff", dark ? "#e0e0e0" : "#202020")
                 .Append(".row-table { border-collapse: collapse; width: 100%; }\r\n.row-table th, .row-table td { text-align: left; padding: 3px 6px; vertical-align: top; }\r\n")
                 .Append(".title-section { display: flex; align-items: center; } .title-icon svg { width: 48px; height: 48px; margin-right: 12px; }\r\n")
+                .Append(".tag { border: 1px solid #888888; border-radius: 3px; padding: 0 4px; margin-right: 4px; }\r\n")
                 .Append("</style>\r\n")
                 .AppendFormat("<title>{0}</title>\r\n", HtmlUtils.HtmlEncode(title))
                 .Append("</head>\r\n<body>\r\n");
 
-            foreach (Business.Connection connection in connections ?? new System.Collections.Generic.List<Business.Connection>())
+            foreach (Business.OverviewEntry entry in BuildOverview(connections, parameters).Entries)
+            {
+                WriteTitleSection(entry.Title, entry.SubTitle, entry.Image, content);
+                WriteItemContentStart("entry", content);
+                content.Append(GetOverviewTable(entry.GeneralRows.Concat(entry.ConnectionRows).Concat(entry.AdditionalInfoRows).ToArray()));
+                WriteItemContentEnd(content);
+            }
+
+            content.Append("</body>\r\n</html>\r\n");
+            return content.ToString();
+        }
+
+        /// <summary>
+        /// The overview of each entry: its general rows (kind, folder, description), its connection rows (host, user name,
+        /// domain, a masked password, its web link) and its additional rows (tags, state), the empty ones left out.
+        /// </summary>
+        public static Business.OverviewModel BuildOverview(System.Collections.Generic.IEnumerable<Business.Connection> connections, Business.HtmlExportParameters parameters)
+        {
+            var entries = new System.Collections.Generic.List<Business.OverviewEntry>();
+
+            foreach (Business.Connection connection in connections ?? new Business.Connection[0])
             {
                 if (connection == null)
                 {
                     continue;
                 }
 
-                WriteTitleSection(connection.Name, connection.Group, GetImageFromConnection(connection), content);
-
-                var rows = new System.Collections.Generic.List<string[]>
+                var general = new System.Collections.Generic.List<Business.OverviewRow>
                 {
-                    new[] { Properties.UIResources.gbConnectionType, connection.ConnectionType.ToString() },
-                    new[] { Properties.UIResources.lblFolder, connection.Group },
-                    new[] { Properties.UIResources.gbHost, ConnectionTypeService.GetHost(connection) },
-                    new[] { Properties.UIResources.gbUserName, connection.UserName },
-                    new[] { Properties.UIResources.gbDescription, connection.Description }
+                    Row(Properties.UIResources.gbConnectionType, ConnectionTypeService.GetTypeName(connection)),
+                    Row(Properties.UIResources.lblFolder, connection.Group),
+                    Row(Properties.UIResources.gbDescription, connection.Description),
                 };
 
                 if (parameters.Mode == Business.HtmlExportMode.Full)
                 {
-                    rows.Add(new[] { "ID", connection.ID.ToString() });
-                    rows.Add(new[] { Properties.UIResources.gbKeyword, connection.MetaInformation?.Keywords });
-                    rows.Add(new[] { Properties.UIResources.gbLogDate, connection.CreationDateTime?.ToString() });
+                    general.Add(Row("ID", connection.ID.ToString()));
+                    general.Add(Row(Properties.UIResources.gbLogDate, connection.CreationDateTime?.ToString()));
                 }
 
-                if (parameters.ShowState)
+                string userName = FirstOf(ConnectionService.ExtractUserName(connection, false), ConnectionTypeService.GetHostUserName(connection, false), connection.DataEntry.WebUserName);
+                string password = FirstOf(ConnectionService.ExtractPassword(connection, false), ConnectionTypeService.GetHostPassword(connection, false), connection.DataEntry.WebPassword);
+                var rows = new System.Collections.Generic.List<Business.OverviewRow>
                 {
-                    rows.Add(new[] { Properties.UIResources.lblState, ConnectionStateService.IsCheckedOut(connection, true) ? Properties.UIResources.lblCheckedOut : string.Empty });
+                    Row(Properties.UIResources.gbHost, FirstOf(ConnectionTypeService.GetHost(connection), Business.Connection.IsTerminalType(connection.ConnectionType) ? connection.Terminal.Host : null)),
+                    Row(Properties.UIResources.gbUserName, userName),
+                    Row(Properties.UIResources.lblDomain, FirstOf(ConnectionService.ExtractDomain(connection, false), ConnectionTypeService.GetHostDomain(connection, false), connection.DataEntry.WebDomain)),
+                };
+
+                if (!string.IsNullOrEmpty(password))
+                {
+                    rows.Add(new Business.OverviewRowPassword(Properties.UIResources.lblPassword, password, System.Guid.NewGuid().ToString().ToSecureString(), false));
                 }
 
-                WriteItemContentStart("entry", content);
-                content.Append(GetRowTable(new string[0], rows.FindAll(r => !string.IsNullOrEmpty(r[1])).ToArray(), true));
-                WriteItemContentEnd(content);
+                if (!string.IsNullOrEmpty(connection.DataEntry.Url))
+                {
+                    rows.Add(new Business.OverviewRowHref { Label = Properties.UIResources.lblUrl, Value = connection.DataEntry.Url, Href = connection.DataEntry.Url });
+                }
+
+                var additional = new System.Collections.Generic.List<Business.OverviewRow>();
+                string[] keywords = (connection.MetaInformation?.Keywords ?? string.Empty).Split(new[] { ' ', ',', ';' }, System.StringSplitOptions.RemoveEmptyEntries);
+
+                if (keywords.Length > 0)
+                {
+                    additional.Add(new Business.OverviewRowKeyword { Label = Properties.UIResources.gbKeyword, Value = string.Join(" ", keywords), Keywords = keywords });
+                }
+
+                if (parameters.ShowState && ConnectionStateService.IsCheckedOut(connection, true))
+                {
+                    additional.Add(Row(Properties.UIResources.lblState, Properties.UIResources.lblCheckedOut));
+                }
+
+                entries.Add(new Business.OverviewEntry
+                {
+                    Title = connection.Name,
+                    SubTitle = connection.Group,
+                    Image = GetImageFromConnection(connection),
+                    GeneralRows = general.FindAll(row => !string.IsNullOrEmpty(row.Value)).ToArray(),
+                    ConnectionRows = rows.FindAll(row => !string.IsNullOrEmpty(row.Value)).ToArray(),
+                    AdditionalInfoRows = additional.ToArray(),
+                });
             }
 
-            content.Append("</body>\r\n</html>\r\n");
-            return content.ToString();
+            return new Business.OverviewModel { Entries = entries.ToArray() };
+        }
+
+        /// <summary>
+        /// A table of overview rows, each shown as its kind says: a password masked, a link, tags.
+        /// </summary>
+        public static string GetOverviewTable(Business.OverviewRow[] rows)
+        {
+            var values = new System.Collections.Generic.List<string[]>();
+
+            foreach (Business.OverviewRow row in rows)
+            {
+                string value;
+                if (row is Business.OverviewRowPassword)
+                {
+                    value = new string('\u2022', 8);
+                }
+                else if (row is Business.OverviewRowHref href)
+                {
+                    value = string.Format("<a href=\"{0}\">{1}</a>", HtmlUtils.HtmlEncode(href.Href), HtmlUtils.HtmlEncode(href.Value));
+                }
+                else if (row is Business.OverviewRowKeyword keyword)
+                {
+                    value = string.Join(" ", System.Array.ConvertAll(keyword.Keywords, tag => "<span class=\"tag\">" + HtmlUtils.HtmlEncode(tag) + "</span>"));
+                }
+                else
+                {
+                    value = HtmlUtils.HtmlEncode(row.Value);
+                }
+
+                values.Add(new[] { HtmlUtils.HtmlEncode(row.Label), value });
+            }
+
+            return values.Count == 0 ? string.Empty : GetRowTable(new string[0], values.ToArray(), false);
         }
 
         public static string GetImageFromConnection(Business.Connection connection)
@@ -114,6 +196,15 @@ namespace Daldevel.RemoteDesktopManager.Kernel
                 .AppendFormat("  <div class=\"title-icon\">{0}</div>\r\n", svg)
                 .AppendFormat("  <div class=\"title-text\"><h1>{0}</h1><h2>{1}</h2></div>\r\n", HtmlUtils.HtmlEncode(title), HtmlUtils.HtmlEncode(subtitle))
                 .Append("</div>\r\n");
+        }
+        private static string FirstOf(params string[] values)
+        {
+            return System.Array.Find(values, value => !string.IsNullOrEmpty(value)) ?? string.Empty;
+        }
+
+        private static Business.OverviewRow Row(string label, string value)
+        {
+            return new Business.OverviewRow { Label = label, Value = value };
         }
         #endregion
     }

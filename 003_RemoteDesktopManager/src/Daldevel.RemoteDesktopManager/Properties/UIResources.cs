@@ -309,5 +309,7 @@ namespace Daldevel.RemoteDesktopManager.Properties
         public static string gbSSHGateway => "SSH Gateway";
         public static string gbAfterLoginCommands => "After Login Commands";
         public static string mnuRefactoring => "Refactoring";
+        public static string lblDomain => "Domain";
+        public static string lblUrl => "URL";
     }
 }

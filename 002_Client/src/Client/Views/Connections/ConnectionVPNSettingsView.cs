@@ -125,6 +125,8 @@ namespace Client.Views.Connections
             this.typeView.CurrentConnectionID = this.connection.ID;
             this.typeView.IsPrivate = this.connection.IsPrivate;
             this.typeView.LoadInControls(this.connection);
+            this.typeView.RefreshVPNList();
+            this.typeView.SetControlStates();
             this.boxType.PackStart(this.typeView, true, true, 0);
             this.typeView.Show();
         }
