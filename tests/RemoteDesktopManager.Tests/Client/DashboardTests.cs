@@ -40,6 +40,27 @@ namespace RemoteDesktopManager.Tests.Client
         }
 
         [Fact]
+        public void AnSshEntryShowsTheEntryDashboardWhoseOverviewHoldsHostAndUserAndMasksThePassword()
+        {
+            var entry = new Connection { Name = "Build server", Terminal = { Host = "build01", Username = "alice", Password = "s3cret" }, ConnectionType = ConnectionType.SSHShell };
+            var window = this.home.Start(entry);
+            try
+            {
+                window.SelectConnection(entry);
+
+                var html = HtmlExportManager.Export(new System.Collections.Generic.List<Connection> { entry }, entry.Name, new HtmlExportParameters { Mode = HtmlExportMode.Expanded });
+                Assert.Equal(nameof(DashboardConnectionView), ModalAnswer.Field<EmbeddedDashboardView>(window, "dashboard").VisibleChildName);
+                Assert.Contains("<td>build01</td>", html);
+                Assert.Contains("<td>alice</td>", html);
+                Assert.DoesNotContain("s3cret", html);
+            }
+            finally
+            {
+                window.Destroy();
+            }
+        }
+
+        [Fact]
         public void TheRootOverviewCountsTheEntriesByKind()
         {
             var window = this.home.Start(new Connection { Name = "Servers", Group = "Servers", ConnectionType = ConnectionType.Group },
