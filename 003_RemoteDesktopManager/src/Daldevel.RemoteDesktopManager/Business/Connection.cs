@@ -593,6 +593,14 @@ namespace Daldevel.RemoteDesktopManager.Business
 
             return clone;
         }
+
+        /// <summary>
+        /// The entry's name, as the lists that show entries (the VPN sessions) write it.
+        /// </summary>
+        public override string ToString()
+        {
+            return this.Name;
+        }
         #endregion
 
         public bool AllowClipboard { get; set; }
