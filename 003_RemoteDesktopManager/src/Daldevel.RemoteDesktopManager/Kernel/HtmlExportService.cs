@@ -60,7 +60,7 @@ namespace Daldevel.RemoteDesktopManager.Kernel
 
                 var general = new System.Collections.Generic.List<Business.OverviewRow>
                 {
-                    Row(Properties.UIResources.gbConnectionType, ConnectionTypeService.GetTypeName(connection)),
+                    Row(Properties.UIResources.gbConnectionType, GetKindName(connection)),
                     Row(Properties.UIResources.lblFolder, connection.Group),
                     Row(Properties.UIResources.gbDescription, connection.Description),
                 };
@@ -197,6 +197,34 @@ namespace Daldevel.RemoteDesktopManager.Kernel
                 .AppendFormat("  <div class=\"title-text\"><h1>{0}</h1><h2>{1}</h2></div>\r\n", HtmlUtils.HtmlEncode(title), HtmlUtils.HtmlEncode(subtitle))
                 .Append("</div>\r\n");
         }
+        /// <summary>
+        /// The name of the entry's kind: its credential, document, data entry or contact kind, else its type.
+        /// </summary>
+        private static string GetKindName(Business.Connection connection)
+        {
+            Business.BaseConnectionTypeDescriptor kind;
+            switch (connection.ConnectionType)
+            {
+                case ConnectionType.Credential:
+                    kind = CredentialTypeService.Find(connection);
+                    break;
+                case ConnectionType.Document:
+                    kind = DocumentTypeService.Find(connection);
+                    break;
+                case ConnectionType.DataEntry:
+                    kind = DataEntryConnectionTypeService.Find(connection.DataEntry.CommonConnectionType(), connection.DataEntry.CommonConnectionSubType());
+                    break;
+                case ConnectionType.Contact:
+                    kind = ContactTypeService.Find(connection.MetaInformation.ContactType, connection.MetaInformation.ConnectionSubType);
+                    break;
+                default:
+                    kind = null;
+                    break;
+            }
+
+            return string.IsNullOrEmpty(kind?.Name) ? ConnectionTypeService.GetTypeName(connection) : kind.Name;
+        }
+
         private static string FirstOf(params string[] values)
         {
             return System.Array.Find(values, value => !string.IsNullOrEmpty(value)) ?? string.Empty;
