@@ -195,6 +195,23 @@ namespace Daldevel.RemoteDesktopManager.Business
         [XmlIgnore]
         public Connection[] ChildrenSorted => this.Children.OrderBy(c => c.Name, StringComparer.CurrentCultureIgnoreCase).ToArray();
 
+        /// <summary>
+        /// The sub-entries as the data source keeps them: inside their parent's record.
+        /// </summary>
+        [XmlArray("SubConnections")]
+        [Newtonsoft.Json.JsonIgnore]
+        public Connection[] SubConnections
+        {
+            get => this.Children.Count == 0 ? null : this.ChildrenSorted;
+            set
+            {
+                foreach (var child in value ?? new Connection[0])
+                {
+                    this.AddChild(child);
+                }
+            }
+        }
+
         [XmlIgnore]
         public int ChildrenCount => this.Children.Count;
 
