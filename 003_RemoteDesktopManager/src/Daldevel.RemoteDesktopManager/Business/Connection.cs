@@ -26,9 +26,9 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public Guid ID { get; set; } = Guid.NewGuid();
 
-        public string Name { get; set; }
+        public string Name { get; set; } = string.Empty;
 
-        public string Group { get; set; }
+        public string Group { get; set; } = string.Empty;
 
         public string Host { get; set; }
 
@@ -194,6 +194,23 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         [XmlIgnore]
         public Connection[] ChildrenSorted => this.Children.OrderBy(c => c.Name, StringComparer.CurrentCultureIgnoreCase).ToArray();
+
+        /// <summary>
+        /// The sub-entries as the data source keeps them: inside their parent's record.
+        /// </summary>
+        [XmlArray("SubConnections")]
+        [Newtonsoft.Json.JsonIgnore]
+        public Connection[] SubConnections
+        {
+            get => this.Children.Count == 0 ? null : this.ChildrenSorted;
+            set
+            {
+                foreach (var child in value ?? new Connection[0])
+                {
+                    this.AddChild(child);
+                }
+            }
+        }
 
         [XmlIgnore]
         public int ChildrenCount => this.Children.Count;
@@ -592,6 +609,14 @@ namespace Daldevel.RemoteDesktopManager.Business
             }
 
             return clone;
+        }
+
+        /// <summary>
+        /// The entry's name, as the lists that show entries (the VPN sessions) write it.
+        /// </summary>
+        public override string ToString()
+        {
+            return this.Name;
         }
         #endregion
 

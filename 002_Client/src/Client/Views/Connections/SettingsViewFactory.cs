@@ -7,7 +7,7 @@ using Daldevel.RemoteDesktopManager.Business;
 namespace Client.Views.Connections
 {
     /// <summary>
-    /// Makes the settings view of an entry's type: the view marked as the editor of its type descriptor ([EditorForTypeDescriptor]).
+    /// Makes the settings view of an entry's type (or VPN type): the view marked as the editor of its type descriptor ([EditorForTypeDescriptor]).
     /// </summary>
     public class SettingsViewFactory
     {
@@ -15,30 +15,59 @@ namespace Client.Views.Connections
         private Dictionary<Type, Type> editors;
         #endregion
 
+        #region Properties
+        /// <summary>
+        /// The view type that edits each descriptor type.
+        /// </summary>
+        private Dictionary<Type, Type> Editors
+        {
+            get
+            {
+                if (this.editors == null)
+                {
+                    this.editors = new Dictionary<Type, Type>();
+
+                    foreach (Type viewType in typeof(SettingsViewFactory).Assembly.GetTypes().Where(t => typeof(Gtk.Widget).IsAssignableFrom(t) && !t.IsAbstract))
+                    {
+                        foreach (EditorForTypeDescriptorAttribute attribute in viewType.GetCustomAttributes<EditorForTypeDescriptorAttribute>(false))
+                        {
+                            this.editors[attribute.TypeDescriptorType] = viewType;
+                        }
+                    }
+                }
+
+                return this.editors;
+            }
+        }
+        #endregion
+
         #region Methods
-        public Gtk.Widget Create(IConnectionTypeDescriptor descriptor, Connection connection)
+        /// <summary>
+        /// Whether a settings view edits entries of the descriptor's kind.
+        /// </summary>
+        public bool HasEditor(object descriptor)
+        {
+            for (Type descriptorType = descriptor?.GetType(); descriptorType != null; descriptorType = descriptorType.BaseType)
+            {
+                if (this.Editors.ContainsKey(descriptorType))
+                {
+                    return true;
+                }
+            }
+
+            return false;
+        }
+
+        public Gtk.Widget Create(object descriptor, Connection connection)
         {
             if (descriptor == null)
             {
                 return null;
             }
 
-            if (this.editors == null)
-            {
-                this.editors = new Dictionary<Type, Type>();
-
-                foreach (Type viewType in typeof(SettingsViewFactory).Assembly.GetTypes().Where(t => typeof(Gtk.Widget).IsAssignableFrom(t) && !t.IsAbstract))
-                {
-                    foreach (EditorForTypeDescriptorAttribute attribute in viewType.GetCustomAttributes<EditorForTypeDescriptorAttribute>(false))
-                    {
-                        this.editors[attribute.TypeDescriptorType] = viewType;
-                    }
-                }
-            }
-
             for (Type descriptorType = descriptor.GetType(); descriptorType != null; descriptorType = descriptorType.BaseType)
             {
-                if (this.editors.TryGetValue(descriptorType, out Type viewType))
+                if (this.Editors.TryGetValue(descriptorType, out Type viewType))
                 {
                     return (Gtk.Widget)Activator.CreateInstance(viewType, connection);
                 }
