@@ -27,5 +27,14 @@ namespace Daldevel.RemoteDesktopManager
         TrueKey,
         ZohoVault,
         WebFormFiller,
+        AzureKeyVault,
+        Dashlane,
+        Kaspersky,
+        PMPro,
+        PAMCredential,
+        PersonalCredential,
+        DataEntry,
+        Inherited,
+        StickyPassword,
     }
 }

@@ -19,7 +19,10 @@ namespace PassMan.Client
     public class PassManClient
     {
         #region Fields
-        private static string accessToken;
+        /// <summary>
+        /// The access tokens handed out, by token end point and user name, so that a token goes only to the server and user it came from.
+        /// </summary>
+        private static readonly System.Collections.Concurrent.ConcurrentDictionary<string, string> accessTokens = new System.Collections.Concurrent.ConcurrentDictionary<string, string>();
 
         private readonly SecureString password;
 
@@ -47,12 +50,14 @@ namespace PassMan.Client
         public string TwoFactorProvider { get; private set; }
 
         public string TwoFactorToken { get; set; }
+
+        private string TokenKey => this.tokenEndPoint + "|" + this.userName;
         #endregion
 
         #region Methods
         public static void ClearToken()
         {
-            accessToken = null;
+            accessTokens.Clear();
         }
 
         public SCredential GetCredential(Guid id)
@@ -116,7 +121,7 @@ namespace PassMan.Client
 
         private string GetAccessToken()
         {
-            if (!string.IsNullOrEmpty(accessToken))
+            if (accessTokens.TryGetValue(this.TokenKey, out string accessToken) && !string.IsNullOrEmpty(accessToken))
             {
                 return accessToken;
             }
@@ -141,6 +146,7 @@ namespace PassMan.Client
                 using (var response = (HttpWebResponse)request.GetResponse())
                 {
                     accessToken = JObject.Parse(ReadContent(response))["access_token"]?.ToString();
+                    accessTokens[this.TokenKey] = accessToken;
                     return accessToken;
                 }
             }

@@ -1,4 +1,5 @@
-// Stand-in for the Keeper Security SDK, which is not served here: signs in to the Keeper server (a master password, or an enterprise SSO domain) and keeps the session token.
+// Stand-in for the Keeper Security SDK, which is not served here: signs in to the Keeper server (a master password, or an enterprise SSO domain) and keeps the session token; the server's address is KEEPER_SERVER_URL, by default Keeper's.
+using System;
 using System.Net;
 using System.Text;
 using Newtonsoft.Json;
@@ -8,9 +9,9 @@ namespace KeeperSecurity.Authentication
 {
     public class AuthSync
     {
-        public AuthSync(string server = "https://keepersecurity.com")
+        public AuthSync(string server = null)
         {
-            this.Server = server.TrimEnd('/');
+            this.Server = (server ?? Environment.GetEnvironmentVariable("KEEPER_SERVER_URL") ?? "https://keepersecurity.com").TrimEnd('/');
         }
 
         public bool IsAuthenticated => !string.IsNullOrEmpty(this.SessionToken);

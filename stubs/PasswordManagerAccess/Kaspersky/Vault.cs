@@ -1,4 +1,5 @@
-// Stand-in for the PasswordManagerAccess library (Kaspersky Password Manager), which is not served here: signs in to the service at BaseUrl, opens the vault with the master password and reads its accounts.
+// Stand-in for the PasswordManagerAccess library (Kaspersky Password Manager), which is not served here (the service's address: KASPERSKY_API_URL, by default the vendor's): signs in to the service at BaseUrl, opens the vault with the master password and reads its accounts.
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using Newtonsoft.Json.Linq;
@@ -13,7 +14,7 @@ namespace PasswordManagerAccess.Kaspersky
             this.Accounts = accounts;
         }
 
-        public static string BaseUrl { get; set; } = "https://pm.kaspersky.com";
+        public static string BaseUrl { get; set; } = (Environment.GetEnvironmentVariable("KASPERSKY_API_URL") ?? "https://pm.kaspersky.com").TrimEnd('/');
 
         public Account[] Accounts { get; }
 

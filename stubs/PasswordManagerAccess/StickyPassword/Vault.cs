@@ -1,4 +1,5 @@
-// Stand-in for the PasswordManagerAccess library (Sticky Password), which is not served here: signs in to the sync service at BaseUrl and reads the accounts.
+// Stand-in for the PasswordManagerAccess library (Sticky Password), which is not served here (the service's address: STICKYPASSWORD_API_URL, by default the vendor's): signs in to the sync service at BaseUrl and reads the accounts.
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using Newtonsoft.Json.Linq;
@@ -13,7 +14,7 @@ namespace PasswordManagerAccess.StickyPassword
             this.Accounts = accounts;
         }
 
-        public static string BaseUrl { get; set; } = "https://spcb.stickypassword.com";
+        public static string BaseUrl { get; set; } = (Environment.GetEnvironmentVariable("STICKYPASSWORD_API_URL") ?? "https://spcb.stickypassword.com").TrimEnd('/');
 
         public Account[] Accounts { get; }
 

@@ -1,4 +1,5 @@
-// Stand-in for the PasswordManagerAccess library (True Key), which is not served here: signs in to the service at BaseUrl and reads the accounts of the vault.
+// Stand-in for the PasswordManagerAccess library (True Key), which is not served here (the service's address: TRUEKEY_API_URL, by default the vendor's): signs in to the service at BaseUrl and reads the accounts of the vault.
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using Newtonsoft.Json.Linq;
@@ -13,7 +14,7 @@ namespace PasswordManagerAccess.TrueKey
             this.Accounts = accounts;
         }
 
-        public static string BaseUrl { get; set; } = "https://truekeyapi.intelsecurity.com";
+        public static string BaseUrl { get; set; } = (Environment.GetEnvironmentVariable("TRUEKEY_API_URL") ?? "https://truekeyapi.intelsecurity.com").TrimEnd('/');
 
         public Account[] Accounts { get; }
 

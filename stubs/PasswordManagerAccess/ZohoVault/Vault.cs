@@ -1,4 +1,5 @@
-// Stand-in for the PasswordManagerAccess library (Zoho Vault), which is not served here: signs in to the vault service at BaseUrl and reads its accounts.
+// Stand-in for the PasswordManagerAccess library (Zoho Vault), which is not served here (the service's address: ZOHOVAULT_API_URL, by default the vendor's): signs in to the vault service at BaseUrl and reads its accounts.
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using Newtonsoft.Json.Linq;
@@ -13,7 +14,7 @@ namespace PasswordManagerAccess.ZohoVault
             this.Accounts = accounts;
         }
 
-        public static string BaseUrl { get; set; } = "https://vault.zoho.com";
+        public static string BaseUrl { get; set; } = (Environment.GetEnvironmentVariable("ZOHOVAULT_API_URL") ?? "https://vault.zoho.com").TrimEnd('/');
 
         public Account[] Accounts { get; }
 

@@ -56,8 +56,10 @@ namespace Daldevel.RemoteDesktopManager.Business
             this.CanEdit = connection != null && SecurityService.CanEdit(connection).Result;
             this.CanEditRoot = this.IsRootSelected && SecurityService.IsAdministrator;
             this.CanCopyPassword = connection != null && SecurityService.CanViewPassword(connection);
-            this.CanCopyUserName = connection != null && !string.IsNullOrEmpty(ConnectionService.ExtractUserName(connection, true));
-            this.CanCopyDomain = connection != null && !string.IsNullOrEmpty(ConnectionService.ExtractDomain(connection, true));
+            var credential = connection == null ? null : CredentialTypeService.GetInheritedCredentialConnection(connection) ?? (connection.ConnectionType == ConnectionType.Credential ? connection : null);
+            bool resolvedOutside = credential != null && CredentialTypeService.IsResolvedOutside(credential);
+            this.CanCopyUserName = connection != null && (resolvedOutside || !string.IsNullOrEmpty(ConnectionService.ExtractUserName(connection, true)));
+            this.CanCopyDomain = connection != null && (resolvedOutside || !string.IsNullOrEmpty(ConnectionService.ExtractDomain(connection, true)));
             this.CanCopyOTP = connection != null && !string.IsNullOrEmpty(connection.OTP?.Key);
             this.CanOpenUrl = connection != null && !string.IsNullOrEmpty(connection.WebBrowserUrl);
             this.CanCloseConnection = connections.Any(ConnectionService.CanCloseConnection);

@@ -1,7 +1,7 @@
 namespace Daldevel.RemoteDesktopManager.Business
 {
     /// <summary>
-    /// Resolves a credential entry that keeps its user name, domain and password itself.
+    /// Resolves a credential entry that keeps its user name, domain and password itself (in its Credentials, where the Username / Password page saves them).
     /// </summary>
     public class CredentialStaticResolver : CredentialResolver
     {
@@ -22,9 +22,9 @@ namespace Daldevel.RemoteDesktopManager.Business
 
             base.Execute(credConnection, owner, destination);
 
-            this.UserName = credConnection.UserName;
-            this.Domain = credConnection.Domain;
-            this.Password = credConnection.Password;
+            this.UserName = credConnection.Credentials.UserName;
+            this.Domain = credConnection.Credentials.Domain;
+            this.Password = credConnection.Credentials.Password;
             this.AssociatedEmail = credConnection.MetaInformation.AssociatedEmail;
             this.UPN = credConnection.MetaInformation.UPN;
             return true;

@@ -12,6 +12,7 @@ namespace Daldevel.RemoteDesktopManager.Business
             this.ConnectionType = ConnectionType.Credential;
             this.SvgName = "CredentialSolroTiarkAim";
             this.CredentialType = CredentialResolverConnectionType.SolroTiarkAAM;
+            this.SubType = "AIM";
         }
         #endregion
     }

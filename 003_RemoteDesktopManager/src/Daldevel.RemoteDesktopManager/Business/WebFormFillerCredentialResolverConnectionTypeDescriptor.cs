@@ -10,6 +10,9 @@ namespace Daldevel.RemoteDesktopManager.Business
     {
         public WebFormFillerCredentialResolverConnectionTypeDescriptor()
         {
+            this.Name = "Web browser form filler";
+            this.ConnectionType = ConnectionType.Credential;
+            this.SvgName = "CredentialWebFormFiller";
             this.CredentialType = CredentialResolverConnectionType.WebFormFiller;
         }
     }

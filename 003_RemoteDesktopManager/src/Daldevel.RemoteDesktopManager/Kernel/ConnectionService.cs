@@ -80,7 +80,7 @@ namespace Daldevel.RemoteDesktopManager.Kernel
         /// </summary>
         public static string ExtractDomain(Connection connection, bool applyCredentials)
         {
-            return CredentialsOf(GetCredentialSource(connection, applyCredentials)).Domain;
+            return ResolvedCredentialsOf(connection, applyCredentials).Domain;
         }
 
         /// <summary>
@@ -88,7 +88,7 @@ namespace Daldevel.RemoteDesktopManager.Kernel
         /// </summary>
         public static string ExtractPassword(Connection connection, bool applyCredentials)
         {
-            return CredentialsOf(GetCredentialSource(connection, applyCredentials)).Password;
+            return ResolvedCredentialsOf(connection, applyCredentials).Password;
         }
 
         /// <summary>
@@ -96,7 +96,7 @@ namespace Daldevel.RemoteDesktopManager.Kernel
         /// </summary>
         public static string ExtractUserName(Connection connection, bool applyCredentials)
         {
-            return CredentialsOf(GetCredentialSource(connection, applyCredentials)).UserName;
+            return ResolvedCredentialsOf(connection, applyCredentials).UserName;
         }
 
         /// <summary>
@@ -303,11 +303,12 @@ namespace Daldevel.RemoteDesktopManager.Kernel
 
         public static CredentialInfo ExtractCredentials(Connection connection, bool applyCredentials, bool resolve)
         {
+            var credentials = ResolvedCredentialsOf(connection, applyCredentials);
             return new CredentialInfo
             {
-                Domain = ExtractDomain(connection, applyCredentials),
-                UserName = ExtractUserName(connection, applyCredentials),
-                Password = ExtractPassword(connection, applyCredentials),
+                Domain = credentials.Domain,
+                UserName = credentials.UserName,
+                Password = credentials.Password,
             };
         }
 
@@ -397,9 +398,10 @@ namespace Daldevel.RemoteDesktopManager.Kernel
             var prepared = copy ? connection.Copy() : connection;
             if (applyCredentials && !string.IsNullOrEmpty(connection.CredentialConnectionID))
             {
-                prepared.SetUserName(ExtractUserName(connection, true));
-                prepared.SetPassword(ExtractPassword(connection, true));
-                prepared.Domain = ExtractDomain(connection, true);
+                var credentials = ResolvedCredentialsOf(connection, true, credentialResolveMode == CredentialResolveMode.Resolving ? CredentialResolveMode.None : credentialResolveMode);
+                prepared.SetUserName(credentials.UserName);
+                prepared.SetPassword(credentials.Password);
+                prepared.Domain = credentials.Domain;
             }
 
             return prepared;
@@ -494,6 +496,22 @@ namespace Daldevel.RemoteDesktopManager.Kernel
             }
 
             return EngineCurrencyManager.DataSourceEngine?.FindConnection(connection.CredentialConnectionID) ?? connection;
+        }
+
+        /// <summary>
+        /// The user name, password and domain that the entry connects with. With applyCredentials, a credential entry (the one the entry
+        /// is linked to, or the entry itself) gives those of its resolver (empty when it fails); otherwise they come from where the kind keeps them.
+        /// </summary>
+        private static (string UserName, string Password, string Domain) ResolvedCredentialsOf(Connection connection, bool applyCredentials, CredentialResolveMode resolveMode = CredentialResolveMode.None)
+        {
+            var source = GetCredentialSource(connection, applyCredentials);
+            if (!applyCredentials || source.ConnectionType != ConnectionType.Credential)
+            {
+                return CredentialsOf(source);
+            }
+
+            var info = CredentialTypeService.GetCredentialResolved(source, connection, CredentialRepositoryDestination.Default, resolveMode);
+            return info == null ? (null, null, null) : (info.UserName, info.Password, info.Domain);
         }
 
         /// <summary>

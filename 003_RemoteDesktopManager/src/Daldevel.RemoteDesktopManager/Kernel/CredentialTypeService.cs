@@ -56,18 +56,73 @@ namespace Daldevel.RemoteDesktopManager.Kernel
                 return null;
             }
 
-            return new CredentialInfo
+            return GetCredentialResolved(credential, parentConnection ?? connection, destination, resolveMode);
+        }
+
+        /// <summary>
+        /// The user name, domain, password and one-time password settings that the resolver of <paramref name="credential"/> gives
+        /// (a copy is resolved, so that what a resolver changes stays out of the entry), or null when it fails or is cancelled.
+        /// A data entry gives its own fields.
+        /// </summary>
+        public static CredentialInfo GetCredentialResolved(Connection credential, Connection owner, CredentialRepositoryDestination destination, CredentialResolveMode resolveMode)
+        {
+            var copy = credential.Clone(true);
+            CredentialResolver resolver;
+            if (copy.ConnectionType == ConnectionType.DataEntry)
             {
-                Domain = credential.Domain,
-                UserName = credential.UserName,
-                Password = credential.Password,
-                OTPKey = credential.Credentials.OTPKey,
-                OTPTimeStep = credential.Credentials.OTPTimeStep,
-                OTPHashAlgorithm = credential.Credentials.OTPHashAlgorithm.ToString(),
-                OTPCodeSize = credential.Credentials.OTPCodeSize == OTPCodeSize.EightDigit ? 8 : 6,
-                OTPAccountName = credential.Credentials.OTPQRCodeAccountName,
-                OTPApplicationName = credential.Credentials.OTPQRCodeApplicationName,
-            };
+                resolver = new DataEntryCredentialResolver(copy.Credentials);
+                resolver = resolver.Execute(copy, copy, destination) ? resolver : null;
+            }
+            else
+            {
+                resolver = ResolveCredentials(copy, owner, destination, resolveMode, true);
+            }
+
+            if (resolver == null)
+            {
+                return null;
+            }
+
+            var info = resolver.ToCredentialInfo();
+            var otp = resolver.OTPInfo;
+            if (otp != null)
+            {
+                info.OTPKey = otp.Key;
+                info.OTPTimeStep = otp.TimeStep;
+                info.OTPHashAlgorithm = otp.HashAlgorithm.ToString();
+                info.OTPCodeSize = otp.CodeSize == OTPCodeSize.EightDigit ? 8 : 6;
+                info.OTPAccountName = otp.QRCodeAccountName;
+                info.OTPApplicationName = otp.QRCodeApplicationName;
+            }
+            else if (!string.IsNullOrEmpty(copy.Credentials.OTPKey))
+            {
+                info.OTPKey = copy.Credentials.OTPKey;
+                info.OTPTimeStep = copy.Credentials.OTPTimeStep;
+                info.OTPHashAlgorithm = copy.Credentials.OTPHashAlgorithm.ToString();
+                info.OTPCodeSize = copy.Credentials.OTPCodeSize == OTPCodeSize.EightDigit ? 8 : 6;
+                info.OTPAccountName = copy.Credentials.OTPQRCodeAccountName;
+                info.OTPApplicationName = copy.Credentials.OTPQRCodeApplicationName;
+            }
+
+            return info;
+        }
+
+        /// <summary>
+        /// Whether the kind of the credential entry takes its values from a password manager or another source outside the entry,
+        /// so that knowing them means running its resolver.
+        /// </summary>
+        public static bool IsResolvedOutside(Connection credential)
+        {
+            switch (credential.Credentials.CredentialType)
+            {
+                case CredentialResolverConnectionType.None:
+                case CredentialResolverConnectionType.Default:
+                case CredentialResolverConnectionType.Static:
+                case CredentialResolverConnectionType.PrivateKey:
+                    return false;
+                default:
+                    return credential.ConnectionType == ConnectionType.Credential;
+            }
         }
 
         /// <summary>
@@ -117,6 +172,39 @@ namespace Daldevel.RemoteDesktopManager.Kernel
                     break;
                 case CredentialResolverConnectionType.ZohoVault:
                     resolver = new CredentialZohoVaultResolver(credentialsConnection);
+                    break;
+                case CredentialResolverConnectionType.SecretServerRest:
+                    resolver = new CredentialSecretServerResolver(credentialsConnection);
+                    break;
+                case CredentialResolverConnectionType.AzureKeyVault:
+                    resolver = new global::Core.CredentialAzureKeyVaultResolver(credentialsConnection);
+                    break;
+                case CredentialResolverConnectionType.Dashlane:
+                    resolver = new CredentialDashlaneResolver(credentialsConnection);
+                    break;
+                case CredentialResolverConnectionType.Kaspersky:
+                    resolver = new CredentialKasperskyResolver(credentialsConnection);
+                    break;
+                case CredentialResolverConnectionType.PMPro:
+                    resolver = new CredentialPMProResolver(credentialsConnection);
+                    break;
+                case CredentialResolverConnectionType.PAMCredential:
+                    resolver = new CredentialPAMCredentialResolver(credentialsConnection);
+                    break;
+                case CredentialResolverConnectionType.PersonalCredential:
+                    resolver = new CredentialPersonalCredentialResolver(credentialsConnection);
+                    break;
+                case CredentialResolverConnectionType.WebFormFiller:
+                    resolver = new CredentialWebFormFillerResolver(Find(credentialsConnection.CredentialType, credentialsConnection.ConnectionSubType) as WebFormFillerCredentialResolverConnectionTypeDescriptor, WebBrowserApplication.Default, credentialsConnection);
+                    break;
+                case CredentialResolverConnectionType.DataEntry:
+                    resolver = new DataEntryCredentialResolver(credentialsConnection);
+                    break;
+                case CredentialResolverConnectionType.Inherited:
+                    resolver = new CredentialInheritedResolver(credentialsConnection);
+                    break;
+                case CredentialResolverConnectionType.StickyPassword:
+                    resolver = new CredentialStickyPasswordResolver(credentialsConnection);
                     break;
                 default:
                     return null;
