@@ -17,6 +17,11 @@ namespace Client
         {
             Gtk.Application.Init();
             Start();
+            GLib.Timeout.Add(60000, () =>
+            {
+                Daldevel.RemoteDesktopManager.Kernel.TaskService.HeartBeat();
+                return true;
+            });
             Gtk.Application.Run();
         }
 

@@ -1,4 +1,6 @@
 using System;
+using System.Linq;
+using Client.Views.Connections.CredentialSettings;
 using Client.Windows;
 using Client.Windows.Select;
 using Daldevel.RemoteDesktopManager;
@@ -90,6 +92,43 @@ namespace RemoteDesktopManager.Tests.Client
                     var window = this.home.Start(credential);
 
                     Assert.Equal(("kbuild", string.Empty, "K33per-pass"), ViewPassword(credential));
+                    window.Destroy();
+                }
+                finally
+                {
+                    Environment.SetEnvironmentVariable("KEEPER_SERVER_URL", null);
+                }
+            }
+        }
+
+        [Fact]
+        public void TheKeeperPagesSelectButtonListsTheVaultsRecordsAndKeepsTheOneChosen()
+        {
+            using (var server = new StandInServer())
+            {
+                Environment.SetEnvironmentVariable("KEEPER_SERVER_URL", server.Url);
+                try
+                {
+                    var credential = Credential("Keeper build", CredentialResolverConnectionType.KeeperSdk);
+                    credential.Credentials.KeeperUsername = "rdm@example.test";
+                    credential.Credentials.KeeperPassword = "keeper-pass";
+                    var window = this.home.Start();
+                    var page = new KeeperCredentialSettingsView(credential);
+                    string[] listed = null;
+
+                    ModalAnswer.Answering<SelectKeeperCredentialsWindow>(
+                        select =>
+                        {
+                            var tree = ModalAnswer.Field<Gtk.TreeView>(select, "tvCredTree");
+                            tree.ExpandAll();
+                            listed = new[] { "0", "0:0", "0:0:0", "0:1" }.Select(path => tree.Model.GetIter(out var row, new Gtk.TreePath(path)) ? (string)tree.Model.GetValue(row, 0) : null).ToArray();
+                            tree.Selection.SelectPath(new Gtk.TreePath("0:0:0"));
+                            ModalAnswer.Field<Gtk.Button>(select, "butOk").Click();
+                        },
+                        () => ModalAnswer.Call(page, "OnBrowseAccount"));
+
+                    Assert.Equal(new[] { "My Vault", "Servers", "Build server", "Mail" }, listed);
+                    Assert.Equal("rec-build", ModalAnswer.Field<Gtk.Entry>(page, "txtAccountID").Text);
                     window.Destroy();
                 }
                 finally

@@ -26,10 +26,10 @@ namespace Daldevel.RemoteDesktopManager.Managers
         /// </summary>
         public static (VaultOnline, KeeperRecord[]) GetAccounts(KeeperLoginType loginType, string username, string password, bool useAlternatePassword = false, Connection connection = null)
         {
-            string key = loginType + "|" + username;
+            var auth = new AuthSync();
+            string key = auth.Server + "|" + loginType + "|" + username;
             if (!vaults.TryGetValue(key, out VaultOnline vault))
             {
-                var auth = new AuthSync();
                 if (loginType == KeeperLoginType.Enterprise)
                 {
                     auth.LoginSso(username);

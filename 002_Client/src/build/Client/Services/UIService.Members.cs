@@ -749,12 +749,18 @@ namespace Daldevel.RemoteDesktopManager.Services
 
         public ISelectKeeperEntry ShowSelectKeeperEntry(VaultOnline vault, KeeperRecord[] records, KeeperLoginType loginType, string userName, string password, bool useAlternatePassword)
         {
-            var connections = (records ?? new KeeperRecord[0]).Select(record => new Connection { Name = record.Title }).ToArray();
-            var selected = UIManager.ShowSelectEntry(connections);
-            if (selected == null)
-                return new SelectKeeperEntry { Canceled = true };
+            var window = new Client.Windows.Select.SelectKeeperCredentialsWindow(vault, records ?? new KeeperRecord[0], loginType, userName, password);
+            try
+            {
+                if (window.Run() != (int)ResponseType.Ok || window.KeeperRecordCredentials == null)
+                    return new SelectKeeperEntry { Canceled = true };
 
-            return new SelectKeeperEntry { Canceled = false, SelectedEntry = records[Array.IndexOf(connections, selected)] };
+                return new SelectKeeperEntry { Canceled = false, SelectedEntry = window.KeeperRecordCredentials };
+            }
+            finally
+            {
+                window.Destroy();
+            }
         }
 
         public ISelectOnePasswordEntryResult ShowSelectOnePasswordEntry(CredentialsConnection credentialsConnection)
@@ -783,8 +789,29 @@ namespace Daldevel.RemoteDesktopManager.Services
 
         public ISelectPleasantPasswordServerEntry ShowSelectPleasantPasswordServerEntry(CredentialsConnection connection)
         {
-            this.ShowFeatureNotSupported();
-            return new SelectPleasantPasswordServerEntry { Canceled = true };
+            PassMan.Client.ServiceModels.SCredential[] credentials;
+            using (var reader = new PleasantPasswordServerReader(connection))
+            {
+                var root = reader.Uri == null ? null : reader.GetDatabaseHierarchy();
+                var found = new List<PassMan.Client.ServiceModels.SCredential>();
+                var folders = new Stack<PassMan.Client.ServiceModels.SCredentialGroup>(root == null ? new PassMan.Client.ServiceModels.SCredentialGroup[0] : new[] { root });
+                while (folders.Count > 0)
+                {
+                    var folder = folders.Pop();
+                    found.AddRange(folder.Credentials);
+                    folder.Children.ForEach(folders.Push);
+                }
+
+                credentials = found.ToArray();
+            }
+
+            var entries = credentials.Select(credential => new Connection { Name = credential.Name }).ToArray();
+            var selected = UIManager.ShowSelectEntry(entries);
+            if (selected == null)
+                return new SelectPleasantPasswordServerEntry { Canceled = true };
+
+            var chosen = credentials[Array.IndexOf(entries, selected)];
+            return new SelectPleasantPasswordServerEntry { Canceled = false, ID = chosen.Id.ToString(), Name = chosen.Name };
         }
 
         public PMProToken ShowSelectPMProAccount()

@@ -160,6 +160,7 @@ namespace Client.Windows.Select
             try
             {
                 (vault, records) = KeeperManager.GetAccounts(loginType, email, password);
+                folders = vault.Folders.ToArray();
             }
             catch (Exception e)
             {
