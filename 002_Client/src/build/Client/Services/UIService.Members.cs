@@ -737,8 +737,14 @@ namespace Daldevel.RemoteDesktopManager.Services
 
         public ISelectKasperskyPasswordManagerEntryResult ShowSelectKasperskyPasswordManagerEntry()
         {
-            this.ShowFeatureNotSupported();
-            return new SelectedKasperskyEntry { Canceled = true };
+            var choices = KasperskyManager.Accounts.SelectMany(account => account.Credentials.Select(credentials => (Account: account, Credentials: credentials))).ToArray();
+            var connections = choices.Select(choice => new Connection { Name = choice.Account.Name + " (" + choice.Credentials.Username + ")" }).ToArray();
+            var selected = UIManager.ShowSelectEntry(connections);
+            if (selected == null)
+                return new SelectedKasperskyEntry { Canceled = true };
+
+            var chosen = choices[Array.IndexOf(connections, selected)];
+            return new SelectedKasperskyEntry { Canceled = false, SelectedAccount = chosen.Account, SelectedCredentials = chosen.Credentials };
         }
 
         public ISelectKeePassEntry ShowSelectKeePassEntry(KeePassSettings settings)
@@ -821,14 +827,14 @@ namespace Daldevel.RemoteDesktopManager.Services
 
         public ISelectStickyPasswordEntryResult ShowSelectStickyPasswordEntry(string username, string password, IEnumerable<PasswordManagerAccess.StickyPassword.Account> accountList, string accountName)
         {
-            var accounts = (accountList ?? Enumerable.Empty<PasswordManagerAccess.StickyPassword.Account>()).ToArray();
-            var connections = accounts.Select(account => new Connection { Name = account.Name }).ToArray();
+            var choices = (accountList ?? Enumerable.Empty<PasswordManagerAccess.StickyPassword.Account>()).SelectMany(account => account.Credentials.Select(credentials => (Account: account, Credentials: credentials))).ToArray();
+            var connections = choices.Select(choice => new Connection { Name = choice.Account.Name + " (" + choice.Credentials.Username + ")" }).ToArray();
             var selected = UIManager.ShowSelectEntry(connections);
             if (selected == null)
                 return new SelectStickyPasswordEntryResult { Canceled = true };
 
-            var selectedAccount = accounts[Array.IndexOf(connections, selected)];
-            return new SelectStickyPasswordEntryResult { Canceled = false, AccountId = selectedAccount.Id, CredentialUsername = selectedAccount.Name };
+            var chosen = choices[Array.IndexOf(connections, selected)];
+            return new SelectStickyPasswordEntryResult { Canceled = false, AccountId = chosen.Account.Id, CredentialUsername = chosen.Credentials.Username };
         }
 
         public Connection ShowSelectCredentialsFromListReturnConnection(string group, bool showCredentialsFromPrivateVault = false, bool isPrivateVaultSearch = false)
