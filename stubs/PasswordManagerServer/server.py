@@ -3,8 +3,8 @@
 
 It listens on 127.0.0.1 only, on the port given on the command line, and answers the HTTP calls that the program's
 credential readers and the stand-ins in stubs/ (PasswordManagerAccess, KeeperSecurity, TeamPassManagement) make, for
-TeamPass, Pleasant Password Server, Keeper, Bitwarden, Kaspersky Password Manager, Zoho Vault, True Key, Sticky Password
-and Dashlane, serving the items of a small JSON file (items.json beside it by default):
+TeamPass, Pleasant Password Server, Keeper, Bitwarden, Kaspersky Password Manager, Zoho Vault, True Key, Sticky Password,
+Dashlane and Password Manager Pro, serving the items of a small JSON file (items.json beside it by default):
 
     python3 stubs/PasswordManagerServer/server.py 41800 [items.json]
 
@@ -205,6 +205,25 @@ def listing(manager, header, prefix, key):
     return read
 
 
+def pmpro(handler, method, rest, query, body):
+    section = DATA.get("pmpro", {})
+    if handler.headers.get("AUTHTOKEN") != section.get("authtoken"):
+        return 200, {"operation": {"result": {"status": "Failed", "message": "The AUTHTOKEN is invalid."}}}
+    parts = rest.strip("/").split("/")
+    resources = section.get("resources", [])
+    if parts == ["resources"]:
+        return 200, {"operation": {"result": {"status": "Success"}, "Details": [{"RESOURCE ID": r["id"], "RESOURCE NAME": r["name"]} for r in resources]}}
+    resource = next((r for r in resources if len(parts) > 1 and r["id"] == parts[1]), None)
+    if resource is None or len(parts) < 3 or parts[2] != "accounts":
+        return 404, {"operation": {"result": {"status": "Failed", "message": "Unknown resource"}}}
+    if len(parts) == 3:
+        return 200, {"operation": {"result": {"status": "Success"}, "Details": {"ACCOUNT LIST": [{"ACCOUNT ID": a["id"], "ACCOUNT NAME": a["name"]} for a in resource.get("accounts", [])]}}}
+    account = next((a for a in resource.get("accounts", []) if a["id"] == parts[3]), None)
+    if account is None or parts[4:] != ["password"]:
+        return 404, {"operation": {"result": {"status": "Failed", "message": "Unknown account"}}}
+    return 200, {"operation": {"result": {"status": "Success"}, "Details": {"PASSWORD": account["password"]}}}
+
+
 def dashlane(handler, method, rest, query, body):
     section = DATA.get("dashlane", {})
     if body.get("login") != section.get("login") or body.get("password") != section.get("password") or body.get("uki") != section.get("uki"):
@@ -228,6 +247,7 @@ ROUTES = [
     ("/SPCClient/Login", signed_in("stickypassword", [("username", "username"), ("password", "password")])),
     ("/SPCClient/Accounts", listing("stickypassword", "Authorization", "Bearer ", "accounts")),
     ("/vault", dashlane),
+    ("/restapi/json/v1/", pmpro),
 ]
 
 
