@@ -183,6 +183,18 @@ namespace RemoteDesktopManager.Tests.Client
             Assert.Throws<UserCancelConnectionException>(() => CredentialTypeManager.ResolveCredentials(credential, null, CredentialRepositoryDestination.Default, CredentialResolveMode.DisplayResultOnFailure, false));
         }
 
+        [Fact]
+        public void ViewPasswordOfASessionWithASolroTiarkCredentialStopsAtTheLicenceCheck()
+        {
+            var credential = Credential("Vault account", CredentialResolverConnectionType.SolroTiarkAAM);
+            credential.Credentials.SolroTiarkUrl = "http://127.0.0.1:9";
+            var session = Session(credential);
+            var window = this.home.Start(credential, session);
+
+            Assert.Equal((null, null, null), ViewPassword(session));
+            window.Destroy();
+        }
+
         internal static Connection Credential(string name, CredentialResolverConnectionType kind)
         {
             var credential = new Connection { Name = name, ConnectionType = ConnectionType.Credential };

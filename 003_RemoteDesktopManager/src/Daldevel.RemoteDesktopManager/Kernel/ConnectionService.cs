@@ -301,9 +301,19 @@ namespace Daldevel.RemoteDesktopManager.Kernel
             }
         }
 
+        /// <summary>
+        /// The user name, domain and password that the entry connects with (see ResolvedCredentialsOf), or null when its credential entry's resolver fails
+        /// or stops (a licence check, a cancelled prompt).
+        /// </summary>
         public static CredentialInfo ExtractCredentials(Connection connection, bool applyCredentials, bool resolve)
         {
-            var credentials = ResolvedCredentialsOf(connection, applyCredentials);
+            var source = GetCredentialSource(connection, applyCredentials);
+            if (applyCredentials && source.ConnectionType == ConnectionType.Credential)
+            {
+                return CredentialTypeService.GetCredentialResolved(source, connection, CredentialRepositoryDestination.Default, CredentialResolveMode.None);
+            }
+
+            var credentials = CredentialsOf(source);
             return new CredentialInfo
             {
                 Domain = credentials.Domain,
