@@ -32,6 +32,11 @@ namespace Client
                 proxy.Open(args);
                 return false;
             });
+            GLib.Timeout.Add(60000, () =>
+            {
+                Daldevel.RemoteDesktopManager.Kernel.TaskService.HeartBeat();
+                return true;
+            });
             Gtk.Application.Run();
             RDMProxyChannel.Stop();
         }

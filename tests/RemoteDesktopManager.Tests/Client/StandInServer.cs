@@ -6,24 +6,35 @@ using Newtonsoft.Json.Linq;
 namespace RemoteDesktopManager.Tests.Client
 {
     /// <summary>
-    /// A stand-in server of stubs/DaldevelServers/server.py started for a test on a free port of 127.0.0.1, over a data file
-    /// that the test writes first; disposing it stops the server and deletes the file.
+    /// A stand-in server of stubs/ started for a test on a free port of 127.0.0.1, as the README says: the password-manager server
+    /// over its items.json, or the Daldevel Server stand-in over a data file that the test writes first; disposing it stops the
+    /// server and deletes that file.
     /// </summary>
     internal sealed class StandInServer : IDisposable
     {
         private readonly Process process;
 
-        public StandInServer(string mode, JObject data)
+        public StandInServer()
+            : this("PasswordManagerServer", null, null)
         {
-            this.DataFile = Path.Combine(Path.GetTempPath(), "rdm-standin-" + Guid.NewGuid() + ".json");
-            File.WriteAllText(this.DataFile, data.ToString());
+        }
+
+        public StandInServer(string mode, JObject data)
+            : this("DaldevelServers", mode, WriteDataFile(data))
+        {
+        }
+
+        private StandInServer(string folder, string mode, string dataFile)
+        {
+            this.DataFile = dataFile;
+            var arguments = mode == null ? "0" : $"{mode} 0 \"{dataFile}\"";
             var script = Path.GetDirectoryName(typeof(StandInServer).Assembly.Location);
-            while (!File.Exists(Path.Combine(script, "stubs", "DaldevelServers", "server.py")))
+            while (!File.Exists(Path.Combine(script, "stubs", folder, "server.py")))
             {
                 script = Path.GetDirectoryName(script);
             }
 
-            this.process = Process.Start(new ProcessStartInfo("python3", $"\"{Path.Combine(script, "stubs", "DaldevelServers", "server.py")}\" {mode} 0 \"{this.DataFile}\"")
+            this.process = Process.Start(new ProcessStartInfo("python3", $"\"{Path.Combine(script, "stubs", folder, "server.py")}\" {arguments}")
             {
                 UseShellExecute = false,
                 RedirectStandardOutput = true
@@ -43,9 +54,24 @@ namespace RemoteDesktopManager.Tests.Client
 
         public void Dispose()
         {
-            this.process.Kill();
+            if (!this.process.HasExited)
+            {
+                this.process.Kill();
+            }
+
             this.process.WaitForExit();
-            File.Delete(this.DataFile);
+            this.process.Dispose();
+            if (this.DataFile != null)
+            {
+                File.Delete(this.DataFile);
+            }
+        }
+
+        private static string WriteDataFile(JObject data)
+        {
+            var file = Path.Combine(Path.GetTempPath(), "rdm-standin-" + Guid.NewGuid() + ".json");
+            File.WriteAllText(file, data.ToString());
+            return file;
         }
     }
 }

@@ -747,8 +747,14 @@ namespace Daldevel.RemoteDesktopManager.Services
 
         public ISelectKasperskyPasswordManagerEntryResult ShowSelectKasperskyPasswordManagerEntry()
         {
-            this.ShowFeatureNotSupported();
-            return new SelectedKasperskyEntry { Canceled = true };
+            var choices = KasperskyManager.Accounts.SelectMany(account => account.Credentials.Select(credentials => (Account: account, Credentials: credentials))).ToArray();
+            var connections = choices.Select(choice => new Connection { Name = choice.Account.Name + " (" + choice.Credentials.Username + ")" }).ToArray();
+            var selected = UIManager.ShowSelectEntry(connections);
+            if (selected == null)
+                return new SelectedKasperskyEntry { Canceled = true };
+
+            var chosen = choices[Array.IndexOf(connections, selected)];
+            return new SelectedKasperskyEntry { Canceled = false, SelectedAccount = chosen.Account, SelectedCredentials = chosen.Credentials };
         }
 
         public ISelectKeePassEntry ShowSelectKeePassEntry(KeePassSettings settings)
@@ -759,12 +765,18 @@ namespace Daldevel.RemoteDesktopManager.Services
 
         public ISelectKeeperEntry ShowSelectKeeperEntry(VaultOnline vault, KeeperRecord[] records, KeeperLoginType loginType, string userName, string password, bool useAlternatePassword)
         {
-            var connections = (records ?? new KeeperRecord[0]).Select(record => new Connection { Name = record.Title }).ToArray();
-            var selected = UIManager.ShowSelectEntry(connections);
-            if (selected == null)
-                return new SelectKeeperEntry { Canceled = true };
+            var window = new Client.Windows.Select.SelectKeeperCredentialsWindow(vault, records ?? new KeeperRecord[0], loginType, userName, password);
+            try
+            {
+                if (window.Run() != (int)ResponseType.Ok || window.KeeperRecordCredentials == null)
+                    return new SelectKeeperEntry { Canceled = true };
 
-            return new SelectKeeperEntry { Canceled = false, SelectedEntry = records[Array.IndexOf(connections, selected)] };
+                return new SelectKeeperEntry { Canceled = false, SelectedEntry = window.KeeperRecordCredentials };
+            }
+            finally
+            {
+                window.Destroy();
+            }
         }
 
         public ISelectOnePasswordEntryResult ShowSelectOnePasswordEntry(CredentialsConnection credentialsConnection)
@@ -793,8 +805,29 @@ namespace Daldevel.RemoteDesktopManager.Services
 
         public ISelectPleasantPasswordServerEntry ShowSelectPleasantPasswordServerEntry(CredentialsConnection connection)
         {
-            this.ShowFeatureNotSupported();
-            return new SelectPleasantPasswordServerEntry { Canceled = true };
+            PassMan.Client.ServiceModels.SCredential[] credentials;
+            using (var reader = new PleasantPasswordServerReader(connection))
+            {
+                var root = reader.Uri == null ? null : reader.GetDatabaseHierarchy();
+                var found = new List<PassMan.Client.ServiceModels.SCredential>();
+                var folders = new Stack<PassMan.Client.ServiceModels.SCredentialGroup>(root == null ? new PassMan.Client.ServiceModels.SCredentialGroup[0] : new[] { root });
+                while (folders.Count > 0)
+                {
+                    var folder = folders.Pop();
+                    found.AddRange(folder.Credentials);
+                    folder.Children.ForEach(folders.Push);
+                }
+
+                credentials = found.ToArray();
+            }
+
+            var entries = credentials.Select(credential => new Connection { Name = credential.Name }).ToArray();
+            var selected = UIManager.ShowSelectEntry(entries);
+            if (selected == null)
+                return new SelectPleasantPasswordServerEntry { Canceled = true };
+
+            var chosen = credentials[Array.IndexOf(entries, selected)];
+            return new SelectPleasantPasswordServerEntry { Canceled = false, ID = chosen.Id.ToString(), Name = chosen.Name };
         }
 
         public PMProToken ShowSelectPMProAccount()
@@ -804,14 +837,14 @@ namespace Daldevel.RemoteDesktopManager.Services
 
         public ISelectStickyPasswordEntryResult ShowSelectStickyPasswordEntry(string username, string password, IEnumerable<PasswordManagerAccess.StickyPassword.Account> accountList, string accountName)
         {
-            var accounts = (accountList ?? Enumerable.Empty<PasswordManagerAccess.StickyPassword.Account>()).ToArray();
-            var connections = accounts.Select(account => new Connection { Name = account.Name }).ToArray();
+            var choices = (accountList ?? Enumerable.Empty<PasswordManagerAccess.StickyPassword.Account>()).SelectMany(account => account.Credentials.Select(credentials => (Account: account, Credentials: credentials))).ToArray();
+            var connections = choices.Select(choice => new Connection { Name = choice.Account.Name + " (" + choice.Credentials.Username + ")" }).ToArray();
             var selected = UIManager.ShowSelectEntry(connections);
             if (selected == null)
                 return new SelectStickyPasswordEntryResult { Canceled = true };
 
-            var selectedAccount = accounts[Array.IndexOf(connections, selected)];
-            return new SelectStickyPasswordEntryResult { Canceled = false, AccountId = selectedAccount.Id, CredentialUsername = selectedAccount.Name };
+            var chosen = choices[Array.IndexOf(connections, selected)];
+            return new SelectStickyPasswordEntryResult { Canceled = false, AccountId = chosen.Account.Id, CredentialUsername = chosen.Credentials.Username };
         }
 
         public Connection ShowSelectCredentialsFromListReturnConnection(string group, bool showCredentialsFromPrivateVault = false, bool isPrivateVaultSearch = false)
