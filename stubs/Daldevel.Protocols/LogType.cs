@@ -3,6 +3,7 @@ namespace Daldevel.Protocols
 {
     public enum LogType
     {
-        Failure
+        Failure,
+        Info
     }
 }

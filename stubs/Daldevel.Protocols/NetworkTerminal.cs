@@ -1,5 +1,6 @@
 // Stand-in for the maker's Daldevel.Protocols library, which can't be had here: a terminal session over a TCP connection,
-// shown in its terminal control (the session is a widget). The protocol engines built on it are plain stand-ins.
+// shown in its terminal control (the session is a widget). Telnet runs over it; the SSH session replaces the connection
+// with SSH.NET's.
 using System;
 using System.IO;
 using System.Net.Sockets;
@@ -63,7 +64,7 @@ namespace Daldevel.Protocols
         /// <summary>
         /// Connects to the host; false when it can't be reached.
         /// </summary>
-        public bool Connect()
+        public virtual bool Connect()
         {
             int port = this.Port > 0 ? this.Port : this.DefaultPort;
 
@@ -106,7 +107,7 @@ namespace Daldevel.Protocols
             return true;
         }
 
-        public void Disconnect()
+        public virtual void Disconnect()
         {
             TcpClient connection = this.client;
             this.client = null;
@@ -133,12 +134,10 @@ namespace Daldevel.Protocols
         {
         }
 
-        protected void WriteLog(LogType type, string message)
-        {
-            this.Log?.Invoke(this, type, message);
-        }
-
-        private void OnInput(object sender, string text)
+        /// <summary>
+        /// Sends what the user typed to the session.
+        /// </summary>
+        protected virtual void SendInput(string text)
         {
             NetworkStream stream = this.Stream;
 
@@ -155,6 +154,31 @@ namespace Daldevel.Protocols
             {
                 this.WriteLog(LogType.Failure, exception.Message);
             }
+        }
+
+        protected SecretString AskPassword()
+        {
+            return this.NeedPassword?.Invoke(this);
+        }
+
+        protected void RaiseConnected()
+        {
+            this.Connected?.Invoke(this, EventArgs.Empty);
+        }
+
+        protected void RaiseDisconnected()
+        {
+            this.Disconnected?.Invoke(this, EventArgs.Empty);
+        }
+
+        protected void WriteLog(LogType type, string message)
+        {
+            this.Log?.Invoke(this, type, message);
+        }
+
+        private void OnInput(object sender, string text)
+        {
+            this.SendInput(text);
         }
 
         private void ReceiveLoop(TcpClient connection)

@@ -3,5 +3,7 @@ namespace Daldevel.Protocols
 {
     public enum SshServerAuthenticationCode
     {
+        ServerUnknown,
+        KeyMismatch
     }
 }

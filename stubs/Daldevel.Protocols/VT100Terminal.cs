@@ -56,6 +56,11 @@ namespace Daldevel.Protocols
         /// Whether the output of the session is also written to its log.
         /// </summary>
         public bool PrintOutput { get; set; }
+
+        /// <summary>
+        /// The text that the terminal shows now.
+        /// </summary>
+        public string Text => this.terminal != null ? this.terminal.Text : this.textView?.Buffer.Text ?? string.Empty;
         #endregion
 
         #region Methods
@@ -68,6 +73,17 @@ namespace Daldevel.Protocols
             else
             {
                 this.textView?.GrabFocus();
+            }
+        }
+
+        /// <summary>
+        /// Hands text to the session as if the user had typed it.
+        /// </summary>
+        public void Send(string text)
+        {
+            if (!string.IsNullOrEmpty(text))
+            {
+                this.Input?.Invoke(this, text);
             }
         }
 

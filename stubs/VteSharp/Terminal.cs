@@ -24,6 +24,12 @@ namespace Vte
         [DllImport(VTE, CallingConvention = CallingConvention.Cdecl)]
         private static extern void vte_terminal_reset(IntPtr terminal, bool clearTabstops, bool clearHistory);
 
+        [DllImport(VTE, CallingConvention = CallingConvention.Cdecl)]
+        private static extern IntPtr vte_terminal_get_text(IntPtr terminal, IntPtr isSelected, IntPtr userData, IntPtr attributes);
+
+        [DllImport("libglib-2.0.so.0", CallingConvention = CallingConvention.Cdecl)]
+        private static extern void g_free(IntPtr memory);
+
         [DllImport("libgobject-2.0.so.0", CallingConvention = CallingConvention.Cdecl)]
         private static extern ulong g_signal_connect_data(IntPtr instance, string signal, IntPtr handler, IntPtr data, IntPtr destroyData, int flags);
 
@@ -89,6 +95,30 @@ namespace Vte
                 }
 
                 return isAvailable.Value;
+            }
+        }
+
+        /// <summary>
+        /// The text that the terminal shows now (its screen and scroll-back), without the escape sequences.
+        /// </summary>
+        public string Text
+        {
+            get
+            {
+                IntPtr text = vte_terminal_get_text(this.Handle, IntPtr.Zero, IntPtr.Zero, IntPtr.Zero);
+                if (text == IntPtr.Zero)
+                {
+                    return string.Empty;
+                }
+
+                try
+                {
+                    return GLib.Marshaller.Utf8PtrToString(text);
+                }
+                finally
+                {
+                    g_free(text);
+                }
             }
         }
         #endregion

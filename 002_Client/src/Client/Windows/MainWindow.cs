@@ -72,6 +72,9 @@ namespace Client.Windows
         readonly Entry txtFilter;
 
         [Builder.Object]
+        readonly Notebook nbSessions;
+
+        [Builder.Object]
         readonly TreeView tvConnections;
 
         private readonly List<ActionButton> actionButtons = new List<ActionButton>();
@@ -151,6 +154,11 @@ namespace Client.Windows
         public bool IsConnectionRootSelected => this.tvConnections.Selection.GetSelected(out var iter) && this.store.GetPath(iter).Depth == 1;
 
         public ITreeConnectionSource TreeSource => this;
+
+        /// <summary>
+        /// The tabs of the window: the dashboard first, then the sessions opened embedded (EmbeddedViewManager).
+        /// </summary>
+        public Notebook SessionTabs => this.nbSessions;
         #endregion
 
         #region Methods

@@ -3,19 +3,27 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Client.Interfaces;
+using Client.Views.Embedded;
 using Client.Windows;
 using Client.Windows.ConnectionSettings;
 using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Business.Connectors.Results;
 using Daldevel.RemoteDesktopManager.Kernel;
 using Gtk;
 
 namespace Daldevel.RemoteDesktopManager.Managers
 {
     /// <summary>
-    /// The sessions and views shown inside the main window.
+    /// The sessions and views shown inside the main window: each opened session is the embedded view of its kind, in a tab
+    /// beside the dashboard, or in its own window when opened external or full screen.
     /// </summary>
     public static class EmbeddedViewManager
     {
+        #region Members
+        private static readonly HashSet<IEmbeddedView> Closing = new HashSet<IEmbeddedView>();
+        private static readonly List<Gtk.Window> SessionWindows = new List<Gtk.Window>();
+        #endregion
+
         #region Properties
         /// <summary>
         /// The embedded views that the main window shows.
@@ -33,21 +41,56 @@ namespace Daldevel.RemoteDesktopManager.Managers
         }
 
         /// <summary>
-        /// Ends the session of the view and takes the view out of the window.
+        /// Ends the session of the view and takes the view out of the window (its tab, or its own window); once no view of
+        /// its entry is left, the entry is no longer opened.
         /// </summary>
         public static void Close(IEmbeddedView view)
         {
-            if (view == null)
+            if (view == null || !Closing.Add(view))
             {
                 return;
             }
 
-            view.Close();
-
-            if (view is Widget widget)
+            try
             {
-                (widget.Parent as Container)?.Remove(widget);
-                widget.Destroy();
+                ThreadManager.Invoke(() =>
+                {
+                    view.Close();
+                    (view as BaseEmbeddedView)?.Disconnect();
+
+                    if (view is Widget widget)
+                    {
+                        Gtk.Window window = SessionWindows.FirstOrDefault(w => w.Child == widget);
+                        (widget.Parent as Container)?.Remove(widget);
+                        widget.Destroy();
+
+                        if (window != null)
+                        {
+                            SessionWindows.Remove(window);
+                            window.Destroy();
+                        }
+                    }
+                }, true, false);
+
+                if (view.Connection != null && GetEmbeddedView(view.Connection) == null)
+                {
+                    ConnectionService.CloseConnection(view.Connection);
+                }
+            }
+            finally
+            {
+                Closing.Remove(view);
+            }
+        }
+
+        /// <summary>
+        /// Closes the views of the entry's sessions.
+        /// </summary>
+        public static void CloseEmbeddedViews(Connection connection)
+        {
+            foreach (IEmbeddedView view in GetEmbeddedViews().Where(v => v.Connection != null && v.Connection.ID == connection.ID).ToArray())
+            {
+                Close(view);
             }
         }
 
@@ -83,6 +126,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             var views = new List<IEmbeddedView>();
             Collect(UIManager.FrmMain as Gtk.Window, views);
+            SessionWindows.ForEach(window => Collect(window, views));
             return views.ToArray();
         }
 
@@ -121,9 +165,102 @@ namespace Daldevel.RemoteDesktopManager.Managers
             }
         }
 
+        /// <summary>
+        /// Opens the entry of the result in the embedded view of its kind: in a tab beside the dashboard, or in its own window
+        /// (Open External, Full Screen, or no main window); the view connects once shown. Null when the kind has no view or
+        /// the view refuses the entry's settings.
+        /// </summary>
+        public static IEmbeddedView OpenEmbeddedView(EmbeddedConnectionResult result)
+        {
+            BaseEmbeddedView view = CreateEmbeddedView(result);
+            if (view == null)
+            {
+                return null;
+            }
+
+            if (!view.Setup(result.Connection, result.Mode))
+            {
+                view.Destroy();
+                return null;
+            }
+
+            string title = result.Connection.Name ?? string.Empty;
+            var notebook = (UIManager.FrmMain as MainWindow)?.SessionTabs;
+            if (notebook == null || result.Mode == OpenConnectionMode.External || result.Mode == OpenConnectionMode.FullScreen)
+            {
+                var window = new Gtk.Window(title) { DefaultWidth = 1024, DefaultHeight = 700 };
+                window.Add(view);
+                window.DeleteEvent += (sender, args) =>
+                {
+                    args.RetVal = true;
+                    ActionManager.CloseConnection(view.Connection);
+                };
+                SessionWindows.Add(window);
+                window.ShowAll();
+                if (result.Mode == OpenConnectionMode.FullScreen)
+                {
+                    window.Fullscreen();
+                }
+            }
+            else
+            {
+                var tab = new Box(Orientation.Horizontal, 4);
+                var close = new Button { Relief = ReliefStyle.None, Image = new Image(Stock.Close, IconSize.Menu), TooltipText = Daldevel.RemoteDesktopManager.Properties.UIResources.mnuCloseConnection };
+                close.Clicked += (sender, args) => ActionManager.CloseConnection(view.Connection);
+                tab.PackStart(new Label(title), true, true, 0);
+                tab.PackStart(close, false, false, 0);
+                tab.ShowAll();
+                notebook.AppendPage(view, tab);
+                view.ShowAll();
+                notebook.CurrentPage = notebook.PageNum(view);
+            }
+
+            view.Connect();
+            return view;
+        }
+
+        /// <summary>
+        /// Whether entries of the kind open in an embedded view.
+        /// </summary>
+        public static bool SupportsEmbeddedView(Connection connection)
+        {
+            switch (connection?.ConnectionType)
+            {
+                case ConnectionType.SSHShell:
+                case ConnectionType.SSHTunnel:
+                case ConnectionType.NativeSshTunnel:
+                case ConnectionType.Telnet:
+                case ConnectionType.RDPConfigured:
+                case ConnectionType.VNC:
+                    return true;
+                default:
+                    return false;
+            }
+        }
+
         public static void RefreshDashboard(IConnectionSource source)
         {
             UIManager.FrmMain?.RefreshDashboard();
+        }
+
+        private static BaseEmbeddedView CreateEmbeddedView(EmbeddedConnectionResult result)
+        {
+            switch (result.Connection.ConnectionType)
+            {
+                case ConnectionType.SSHShell:
+                    return new EmbeddedSshTerminalView(result);
+                case ConnectionType.SSHTunnel:
+                case ConnectionType.NativeSshTunnel:
+                    return new EmbeddedNativeSSHTunnelView(result);
+                case ConnectionType.Telnet:
+                    return new EmbeddedTelnetTerminalView(result);
+                case ConnectionType.RDPConfigured:
+                    return new EmbeddedRDPView(result);
+                case ConnectionType.VNC:
+                    return new EmbeddedVNCView(result);
+                default:
+                    return null;
+            }
         }
 
         private static void Collect(Widget widget, List<IEmbeddedView> views)

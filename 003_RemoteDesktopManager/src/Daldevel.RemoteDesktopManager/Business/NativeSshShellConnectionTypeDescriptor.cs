@@ -13,6 +13,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         {
             SupportCredentials = true;
             SupportPrivateKey = true;
+            SupportEmbedded = true;
         }
 
         public override string GetHost(Connection connection)

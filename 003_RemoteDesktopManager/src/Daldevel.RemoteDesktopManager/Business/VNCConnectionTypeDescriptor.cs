@@ -3,7 +3,7 @@ using System;
 namespace Daldevel.RemoteDesktopManager.Business
 {
     /// <summary>
-    /// The VNC sessions.
+    /// The VNC sessions: host and port in the entry's VNC settings.
     /// </summary>
     [Serializable]
     public class VNCConnectionTypeDescriptor : ConnectionTypeDescriptor
@@ -13,6 +13,11 @@ namespace Daldevel.RemoteDesktopManager.Business
         {
             this.SupportCredentials = true;
             this.SupportEmbedded = true;
+        }
+
+        public override string GetHost(Connection connection)
+        {
+            return connection?.VNC.Host;
         }
     }
 }

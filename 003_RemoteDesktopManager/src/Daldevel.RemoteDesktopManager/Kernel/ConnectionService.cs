@@ -378,10 +378,29 @@ namespace Daldevel.RemoteDesktopManager.Kernel
             ProfileService.LogDebug($"{dataSource.Name}: {dataSource.Engine.InternalConnectionList.List.Length} entries in the cache {dataSource.ConnectionCacheID}");
         }
 
+        /// <summary>
+        /// Opens the entry: a session kind in its embedded view (EmbeddedViewManager), prepared with its credentials, after
+        /// the open comment that the entry asks for; the entry is then among the opened ones. Other kinds are executed by the
+        /// user interface. Null when the session did not open.
+        /// </summary>
         public static ConnectionResult OpenConnection(Connection connection, OpenConnectionMode mode)
         {
-            UIService.ExecuteEntry(connection, mode);
-            return new ConnectionResult();
+            if (!EmbeddedViewManager.SupportsEmbeddedView(connection))
+            {
+                UIService.ExecuteEntry(connection, mode);
+                return new ConnectionResult();
+            }
+
+            GetMessageOpenSession(connection);
+            var result = new EmbeddedConnectionResult(connection.ConnectionType, Prepare(connection, true, false, true), mode);
+            if (EmbeddedViewManager.OpenEmbeddedView(result) == null)
+            {
+                return null;
+            }
+
+            OpenedConnectionService.OpenedConnections.Add(connection);
+            EmbeddedViewService.ConnectionCount = OpenedConnectionService.OpenedConnections.Count;
+            return result;
         }
 
         public static ConnectionResult OpenConnection(Connection connection, OpenConnectionParameter parameter, IForm form)
@@ -545,6 +564,8 @@ namespace Daldevel.RemoteDesktopManager.Kernel
             }
 
             OpenedConnectionService.OpenedConnections.RemoveAll(c => c.ID == connection.ID);
+            EmbeddedViewService.ConnectionCount = OpenedConnectionService.OpenedConnections.Count;
+            EmbeddedViewManager.CloseEmbeddedViews(connection);
         }
 
         /// <summary>

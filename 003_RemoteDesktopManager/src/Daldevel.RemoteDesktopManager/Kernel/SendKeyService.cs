@@ -4,12 +4,14 @@ using System.Diagnostics;
 using System.Text.RegularExpressions;
 using System.Threading;
 using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Managers;
 
 namespace Daldevel.RemoteDesktopManager.Kernel
 {
     /// <summary>
-    /// Types a macro into the window that has the focus, through xdotool: plain text is typed, {KEY} names a key
-    /// ({ENTER}, {TAB}, {F5} ...), {DELAY:ms} waits, and $HOST$, $USERNAME$, $DOMAIN$ and $PASSWORD$ take the entry's values.
+    /// Types a macro into the terminal of the entry's open session, else into the window that has the focus through xdotool:
+    /// plain text is typed, {KEY} names a key ({ENTER}, {TAB}, {F5} ...), {DELAY:ms} waits, and $HOST$, $USERNAME$,
+    /// $DOMAIN$ and $PASSWORD$ take the entry's values.
     /// </summary>
     public static class SendKeyService
     {
@@ -35,6 +37,25 @@ namespace Daldevel.RemoteDesktopManager.Kernel
             { "LEFT", "Left" },
             { "RIGHT", "Right" },
             { "SPACE", "space" },
+        };
+
+        private static readonly Dictionary<string, string> TerminalKeys = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
+        {
+            { "Return", "\r" },
+            { "Tab", "\t" },
+            { "Escape", "\u001b" },
+            { "BackSpace", "\u007f" },
+            { "Delete", "\u001b[3~" },
+            { "Insert", "\u001b[2~" },
+            { "Home", "\u001b[H" },
+            { "End", "\u001b[F" },
+            { "Prior", "\u001b[5~" },
+            { "Next", "\u001b[6~" },
+            { "Up", "\u001b[A" },
+            { "Down", "\u001b[B" },
+            { "Left", "\u001b[D" },
+            { "Right", "\u001b[C" },
+            { "space", " " },
         };
         #endregion
 
@@ -68,10 +89,11 @@ namespace Daldevel.RemoteDesktopManager.Kernel
             }
 
             var text = ExpandVariables(macro, connection, allowPassword);
+            var terminal = connection == null ? null : ThreadManager.InvokeAndReturn(() => (EmbeddedViewManager.GetEmbeddedView(connection) as global::Client.Interfaces.IDaldevelTerminalView)?.Terminal.TerminalControl, true, true);
             var position = 0;
             foreach (Match match in TokenRegex.Matches(text))
             {
-                TypeText(text.Substring(position, match.Index - position), delay, commandDelay);
+                TypeText(terminal, text.Substring(position, match.Index - position), delay, commandDelay);
                 position = match.Index + match.Length;
 
                 var name = match.Groups["name"].Value;
@@ -81,7 +103,14 @@ namespace Daldevel.RemoteDesktopManager.Kernel
                 }
                 else if (KeyNames.TryGetValue(name, out var key))
                 {
-                    Run("key", key, commandDelay);
+                    if (terminal != null)
+                    {
+                        TypeText(terminal, TerminalKeys[key], 0, commandDelay);
+                    }
+                    else
+                    {
+                        Run("key", key, commandDelay);
+                    }
                 }
                 else if (Regex.IsMatch(name, @"^F([1-9]|1[0-2])$", RegexOptions.IgnoreCase))
                 {
@@ -89,11 +118,11 @@ namespace Daldevel.RemoteDesktopManager.Kernel
                 }
                 else
                 {
-                    TypeText(match.Value, delay, commandDelay);
+                    TypeText(terminal, match.Value, delay, commandDelay);
                 }
             }
 
-            TypeText(text.Substring(position), delay, commandDelay);
+            TypeText(terminal, text.Substring(position), delay, commandDelay);
         }
 
         private static string ExpandVariables(string macro, Connection connection, bool allowPassword)
@@ -135,10 +164,24 @@ namespace Daldevel.RemoteDesktopManager.Kernel
             }
         }
 
-        private static void TypeText(string text, int delay, int commandDelay)
+        /// <summary>
+        /// Types the text into the session's terminal, or through xdotool when there is none.
+        /// </summary>
+        private static void TypeText(Daldevel.Protocols.VT100Terminal terminal, string text, int delay, int commandDelay)
         {
             if (string.IsNullOrEmpty(text))
             {
+                return;
+            }
+
+            if (terminal != null)
+            {
+                terminal.Send(text);
+                if (commandDelay > 0)
+                {
+                    Thread.Sleep(commandDelay);
+                }
+
                 return;
             }
 

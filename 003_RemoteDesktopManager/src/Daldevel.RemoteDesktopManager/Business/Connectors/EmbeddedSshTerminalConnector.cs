@@ -1,10 +1,12 @@
+using System.IO;
 using Daldevel.Protocols;
 using Daldevel.RemoteDesktopManager.Kernel;
 
 namespace Daldevel.RemoteDesktopManager.Business.Connectors
 {
     /// <summary>
-    /// Gives an SSH terminal session the host, port and credentials of the entry it opens.
+    /// Gives an SSH terminal session the host, port and credentials of the entry it opens: its password and its private key
+    /// (kept in the entry or in a file) with the key's passphrase.
     /// </summary>
     public static class EmbeddedSshTerminalConnector
     {
@@ -35,6 +37,23 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors
 
             string password = ConnectionTypeService.GetHostPassword(connection);
             terminal.Password = string.IsNullOrEmpty(password) ? null : SecretStringUtils.FromString(password);
+
+            TerminalConnection settings = connection.Terminal;
+            if (settings == null)
+            {
+                return;
+            }
+
+            if (!string.IsNullOrEmpty(settings.PrivateKeyData))
+            {
+                terminal.KeyData = settings.PrivateKeyData;
+            }
+            else if (!string.IsNullOrEmpty(settings.PrivateKeyFileName) && File.Exists(settings.PrivateKeyFileName))
+            {
+                terminal.KeyData = File.ReadAllText(settings.PrivateKeyFileName);
+            }
+
+            terminal.KeyPassphrase = string.IsNullOrEmpty(settings.PrivateKeyPassPhrase) ? null : SecretStringUtils.FromString(settings.PrivateKeyPassPhrase);
         }
         #endregion
     }
