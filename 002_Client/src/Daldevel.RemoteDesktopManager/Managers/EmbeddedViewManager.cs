@@ -167,7 +167,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         /// <summary>
         /// Opens the entry of the result in the embedded view of its kind: in a tab beside the dashboard, or in its own window
-        /// (Open External, Full Screen, or no main window); the view connects once shown. Null when the kind has no view or
+        /// (Open External, Full Screen, or no main window); the view connects once shown (a view that does not connect by
+        /// itself is connected on a background thread, so that its questions can be asked). Null when the kind has no view or
         /// the view refuses the entry's settings.
         /// </summary>
         public static IEmbeddedView OpenEmbeddedView(EmbeddedConnectionResult result)
@@ -215,7 +216,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 notebook.CurrentPage = notebook.PageNum(view);
             }
 
-            view.Connect();
+            ThreadManager.Execute(() => view.Connect());
             return view;
         }
 

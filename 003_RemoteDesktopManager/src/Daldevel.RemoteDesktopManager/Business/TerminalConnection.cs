@@ -124,7 +124,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public string PingCharacter { get; set; }
 
-        public PortForward[] PortForwards { get; set; }
+        public PortForward[] PortForwards { get; set; } = new PortForward[0];
 
         public string PrivateKeyData { get; set; }
 

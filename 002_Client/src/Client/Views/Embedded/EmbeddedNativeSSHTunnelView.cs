@@ -642,7 +642,7 @@ namespace Client.Views.Embedded
         [Builder.Object] private Label lblSourcePort;
         [Builder.Object] private Label lblDestinationPort;
         public EmbeddedPortForwardSettingsView(PortForwardMode mode, string source, int sourcePort, string destination, int destinationPort)
-            : this(mode, source, sourcePort, destination, destinationPort, BuilderHelper.CreateBuilder())
+            : this(mode, source, sourcePort, destination, destinationPort, BuilderHelper.CreateBuilder("EmbeddedPortForwardSettingsView.cs"))
         {
         }
 
