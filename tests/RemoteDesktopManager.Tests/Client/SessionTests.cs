@@ -11,6 +11,7 @@ using Client.Menus;
 using Client.Windows;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Business.DataSources;
 using Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Managers;
 using Xunit;
@@ -105,13 +106,44 @@ namespace RemoteDesktopManager.Tests.Client
             window.Destroy();
         }
 
+        [Fact]
+        public void TheOpenCommentIsAskedRefusedWhileEmptyAndKeptInTheDataSourcesConnectionLog()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var entry = new Connection { Name = "Payroll server", ConnectionType = ConnectionType.RDPConfigured, Host = "127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port };
+            entry.Events.OpenCommentPrompt = true;
+            entry.Events.OpenCommentIsRequired = true;
+            var window = this.home.Start(entry);
+            var refused = false;
+
+            Open(window, entry, prompt =>
+            {
+                var ok = ModalAnswer.Field<Gtk.Button>(prompt, "butOk");
+                prompt.Comment = string.Empty;
+                refused = !ok.Sensitive;
+                prompt.Comment = "Monthly patching";
+                ok.Click();
+            });
+            Close(window, entry);
+
+            Assert.True(refused);
+            var log = Assert.Single(ConnectionManager.DataSource.Log.GetLog(new LogFilter { ConnectionID = entry.ID }));
+            Assert.Equal("Monthly patching", log.Message);
+            Assert.NotNull(log.EndDateTime);
+            listener.Stop();
+            window.Destroy();
+        }
+
         /// <summary>
-        /// Open Session of the session menu on the selected entry: its view is the current tab, beside the dashboard.
+        /// Open Session of the session menu on the selected entry, the open comment answered when it is asked: its view is the
+        /// current tab, beside the dashboard.
         /// </summary>
-        private static IEmbeddedView Open(MainWindow window, Connection entry)
+        private static IEmbeddedView Open(MainWindow window, Connection entry, Action<ConnectionLogOpenConnectionCommentWindow> comment = null)
         {
             window.SelectConnection(entry);
-            RunInMainLoop(() => ModalAnswer.Field<Gtk.MenuItem>(new SessionMenu(window), "mnuOpenConnection").Activate());
+            Action open = () => ModalAnswer.Field<Gtk.MenuItem>(new SessionMenu(window), "mnuOpenConnection").Activate();
+            RunInMainLoop(() => ModalAnswer.Answering(comment ?? (prompt => prompt.Respond(Gtk.ResponseType.Cancel)), open));
 
             var view = EmbeddedViewManager.GetEmbeddedView(entry);
             Assert.NotNull(view);

@@ -20,6 +20,11 @@ namespace Daldevel.RemoteDesktopManager.Kernel
     {
         #region Members
         private static readonly ConditionalWeakTable<ConnectionEngine, object> OfflineSettingsLoaded = new ConditionalWeakTable<ConnectionEngine, object>();
+
+        /// <summary>
+        /// The log lines of the opened sessions, by entry, completed when they close.
+        /// </summary>
+        private static readonly Dictionary<Guid, LogConnectionOpenedInfo> OpenedLogs = new Dictionary<Guid, LogConnectionOpenedInfo>();
         #endregion
 
         #region Properties
@@ -391,7 +396,7 @@ namespace Daldevel.RemoteDesktopManager.Kernel
                 return new ConnectionResult();
             }
 
-            GetMessageOpenSession(connection);
+            OpenSessionComment comment = GetMessageOpenSession(connection);
             var result = new EmbeddedConnectionResult(connection.ConnectionType, Prepare(connection, true, false, true), mode);
             if (EmbeddedViewManager.OpenEmbeddedView(result) == null)
             {
@@ -400,6 +405,15 @@ namespace Daldevel.RemoteDesktopManager.Kernel
 
             OpenedConnectionService.OpenedConnections.Add(connection);
             EmbeddedViewService.ConnectionCount = OpenedConnectionService.OpenedConnections.Count;
+            var log = new LogConnectionOpenedInfo(connection, DataSourceID, connection.RepositoryID, comment.Message, ConnectionTypeService.GetHostUserName(result.Connection), Guid.NewGuid())
+            {
+                Comment = comment.Message,
+                IsEmbedded = mode != OpenConnectionMode.External && mode != OpenConnectionMode.FullScreen,
+                OpenConnectionMode = mode,
+                SupportClose = true,
+            };
+            OpenedLogs[connection.ID] = log;
+            LogManager.LogConnectionOpened(log, true);
             return result;
         }
 
@@ -566,6 +580,13 @@ namespace Daldevel.RemoteDesktopManager.Kernel
             OpenedConnectionService.OpenedConnections.RemoveAll(c => c.ID == connection.ID);
             EmbeddedViewService.ConnectionCount = OpenedConnectionService.OpenedConnections.Count;
             EmbeddedViewManager.CloseEmbeddedViews(connection);
+
+            if (OpenedLogs.TryGetValue(connection.ID, out LogConnectionOpenedInfo opened))
+            {
+                OpenedLogs.Remove(connection.ID);
+                var activeTime = (int)(DateTime.Now - opened.StartDateTime).TotalSeconds;
+                LogManager.LogConnectionClosed(new LogConnectionClosedInfo(opened.ResultID.ToString(), DataSourceID, connection.RepositoryID, connection, null, false, activeTime), true);
+            }
         }
 
         /// <summary>
@@ -606,11 +627,23 @@ namespace Daldevel.RemoteDesktopManager.Kernel
         }
 
         /// <summary>
-        /// The comment that goes with the opening of a session; none is asked for.
+        /// The comment that goes with the opening of a session: asked when the entry's events prompt for it (a required
+        /// one can't be left empty); cancelling the question cancels the opening.
         /// </summary>
         public static OpenSessionComment GetMessageOpenSession(Connection connection)
         {
-            return new OpenSessionComment();
+            if (connection?.Events == null || !connection.Events.OpenCommentPrompt)
+            {
+                return new OpenSessionComment();
+            }
+
+            Core.ILogOpenConnectionComment answer = UIService.ShowConnectionLogOpenConnectionCommentView(connection.Name, connection.Events.OpenCommentIsRequired, false);
+            if (answer == null || answer.Canceled)
+            {
+                throw new UserCancelConnectionException();
+            }
+
+            return new OpenSessionComment { Message = answer.Message, TicketNumber = answer.TicketNumber };
         }
 
         /// <summary>

@@ -494,6 +494,11 @@ namespace Daldevel.RemoteDesktopManager.Kernel
                 return ShowSelectSecretServerEntry(credential, reader);
             }
         }
+
+        public static Core.ILogOpenConnectionComment ShowConnectionLogOpenConnectionCommentView(string connectionName, bool commentIsRequired, bool ticketNumberIsRequired, bool isOpenCredentialComment = false)
+        {
+            return service?.ShowConnectionLogOpenConnectionCommentView(connectionName, commentIsRequired, ticketNumberIsRequired, isOpenCredentialComment);
+        }
         #endregion
 
         public static bool ControlPressed => service?.ControlPressed ?? false;

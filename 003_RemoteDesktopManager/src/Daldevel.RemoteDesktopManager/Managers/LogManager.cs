@@ -42,6 +42,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             }
 
             LogService.LogConnection("Connection closed", info);
+            DataSourceService.DataSource?.Log.LogConnectionClosed(info);
         }
 
         public static void LogConnectionInformation(LogConnectionInformationInfo info, bool allowOffline)
@@ -64,6 +65,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             }
 
             LogService.LogConnection("Connection opened", info);
+            DataSourceService.DataSource?.Log.LogConnectionOpened(info);
         }
 
         public static void LogCredentialsSentToPlugin(Connection connection, bool allowOffline)

@@ -62,6 +62,14 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         {
         }
 
+        /// <summary>
+        /// Writes the opening of a session to the log.
+        /// </summary>
+        public void LogConnectionOpened(LogConnectionOpenedInfo info)
+        {
+            this.InsertLog(info);
+        }
+
         public virtual int ResurrectEntries(ConnectionHistoryEntity[] connectionsEntities)
         {
             return 0;

@@ -14,7 +14,8 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
     {
         #region Constants
         private const string CreateTables = "CREATE TABLE IF NOT EXISTS Connections (ID TEXT PRIMARY KEY, Data TEXT NOT NULL, ModifiedOn TEXT NOT NULL);"
-            + "CREATE TABLE IF NOT EXISTS DataSourceSettings (ID INTEGER PRIMARY KEY CHECK (ID = 1), Data TEXT NOT NULL);";
+            + "CREATE TABLE IF NOT EXISTS DataSourceSettings (ID INTEGER PRIMARY KEY CHECK (ID = 1), Data TEXT NOT NULL);"
+            + "CREATE TABLE IF NOT EXISTS ConnectionLog (ID TEXT PRIMARY KEY, ConnectionID TEXT, StartDateTime TEXT NOT NULL, Data TEXT NOT NULL);";
         #endregion
 
         #region Members
@@ -116,6 +117,11 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             }
         }
 
+        protected override LogSubDataSource CreateLogSubDataSource()
+        {
+            return new SQLiteLogSubDataSource { DataSource = this };
+        }
+
         private static string Serialize(XmlSerializer serializer, object value)
         {
             using (var text = new StringWriter())
@@ -128,7 +134,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         /// <summary>
         /// A command on an open connection to the file, created with its tables on first use; disposing the command closes the connection.
         /// </summary>
-        private SqliteCommand CreateCommand(string sql)
+        internal SqliteCommand CreateCommand(string sql)
         {
             var database = this.DatabasePathExpanded;
             var directory = Path.GetDirectoryName(database);
