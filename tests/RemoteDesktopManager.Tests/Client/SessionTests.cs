@@ -8,10 +8,13 @@ using System.Text;
 using System.Threading;
 using Client.Interfaces;
 using Client.Menus;
+using Client.Views.Embedded;
 using Client.Windows;
+using Client.Windows.Reports;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
+using Daldevel.RemoteDesktopManager.Business.Reports;
 using Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Managers;
 using Xunit;
@@ -135,6 +138,25 @@ namespace RemoteDesktopManager.Tests.Client
             window.Destroy();
         }
 
+        [Fact]
+        public void TheReportChosenInReportsOpensInItsViewerInATab()
+        {
+            var window = this.home.Start();
+
+            RunInMainLoop(() => ModalAnswer.Answering<ReportListWindow>(
+                list =>
+                {
+                    var reports = ModalAnswer.Field<Gtk.TreeView>(list, "tvReports");
+                    reports.Model.Foreach((model, path, iter) => model.GetValue(iter, 2) is VPNEntryUsageReportDescriptor && SelectRow(reports, iter));
+                    ModalAnswer.Field<Gtk.Button>(list, "btnOk").Click();
+                },
+                () => ActionStateManager.ReportsState.Command(window)));
+
+            var viewer = Assert.IsType<EmbeddedReportViewerView>(window.SessionTabs.GetNthPage(window.SessionTabs.CurrentPage));
+            Assert.IsType<VPNEntryUsageReportDescriptor>(viewer.ReportDescriptor);
+            window.Destroy();
+        }
+
         /// <summary>
         /// Open Session of the session menu on the selected entry, the open comment answered when it is asked: its view is the
         /// current tab, beside the dashboard.
@@ -164,6 +186,12 @@ namespace RemoteDesktopManager.Tests.Client
             Assert.Null(EmbeddedViewManager.GetEmbeddedView(entry));
             Assert.Equal(1, window.SessionTabs.NPages);
             Assert.False(ConnectionManager.CanFocusConnection(entry));
+        }
+
+        private static bool SelectRow(Gtk.TreeView tree, Gtk.TreeIter iter)
+        {
+            tree.Selection.SelectIter(iter);
+            return true;
         }
 
         private static string Text(IEmbeddedView view)

@@ -205,19 +205,31 @@ namespace Daldevel.RemoteDesktopManager.Managers
             }
             else
             {
-                var tab = new Box(Orientation.Horizontal, 4);
-                var close = new Button { Relief = ReliefStyle.None, Image = new Image(Stock.Close, IconSize.Menu), TooltipText = Daldevel.RemoteDesktopManager.Properties.UIResources.mnuCloseConnection };
-                close.Clicked += (sender, args) => ActionManager.CloseConnection(view.Connection);
-                tab.PackStart(new Label(title), true, true, 0);
-                tab.PackStart(close, false, false, 0);
-                tab.ShowAll();
-                notebook.AppendPage(view, tab);
-                view.ShowAll();
-                notebook.CurrentPage = notebook.PageNum(view);
+                AddTab(notebook, view, title, () => ActionManager.CloseConnection(view.Connection));
             }
 
             ThreadManager.Execute(() => view.Connect());
             return view;
+        }
+
+        /// <summary>
+        /// Shows a report's result in its viewer, in a tab beside the dashboard (its own window when there is no main window).
+        /// </summary>
+        public static void OpenReportViewer(ReportDescriptor descriptor, ReportResult result)
+        {
+            var view = new EmbeddedReportViewerView(descriptor, result);
+            var notebook = (UIManager.FrmMain as MainWindow)?.SessionTabs;
+            if (notebook == null)
+            {
+                var window = new Gtk.Window(descriptor.Name) { DefaultWidth = 1024, DefaultHeight = 700 };
+                window.Add(view);
+                SessionWindows.Add(window);
+                window.DeleteEvent += (sender, args) => Close(view);
+                window.ShowAll();
+                return;
+            }
+
+            AddTab(notebook, view, descriptor.Name, () => Close(view));
         }
 
         /// <summary>
@@ -242,6 +254,22 @@ namespace Daldevel.RemoteDesktopManager.Managers
         public static void RefreshDashboard(IConnectionSource source)
         {
             UIManager.FrmMain?.RefreshDashboard();
+        }
+
+        /// <summary>
+        /// Adds the view as the current tab of the window's notebook, its label with a button that closes it.
+        /// </summary>
+        private static void AddTab(Notebook notebook, Widget view, string title, System.Action close)
+        {
+            var tab = new Box(Orientation.Horizontal, 4);
+            var button = new Button { Relief = ReliefStyle.None, Image = new Image(Stock.Close, IconSize.Menu), TooltipText = Daldevel.RemoteDesktopManager.Properties.UIResources.mnuCloseConnection };
+            button.Clicked += (sender, args) => close();
+            tab.PackStart(new Label(title), true, true, 0);
+            tab.PackStart(button, false, false, 0);
+            tab.ShowAll();
+            notebook.AppendPage(view, tab);
+            view.ShowAll();
+            notebook.CurrentPage = notebook.PageNum(view);
         }
 
         private static BaseEmbeddedView CreateEmbeddedView(EmbeddedConnectionResult result)

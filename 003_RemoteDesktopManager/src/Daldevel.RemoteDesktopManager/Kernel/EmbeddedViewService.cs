@@ -5,7 +5,7 @@ using Daldevel.RemoteDesktopManager.Business;
 namespace Daldevel.RemoteDesktopManager.Kernel
 {
     /// <summary>
-    /// Opens the views that the client embeds in its tabs: the client handles the requests it is sent.
+    /// Opens the views that the client embeds in its tabs (EmbeddedViewManager).
     /// </summary>
     public static class EmbeddedViewService
     {
@@ -16,14 +16,10 @@ namespace Daldevel.RemoteDesktopManager.Kernel
         public static int ConnectionCount { get; set; }
         #endregion
 
-        #region Events
-        public static event Action<ReportDescriptor, ReportResult, Image> ReportViewerRequested;
-        #endregion
-
         #region Methods
         public static void OpenReportViewer(ReportDescriptor descriptor, ReportResult reportResult, Image image)
         {
-            ReportViewerRequested?.Invoke(descriptor, reportResult, image);
+            Managers.EmbeddedViewManager.OpenReportViewer(descriptor, reportResult);
         }
         #endregion
     }
