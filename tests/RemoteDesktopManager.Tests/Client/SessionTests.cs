@@ -8,9 +8,11 @@ using System.Text;
 using System.Threading;
 using Client.Interfaces;
 using Client.Menus;
+using Client.Views;
 using Client.Views.Embedded;
 using Client.Windows;
 using Client.Windows.Reports;
+using Client.Windows.Select;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
@@ -154,6 +156,34 @@ namespace RemoteDesktopManager.Tests.Client
 
             var viewer = Assert.IsType<EmbeddedReportViewerView>(window.SessionTabs.GetNthPage(window.SessionTabs.CurrentPage));
             Assert.IsType<VPNEntryUsageReportDescriptor>(viewer.ReportDescriptor);
+            window.Destroy();
+        }
+
+        [Fact]
+        public void OpenWithTemplateOpensTheEntryWithTheTemplateChosenFromTheDataSource()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var entry = new Connection { Name = "Terminal server", ConnectionType = ConnectionType.RDPConfigured, Host = "127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port };
+            var template = new Connection { Name = "Low bandwidth", ConnectionType = ConnectionType.RDPConfigured, SharedTemplate = true };
+            var window = this.home.Start(entry, template);
+            window.SelectConnection(entry);
+
+            RunInMainLoop(() => ModalAnswer.Answering<SelectTemplateWindow>(
+                select =>
+                {
+                    Assert.False(ModalAnswer.Field<Gtk.Button>(select, "butBlankTemplate").Visible);
+                    ModalAnswer.Field<TemplatesView>(select, "templatesView").SelectedTemplatesID = new[] { template.ID };
+                    ModalAnswer.Field<Gtk.Button>(select, "butOk").Click();
+                },
+                () => ActionStateManager.OpenFromTemplateState.Command(window)));
+
+            var view = Assert.IsAssignableFrom<IEmbeddedView>(window.SessionTabs.GetNthPage(window.SessionTabs.CurrentPage));
+            Assert.Equal("Terminal server", view.Connection.Name);
+            Assert.NotEqual(entry.ID, view.Connection.ID);
+            Assert.True(Pump(() => listener.Pending()));
+            RunInMainLoop(() => EmbeddedViewManager.Close(view));
+            listener.Stop();
             window.Destroy();
         }
 

@@ -27,14 +27,17 @@ namespace Daldevel.RemoteDesktopManager.Kernel
         public static void ApplySpecificSettingsToTemplate(Connection destination, Connection source, bool applyHost = true, bool applyUsername = true, bool applyDomain = true, bool applyPassword = true, bool applyDescription = true, bool applyGroup = true, bool applyVPN = false, bool applyInformation = true, bool applyCustomImage = false)
         {
             destination.Name = source.Name;
+            ConnectionTypeDescriptor descriptor = ConnectionTypeService.Find(destination);
             if (applyHost)
             {
                 destination.Host = source.Host;
+                descriptor?.SetHost(destination, ConnectionTypeService.GetHost(source));
             }
 
             if (applyUsername)
             {
                 destination.UserName = source.UserName;
+                descriptor?.SetHostUserName(destination, ConnectionTypeService.GetHostUserName(source));
             }
 
             if (applyDomain)
@@ -45,6 +48,7 @@ namespace Daldevel.RemoteDesktopManager.Kernel
             if (applyPassword)
             {
                 destination.Password = source.Password;
+                descriptor?.SetHostPassword(destination, ConnectionTypeService.GetHostPassword(source));
             }
 
             if (applyDescription)

@@ -1527,7 +1527,8 @@ namespace Daldevel.RemoteDesktopManager.Services
         {
             var wnd = new SelectTemplateWindow(false, isOpenWithParameters)
             {
-                Templates = templates
+                Templates = templates,
+                AllowBlankTemplate = addBlankTemplateButton
             };
 
             if (!TemplateManager.IsLocalTemplateSupported)
