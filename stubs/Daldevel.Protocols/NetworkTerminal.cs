@@ -103,7 +103,7 @@ namespace Daldevel.Protocols
             this.TerminalControl.Write(string.Format("Connected to {0}:{1}.\r\n", this.Host, port));
             TcpClient connection = this.client;
             new Thread(() => this.ReceiveLoop(connection)) { IsBackground = true }.Start();
-            this.Connected?.Invoke(this, EventArgs.Empty);
+            this.RaiseConnected();
             return true;
         }
 
@@ -119,7 +119,7 @@ namespace Daldevel.Protocols
 
             connection.Close();
             this.DisconnectionReason = CompletionCode.Success;
-            this.Disconnected?.Invoke(this, EventArgs.Empty);
+            this.RaiseDisconnected();
         }
 
         /// <summary>
@@ -163,11 +163,13 @@ namespace Daldevel.Protocols
 
         protected void RaiseConnected()
         {
+            this.TerminalControl.IsSessionConnected = true;
             this.Connected?.Invoke(this, EventArgs.Empty);
         }
 
         protected void RaiseDisconnected()
         {
+            this.TerminalControl.IsSessionConnected = false;
             this.Disconnected?.Invoke(this, EventArgs.Empty);
         }
 
@@ -195,7 +197,7 @@ namespace Daldevel.Protocols
             {
                 this.client = null;
                 connection.Close();
-                this.Disconnected?.Invoke(this, EventArgs.Empty);
+                this.RaiseDisconnected();
             }
         }
         #endregion

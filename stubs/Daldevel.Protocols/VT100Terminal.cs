@@ -58,6 +58,11 @@ namespace Daldevel.Protocols
         public bool PrintOutput { get; set; }
 
         /// <summary>
+        /// Whether the session shown is connected (set by the session).
+        /// </summary>
+        public bool IsSessionConnected { get; internal set; }
+
+        /// <summary>
         /// The text that the terminal shows now.
         /// </summary>
         public string Text => this.terminal != null ? this.terminal.Text : this.textView?.Buffer.Text ?? string.Empty;

@@ -60,6 +60,41 @@ namespace RemoteDesktopManager.Tests.Client
         }
 
         [Fact]
+        public void AnEntryBehindAnSshTunnelGatewayOpensTheTunnelFirstAndConnectsThroughIt()
+        {
+            using (var server = new SshServer())
+            {
+                var listener = new TcpListener(IPAddress.Loopback, 0);
+                listener.Start();
+                var forwarded = FreePort();
+                var tunnel = new Connection { Name = "Bastion", ConnectionType = ConnectionType.NativeSshTunnel };
+                tunnel.Terminal.Host = "127.0.0.1";
+                tunnel.Terminal.HostPort = server.Port;
+                tunnel.Terminal.Username = Environment.UserName;
+                tunnel.Terminal.PrivateKeyData = server.UserKey;
+                tunnel.Terminal.AlwaysAcceptFingerprint = true;
+                tunnel.Terminal.PortForwards = new[] { new PortForward("127.0.0.1", forwarded, "127.0.0.1", ((IPEndPoint)listener.LocalEndpoint).Port, PortForwardMode.Local, "telnet") };
+                var entry = new Connection { Name = "Switch behind the bastion", ConnectionType = ConnectionType.Telnet };
+                entry.Terminal.Host = "127.0.0.1";
+                entry.Terminal.HostPort = forwarded;
+                entry.VPN.Mode = VPNMode.LaunchApplication;
+                entry.VPN.Application = VPNApplication.ExistingSSH;
+                entry.VPN.ExistingSessionID = tunnel.ID.ToString();
+                var window = this.home.Start(tunnel, entry);
+                window.SelectConnection(entry);
+
+                RunInMainLoop(() => ModalAnswer.Field<Gtk.MenuItem>(new SessionMenu(window), "mnuOpenConnection").Activate());
+
+                Assert.True(ConnectionManager.CanFocusConnection(tunnel));
+                Assert.True(ConnectionManager.CanFocusConnection(entry));
+                Assert.True(Pump(() => listener.Pending()));
+                RunInMainLoop(() => { ConnectionManager.CloseConnection(entry); ConnectionManager.CloseConnection(tunnel); });
+                listener.Stop();
+                window.Destroy();
+            }
+        }
+
+        [Fact]
         public void ATelnetSessionShowsWhatTheHostSendsAndSendsWhatIsTyped()
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);
@@ -224,6 +259,15 @@ namespace RemoteDesktopManager.Tests.Client
             return true;
         }
 
+        private static int FreePort()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+
         private static string Text(IEmbeddedView view)
         {
             return ((IDaldevelTerminalView)view).Terminal.TerminalControl.Text;
@@ -309,10 +353,7 @@ namespace RemoteDesktopManager.Tests.Client
                 GLib.Process.SpawnCommandLineSync($"ssh-keygen -q -t ed25519 -N '' -f {this.Path("host")}", out _, out _, out _);
                 GLib.Process.SpawnCommandLineSync($"ssh-keygen -q -t ed25519 -N '' -f {this.Path("user")}", out _, out _, out _);
                 File.Copy(this.Path("user.pub"), this.Path("authorized_keys"));
-                var listener = new TcpListener(IPAddress.Loopback, 0);
-                listener.Start();
-                this.Port = ((IPEndPoint)listener.LocalEndpoint).Port;
-                listener.Stop();
+                this.Port = FreePort();
                 File.WriteAllText(this.Path("sshd_config"), $"ListenAddress 127.0.0.1\nHostKey {this.Path("host")}\nAuthorizedKeysFile {this.Path("authorized_keys")}\nPermitRootLogin prohibit-password\nUsePAM no\nStrictModes no\nPidFile {this.Path("sshd.pid")}\n");
                 GLib.Process.SpawnCommandLineAsync($"/usr/sbin/sshd -D -E {this.Path("sshd.log")} -f {this.Path("sshd_config")} -p {this.Port}");
                 Assert.True(Pump(() => this.Log.Contains("Server listening")), this.Log);

@@ -233,6 +233,37 @@ namespace Daldevel.RemoteDesktopManager.Managers
         }
 
         /// <summary>
+        /// Runs the main loop until a view of the entry is connected (its terminal session, or its remote screen), for
+        /// the given time at most; false when none got connected.
+        /// </summary>
+        public static bool WaitConnected(Connection connection, int timeout)
+        {
+            var watch = System.Diagnostics.Stopwatch.StartNew();
+            while (watch.ElapsedMilliseconds < timeout)
+            {
+                IEmbeddedView view = GetEmbeddedView(connection);
+                if (view == null)
+                {
+                    return false;
+                }
+
+                if (IsConnected(view))
+                {
+                    return true;
+                }
+
+                while (Gtk.Application.EventsPending())
+                {
+                    Gtk.Application.RunIteration(false);
+                }
+
+                System.Threading.Thread.Sleep(20);
+            }
+
+            return false;
+        }
+
+        /// <summary>
         /// Whether entries of the kind open in an embedded view.
         /// </summary>
         public static bool SupportsEmbeddedView(Connection connection)
@@ -289,6 +320,19 @@ namespace Daldevel.RemoteDesktopManager.Managers
                     return new EmbeddedVNCView(result);
                 default:
                     return null;
+            }
+        }
+
+        private static bool IsConnected(IEmbeddedView view)
+        {
+            switch (view)
+            {
+                case IDaldevelTerminalView terminalView:
+                    return terminalView.Terminal.TerminalControl.IsSessionConnected;
+                case EmbeddedNativeSSHTunnelView tunnelView:
+                    return tunnelView.GetTerminal().IsSessionConnected;
+                default:
+                    return (view as BaseEmbeddedView)?.Connected ?? false;
             }
         }
 

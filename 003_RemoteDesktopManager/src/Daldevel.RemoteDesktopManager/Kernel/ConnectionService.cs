@@ -18,6 +18,10 @@ namespace Daldevel.RemoteDesktopManager.Kernel
     /// </summary>
     public static class ConnectionService
     {
+        #region Constants
+        private const int VPN_CONNECT_TIMEOUT = 15000;
+        #endregion
+
         #region Members
         private static readonly ConditionalWeakTable<ConnectionEngine, object> OfflineSettingsLoaded = new ConditionalWeakTable<ConnectionEngine, object>();
 
@@ -397,6 +401,7 @@ namespace Daldevel.RemoteDesktopManager.Kernel
             }
 
             OpenSessionComment comment = GetMessageOpenSession(connection);
+            OpenVPN(connection);
             var result = new EmbeddedConnectionResult(connection.ConnectionType, Prepare(connection, true, false, true), mode);
             if (EmbeddedViewManager.OpenEmbeddedView(result) == null)
             {
@@ -517,6 +522,36 @@ namespace Daldevel.RemoteDesktopManager.Kernel
         public static int SortConnection(Connection x, Connection y)
         {
             return string.Compare(x?.Name, y?.Name, StringComparison.CurrentCultureIgnoreCase);
+        }
+
+        /// <summary>
+        /// Opens first the session that the entry's VPN Tunnel Gateway names (an existing session or SSH session) when it
+        /// is not open yet, and waits until it is connected; the opening is cancelled when it can't be.
+        /// </summary>
+        private static void OpenVPN(Connection connection)
+        {
+            VPNConnection vpn = connection.VPN;
+            if (vpn == null || vpn.Mode == VPNMode.None || string.IsNullOrEmpty(vpn.ExistingSessionID)
+                || (vpn.Application != VPNApplication.ExistingSession && vpn.Application != VPNApplication.ExistingSSH && vpn.Application != VPNApplication.ExistingSsh))
+            {
+                return;
+            }
+
+            Connection gateway = EngineCurrencyManager.DataSourceEngine?.FindConnection(vpn.ExistingSessionID);
+            if (gateway == null || gateway.ID == connection.ID)
+            {
+                throw new UserCancelConnectionException();
+            }
+
+            if (!OpenedConnectionService.IsOpened(gateway) && OpenConnection(gateway, OpenConnectionMode.Default) == null)
+            {
+                throw new UserCancelConnectionException();
+            }
+
+            if (!EmbeddedViewManager.WaitConnected(gateway, VPN_CONNECT_TIMEOUT))
+            {
+                throw new UserCancelConnectionException();
+            }
         }
 
         private static Connection GetCredentialSource(Connection connection, bool applyCredentials)
