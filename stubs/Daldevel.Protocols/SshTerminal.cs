@@ -1,7 +1,8 @@
 // Stand-in for the maker's Daldevel.Protocols library, which can't be had here: an SSH terminal session, handed on to SSH.NET.
 // It signs in with the private key and the password it is given (keyboard-interactive questions go to the user), opens a
 // shell on a pseudo-terminal whose output it shows in the terminal control and to which what the user types goes, and
-// starts the port forwards it is given (local, remote, dynamic). The server's key is accepted as the handlers answer.
+// starts the port forwards it is given (local, remote, dynamic). The server's key is accepted as the handlers answer. The
+// pseudo-terminal takes the size of the terminal control and follows it.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -74,6 +75,13 @@ namespace Daldevel.Protocols
         protected override int DefaultPort => 22;
         #endregion
 
+        #region Constructors
+        public SshTerminal()
+        {
+            this.TerminalControl.Resized += (sender, args) => this.OnResized();
+        }
+        #endregion
+
         #region Methods
         /// <summary>
         /// Forwards a port of this machine (bound host and port) to a host and port reached from the server.
@@ -130,7 +138,7 @@ namespace Daldevel.Protocols
 
                 if (this.OpenShell)
                 {
-                    this.shell = this.client.CreateShellStream("xterm", 80, 24, 800, 600, 4096);
+                    this.shell = this.client.CreateShellStream("xterm", (uint)this.TerminalControl.Columns, (uint)this.TerminalControl.Rows, 0, 0, 4096);
                     Decoder decoder = Encoding.UTF8.GetDecoder();
                     this.shell.DataReceived += (sender, args) => this.Show(decoder, args.Data);
                     this.shell.Closed += (sender, args) => this.OnClosed(null);
@@ -298,6 +306,21 @@ namespace Daldevel.Protocols
             foreach (AuthenticationPrompt prompt in args.Prompts)
             {
                 prompt.Response = interactive.Prompts[i++].Response ?? string.Empty;
+            }
+        }
+
+        /// <summary>
+        /// Tells the server the new size of the terminal, so that the shell's programs fill it.
+        /// </summary>
+        private void OnResized()
+        {
+            try
+            {
+                this.shell?.ChangeWindowSize((uint)this.TerminalControl.Columns, (uint)this.TerminalControl.Rows, 0, 0);
+            }
+            catch (Exception exception) when (exception is SshException || exception is ObjectDisposedException || exception is InvalidOperationException)
+            {
+                this.WriteLog(LogType.Failure, exception.Message);
             }
         }
 

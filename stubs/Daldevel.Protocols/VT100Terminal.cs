@@ -23,6 +23,7 @@ namespace Daldevel.Protocols
                 this.terminal = new Vte.Terminal { Expand = true, CanFocus = true };
                 this.terminal.Commit += this.OnCommit;
                 this.Add(this.terminal);
+                this.SizeAllocated += (sender, args) => this.OnResized();
             }
             else
             {
@@ -49,6 +50,11 @@ namespace Daldevel.Protocols
         public event LogOverwriteHandler LogOverwrite;
 
         public event MultilineWarningHandler MultilineWarning;
+
+        /// <summary>
+        /// The number of columns or rows that the terminal shows changed.
+        /// </summary>
+        public event EventHandler Resized;
         #endregion
 
         #region Properties
@@ -56,6 +62,16 @@ namespace Daldevel.Protocols
         /// Whether the output of the session is also written to its log.
         /// </summary>
         public bool PrintOutput { get; set; }
+
+        /// <summary>
+        /// The characters a line holds (80 until the terminal has its size).
+        /// </summary>
+        public int Columns { get; private set; } = 80;
+
+        /// <summary>
+        /// The lines shown (24 until the terminal has its size).
+        /// </summary>
+        public int Rows { get; private set; } = 24;
 
         /// <summary>
         /// Whether the session shown is connected (set by the session).
@@ -111,6 +127,20 @@ namespace Daldevel.Protocols
 
                 return false;
             });
+        }
+
+        private void OnResized()
+        {
+            int columns = this.terminal.ColumnCount;
+            int rows = this.terminal.RowCount;
+            if (columns <= 0 || rows <= 0 || (columns == this.Columns && rows == this.Rows))
+            {
+                return;
+            }
+
+            this.Columns = columns;
+            this.Rows = rows;
+            this.Resized?.Invoke(this, EventArgs.Empty);
         }
 
         private void OnCommit(object sender, string text)

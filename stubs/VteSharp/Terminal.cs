@@ -27,6 +27,12 @@ namespace Vte
         [DllImport(VTE, CallingConvention = CallingConvention.Cdecl)]
         private static extern IntPtr vte_terminal_get_text(IntPtr terminal, IntPtr isSelected, IntPtr userData, IntPtr attributes);
 
+        [DllImport(VTE, CallingConvention = CallingConvention.Cdecl)]
+        private static extern long vte_terminal_get_column_count(IntPtr terminal);
+
+        [DllImport(VTE, CallingConvention = CallingConvention.Cdecl)]
+        private static extern long vte_terminal_get_row_count(IntPtr terminal);
+
         [DllImport("libglib-2.0.so.0", CallingConvention = CallingConvention.Cdecl)]
         private static extern void g_free(IntPtr memory);
 
@@ -97,6 +103,16 @@ namespace Vte
                 return isAvailable.Value;
             }
         }
+
+        /// <summary>
+        /// How many characters a line of the terminal holds at its present size.
+        /// </summary>
+        public int ColumnCount => (int)vte_terminal_get_column_count(this.Handle);
+
+        /// <summary>
+        /// How many lines the terminal shows at its present size.
+        /// </summary>
+        public int RowCount => (int)vte_terminal_get_row_count(this.Handle);
 
         /// <summary>
         /// The text that the terminal shows now (its screen and scroll-back), without the escape sequences.
