@@ -131,6 +131,36 @@ namespace RemoteDesktopManager.Tests.Client
         }
 
         [Fact]
+        public void AMacroSessionToolTypesItsTextIntoTheSessionItRunsOn()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            string received = null;
+            new Thread(() =>
+            {
+                using (var client = listener.AcceptTcpClient())
+                {
+                    received = new StreamReader(client.GetStream(), Encoding.ASCII).ReadLine();
+                }
+            }) { IsBackground = true }.Start();
+            var entry = new Connection { Name = "Switch", ConnectionType = ConnectionType.Telnet };
+            entry.Terminal.Host = "127.0.0.1";
+            entry.Terminal.HostPort = ((IPEndPoint)listener.LocalEndpoint).Port;
+            var macro = new Connection { Name = "Show clock", ConnectionType = ConnectionType.Tools, ConnectionSubType = "Macro" };
+            macro.Events.AfterConnectionTypingMacro = "show clock{ENTER}";
+            var window = this.home.Start(entry, macro);
+            var view = Open(window, entry);
+            Assert.True(Pump(() => ((IDaldevelTerminalView)view).Terminal.TerminalControl.IsSessionConnected));
+
+            RunInMainLoop(() => UIService.Service.ExecuteMacroScript(entry, macro, ExecuteMacroScriptMode.Default));
+
+            Assert.True(Pump(() => received == "show clock"), received);
+            Close(window, entry);
+            listener.Stop();
+            window.Destroy();
+        }
+
+        [Fact]
         public void AnRdpSessionConnectsToItsHostInItsTabAndClosesFromTheMenu()
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);

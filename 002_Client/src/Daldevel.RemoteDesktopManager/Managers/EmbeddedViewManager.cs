@@ -46,14 +46,19 @@ namespace Daldevel.RemoteDesktopManager.Managers
         /// </summary>
         public static void Close(IEmbeddedView view)
         {
-            if (view == null || !Closing.Add(view))
+            if (view == null)
             {
                 return;
             }
 
-            try
+            ThreadManager.Invoke(() =>
             {
-                ThreadManager.Invoke(() =>
+                if (!Closing.Add(view))
+                {
+                    return;
+                }
+
+                try
                 {
                     view.Close();
                     (view as BaseEmbeddedView)?.Disconnect();
@@ -70,17 +75,18 @@ namespace Daldevel.RemoteDesktopManager.Managers
                             window.Destroy();
                         }
                     }
-                }, true, false);
 
-                if (view.Connection != null && GetEmbeddedView(view.Connection) == null)
-                {
-                    ConnectionService.CloseConnection(view.Connection);
+                    if (view.Connection != null && GetEmbeddedView(view.Connection) == null)
+                    {
+                        ConnectionService.CloseConnection(view.Connection);
+                        UIManager.FrmMain?.RefreshDashboard();
+                    }
                 }
-            }
-            finally
-            {
-                Closing.Remove(view);
-            }
+                finally
+                {
+                    Closing.Remove(view);
+                }
+            }, true, false);
         }
 
         /// <summary>

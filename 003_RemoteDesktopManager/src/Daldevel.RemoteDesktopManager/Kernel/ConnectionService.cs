@@ -159,7 +159,7 @@ namespace Daldevel.RemoteDesktopManager.Kernel
 
         public static void OpenConnection(Connection connection)
         {
-            UIService.ExecuteEntry(connection, OpenConnectionMode.Default);
+            OpenConnection(connection, OpenConnectionMode.Default);
         }
 
         /// <summary>

@@ -11,6 +11,30 @@ namespace Daldevel.RemoteDesktopManager.Kernel
     {
         #region Methods
         /// <summary>
+        /// What runs the session tool on a session: a macro types its text into the session, a tool with a template opens
+        /// the template on the session's host, an SSH command line tool runs its command line on the session's host.
+        /// </summary>
+        public static BaseSessionToolRunner CreateRunner(Connection sessionTool)
+        {
+            if (!IsMacroScriptTool(sessionTool))
+            {
+                return null;
+            }
+
+            if (IsMacro(sessionTool))
+            {
+                return new MacroSessionToolRunner();
+            }
+
+            if (!string.IsNullOrEmpty(sessionTool.Tools.TemplateID))
+            {
+                return new TemplateSessionToolRunner();
+            }
+
+            return sessionTool.Tools.ConnectionType == SessionToolConnectionType.SSHShell ? new SSHCommandLineSessionToolRunner() : null;
+        }
+
+        /// <summary>
         /// A macro: a session tool entry of the "Macro" sub-type.
         /// </summary>
         public static bool IsMacro(Connection connection)

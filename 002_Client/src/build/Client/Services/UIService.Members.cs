@@ -82,7 +82,7 @@ namespace Daldevel.RemoteDesktopManager.Services
 
         public void ExecuteMacroScript(Connection currentConnection, Connection sessionTool, ExecuteMacroScriptMode mode)
         {
-            this.ShowFeatureNotSupported();
+            SessionToolService.CreateRunner(sessionTool)?.Execute(sessionTool, currentConnection);
         }
 
         public void ExitApplication()
