@@ -21,7 +21,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         /// <summary>
         /// Whether the view's session is connected; a view without a session of its own counts as connected.
         /// </summary>
-        public bool IsConnected => !(this.EmbeddedView is BaseEmbeddedView view) || view.Connected;
+        public bool IsConnected => !(this.EmbeddedView is BaseEmbeddedView) || EmbeddedViewManager.IsConnected(this.EmbeddedView);
         #endregion
     }
 }

@@ -36,7 +36,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             foreach (IEmbeddedView view in GetEmbeddedViews())
             {
-                view.Close();
+                Close(view);
             }
         }
 
@@ -168,6 +168,22 @@ namespace Daldevel.RemoteDesktopManager.Managers
             finally
             {
                 window.Destroy();
+            }
+        }
+
+        /// <summary>
+        /// Whether the view's session is connected: its terminal session, or its remote screen.
+        /// </summary>
+        public static bool IsConnected(IEmbeddedView view)
+        {
+            switch (view)
+            {
+                case IDaldevelTerminalView terminalView:
+                    return terminalView.Terminal.TerminalControl.IsSessionConnected;
+                case EmbeddedNativeSSHTunnelView tunnelView:
+                    return tunnelView.GetTerminal().IsSessionConnected;
+                default:
+                    return (view as BaseEmbeddedView)?.Connected ?? false;
             }
         }
 
@@ -326,19 +342,6 @@ namespace Daldevel.RemoteDesktopManager.Managers
                     return new EmbeddedVNCView(result);
                 default:
                     return null;
-            }
-        }
-
-        private static bool IsConnected(IEmbeddedView view)
-        {
-            switch (view)
-            {
-                case IDaldevelTerminalView terminalView:
-                    return terminalView.Terminal.TerminalControl.IsSessionConnected;
-                case EmbeddedNativeSSHTunnelView tunnelView:
-                    return tunnelView.GetTerminal().IsSessionConnected;
-                default:
-                    return (view as BaseEmbeddedView)?.Connected ?? false;
             }
         }
 
