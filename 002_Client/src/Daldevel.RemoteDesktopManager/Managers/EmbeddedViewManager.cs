@@ -90,14 +90,17 @@ namespace Daldevel.RemoteDesktopManager.Managers
         }
 
         /// <summary>
-        /// Closes the views of the entry's sessions.
+        /// Closes the views of the entry's sessions (on the main loop's thread, from whichever thread the session ended).
         /// </summary>
         public static void CloseEmbeddedViews(Connection connection)
         {
-            foreach (IEmbeddedView view in GetEmbeddedViews().Where(v => v.Connection != null && v.Connection.ID == connection.ID).ToArray())
+            ThreadManager.Invoke(() =>
             {
-                Close(view);
-            }
+                foreach (IEmbeddedView view in GetEmbeddedViews().Where(v => v.Connection != null && v.Connection.ID == connection.ID).ToArray())
+                {
+                    Close(view);
+                }
+            }, true, false);
         }
 
         /// <summary>
