@@ -18,8 +18,17 @@ namespace Daldevel.RemoteDesktopManager.Kernel
     /// </summary>
     public static class ConnectionService
     {
+        #region Constants
+        private const int VPN_CONNECT_TIMEOUT = 15000;
+        #endregion
+
         #region Members
         private static readonly ConditionalWeakTable<ConnectionEngine, object> OfflineSettingsLoaded = new ConditionalWeakTable<ConnectionEngine, object>();
+
+        /// <summary>
+        /// The log lines of the opened sessions, by entry, completed when they close.
+        /// </summary>
+        private static readonly Dictionary<Guid, LogConnectionOpenedInfo> OpenedLogs = new Dictionary<Guid, LogConnectionOpenedInfo>();
         #endregion
 
         #region Properties
@@ -150,7 +159,7 @@ namespace Daldevel.RemoteDesktopManager.Kernel
 
         public static void OpenConnection(Connection connection)
         {
-            UIService.ExecuteEntry(connection, OpenConnectionMode.Default);
+            OpenConnection(connection, OpenConnectionMode.Default);
         }
 
         /// <summary>
@@ -417,10 +426,39 @@ namespace Daldevel.RemoteDesktopManager.Kernel
             ProfileService.LogDebug($"{dataSource.Name}: {dataSource.Engine.InternalConnectionList.List.Length} entries in the cache {dataSource.ConnectionCacheID}");
         }
 
+        /// <summary>
+        /// Opens the entry: a session kind in its embedded view (EmbeddedViewManager), prepared with its credentials, after
+        /// the open comment that the entry asks for; the entry is then among the opened ones. Other kinds are executed by the
+        /// user interface. Null when the session did not open.
+        /// </summary>
         public static ConnectionResult OpenConnection(Connection connection, OpenConnectionMode mode)
         {
-            UIService.ExecuteEntry(connection, mode);
-            return new ConnectionResult();
+            if (!EmbeddedViewManager.SupportsEmbeddedView(connection))
+            {
+                UIService.ExecuteEntry(connection, mode);
+                return new ConnectionResult();
+            }
+
+            OpenSessionComment comment = GetMessageOpenSession(connection);
+            OpenVPN(connection);
+            var result = new EmbeddedConnectionResult(connection.ConnectionType, Prepare(connection, true, false, true), mode);
+            if (EmbeddedViewManager.OpenEmbeddedView(result) == null)
+            {
+                return null;
+            }
+
+            OpenedConnectionService.OpenedConnections.Add(connection);
+            EmbeddedViewService.ConnectionCount = OpenedConnectionService.OpenedConnections.Count;
+            var log = new LogConnectionOpenedInfo(connection, DataSourceID, connection.RepositoryID, comment.Message, ConnectionTypeService.GetHostUserName(result.Connection), Guid.NewGuid())
+            {
+                Comment = comment.Message,
+                IsEmbedded = mode != OpenConnectionMode.External && mode != OpenConnectionMode.FullScreen,
+                OpenConnectionMode = mode,
+                SupportClose = true,
+            };
+            OpenedLogs[connection.ID] = log;
+            LogManager.LogConnectionOpened(log, true);
+            return result;
         }
 
         public static ConnectionResult OpenConnection(Connection connection, OpenConnectionParameter parameter, IForm form)
@@ -535,6 +573,36 @@ namespace Daldevel.RemoteDesktopManager.Kernel
             return string.Compare(x?.Name, y?.Name, StringComparison.CurrentCultureIgnoreCase);
         }
 
+        /// <summary>
+        /// Opens first the session that the entry's VPN Tunnel Gateway names (an existing session or SSH session) when it
+        /// is not open yet, and waits until it is connected; the opening is cancelled when it can't be.
+        /// </summary>
+        private static void OpenVPN(Connection connection)
+        {
+            VPNConnection vpn = connection.VPN;
+            if (vpn == null || vpn.Mode == VPNMode.None || string.IsNullOrEmpty(vpn.ExistingSessionID)
+                || (vpn.Application != VPNApplication.ExistingSession && vpn.Application != VPNApplication.ExistingSSH && vpn.Application != VPNApplication.ExistingSsh))
+            {
+                return;
+            }
+
+            Connection gateway = EngineCurrencyManager.DataSourceEngine?.FindConnection(vpn.ExistingSessionID);
+            if (gateway == null || gateway.ID == connection.ID)
+            {
+                throw new UserCancelConnectionException();
+            }
+
+            if (!OpenedConnectionService.IsOpened(gateway) && OpenConnection(gateway, OpenConnectionMode.Default) == null)
+            {
+                throw new UserCancelConnectionException();
+            }
+
+            if (!EmbeddedViewManager.WaitConnected(gateway, VPN_CONNECT_TIMEOUT))
+            {
+                throw new UserCancelConnectionException();
+            }
+        }
+
         private static Connection GetCredentialSource(Connection connection, bool applyCredentials)
         {
             if (!applyCredentials || string.IsNullOrEmpty(connection.CredentialConnectionID))
@@ -629,6 +697,15 @@ namespace Daldevel.RemoteDesktopManager.Kernel
             }
 
             OpenedConnectionService.OpenedConnections.RemoveAll(c => c.ID == connection.ID);
+            EmbeddedViewService.ConnectionCount = OpenedConnectionService.OpenedConnections.Count;
+            EmbeddedViewManager.CloseEmbeddedViews(connection);
+
+            if (OpenedLogs.TryGetValue(connection.ID, out LogConnectionOpenedInfo opened))
+            {
+                OpenedLogs.Remove(connection.ID);
+                var activeTime = (int)(DateTime.Now - opened.StartDateTime).TotalSeconds;
+                LogManager.LogConnectionClosed(new LogConnectionClosedInfo(opened.ResultID.ToString(), DataSourceID, connection.RepositoryID, connection, null, false, activeTime), true);
+            }
         }
 
         /// <summary>
@@ -669,11 +746,23 @@ namespace Daldevel.RemoteDesktopManager.Kernel
         }
 
         /// <summary>
-        /// The comment that goes with the opening of a session; none is asked for.
+        /// The comment that goes with the opening of a session: asked when the entry's events prompt for it (a required
+        /// one can't be left empty); cancelling the question cancels the opening.
         /// </summary>
         public static OpenSessionComment GetMessageOpenSession(Connection connection)
         {
-            return new OpenSessionComment();
+            if (connection?.Events == null || !connection.Events.OpenCommentPrompt)
+            {
+                return new OpenSessionComment();
+            }
+
+            Core.ILogOpenConnectionComment answer = UIService.ShowConnectionLogOpenConnectionCommentView(connection.Name, connection.Events.OpenCommentIsRequired, false);
+            if (answer == null || answer.Canceled)
+            {
+                throw new UserCancelConnectionException();
+            }
+
+            return new OpenSessionComment { Message = answer.Message, TicketNumber = answer.TicketNumber };
         }
 
         /// <summary>
