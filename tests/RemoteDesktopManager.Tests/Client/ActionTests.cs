@@ -151,8 +151,10 @@ namespace RemoteDesktopManager.Tests.Client
                 args.ExitApplication = false;
             };
             GLib.ExceptionManager.UnhandledException += unhandled;
-            GLib.Idle.Add(() =>
+            var ran = false;
+            var idle = GLib.Idle.Add(() =>
             {
+                ran = true;
                 try
                 {
                     action();
@@ -165,13 +167,27 @@ namespace RemoteDesktopManager.Tests.Client
                 Gtk.Application.Quit();
                 return false;
             });
-            GLib.Timeout.Add(20000, () =>
+            var timedOut = false;
+            var timeout = GLib.Timeout.Add(20000, () =>
             {
+                timedOut = true;
                 Gtk.Application.Quit();
                 return false;
             });
             Gtk.Application.Run();
             GLib.ExceptionManager.UnhandledException -= unhandled;
+            if (!timedOut)
+            {
+                // Left pending, it would end the main loop of a later test before that test's action ran.
+                GLib.Source.Remove(timeout);
+            }
+
+            if (!ran)
+            {
+                GLib.Source.Remove(idle);
+                Assert.True(ran, "the main loop was ended before the action ran");
+            }
+
             if (error != null)
             {
                 System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(error).Throw();

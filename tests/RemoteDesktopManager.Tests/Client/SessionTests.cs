@@ -346,8 +346,10 @@ namespace RemoteDesktopManager.Tests.Client
             var context = SynchronizationContext.Current;
             SynchronizationContext.SetSynchronizationContext(null);
             Exception error = null;
-            GLib.Idle.Add(() =>
+            var ran = false;
+            var idle = GLib.Idle.Add(() =>
             {
+                ran = true;
                 try
                 {
                     action();
@@ -362,6 +364,12 @@ namespace RemoteDesktopManager.Tests.Client
             });
             Gtk.Application.Run();
             SynchronizationContext.SetSynchronizationContext(context);
+            if (!ran)
+            {
+                GLib.Source.Remove(idle);
+                Assert.True(ran, "the main loop was ended before the action ran");
+            }
+
             if (error != null)
             {
                 throw error;
