@@ -13,12 +13,13 @@ fi
 dotnet build tests/RemoteDesktopManager.Tests/RemoteDesktopManager.Tests.csproj -c Release -nologo -v q
 
 runner="$HOME/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
+log=$(mktemp)
 set +e
-xvfb-run -a -s "-screen 0 1280x800x24" mono "$runner" tests/RemoteDesktopManager.Tests/bin/Release/net48/RemoteDesktopManager.Tests.dll -noshadow | tee /tmp/rdm-tests.log
+xvfb-run -a -s "-screen 0 1280x800x24" mono "$runner" tests/RemoteDesktopManager.Tests/bin/Release/net48/RemoteDesktopManager.Tests.dll -noshadow | tee "$log"
 status=${PIPESTATUS[0]}
 set -e
 
-summary=$(grep -aoE "Total: [0-9]+, Errors: [0-9]+, Failed: [0-9]+, Skipped: [0-9]+" /tmp/rdm-tests.log | tail -n 1)
+summary=$(grep -aoE "Total: [0-9]+, Errors: [0-9]+, Failed: [0-9]+, Skipped: [0-9]+" "$log" | tail -n 1)
 read -r total errors failed skipped <<< "$(echo "$summary" | grep -oE "[0-9]+" | tr '\n' ' ')"
 echo "tests: $((total - errors - failed - skipped)) passed, $((errors + failed)) failed, ${skipped} skipped"
 if [ "$total" -eq 0 ]; then
