@@ -301,6 +301,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 case ConnectionType.Telnet:
                 case ConnectionType.RDPConfigured:
                 case ConnectionType.VNC:
+                case ConnectionType.AppleRemoteDesktop:
                     return true;
                 default:
                     return false;
@@ -343,6 +344,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
                     return new EmbeddedRDPView(result);
                 case ConnectionType.VNC:
                     return new EmbeddedVNCView(result);
+                case ConnectionType.AppleRemoteDesktop:
+                    return new EmbeddedARDView(result);
                 default:
                     return null;
             }

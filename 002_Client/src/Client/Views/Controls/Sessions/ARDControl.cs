@@ -3,7 +3,7 @@ using Daldevel.RemoteDesktopManager.Business;
 namespace Client.Views.Controls.Sessions
 {
     /// <summary>
-    /// An Apple Remote Desktop session (stand-in engine: see <see cref="TcpSessionControl"/>), on the screen sharing port.
+    /// An Apple Remote Desktop session (stand-in engine: see <see cref="TcpSessionControl"/>), on the port of its page (the screen sharing port by default).
     /// </summary>
     public class ARDControl : TcpSessionControl
     {
@@ -14,7 +14,8 @@ namespace Client.Views.Controls.Sessions
         #region Methods
         protected override int GetPort(Connection connection)
         {
-            return DEFAULT_PORT;
+            int port = connection?.VNC?.Port ?? 0;
+            return port > 0 ? port : DEFAULT_PORT;
         }
         #endregion
     }
