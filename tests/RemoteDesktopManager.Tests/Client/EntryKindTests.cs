@@ -109,6 +109,25 @@ namespace RemoteDesktopManager.Tests.Client
         }
 
         [Fact]
+        public void UnparentFromTheSessionMenuTakesTheSubEntryShownUnderItsParentOutOfIt()
+        {
+            var parent = new Connection { Name = "Gateway", ConnectionType = ConnectionType.SSHShell };
+            var child = new Connection { Name = "Inner", ConnectionType = ConnectionType.Telnet };
+            parent.AddChild(child);
+            var window = this.home.Start(parent);
+            window.SelectConnection(child);
+            Assert.Equal(child.ID, window.CurrentConnection?.ID);
+
+            ActionTests.RunInMainLoop(() => ModalAnswer.Answering<Gtk.MessageDialog>(sure => sure.Respond(Gtk.ResponseType.Yes),
+                () => Refactoring(window, nameof(UnParentConnectionRefactoring)).Activate()));
+
+            var stored = this.home.Stored();
+            Assert.False(stored.Single(c => c.ID == parent.ID).HasChildren);
+            Assert.Contains(stored, c => c.ID == child.ID);
+            window.Destroy();
+        }
+
+        [Fact]
         public void ViewOtpShowsTheCodeOfTheKeyTypedOnTheOtpPage()
         {
             var session = new Connection { Name = "Server", ConnectionType = ConnectionType.RDPConfigured, Host = "srv01" };

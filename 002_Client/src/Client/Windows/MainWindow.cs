@@ -336,7 +336,7 @@ namespace Client.Windows
                 }
                 else
                 {
-                    this.store.AppendValues(GroupNode(connection.GroupMain), connection.Name, connection, connection.GroupMain);
+                    this.AppendWithChildren(GroupNode(connection.GroupMain), connection);
                 }
             }
 
@@ -347,6 +347,18 @@ namespace Client.Windows
             }
 
             this.RefreshDashboard();
+        }
+
+        /// <summary>
+        /// An entry's row, with its sub-entries (kept in its record) under it.
+        /// </summary>
+        private void AppendWithChildren(TreeIter parent, Connection connection)
+        {
+            var node = this.store.AppendValues(parent, connection.Name, connection, connection.GroupMain);
+            foreach (var child in connection.ChildrenSorted)
+            {
+                this.AppendWithChildren(node, child);
+            }
         }
 
         public void RefreshViewChangeRepository(bool changingRepository)

@@ -27,7 +27,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         /// </summary>
         public static bool Execute(IConnectionSource source, RefactoringAction refactoring)
         {
-            Connection[] selected = source.CurrentConnections.Select(connection => connection.Clone(true)).ToArray();
+            Connection[] selected = source.CurrentConnections.Select(CopyOf).ToArray();
 
             if (!refactoring.Execute(selected))
             {
@@ -61,6 +61,19 @@ namespace Daldevel.RemoteDesktopManager.Managers
             }
 
             return true;
+        }
+
+        /// <summary>
+        /// A copy of the entry to refactor; a sub-entry's copy is taken from a copy of its parent, so that it keeps its parent.
+        /// </summary>
+        private static Connection CopyOf(Connection connection)
+        {
+            if (connection.Parent == null)
+            {
+                return connection.Clone(true);
+            }
+
+            return connection.Parent.Clone(true).Children.First(child => child.ID == connection.ID);
         }
         #endregion
     }
