@@ -10,6 +10,10 @@ namespace Client.Views.Connections.ConnectionSettings
 {
 	public partial class SshTunnelConnectionSettingsView
 	{
+#pragma warning disable CS0649 // Set by the builder.
+		[Builder.Object] private readonly Label lblPrivateKeyFilename;
+#pragma warning restore CS0649
+
 		private static readonly string[] SourceAddresses = { "localhost", "127.0.0.1", "0.0.0.0" };
 
 		private static readonly Daldevel.RemoteDesktopManager.PrivateKeyType[] PrivateKeyTypes =
@@ -165,6 +169,7 @@ namespace Client.Views.Connections.ConnectionSettings
 			lblPrivateKeyName.Visible = bySearch;
 			txtPrivateKeyName.Visible = bySearch;
 
+			lblPrivateKeyFilename.Visible = fromFile;
 			txtPrivateKeyFilename.Visible = fromFile;
 			butPrivateKey.Visible = fromFile || fromData;
 			boxPrivateKeyData.Visible = fromData;
