@@ -110,8 +110,15 @@ namespace Client.Windows.Select
         {
 			TeamPassHelper.Uri = host;
 			TeamPassHelper.ApiKey = apiKey;
-			entries = Task.Run(() => TeamPassHelper.GetFolders(username)).Result.ToArray();
-			RefreshTree();
+			try
+			{
+				entries = Task.Run(() => TeamPassHelper.GetFolders(username)).Result.ToArray();
+				RefreshTree();
+			}
+			catch (System.AggregateException exception)
+			{
+				Daldevel.RemoteDesktopManager.Managers.UIManager.ShowErrorMessage(exception.InnerException?.Message ?? exception.Message);
+			}
         }
 
         #endregion
