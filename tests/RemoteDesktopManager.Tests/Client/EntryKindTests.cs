@@ -9,6 +9,7 @@ using Client.Views.Connections.DataEntrySettings;
 using Client.Views.Controls;
 using Client.Windows;
 using Client.Windows.ConnectionSettings;
+using Client.Windows.Select;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
 using Xunit;
@@ -86,6 +87,35 @@ namespace RemoteDesktopManager.Tests.Client
 
             Assert.Equal(DataEntryConnectionType.Bank, added.DataEntry.CommonConnectionType());
             Assert.Equal(new[] { "First Bank", "12-345" }, new[] { added.DataEntry.BankName, added.DataEntry.BankAccountNumber });
+        }
+
+        [Fact]
+        public void NewPersonalCredentialsOfTheKindChosenWithChangeTypeAreKeptOfThatKind()
+        {
+            var window = this.home.Start();
+            var offered = false;
+
+            ActionTests.RunInMainLoop(() => ModalAnswer.Answering<ConnectionCredentialsSettingsWindow, TypeDescriptorSelectionWindow>(settings => GLib.Idle.Add(() =>
+            {
+                offered = Field<Gtk.Button>(settings, "butChangeType").Visible;
+                Field<Gtk.Button>(settings, "butChangeType").Click();
+                var keeper = Page<KeeperCredentialSettingsView>(settings);
+                Field<Gtk.Entry>(keeper, "txtUsername").Text = "me@example.org";
+                Field<Gtk.Entry>(keeper, "txtAccountID").Text = "record-1";
+                ((Gtk.Button)settings.DefaultWidget).Click();
+                return false;
+            }), kinds =>
+            {
+                var list = ModalAnswer.Field<Gtk.TreeView>(kinds, "tvDescriptors");
+                list.Model.Foreach((model, path, iter) => (string)model.GetValue(iter, 0) == "Keeper" && Select(list, iter));
+                kinds.Respond(Gtk.ResponseType.Ok);
+            }, () => MainWindowMenuTests.MenuItem(window, "My Personal Credentials").Activate()));
+
+            var personal = (Connection)Daldevel.RemoteDesktopManager.Managers.SerializationManager.LoadObjectFromFile(Daldevel.RemoteDesktopManager.Kernel.TemplateService.PersonalCredentialsFileName, typeof(Connection));
+            Assert.True(offered);
+            Assert.Equal(CredentialResolverConnectionType.KeeperSdk, personal.Credentials.CredentialType);
+            Assert.Equal("record-1", personal.Credentials.KeeperAccountId);
+            window.Destroy();
         }
 
         [Fact]

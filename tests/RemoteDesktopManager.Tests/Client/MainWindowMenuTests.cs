@@ -122,7 +122,7 @@ namespace RemoteDesktopManager.Tests.Client
         /// <summary>
         /// The item of the main window's menu bar that has this label, in any menu or submenu, as a user finds it.
         /// </summary>
-        private static Gtk.MenuItem MenuItem(MainWindow window, string label)
+        internal static Gtk.MenuItem MenuItem(MainWindow window, string label)
         {
             Gtk.MenuItem Find(Gtk.Container shell)
             {

@@ -591,6 +591,9 @@ namespace Client.Windows.ConnectionSettings
                     Descriptor = selectionType.SelectedDescriptor;
                     ClearStore();
                     AddCustomView();
+                    frmChangeType.Remove(frmChangeType.Child);
+                    typeSelectionView = GetTypeSelectionForm(Descriptor);
+                    frmChangeType.Add(typeSelectionView as Gtk.Widget);
                 }
             }
             finally
