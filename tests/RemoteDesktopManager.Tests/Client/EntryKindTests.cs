@@ -9,6 +9,7 @@ using Client.Views.Connections.DataEntrySettings;
 using Client.Views.Controls;
 using Client.Windows;
 using Client.Windows.ConnectionSettings;
+using Client.Windows.Select;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
 using Xunit;
@@ -89,6 +90,35 @@ namespace RemoteDesktopManager.Tests.Client
         }
 
         [Fact]
+        public void NewPersonalCredentialsOfTheKindChosenWithChangeTypeAreKeptOfThatKind()
+        {
+            var window = this.home.Start();
+            var offered = false;
+
+            ActionTests.RunInMainLoop(() => ModalAnswer.Answering<ConnectionCredentialsSettingsWindow, TypeDescriptorSelectionWindow>(settings => GLib.Idle.Add(() =>
+            {
+                offered = Field<Gtk.Button>(settings, "butChangeType").Visible;
+                Field<Gtk.Button>(settings, "butChangeType").Click();
+                var keeper = Page<KeeperCredentialSettingsView>(settings);
+                Field<Gtk.Entry>(keeper, "txtUsername").Text = "me@example.org";
+                Field<Gtk.Entry>(keeper, "txtAccountID").Text = "record-1";
+                ((Gtk.Button)settings.DefaultWidget).Click();
+                return false;
+            }), kinds =>
+            {
+                var list = ModalAnswer.Field<Gtk.TreeView>(kinds, "tvDescriptors");
+                list.Model.Foreach((model, path, iter) => (string)model.GetValue(iter, 0) == "Keeper" && Select(list, iter));
+                kinds.Respond(Gtk.ResponseType.Ok);
+            }, () => MainWindowMenuTests.MenuItem(window, "My Personal Credentials").Activate()));
+
+            var personal = (Connection)Daldevel.RemoteDesktopManager.Managers.SerializationManager.LoadObjectFromFile(Daldevel.RemoteDesktopManager.Kernel.TemplateService.PersonalCredentialsFileName, typeof(Connection));
+            Assert.True(offered);
+            Assert.Equal(CredentialResolverConnectionType.KeeperSdk, personal.Credentials.CredentialType);
+            Assert.Equal("record-1", personal.Credentials.KeeperAccountId);
+            window.Destroy();
+        }
+
+        [Fact]
         public void ExtractCredentialEntryFromTheSessionMenuAddsTheEntryAndLinksTheSession()
         {
             var session = new Connection { Name = "Server", ConnectionType = ConnectionType.RDPConfigured, Host = "srv01", UserName = "admin", Password = "secret" };
@@ -105,6 +135,25 @@ namespace RemoteDesktopManager.Tests.Client
             var credential = stored.Single(c => c.ConnectionType == ConnectionType.CredentialEntry);
             Assert.Equal(new[] { "Server admin", "admin", "secret" }, new[] { credential.Name, credential.Credentials.UserName, credential.Credentials.Password });
             Assert.Equal(credential.ID.ToString(), stored.Single(c => c.ID == session.ID).CredentialConnectionID);
+            window.Destroy();
+        }
+
+        [Fact]
+        public void UnparentFromTheSessionMenuTakesTheSubEntryShownUnderItsParentOutOfIt()
+        {
+            var parent = new Connection { Name = "Gateway", ConnectionType = ConnectionType.SSHShell };
+            var child = new Connection { Name = "Inner", ConnectionType = ConnectionType.Telnet };
+            parent.AddChild(child);
+            var window = this.home.Start(parent);
+            window.SelectConnection(child);
+            Assert.Equal(child.ID, window.CurrentConnection?.ID);
+
+            ActionTests.RunInMainLoop(() => ModalAnswer.Answering<Gtk.MessageDialog>(sure => sure.Respond(Gtk.ResponseType.Yes),
+                () => Refactoring(window, nameof(UnParentConnectionRefactoring)).Activate()));
+
+            var stored = this.home.Stored();
+            Assert.False(stored.Single(c => c.ID == parent.ID).HasChildren);
+            Assert.Contains(stored, c => c.ID == child.ID);
             window.Destroy();
         }
 
