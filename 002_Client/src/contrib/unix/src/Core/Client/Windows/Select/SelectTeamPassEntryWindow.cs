@@ -110,15 +110,8 @@ namespace Client.Windows.Select
         {
 			TeamPassHelper.Uri = host;
 			TeamPassHelper.ApiKey = apiKey;
-			try
-			{
-				entries = Task.Run(() => TeamPassHelper.GetFolders(username)).Result.ToArray();
-				RefreshTree();
-			}
-			catch (System.AggregateException exception)
-			{
-				Daldevel.RemoteDesktopManager.Managers.UIManager.ShowErrorMessage(exception.InnerException?.Message ?? exception.Message);
-			}
+			entries = Task.Run(() => TeamPassHelper.GetFolders(username)).Result.ToArray();
+			RefreshTree();
         }
 
         #endregion
