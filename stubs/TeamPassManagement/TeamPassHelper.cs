@@ -27,25 +27,37 @@ namespace TeamPassManagement
                 .ToArray();
         }
 
+        /// <summary>
+        /// The answer of the API, or none when no server is set or it can't be read: the select window that calls it lists what it gets.
+        /// </summary>
         private static JToken[] Read(string path)
         {
             if (string.IsNullOrEmpty(Uri))
             {
-                throw new InvalidOperationException("The TeamPass server is not set.");
+                return new JToken[0];
             }
 
             string url = Uri.TrimEnd('/') + "/api/index.php/" + path + "?apikey=" + System.Uri.EscapeDataString(ApiKey ?? string.Empty);
             string answer;
-            using (var webClient = new WebClient { Encoding = Encoding.UTF8 })
+            try
             {
-                answer = webClient.DownloadString(url);
+                using (var webClient = new WebClient { Encoding = Encoding.UTF8 })
+                {
+                    answer = webClient.DownloadString(url);
+                }
+            }
+            catch (WebException exception)
+            {
+                Console.Error.WriteLine("TeamPass: " + exception.Message);
+                return new JToken[0];
             }
 
             JToken json = JToken.Parse(answer);
             JArray items = json as JArray ?? new JArray(json);
             if (items.Count > 0 && items[0]["err"] != null)
             {
-                throw new InvalidOperationException(items[0]["err"].ToString());
+                Console.Error.WriteLine("TeamPass: " + items[0]["err"]);
+                return new JToken[0];
             }
 
             return items.ToArray();
