@@ -3,7 +3,8 @@
 
 It is not the real server: it answers exactly the calls that RDMSWebApiClient makes (sign-in with an optional two
 factor code "sent by e-mail", that is written to the data file's outbox and to standard output; repositories; entries
-kept as the client's XML; users and their passwords), listens on 127.0.0.1 only and keeps its data in one small JSON file.
+kept as the client's XML; users and their passwords; the data source settings, whose AllowOfflineMode (true unless
+the file says otherwise) lets the users go offline), listens on 127.0.0.1 only and keeps its data in one small JSON file.
 
     python3 stubs/DaldevelServers/server.py server PORT DATA.json
 
@@ -41,7 +42,8 @@ class Store:
     def load(self):
         with open(self.path, encoding="utf-8") as f:
             data = json.load(f)
-        for key, empty in (("users", []), ("repositories", []), ("entries", {}), ("sessions", {}), ("outbox", [])):
+        for key, empty in (("users", []), ("repositories", []), ("entries", {}), ("sessions", {}), ("outbox", []),
+                           ("settings", {"AllowOfflineMode": True, "Xml": None})):
             data.setdefault(key, empty)
         return data
 
@@ -129,6 +131,8 @@ def rdms(data, path, body, token):
         return True, entries.pop(match.group(3).lower(), None) is not None
     if path == "api/security/me":
         return False, public_user(me)
+    if path == "api/datasource/settings":
+        return False, data["settings"]
     if path == "api/security/changepassword":
         if not body.get("NewPassword") or me["Password"] != body.get("OldPassword"):
             return False, False
@@ -136,6 +140,9 @@ def rdms(data, path, body, token):
         return True, True
     if not me["IsAdministrator"]:
         raise Refused(403)
+    if path == "api/datasource/settings/save":
+        data["settings"]["Xml"] = body.get("Xml")
+        return True, True
     if path == "api/security/users":
         return False, [public_user(u) for u in data["users"]]
     if path == "api/security/user/save":

@@ -159,7 +159,15 @@ namespace RemoteDesktopManager.Tests.Client
             window.Destroy();
         }
 
-        private static JObject Data(params Connection[] entries)
+        /// <summary>
+        /// The entries that the stand-in server keeps in its repository.
+        /// </summary>
+        internal static Connection[] Stored(StandInServer server)
+        {
+            return server.Data["entries"][Repository].Values().Select(e => SerializationManager.LoadObjectFromString<Connection>((string)e)).ToArray();
+        }
+
+        internal static JObject Data(params Connection[] entries)
         {
             return new JObject
             {

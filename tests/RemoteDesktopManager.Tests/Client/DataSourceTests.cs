@@ -98,28 +98,37 @@ namespace RemoteDesktopManager.Tests.Client
             window.Destroy();
         }
 
+        // The Daldevel Server data source (its stand-in server) keeps a cache: offline, the change waits in it; Go Online sends it.
         [Fact]
         public void AnEntryChangedOfflineIsSavedInTheDataSourceOnGoingOnline()
         {
-            var window = this.home.Start(Server("Build server"));
-            var dataSource = new OfflineSQLiteConnectionDataSource { Name = "Offline", Database = ((SQLiteConnectionDataSource)DataSourceManager.DataSource).Database };
-            OptionManager.OptionSensitive.AddDataSource(dataSource);
-            ConnectionManager.DataSource = dataSource;
-            for (var wait = 0; wait < 50 && (dataSource.OfflineEngine.SecurityInfoObject == null || !dataSource.OfflineEngine.LoadConnectionsFromOfflineFile().Any()); wait++)
+            var window = this.home.Start();
+            var server = new StandInServer("server", DaldevelServerTests.Data(Server("Build server")));
+            try
             {
-                System.Threading.Thread.Sleep(100);
+                var dataSource = new RDMSConnectionDataSource { Name = "Team server", Server = server.Url, UserName = "admin", Password = "Adm1n-pass" };
+                OptionManager.OptionSensitive.AddDataSource(dataSource);
+                ConnectionManager.DataSource = dataSource;
+                for (var wait = 0; wait < 50 && (dataSource.OfflineEngine.SecurityInfoObject == null || !dataSource.OfflineEngine.LoadConnectionsFromOfflineFile().Any()); wait++)
+                {
+                    System.Threading.Thread.Sleep(100);
+                }
+
+                ActionTests.RunInMainLoop(() => ActionStateManager.GoOfflineState.Command(window));
+                var cached = EngineCurrencyManager.DataSourceEngine.Connections.Single();
+                cached.Name = "Renamed offline";
+                ConnectionManager.SaveConnection(dataSource, cached);
+                Assert.Equal("Build server", DaldevelServerTests.Stored(server).Single().Name);
+                ActionTests.RunInMainLoop(() => ModalAnswer.Answering<SyncOfflineChangesWindow>(changes => ModalAnswer.Call(changes, "OnOk"), () => ActionStateManager.GoOnlineState.Command(window)));
+
+                Assert.False(OfflineManager.IsOffline);
+                Assert.Equal("Renamed offline", DaldevelServerTests.Stored(server).Single().Name);
             }
-
-            ActionTests.RunInMainLoop(() => ActionStateManager.GoOfflineState.Command(window));
-            var cached = EngineCurrencyManager.DataSourceEngine.Connections.Single();
-            cached.Name = "Renamed offline";
-            ConnectionManager.SaveConnection(dataSource, cached);
-            Assert.Equal("Build server", Assert.Single(this.home.Stored()).Name);
-            ActionTests.RunInMainLoop(() => ModalAnswer.Answering<SyncOfflineChangesWindow>(changes => ModalAnswer.Call(changes, "OnOk"), () => ActionStateManager.GoOnlineState.Command(window)));
-
-            Assert.False(OfflineManager.IsOffline);
-            Assert.Equal("Renamed offline", Assert.Single(this.home.Stored()).Name);
-            window.Destroy();
+            finally
+            {
+                window.Destroy();
+                server.Dispose();
+            }
         }
 
         private static string[] EngineNames()
@@ -131,13 +140,5 @@ namespace RemoteDesktopManager.Tests.Client
         {
             return new Connection { Name = name, Host = "host", ConnectionType = ConnectionType.RDPConfigured };
         }
-    }
-
-    /// <summary>
-    /// An SQLite data source that supports offline mode, as the Hub does: the local kind doesn't, and the kinds that do need their servers.
-    /// </summary>
-    public class OfflineSQLiteConnectionDataSource : SQLiteConnectionDataSource
-    {
-        public override bool SupportOfflineMode => true;
     }
 }

@@ -20,6 +20,18 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
         public override bool SupportLogOff => true;
 
+        /// <summary>
+        /// The entries read are kept in the offline cache, unless the data source's caching mode says never.
+        /// </summary>
+        public override bool SupportOfflineMode => this.SessionCachingType != SessionCachingType.NeverCache;
+
+        public override bool SupportPingOnline => true;
+
+        /// <summary>
+        /// How far the data source may go offline is the server's data source settings' say; the definition only turns it off (never cache).
+        /// </summary>
+        protected override OfflineMode OfflineModeOverride => this.SupportOfflineMode ? base.OfflineModeOverride | OfflineMode.ReadLiveWriteOffline : OfflineMode.None;
+
         [System.Xml.Serialization.XmlIgnore]
         public RDMSWebApiClient Client { get; set; }
 
@@ -230,6 +242,22 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             }
         }
 
+        /// <summary>
+        /// The server answers (any answer, even a refusal): the data source can go back online.
+        /// </summary>
+        public override bool PingOnline()
+        {
+            try
+            {
+                new RDMSWebApiClient(this.Server).IsAzureADAuthenticationEnabled();
+                return true;
+            }
+            catch (System.Net.WebException e)
+            {
+                return e.Response != null;
+            }
+        }
+
         public override void Logoff(bool resetCredentials = true)
         {
             try
@@ -313,6 +341,47 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         {
             this.Login();
             return this.IsLogged && this.Client.DeleteConnection(this.RepositoryID, connection.ID);
+        }
+
+        /// <summary>
+        /// The settings that the server keeps for its data source; the defaults where it can't be reached.
+        /// </summary>
+        public override DataSourceSettings GetDataSourceSettings()
+        {
+            this.Login();
+            if (!this.IsLogged)
+            {
+                return base.GetDataSourceSettings();
+            }
+
+            try
+            {
+                return this.Client.GetDataSourceSettings();
+            }
+            catch (System.Net.WebException e)
+            {
+                Managers.LogManager.LogError(e);
+                return base.GetDataSourceSettings();
+            }
+        }
+
+        public override void SaveDataSourceSettings(DataSourceSettings settings)
+        {
+            this.Login();
+            if (!this.IsLogged)
+            {
+                return;
+            }
+
+            try
+            {
+                this.Client.SaveDataSourceSettings(settings);
+            }
+            catch (System.Net.WebException e)
+            {
+                Managers.LogManager.LogError(e);
+                Managers.UIManager.ShowErrorMessage(this.GetConnectionErrorMessage(e));
+            }
         }
 
         protected override SecuritySubDataSource CreateSecuritySubDataSource()

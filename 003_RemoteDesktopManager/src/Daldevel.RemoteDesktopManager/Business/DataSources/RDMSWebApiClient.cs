@@ -245,6 +245,22 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             return this.Post<bool>("api/security/user/" + userID + "/delete", new { });
         }
 
+        /// <summary>
+        /// The data source settings that the server keeps; whether it lets its users go offline is the server's own setting.
+        /// </summary>
+        public DataSourceSettings GetDataSourceSettings()
+        {
+            var answer = this.Post<SettingsAnswer>("api/datasource/settings", new { });
+            var settings = string.IsNullOrEmpty(answer?.Xml) ? new DataSourceSettings() : SerializationManager.LoadObjectFromString<DataSourceSettings>(answer.Xml);
+            settings.AllowOfflineMode = answer?.AllowOfflineMode ?? false;
+            return settings;
+        }
+
+        public bool SaveDataSourceSettings(DataSourceSettings settings)
+        {
+            return this.Post<bool>("api/datasource/settings/save", new { Xml = SerializationManager.SaveObjectToString(settings) });
+        }
+
         private T Post<T>(string path, object body)
         {
             return this.PostAs<T>(this.Token, path, body);
@@ -274,6 +290,13 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             public string Token { get; set; }
 
             public TwoFactorInfo TwoFactor { get; set; }
+        }
+
+        private class SettingsAnswer
+        {
+            public bool AllowOfflineMode { get; set; }
+
+            public string Xml { get; set; }
         }
 
         private class UserAnswer
