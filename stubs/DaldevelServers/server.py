@@ -3,7 +3,8 @@
 
 It is not the real server: it answers exactly the calls that RDMSWebApiClient makes (sign-in with an optional two
 factor code "sent by e-mail", that is written to the data file's outbox and to standard output; repositories; entries
-kept as the client's XML; users and their passwords; the data source settings, whose AllowOfflineMode (true unless
+kept as the client's XML; users and their passwords; roles (user groups) and their members; security groups and the
+users' rights on them; the data source settings (licences among them), whose AllowOfflineMode (true unless
 the file says otherwise) lets the users go offline), listens on 127.0.0.1 only and keeps its data in one small JSON file.
 
     python3 stubs/DaldevelServers/server.py server PORT DATA.json
@@ -43,7 +44,7 @@ class Store:
         with open(self.path, encoding="utf-8") as f:
             data = json.load(f)
         for key, empty in (("users", []), ("repositories", []), ("entries", {}), ("sessions", {}), ("outbox", []),
-                           ("settings", {"AllowOfflineMode": True, "Xml": None})):
+                           ("settings", {"AllowOfflineMode": True, "Xml": None}), ("roles", []), ("groups", [])):
             data.setdefault(key, empty)
         return data
 
@@ -66,6 +67,26 @@ def user_by_id(data, user_id):
 
 def public_user(user):
     return {"ID": user["ID"], "Name": user["Name"], "IsAdministrator": user["IsAdministrator"], "Xml": user.get("Xml")}
+
+
+def by_id(items, item_id):
+    return next((i for i in items if i["ID"].lower() == (item_id or "").lower()), None)
+
+
+def save_item(items, body, fields):
+    """Adds or updates the role or security group of the body; answers the SaveDataRowResult."""
+    name = (body.get("Name") or "").strip()
+    item = by_id(items, body.get("ID"))
+    if not name or any(i["Name"].lower() == name.lower() and i is not item for i in items):
+        return False, "Error"
+    result = "Updated"
+    if item is None:
+        item = {"ID": body["ID"]}
+        items.append(item)
+        result = "Added"
+    item.update({f: body.get(f) for f in fields})
+    item["Name"] = name
+    return True, result
 
 
 def send_code(data, token):
@@ -155,9 +176,46 @@ def rdms(data, path, body, token):
                 return False, False
             user = {"ID": body["ID"], "TwoFactor": None}
             data["users"].append(user)
-        user.update({"Name": name, "IsAdministrator": bool(body.get("IsAdministrator")), "Xml": body.get("Xml")})
+        user.update({"Name": name, "IsAdministrator": bool(body.get("IsAdministrator")), "Xml": body.get("Xml"),
+                     "Groups": body.get("Groups") or []})
         if body.get("Password"):
             user["Password"] = body["Password"]
+        return True, True
+    match = re.fullmatch(r"api/security/user/([0-9a-fA-F-]{36})/groups", path)
+    if match:
+        item = user_by_id(data, match.group(1)) or by_id(data["roles"], match.group(1))
+        return False, (item or {}).get("Groups") or []
+    if path == "api/security/roles":
+        return False, data["roles"]
+    if path == "api/security/role/save":
+        return save_item(data["roles"], body, ("IsAdministrator", "Xml", "Groups"))
+    match = re.fullmatch(r"api/security/role/([0-9a-fA-F-]{36})/(delete|members)", path)
+    if match:
+        role = by_id(data["roles"], match.group(1))
+        if role is None:
+            return False, False
+        if match.group(2) == "delete":
+            data["roles"].remove(role)
+        else:
+            role["Members"] = [m for m in body.get("Members") or [] if user_by_id(data, m)]
+        return True, True
+    if path == "api/security/groups":
+        return False, [{"ID": g["ID"], "Name": g["Name"], "Description": g.get("Description") or ""} for g in data["groups"]]
+    if path == "api/security/group/save":
+        return save_item(data["groups"], body, ("Description",))
+    match = re.fullmatch(r"api/security/group/([0-9a-fA-F-]{36})/(delete|assignments|assignments/save)", path)
+    if match:
+        group = by_id(data["groups"], match.group(1))
+        if group is None:
+            return False, False if match.group(2) != "assignments" else []
+        if match.group(2) == "assignments":
+            return False, group.get("Assignments") or []
+        if match.group(2) == "delete":
+            data["groups"].remove(group)
+            for item in data["users"] + data["roles"]:
+                item["Groups"] = [g for g in item.get("Groups") or [] if g.lower() != group["ID"].lower()]
+        else:
+            group["Assignments"] = [a for a in body.get("Assignments") or [] if user_by_id(data, a.get("UserId"))]
         return True, True
     match = re.fullmatch(r"api/security/user/([0-9a-fA-F-]{36})/delete", path)
     if match:
@@ -165,6 +223,8 @@ def rdms(data, path, body, token):
         if user is None or user is me:
             return False, False
         data["users"].remove(user)
+        for role in data["roles"]:
+            role["Members"] = [m for m in role.get("Members") or [] if m.lower() != user["ID"].lower()]
         data["sessions"] = {t: s for t, s in data["sessions"].items() if s["User"] != user["ID"]}
         return True, True
     raise Refused(404)

@@ -1,13 +1,18 @@
 using System;
 using System.Linq;
 using Client.Views.Controls;
+using Client.Views.Management;
+using Client.Views.Management.License;
+using Client.Views.Management.Role;
 using Client.Views.Management.User;
 using Client.Windows;
 using Client.Windows.ConnectionSettings;
 using Client.Windows.Login;
 using Client.Windows.Management;
+using Client.Windows.Management.Role;
 using Client.Windows.Management.User;
 using Client.Windows.RDMS;
+using Client.Windows.Select;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
@@ -107,7 +112,8 @@ namespace RemoteDesktopManager.Tests.Client
             window.Destroy();
         }
 
-        // The users page of the window is for a registered Enterprise edition (none here): Users opens the window without it;
+        // The users page of the window is for a registered Enterprise edition (none here): Users opens the window without it
+        // (with the licences page only);
         // the users view itself lists the server's users and adds one there.
         [Fact]
         public void UsersOpensTheSecurityWindowWithoutItsEnterprisePageAndTheUsersViewAddsAUserOnTheServer()
@@ -120,7 +126,7 @@ namespace RemoteDesktopManager.Tests.Client
                 pages = Field<Gtk.Stack>(security, "stack").Children;
                 security.Respond(Gtk.ResponseType.Cancel);
             }, ActionManager.UsersManagement);
-            Assert.Empty(pages);
+            Assert.IsType<LicensesView>(Assert.Single(pages));
 
             var view = new UsersView(new CurrentDataSourceSecurityManager());
             Assert.Equal(2, Field<Gtk.ListStore>(view, "storeUsers").IterNChildren());
@@ -136,6 +142,98 @@ namespace RemoteDesktopManager.Tests.Client
             Assert.Equal(3, Field<Gtk.ListStore>(view, "storeUsers").IterNChildren());
             view.Destroy();
             window.Destroy();
+        }
+
+        // Licenses (the server's administrator) opens the window on its licences page, which no edition check gates: a licence
+        // added there is kept in the server's data source settings.
+        [Fact]
+        public void LicensesAddsALicenceThatTheServerKeepsInItsDataSourceSettings()
+        {
+            var window = this.Open("admin", "Adm1n-pass");
+            Answering<UserAndSecurityManagementWindow, LicenseWindow>(
+                security => GLib.Idle.Add(() =>
+                {
+                    Call(Assert.IsType<LicensesView>(Assert.Single(Field<Gtk.Stack>(security, "stack").Children)), "OnAddLicense");
+                    security.Respond(Gtk.ResponseType.Cancel);
+                    return false;
+                }),
+                license =>
+                {
+                    Field<Gtk.Entry>(Field<LicenseGeneralSettingsView>(license, "licenseGeneralSettingsView"), "txtSerial").Text = "RDM-TEAM-0042";
+                    Call(license, "OnOk");
+                },
+                () => ActionStateManager.LicensesState.Command(window));
+
+            var kept = new RDMSConnectionDataSource { Server = this.server.Url, UserName = "admin", Password = "Adm1n-pass" }.GetDataSourceSettings();
+            Assert.Equal("RDM-TEAM-0042", Assert.Single(kept.Licenses).Serial);
+            window.Destroy();
+        }
+
+        // The user groups page is behind the Enterprise check too; its view adds a role on the server.
+        [Fact]
+        public void TheUserGroupsViewAddsARoleOnTheServer()
+        {
+            var window = this.Open("admin", "Adm1n-pass");
+            var view = new UserGroupsView(new CurrentDataSourceSecurityManager());
+            Answering<RoleInfoWindow>(role =>
+            {
+                Field<Gtk.Entry>(Field<RoleGeneralSettingsView>(role, "roleGeneralSettingsView"), "txtName").Text = "Operators";
+                Call(role, "OnOk");
+            }, () => Call(view, "OnAdd"));
+
+            Assert.Equal("Operators", (string)Assert.Single(this.server.Data["roles"])["Name"]);
+            Assert.Equal(1, Field<Gtk.ListStore>(view, "storeUserGroups").IterNChildren());
+            view.Destroy();
+            window.Destroy();
+        }
+
+        // So is the security groups page; its view adds a group on the server, then gives jdoe (an administrator has all rights) the rights on it.
+        [Fact]
+        public void TheSecurityGroupsViewAddsAGroupAndItsUserRightsOnTheServer()
+        {
+            var window = this.Open("admin", "Adm1n-pass");
+            var view = new SecurityGroupsView(new CurrentDataSourceSecurityManager());
+            Answering<SecurityGroupInfoWindow, SecurityGroupInfoAssignWindow>(
+                group =>
+                {
+                    Field<Gtk.Entry>(group, "txtName").Text = "Production";
+                    Call(group, "OnOk");
+                },
+                assign =>
+                {
+                    Field<Gtk.TreeView>(assign, "tvUsersList").Selection.SelectPath(new Gtk.TreePath("1"));
+                    Call(assign, "OnAddRights");
+                    Call(assign, "OnOk");
+                },
+                () => Call(view, "OnAdd"));
+
+            var stored = Assert.Single(this.server.Data["groups"]);
+            Assert.Equal("Production", (string)stored["Name"]);
+            Assert.True((bool)Assert.Single(stored["Assignments"])["Edit"]);
+            view.Destroy();
+            window.Destroy();
+        }
+
+        // A user of several repositories is asked for one at sign-in; the one chosen is kept in the options for the next start.
+        [Fact]
+        public void TheRepositoryChosenAtSignInIsKeptForTheNextStart()
+        {
+            var team = Guid.NewGuid().ToString();
+            var data = Data();
+            ((JArray)data["repositories"]).Add(new JObject { ["ID"] = team, ["Name"] = "Team" });
+            this.server = new StandInServer("server", data);
+            var window = this.home.Start();
+            var dataSource = new RDMSConnectionDataSource { Name = "Team server", Server = this.server.Url, UserName = "admin", Password = "Adm1n-pass", RepositoryID = null };
+            OptionManager.OptionSensitive.AddDataSource(dataSource);
+            Answering<SelectRepositoryWindow>(select =>
+            {
+                Field<Gtk.TreeView>(select, "tvRepositories").Selection.SelectPath(new Gtk.TreePath("1"));
+                Call(select, "OnOk");
+            }, () => ConnectionManager.DataSource = dataSource);
+            window.Destroy();
+
+            OptionManager.LoadOptions();
+            Assert.Equal(team, OptionManager.OptionSensitive.DataSources.OfType<RDMSConnectionDataSource>().Single().RepositoryID);
         }
 
         // The old password is checked by the server; the new one is the one it then keeps. OK runs outside the answer, so that

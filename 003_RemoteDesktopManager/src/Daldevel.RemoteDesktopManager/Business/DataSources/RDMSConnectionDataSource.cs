@@ -408,9 +408,14 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             }
 
             this.Repository = repository;
-            if (repository != null)
+            if (repository != null && !string.Equals(this.RepositoryID, repository.ID.ToString(), StringComparison.OrdinalIgnoreCase))
             {
+                // The repository chosen is part of the data source's definition, kept for the next sign-in.
                 this.RepositoryID = repository.ID.ToString();
+                if (Kernel.OptionService.OptionSensitive.DataSources.Contains(this))
+                {
+                    Kernel.OptionService.SaveOptionsSensitive();
+                }
             }
 
             return repository;

@@ -32,6 +32,17 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
         public override bool IsChangePasswordAllowed => true;
 
+        public override bool IsRoleSupported => true;
+
+        public override bool IsCustomRoleSupported => true;
+
+        public override bool IsSecurityGroupSupported => true;
+
+        /// <summary>
+        /// The licences are kept in the server's data source settings and assigned to its users.
+        /// </summary>
+        public override bool IsLicensesSupported => true;
+
         public override bool IsSystemAdministrator => this.GetUser()?.IsAdministrator ?? false;
 
         private RDMSConnectionDataSource Server => this.DataSource as RDMSConnectionDataSource;
@@ -107,7 +118,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
         public override SaveDataRowResult SaveUser(UserEntity user, bool isUpdate, string password, SaveUserInfoAdvancedCustomData customData, IEnumerable<Guid> userGroupInfos, SaveUserElement elements)
         {
-            if (!this.SignedIn() || !this.Server.Client.SaveUser(user, isUpdate, password))
+            if (!this.SignedIn() || !this.Server.Client.SaveUser(user, isUpdate, password, userGroupInfos?.ToArray()))
             {
                 return SaveDataRowResult.None;
             }
@@ -124,6 +135,128 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         {
             return base.ValidateUserName(userName, integratedSecurity, isNew)
                 && (!isNew || !this.GetUsers().Any(u => string.Equals(u.UserSecurity.Name, userName.Trim(), StringComparison.OrdinalIgnoreCase)));
+        }
+
+        public override RoleEntity[] GetAllRoles(bool includeAllTypes, bool refresh)
+        {
+            return this.SignedIn() ? this.Server.Client.GetRoles(out _) : new RoleEntity[0];
+        }
+
+        public override SaveDataRowResult SaveRole(RoleEntity role, IEnumerable<Guid> userGroupInfos)
+        {
+            return this.SignedIn() ? this.Server.Client.SaveRole(role, (userGroupInfos ?? new Guid[0]).ToArray()) : SaveDataRowResult.Error;
+        }
+
+        public override bool DeleteRole(RoleEntity role)
+        {
+            return this.SignedIn() && this.Server.Client.DeleteRole(role.ID);
+        }
+
+        /// <summary>
+        /// Each user of the server and whether it is a member of the role.
+        /// </summary>
+        public override RoleAssignment[] GetRoleAssignments(Guid roleID)
+        {
+            if (!this.SignedIn())
+            {
+                return new RoleAssignment[0];
+            }
+
+            var roles = this.Server.Client.GetRoles(out var members);
+            var index = Array.FindIndex(roles, r => r.ID == roleID);
+            var memberIDs = index < 0 ? new Guid[0] : members[index];
+            return this.Server.Client.GetUsers().Select(u => new RoleAssignment
+            {
+                ID = u.ID,
+                Name = u.UserSecurity.Name,
+                FullName = u.UserSecurity.Name,
+                IsAdministrator = u.IsAdministrator,
+                IsMember = memberIDs.Contains(u.ID)
+            }).ToArray();
+        }
+
+        public override void UpdateRoleUsers(Guid roleID, IEnumerable<RoleAssignment> assignments)
+        {
+            if (this.SignedIn())
+            {
+                this.Server.Client.SaveRoleMembers(roleID, assignments.Where(a => a.IsMember).Select(a => a.ID).ToArray());
+            }
+        }
+
+        public override GroupInfoEntity[] GetGroupInfos()
+        {
+            return this.SignedIn() ? this.Server.Client.GetGroups() : new GroupInfoEntity[0];
+        }
+
+        public override GroupInfoEntity[] GetGroupInfos(Guid userInfoId)
+        {
+            var groups = this.GetUserGroupInfos(userInfoId);
+            return this.GetGroupInfos().Where(g => groups.Any(id => string.Equals(id.ToString(), g.ID, StringComparison.OrdinalIgnoreCase))).ToArray();
+        }
+
+        public override Guid[] GetUserGroupInfos(Guid userInfoID)
+        {
+            return this.SignedIn() ? this.Server.Client.GetUserGroups(userInfoID) : new Guid[0];
+        }
+
+        public override Guid[] GetUserGroupInfos()
+        {
+            var user = this.GetUser();
+            return user == null ? new Guid[0] : this.GetUserGroupInfos(user.ID);
+        }
+
+        public override SaveDataRowResult SaveGroupInfo(GroupInfoEntity groupInfo)
+        {
+            return this.SignedIn() ? this.Server.Client.SaveGroup(groupInfo) : SaveDataRowResult.Failure;
+        }
+
+        public override bool DeleteGroupInfo(Guid groupInfoID)
+        {
+            return this.SignedIn() && this.Server.Client.DeleteGroup(groupInfoID.ToString());
+        }
+
+        /// <summary>
+        /// Each user of the server with the rights it was given on the entries of the security group (none when it was given none).
+        /// </summary>
+        public override SecurityGroupAssignment[] GetSecurityGroupAssignments(string groupInfoID)
+        {
+            if (!this.SignedIn())
+            {
+                return new SecurityGroupAssignment[0];
+            }
+
+            var given = this.Server.Client.GetGroupAssignments(groupInfoID);
+            return this.Server.Client.GetUsers().Select(u =>
+            {
+                var rights = given.FirstOrDefault(a => a.UserId == u.ID) ?? new SecurityGroupAssignment();
+                rights.UserId = u.ID;
+                rights.Name = u.UserSecurity.Name;
+                rights.IsAdministrator = u.IsAdministrator;
+                return rights;
+            }).ToArray();
+        }
+
+        public override void UpdateSecurityGroupUsers(string groupInfoID, IEnumerable<SecurityGroupAssignment> assignments)
+        {
+            if (this.SignedIn())
+            {
+                this.Server.Client.SaveGroupAssignments(groupInfoID, assignments.Where(a => a.View || a.Add || a.Edit || a.Delete).ToArray());
+            }
+        }
+
+        /// <summary>
+        /// Each user of the server and whether the licence <paramref name="serial"/> is assigned to it.
+        /// </summary>
+        public override LicenseAssignmentEntity[] GetLicenseUsers(string serial)
+        {
+            return this.GetUsers().Select(u => new LicenseAssignmentEntity
+            {
+                UserId = u.ID,
+                Name = u.UserSecurity.Name,
+                IsAdministrator = u.IsAdministrator,
+                Serial = serial,
+                IsMember = (u.UserSecurity.Serials ?? new UserSerial[0]).Any(s => s.Serial == serial)
+            }).ToArray();
         }
 
         private bool SignedIn()

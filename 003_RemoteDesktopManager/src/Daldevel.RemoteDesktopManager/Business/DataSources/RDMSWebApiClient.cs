@@ -219,7 +219,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         /// <summary>
         /// Adds (with its password) or updates the user; an empty password keeps the one it has.
         /// </summary>
-        public bool SaveUser(UserEntity user, bool isUpdate, string password)
+        public bool SaveUser(UserEntity user, bool isUpdate, string password, Guid[] groups = null)
         {
             return this.Post<bool>("api/security/user/save", new
             {
@@ -228,8 +228,80 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                 IsAdministrator = user.UserSecurity.IsAdministrator,
                 IsUpdate = isUpdate,
                 Password = password,
-                Xml = SerializationManager.SaveObjectToString(user)
+                Xml = SerializationManager.SaveObjectToString(user),
+                Groups = groups ?? this.GetUserGroups(user.ID)
             });
+        }
+
+        /// <summary>
+        /// The security groups that the user or role <paramref name="userID"/> is in.
+        /// </summary>
+        public Guid[] GetUserGroups(Guid userID)
+        {
+            return this.Post<Guid[]>("api/security/user/" + userID + "/groups", new { }) ?? new Guid[0];
+        }
+
+        /// <summary>
+        /// The roles (user groups) of the server, each with the users that are its members.
+        /// </summary>
+        public RoleEntity[] GetRoles(out Guid[][] members)
+        {
+            var answers = this.Post<RoleAnswer[]>("api/security/roles", new { }) ?? new RoleAnswer[0];
+            members = answers.Select(role => role.Members ?? new Guid[0]).ToArray();
+            return answers.Select(role => role.ToRole()).ToArray();
+        }
+
+        public SaveDataRowResult SaveRole(RoleEntity role, Guid[] groups)
+        {
+            return this.Post<SaveDataRowResult>("api/security/role/save", new
+            {
+                ID = role.ID,
+                Name = role.UserSecurity.Name,
+                IsAdministrator = role.UserSecurity.IsAdministrator,
+                Xml = SerializationManager.SaveObjectToString(role),
+                Groups = groups
+            });
+        }
+
+        public bool DeleteRole(Guid roleID)
+        {
+            return this.Post<bool>("api/security/role/" + roleID + "/delete", new { });
+        }
+
+        public bool SaveRoleMembers(Guid roleID, Guid[] members)
+        {
+            return this.Post<bool>("api/security/role/" + roleID + "/members", new { Members = members });
+        }
+
+        /// <summary>
+        /// The security groups of the server.
+        /// </summary>
+        public GroupInfoEntity[] GetGroups()
+        {
+            return this.Post<GroupInfoEntity[]>("api/security/groups", new { }) ?? new GroupInfoEntity[0];
+        }
+
+        public SaveDataRowResult SaveGroup(GroupInfoEntity group)
+        {
+            return this.Post<SaveDataRowResult>("api/security/group/save", new { group.ID, group.Name, group.Description });
+        }
+
+        public bool DeleteGroup(string groupID)
+        {
+            return this.Post<bool>("api/security/group/" + groupID + "/delete", new { });
+        }
+
+        /// <summary>
+        /// The rights that users were given on the entries of the security group <paramref name="groupID"/>.
+        /// </summary>
+        public SecurityGroupAssignment[] GetGroupAssignments(string groupID)
+        {
+            return this.Post<SecurityGroupAssignment[]>("api/security/group/" + groupID + "/assignments", new { }) ?? new SecurityGroupAssignment[0];
+        }
+
+        public bool SaveGroupAssignments(string groupID, SecurityGroupAssignment[] assignments)
+        {
+            return this.Post<bool>("api/security/group/" + groupID + "/assignments/save", new { Assignments = assignments.Select(a => new { a.UserId, a.View, a.Add, a.Edit, a.Delete }) });
         }
 
         /// <summary>
@@ -299,6 +371,18 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             public string Xml { get; set; }
         }
 
+        private class RoleAnswer : UserAnswer
+        {
+            public Guid[] Members { get; set; }
+
+            public RoleEntity ToRole()
+            {
+                var role = string.IsNullOrEmpty(this.Xml) ? new RoleEntity() : (RoleEntity)SerializationManager.LoadObjectFromString(this.Xml, typeof(RoleEntity));
+                this.Fill(role);
+                return role;
+            }
+        }
+
         private class UserAnswer
         {
             public Guid ID { get; set; }
@@ -312,12 +396,17 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             public UserEntity ToUser()
             {
                 var user = string.IsNullOrEmpty(this.Xml) ? new UserEntity() : (UserEntity)SerializationManager.LoadObjectFromString(this.Xml, typeof(UserEntity));
+                this.Fill(user);
+                return user;
+            }
+
+            protected void Fill(UserEntity user)
+            {
                 user.UserSecurity.ID = this.ID;
                 user.UserAccount.ID = this.ID;
                 user.UserSecurity.Name = this.Name;
                 user.UserSecurity.IsAdministrator = this.IsAdministrator;
                 user.IsAdministrator = this.IsAdministrator;
-                return user;
             }
         }
 
