@@ -13,7 +13,10 @@ namespace Daldevel.RemoteDesktopManager
         Disable = 32,
         Enable = 64,
         IfAvailable = 32,
-        Mixed = 128,
+        /// <summary>
+        /// Asked of a data source (Go Offline / Go Online shown): it may be used offline in some way, that is read at least.
+        /// </summary>
+        Mixed = ReadOffline,
         NotSpecified = 256,
         Automatic = 512,
         Disabled = Disable,

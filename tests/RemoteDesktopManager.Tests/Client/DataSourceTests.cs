@@ -114,12 +114,12 @@ namespace RemoteDesktopManager.Tests.Client
                     System.Threading.Thread.Sleep(100);
                 }
 
-                ActionTests.RunInMainLoop(() => ActionStateManager.GoOfflineState.Command(window));
+                ActionTests.RunInMainLoop(() => ShownItem(window, ActionStateManager.GoOfflineState).Activate());
                 var cached = EngineCurrencyManager.DataSourceEngine.Connections.Single();
                 cached.Name = "Renamed offline";
                 ConnectionManager.SaveConnection(dataSource, cached);
                 Assert.Equal("Build server", DaldevelServerTests.Stored(server).Single().Name);
-                ActionTests.RunInMainLoop(() => ModalAnswer.Answering<SyncOfflineChangesWindow>(changes => ModalAnswer.Call(changes, "OnOk"), () => ActionStateManager.GoOnlineState.Command(window)));
+                ActionTests.RunInMainLoop(() => ModalAnswer.Answering<SyncOfflineChangesWindow>(changes => ModalAnswer.Call(changes, "OnOk"), () => ShownItem(window, ActionStateManager.GoOnlineState).Activate()));
 
                 Assert.False(OfflineManager.IsOffline);
                 Assert.Equal("Renamed offline", DaldevelServerTests.Stored(server).Single().Name);
@@ -129,6 +129,17 @@ namespace RemoteDesktopManager.Tests.Client
                 window.Destroy();
                 server.Dispose();
             }
+        }
+
+        /// <summary>
+        /// The main window's menu item of the action, as the menu shows it when opened.
+        /// </summary>
+        private static Gtk.MenuItem ShownItem(MainWindow window, global::Client.Views.Controls.ActionState state)
+        {
+            ModalAnswer.Call(window, "OnMenuOpened");
+            var item = (Gtk.MenuItem)(Gtk.Widget)ModalAnswer.Field<System.Collections.Generic.List<global::Client.Views.Controls.ActionButton>>(window, "actionButtons").Single(b => b.ActionState == state);
+            Assert.True(item.Visible);
+            return item;
         }
 
         private static string[] EngineNames()
