@@ -344,10 +344,15 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         }
 
         /// <summary>
-        /// The settings that the server keeps for its data source; the defaults where it can't be reached.
+        /// The settings that the server keeps for its data source; offline, those read last (kept in the cache); the defaults where it can't be reached.
         /// </summary>
         public override DataSourceSettings GetDataSourceSettings()
         {
+            if (this.IsOffline)
+            {
+                return this.Engine.DataSourceSettings ?? base.GetDataSourceSettings();
+            }
+
             this.Login();
             if (!this.IsLogged)
             {

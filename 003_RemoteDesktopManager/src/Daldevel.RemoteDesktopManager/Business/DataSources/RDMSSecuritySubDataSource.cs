@@ -86,9 +86,24 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             return this.SignedIn() && this.Server.Client.DeleteUser(user.ID);
         }
 
+        /// <summary>
+        /// The server's repositories, kept for offline use; while offline, those kept.
+        /// </summary>
         public override RepositoryEntity[] GetRepositories(bool includeDefault = false)
         {
-            return this.SignedIn() ? this.Server.Client.GetRepositories() ?? new RepositoryEntity[0] : new RepositoryEntity[0];
+            if (this.Server?.IsOffline == true)
+            {
+                return Managers.OfflineManager.GetOfflineRepositories();
+            }
+
+            if (!this.SignedIn())
+            {
+                return new RepositoryEntity[0];
+            }
+
+            var repositories = this.Server.Client.GetRepositories() ?? new RepositoryEntity[0];
+            Managers.OfflineManager.SaveOfflineRepositories(repositories);
+            return repositories;
         }
 
         public override UserEntity GetUser()
@@ -259,8 +274,16 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             }).ToArray();
         }
 
+        /// <summary>
+        /// Signed in to the server, which is not asked while the data source is offline.
+        /// </summary>
         private bool SignedIn()
         {
+            if (this.Server?.IsOffline == true)
+            {
+                return false;
+            }
+
             this.Server?.Login();
             return this.Server?.IsLogged == true;
         }
