@@ -112,6 +112,27 @@ namespace RemoteDesktopManager.Tests.Client
             window.Destroy();
         }
 
+        // A server that can't be reached at sign-in, whose entries were cached: the program offers to go offline and shows them.
+        [Fact]
+        public void AServerThatCantBeReachedIsOpenedOfflineFromItsCacheWhenTheUserAgrees()
+        {
+            var window = this.Open("admin", "Adm1n-pass", new Connection { Name = "Build server" });
+            var dataSource = ConnectionManager.DataSource;
+            for (var wait = 0; wait < 50 && !dataSource.OfflineEngine.LoadConnectionsFromOfflineFile().Any(); wait++)
+            {
+                System.Threading.Thread.Sleep(100);
+            }
+
+            this.server.Dispose();
+            this.server = null;
+            dataSource.Logoff();
+            Answering<ConnectionErrorDialog>(error => error.Respond(Gtk.ResponseType.Yes), () => ConnectionManager.DataSource = dataSource);
+
+            Assert.True(OfflineManager.IsOffline);
+            Assert.Equal("Build server", EngineCurrencyManager.DataSourceEngine.Connections.Single().Name);
+            window.Destroy();
+        }
+
         // The users page of the window is for a registered Enterprise edition (none here): Users opens the window without it
         // (with the licences page only);
         // the users view itself lists the server's users and adds one there.
@@ -214,7 +235,8 @@ namespace RemoteDesktopManager.Tests.Client
             window.Destroy();
         }
 
-        // A user of several repositories is asked for one at sign-in; the one chosen is kept in the options for the next start.
+        // A user of several repositories, none of which is the one kept, is asked for one at sign-in; the one chosen is kept in
+        // the options for the next start.
         [Fact]
         public void TheRepositoryChosenAtSignInIsKeptForTheNextStart()
         {
@@ -223,7 +245,7 @@ namespace RemoteDesktopManager.Tests.Client
             ((JArray)data["repositories"]).Add(new JObject { ["ID"] = team, ["Name"] = "Team" });
             this.server = new StandInServer("server", data);
             var window = this.home.Start();
-            var dataSource = new RDMSConnectionDataSource { Name = "Team server", Server = this.server.Url, UserName = "admin", Password = "Adm1n-pass", RepositoryID = null };
+            var dataSource = new RDMSConnectionDataSource { Name = "Team server", Server = this.server.Url, UserName = "admin", Password = "Adm1n-pass", RepositoryID = Guid.NewGuid().ToString() };
             OptionManager.OptionSensitive.AddDataSource(dataSource);
             Answering<SelectRepositoryWindow>(select =>
             {

@@ -122,7 +122,9 @@ namespace RemoteDesktopManager.Tests.Client
                 ActionTests.RunInMainLoop(() => ModalAnswer.Answering<SyncOfflineChangesWindow>(changes => ModalAnswer.Call(changes, "OnOk"), () => ShownItem(window, ActionStateManager.GoOnlineState).Activate()));
 
                 Assert.False(OfflineManager.IsOffline);
-                Assert.Equal("Renamed offline", DaldevelServerTests.Stored(server).Single().Name);
+                var synced = DaldevelServerTests.Stored(server).Single();
+                Assert.Equal("Renamed offline", synced.Name);
+                Assert.Equal(OfflineAction.NA, synced.OfflineAction);
             }
             finally
             {

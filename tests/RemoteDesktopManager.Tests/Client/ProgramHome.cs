@@ -51,9 +51,17 @@ namespace RemoteDesktopManager.Tests.Client
             ApplicationService.IsClosing = false;
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", null);
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", null);
-            if (Directory.Exists(this.home))
+            // The offline cache may still be written in the background (a data source that goes offline): the folder is deleted once it is done.
+            for (var attempt = 0; Directory.Exists(this.home); attempt++)
             {
-                Directory.Delete(this.home, true);
+                try
+                {
+                    Directory.Delete(this.home, true);
+                }
+                catch (IOException) when (attempt < 50)
+                {
+                    System.Threading.Thread.Sleep(100);
+                }
             }
         }
     }

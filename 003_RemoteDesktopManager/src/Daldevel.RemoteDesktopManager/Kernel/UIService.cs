@@ -495,9 +495,9 @@ namespace Daldevel.RemoteDesktopManager.Kernel
             }
         }
 
-        public static IRDMSLoginResult ShowRDMSLogin(string userName, string password, bool canChangeUserName)
+        public static IRDMSLoginResult ShowRDMSLogin(string userName, string password, bool canChangeUserName, bool showGoOffline = false)
         {
-            return service?.ShowRDMSLogin(userName, password, canChangeUserName);
+            return service?.ShowRDMSLogin(userName, password, canChangeUserName, showGoOffline: showGoOffline);
         }
 
         public static IRDMS2FLoginResult ShowRDMSTwoFactorLogin(TwoFactorInfo twoFactorInfo, bool showGoOffline, bool isTwoFactor, bool firstAttempt)

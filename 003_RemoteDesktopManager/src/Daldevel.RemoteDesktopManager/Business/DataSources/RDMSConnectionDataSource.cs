@@ -198,9 +198,16 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
             string userName = this.UserName;
             string password = this.Password;
+            var offlineAvailable = !string.IsNullOrEmpty(this.RepositoryID) && Managers.OfflineManager.OfflineModeAvailable(this);
             if (this.PromptForUserName || this.PromptForPassword || string.IsNullOrEmpty(userName) || string.IsNullOrEmpty(password))
             {
-                var login = Kernel.UIService.ShowRDMSLogin(userName, password, this.PromptForUserName || string.IsNullOrEmpty(userName));
+                var login = Kernel.UIService.ShowRDMSLogin(userName, password, this.PromptForUserName || string.IsNullOrEmpty(userName), offlineAvailable);
+                if (login != null && login.GoOffline && offlineAvailable)
+                {
+                    this.IsOffline = true;
+                    return;
+                }
+
                 if (login == null || login.Canceled || login.GoOffline)
                 {
                     this.UserCancelled = true;
@@ -220,7 +227,18 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             catch (System.Net.WebException e)
             {
                 Managers.LogManager.LogError(e);
-                Managers.UIManager.ShowErrorMessage(this.GetConnectionErrorMessage(e));
+                if (offlineAvailable && (this.AutoGoOffline || Kernel.UIService.ShowUnableToConnectToDataSource(this, e, null) == System.Windows.Forms.DialogResult.Yes))
+                {
+                    // The server can't be reached: the entries are read from the offline cache until Go Online.
+                    this.IsOffline = true;
+                    return;
+                }
+
+                if (!offlineAvailable)
+                {
+                    Managers.UIManager.ShowErrorMessage(this.GetConnectionErrorMessage(e));
+                }
+
                 return;
             }
 
@@ -287,6 +305,11 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         public override Connection[] GetConnections()
         {
             this.Login();
+            if (this.IsOffline)
+            {
+                return Managers.OfflineManager.PreloadConnections(this)?.ToArray();
+            }
+
             if (!this.IsLogged)
             {
                 return new Connection[0];
@@ -312,6 +335,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             foreach (var connection in connections)
             {
                 connection.RepositoryID = this.RepositoryID;
+                connection.OfflineAction = OfflineAction.NA;
             }
 
             return connections;
@@ -350,7 +374,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         {
             if (this.IsOffline)
             {
-                return this.Engine.DataSourceSettings ?? base.GetDataSourceSettings();
+                return Managers.OfflineManager.GetDataSourceSettings(this.Engine) ?? this.Engine.DataSourceSettings;
             }
 
             this.Login();

@@ -192,7 +192,10 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         /// </summary>
         public bool SaveConnection(string repositoryID, Connection connection)
         {
-            return this.Post<bool>("api/repository/" + repositoryID + "/connection/save", new { ID = connection.ID, Data = SerializationManager.SaveObjectToString(connection) });
+            // Whether the entry was changed offline is the offline cache's mark, not part of the entry the server keeps.
+            var stored = connection.Copy();
+            stored.OfflineAction = OfflineAction.NA;
+            return this.Post<bool>("api/repository/" + repositoryID + "/connection/save", new { ID = connection.ID, Data = SerializationManager.SaveObjectToString(stored) });
         }
 
         public bool DeleteConnection(string repositoryID, Guid connectionID)
