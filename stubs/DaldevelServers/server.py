@@ -84,7 +84,7 @@ def save_item(items, body, fields):
         item = {"ID": body["ID"]}
         items.append(item)
         result = "Added"
-    item.update({f: body.get(f) for f in fields})
+    item.update({f: bool(body.get(f)) if f == "IsAdministrator" else body.get(f) for f in fields})
     item["Name"] = name
     return True, result
 
