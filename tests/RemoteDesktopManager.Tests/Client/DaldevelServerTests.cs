@@ -112,7 +112,8 @@ namespace RemoteDesktopManager.Tests.Client
             window.Destroy();
         }
 
-        // A server that can't be reached at sign-in, whose entries were cached: the program offers to go offline and shows them.
+        // A server that can't be reached at sign-in, whose entries were cached: the program offers to go offline and shows them;
+        // the user keeps the rights the cache kept (an administrator adds entries offline).
         [Fact]
         public void AServerThatCantBeReachedIsOpenedOfflineFromItsCacheWhenTheUserAgrees()
         {
@@ -130,6 +131,7 @@ namespace RemoteDesktopManager.Tests.Client
 
             Assert.True(OfflineManager.IsOffline);
             Assert.Equal("Build server", EngineCurrencyManager.DataSourceEngine.Connections.Single().Name);
+            Assert.True(RootConnectionManager.CanAddInRoot);
             window.Destroy();
         }
 

@@ -35,7 +35,14 @@ namespace Daldevel.RemoteDesktopManager.Kernel
                     return true;
                 }
 
-                return security.GetUser()?.IsAdministrator ?? false;
+                // Offline, the user's rights are those the offline cache kept (OfflineManager.LoadSecurity).
+                var user = security.GetUser();
+                if (user == null && DataSourceService.DataSource.IsOffline && OfflineSecurityInfo != null)
+                {
+                    return OfflineSecurityInfo.IsAdministrator;
+                }
+
+                return user?.IsAdministrator ?? false;
             }
         }
 

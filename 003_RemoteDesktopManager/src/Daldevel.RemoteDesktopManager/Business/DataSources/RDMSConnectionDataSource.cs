@@ -198,13 +198,13 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
             string userName = this.UserName;
             string password = this.Password;
-            var offlineAvailable = !string.IsNullOrEmpty(this.RepositoryID) && Managers.OfflineManager.OfflineModeAvailable(this);
+            var offlineAvailable = this.HasOfflineCache();
             if (this.PromptForUserName || this.PromptForPassword || string.IsNullOrEmpty(userName) || string.IsNullOrEmpty(password))
             {
                 var login = Kernel.UIService.ShowRDMSLogin(userName, password, this.PromptForUserName || string.IsNullOrEmpty(userName), offlineAvailable);
                 if (login != null && login.GoOffline && offlineAvailable)
                 {
-                    this.IsOffline = true;
+                    this.GoOfflineFromSignIn();
                     return;
                 }
 
@@ -230,7 +230,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                 if (offlineAvailable && (this.AutoGoOffline || Kernel.UIService.ShowUnableToConnectToDataSource(this, e, null) == System.Windows.Forms.DialogResult.Yes))
                 {
                     // The server can't be reached: the entries are read from the offline cache until Go Online.
-                    this.IsOffline = true;
+                    this.GoOfflineFromSignIn();
                     return;
                 }
 
@@ -374,7 +374,8 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         {
             if (this.IsOffline)
             {
-                return Managers.OfflineManager.GetDataSourceSettings(this.Engine) ?? this.Engine.DataSourceSettings;
+                var kept = this.HasOfflineCache() ? this.OfflineEngine.GetDataSourceSettings() : null;
+                return string.IsNullOrEmpty(kept) ? this.Engine.DataSourceSettings : Managers.SerializationManager.LoadObjectFromString<DataSourceSettings>(kept);
             }
 
             this.Login();
@@ -411,6 +412,32 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                 Managers.LogManager.LogError(e);
                 Managers.UIManager.ShowErrorMessage(this.GetConnectionErrorMessage(e));
             }
+        }
+
+        /// <summary>
+        /// Opens the data source offline at sign-in: the user's rights and repository as the offline cache kept them.
+        /// </summary>
+        private void GoOfflineFromSignIn()
+        {
+            this.IsOffline = true;
+            Managers.OfflineManager.LoadSecurity(this);
+        }
+
+        /// <summary>
+        /// Whether an offline cache of the repository, not expired, can be opened: read as it is, without the checks of the
+        /// offline manager, which clear the cache of a data source whose settings (not read yet at sign-in) forbid offline mode.
+        /// </summary>
+        private bool HasOfflineCache()
+        {
+            if (string.IsNullOrEmpty(this.RepositoryID) || !this.AllowOffline(OfflineMode.ReadOffline)
+                || (this.LastKnownOfflineMode != OfflineMode.Unknown && (this.LastKnownOfflineMode & OfflineMode.ReadOffline) != OfflineMode.ReadOffline)
+                || !Managers.OfflineManager.OfflineFileExists(this.OfflineEngine))
+            {
+                return false;
+            }
+
+            this.OfflineEngine.Initialize();
+            return !this.OfflineEngine.IsExpired;
         }
 
         protected override SecuritySubDataSource CreateSecuritySubDataSource()
