@@ -98,28 +98,50 @@ namespace RemoteDesktopManager.Tests.Client
             window.Destroy();
         }
 
+        // The Daldevel Server data source (its stand-in server) keeps a cache: offline, the change waits in it; Go Online sends it.
         [Fact]
         public void AnEntryChangedOfflineIsSavedInTheDataSourceOnGoingOnline()
         {
-            var window = this.home.Start(Server("Build server"));
-            var dataSource = new OfflineSQLiteConnectionDataSource { Name = "Offline", Database = ((SQLiteConnectionDataSource)DataSourceManager.DataSource).Database };
-            OptionManager.OptionSensitive.AddDataSource(dataSource);
-            ConnectionManager.DataSource = dataSource;
-            for (var wait = 0; wait < 50 && (dataSource.OfflineEngine.SecurityInfoObject == null || !dataSource.OfflineEngine.LoadConnectionsFromOfflineFile().Any()); wait++)
+            var window = this.home.Start();
+            var server = new StandInServer("server", DaldevelServerTests.Data(Server("Build server")));
+            try
             {
-                System.Threading.Thread.Sleep(100);
+                var dataSource = new RDMSConnectionDataSource { Name = "Team server", Server = server.Url, UserName = "admin", Password = "Adm1n-pass" };
+                OptionManager.OptionSensitive.AddDataSource(dataSource);
+                ConnectionManager.DataSource = dataSource;
+                for (var wait = 0; wait < 50 && (dataSource.OfflineEngine.SecurityInfoObject == null || !dataSource.OfflineEngine.LoadConnectionsFromOfflineFile().Any()); wait++)
+                {
+                    System.Threading.Thread.Sleep(100);
+                }
+
+                ActionTests.RunInMainLoop(() => ShownItem(window, ActionStateManager.GoOfflineState).Activate());
+                var cached = EngineCurrencyManager.DataSourceEngine.Connections.Single();
+                cached.Name = "Renamed offline";
+                ConnectionManager.SaveConnection(dataSource, cached);
+                Assert.Equal("Build server", DaldevelServerTests.Stored(server).Single().Name);
+                ActionTests.RunInMainLoop(() => ModalAnswer.Answering<SyncOfflineChangesWindow>(changes => ModalAnswer.Call(changes, "OnOk"), () => ShownItem(window, ActionStateManager.GoOnlineState).Activate()));
+
+                Assert.False(OfflineManager.IsOffline);
+                var synced = DaldevelServerTests.Stored(server).Single();
+                Assert.Equal("Renamed offline", synced.Name);
+                Assert.Equal(OfflineAction.NA, synced.OfflineAction);
             }
+            finally
+            {
+                window.Destroy();
+                server.Dispose();
+            }
+        }
 
-            ActionTests.RunInMainLoop(() => ActionStateManager.GoOfflineState.Command(window));
-            var cached = EngineCurrencyManager.DataSourceEngine.Connections.Single();
-            cached.Name = "Renamed offline";
-            ConnectionManager.SaveConnection(dataSource, cached);
-            Assert.Equal("Build server", Assert.Single(this.home.Stored()).Name);
-            ActionTests.RunInMainLoop(() => ModalAnswer.Answering<SyncOfflineChangesWindow>(changes => ModalAnswer.Call(changes, "OnOk"), () => ActionStateManager.GoOnlineState.Command(window)));
-
-            Assert.False(OfflineManager.IsOffline);
-            Assert.Equal("Renamed offline", Assert.Single(this.home.Stored()).Name);
-            window.Destroy();
+        /// <summary>
+        /// The main window's menu item of the action, as the menu shows it when opened.
+        /// </summary>
+        private static Gtk.MenuItem ShownItem(MainWindow window, global::Client.Views.Controls.ActionState state)
+        {
+            ModalAnswer.Call(window, "OnMenuOpened");
+            var item = (Gtk.MenuItem)(Gtk.Widget)ModalAnswer.Field<System.Collections.Generic.List<global::Client.Views.Controls.ActionButton>>(window, "actionButtons").Single(b => b.ActionState == state);
+            Assert.True(item.Visible);
+            return item;
         }
 
         private static string[] EngineNames()
@@ -131,13 +153,5 @@ namespace RemoteDesktopManager.Tests.Client
         {
             return new Connection { Name = name, Host = "host", ConnectionType = ConnectionType.RDPConfigured };
         }
-    }
-
-    /// <summary>
-    /// An SQLite data source that supports offline mode, as the Hub does: the local kind doesn't, and the kinds that do need their servers.
-    /// </summary>
-    public class OfflineSQLiteConnectionDataSource : SQLiteConnectionDataSource
-    {
-        public override bool SupportOfflineMode => true;
     }
 }

@@ -20,6 +20,18 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
         public override bool SupportLogOff => true;
 
+        /// <summary>
+        /// The entries read are kept in the offline cache, unless the data source's caching mode says never.
+        /// </summary>
+        public override bool SupportOfflineMode => this.SessionCachingType != SessionCachingType.NeverCache;
+
+        public override bool SupportPingOnline => true;
+
+        /// <summary>
+        /// How far the data source may go offline is the server's data source settings' say; the definition only turns it off (never cache).
+        /// </summary>
+        protected override OfflineMode OfflineModeOverride => this.SupportOfflineMode ? base.OfflineModeOverride | OfflineMode.ReadLiveWriteOffline : OfflineMode.None;
+
         [System.Xml.Serialization.XmlIgnore]
         public RDMSWebApiClient Client { get; set; }
 
@@ -186,9 +198,16 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
             string userName = this.UserName;
             string password = this.Password;
+            var offlineAvailable = this.HasOfflineCache();
             if (this.PromptForUserName || this.PromptForPassword || string.IsNullOrEmpty(userName) || string.IsNullOrEmpty(password))
             {
-                var login = Kernel.UIService.ShowRDMSLogin(userName, password, this.PromptForUserName || string.IsNullOrEmpty(userName));
+                var login = Kernel.UIService.ShowRDMSLogin(userName, password, this.PromptForUserName || string.IsNullOrEmpty(userName), offlineAvailable);
+                if (login != null && login.GoOffline && offlineAvailable)
+                {
+                    this.GoOfflineFromSignIn();
+                    return;
+                }
+
                 if (login == null || login.Canceled || login.GoOffline)
                 {
                     this.UserCancelled = true;
@@ -208,7 +227,18 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             catch (System.Net.WebException e)
             {
                 Managers.LogManager.LogError(e);
-                Managers.UIManager.ShowErrorMessage(this.GetConnectionErrorMessage(e));
+                if (offlineAvailable && (this.AutoGoOffline || Kernel.UIService.ShowUnableToConnectToDataSource(this, e, null) == System.Windows.Forms.DialogResult.Yes))
+                {
+                    // The server can't be reached: the entries are read from the offline cache until Go Online.
+                    this.GoOfflineFromSignIn();
+                    return;
+                }
+
+                if (!offlineAvailable)
+                {
+                    Managers.UIManager.ShowErrorMessage(this.GetConnectionErrorMessage(e));
+                }
+
                 return;
             }
 
@@ -227,6 +257,22 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             if (!this.PromptForPassword)
             {
                 this.Password = password;
+            }
+        }
+
+        /// <summary>
+        /// The server answers (any answer, even a refusal): the data source can go back online.
+        /// </summary>
+        public override bool PingOnline()
+        {
+            try
+            {
+                new RDMSWebApiClient(this.Server).IsAzureADAuthenticationEnabled();
+                return true;
+            }
+            catch (System.Net.WebException e)
+            {
+                return e.Response != null;
             }
         }
 
@@ -259,6 +305,11 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         public override Connection[] GetConnections()
         {
             this.Login();
+            if (this.IsOffline)
+            {
+                return Managers.OfflineManager.PreloadConnections(this)?.ToArray();
+            }
+
             if (!this.IsLogged)
             {
                 return new Connection[0];
@@ -284,6 +335,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             foreach (var connection in connections)
             {
                 connection.RepositoryID = this.RepositoryID;
+                connection.OfflineAction = OfflineAction.NA;
             }
 
             return connections;
@@ -315,6 +367,79 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             return this.IsLogged && this.Client.DeleteConnection(this.RepositoryID, connection.ID);
         }
 
+        /// <summary>
+        /// The settings that the server keeps for its data source; offline, those read last (kept in the cache); the defaults where it can't be reached.
+        /// </summary>
+        public override DataSourceSettings GetDataSourceSettings()
+        {
+            if (this.IsOffline)
+            {
+                var kept = this.HasOfflineCache() ? this.OfflineEngine.GetDataSourceSettings() : null;
+                return string.IsNullOrEmpty(kept) ? this.Engine.DataSourceSettings : Managers.SerializationManager.LoadObjectFromString<DataSourceSettings>(kept);
+            }
+
+            this.Login();
+            if (!this.IsLogged)
+            {
+                return base.GetDataSourceSettings();
+            }
+
+            try
+            {
+                return this.Client.GetDataSourceSettings();
+            }
+            catch (System.Net.WebException e)
+            {
+                Managers.LogManager.LogError(e);
+                return base.GetDataSourceSettings();
+            }
+        }
+
+        public override void SaveDataSourceSettings(DataSourceSettings settings)
+        {
+            this.Login();
+            if (!this.IsLogged)
+            {
+                return;
+            }
+
+            try
+            {
+                this.Client.SaveDataSourceSettings(settings);
+            }
+            catch (System.Net.WebException e)
+            {
+                Managers.LogManager.LogError(e);
+                Managers.UIManager.ShowErrorMessage(this.GetConnectionErrorMessage(e));
+            }
+        }
+
+        /// <summary>
+        /// Opens the data source offline at sign-in: the user's rights and repository as the offline cache kept them.
+        /// </summary>
+        private void GoOfflineFromSignIn()
+        {
+            this.IsOffline = true;
+            Managers.OfflineManager.LoadSecurity(this);
+        }
+
+        /// <summary>
+        /// Whether an offline cache of the repository, not expired, can be opened: read as it is, without the checks of the
+        /// offline manager, which clear the cache of a data source whose settings (not read yet at sign-in) forbid offline mode.
+        /// </summary>
+        private bool HasOfflineCache()
+        {
+            if (string.IsNullOrEmpty(this.RepositoryID) || !this.AllowOffline(OfflineMode.ReadOffline)
+                || (this.LastKnownOfflineMode != OfflineMode.Unknown && (this.LastKnownOfflineMode & OfflineMode.ReadOffline) != OfflineMode.ReadOffline)
+                || !Managers.OfflineManager.OfflineFileExists(this.OfflineEngine))
+            {
+                return false;
+            }
+
+            this.OfflineEngine.Initialize();
+            return !this.OfflineEngine.IsExpired;
+        }
+
         protected override SecuritySubDataSource CreateSecuritySubDataSource()
         {
             return new RDMSSecuritySubDataSource();
@@ -339,9 +464,14 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             }
 
             this.Repository = repository;
-            if (repository != null)
+            if (repository != null && !string.Equals(this.RepositoryID, repository.ID.ToString(), StringComparison.OrdinalIgnoreCase))
             {
+                // The repository chosen is part of the data source's definition, kept for the next sign-in.
                 this.RepositoryID = repository.ID.ToString();
+                if (Kernel.OptionService.OptionSensitive.DataSources.Contains(this))
+                {
+                    Kernel.OptionService.SaveOptionsSensitive();
+                }
             }
 
             return repository;
