@@ -18,6 +18,7 @@ namespace Daldevel.IdentityModel
     public class DaldevelAuthenticationContext
     {
         private static readonly HttpClient HttpClient = new HttpClient();
+        private static readonly TimeSpan SignInTime = TimeSpan.FromMinutes(5);
 
         public DaldevelAuthenticationContext(DaldevelLoginAuthenticationParameters parameters, bool windowless)
         {
@@ -71,9 +72,21 @@ namespace Daldevel.IdentityModel
             {
                 listener.Prefixes.Add(redirectUri);
                 listener.Start();
-                Process.Start(new ProcessStartInfo("xdg-open", $"\"{this.Authority}/connect/authorize?{ToQueryString(query)}\"") { UseShellExecute = false });
+                var browser = Process.Start(new ProcessStartInfo("xdg-open", $"\"{this.Authority}/connect/authorize?{ToQueryString(query)}\"") { UseShellExecute = false });
 
-                var context = listener.GetContext();
+                // The browser (xdg-open: the desktop's, or the command that BROWSER names) brings the authority's answer back to the
+                // redirect address; when no browser could be opened, or none answers within the sign-in time, the sign-in is given up.
+                var waiting = listener.GetContextAsync();
+                var deadline = DateTime.UtcNow + SignInTime;
+                while (!waiting.Wait(100))
+                {
+                    if ((browser.HasExited && browser.ExitCode != 0 && !waiting.Wait(1000)) || DateTime.UtcNow > deadline)
+                    {
+                        return null;
+                    }
+                }
+
+                var context = waiting.Result;
                 var code = context.Request.QueryString["code"];
                 var returnedState = context.Request.QueryString["state"];
                 var page = Encoding.UTF8.GetBytes("<html><body>You can close this window.</body></html>");

@@ -165,12 +165,13 @@ namespace RemoteDesktopManager.Tests.Client
                 Gtk.Application.Quit();
                 return false;
             });
-            GLib.Timeout.Add(20000, () =>
+            var timeout = GLib.Timeout.Add(20000, () =>
             {
                 Gtk.Application.Quit();
                 return false;
             });
             Gtk.Application.Run();
+            GLib.Source.Remove(timeout); // left, it would quit a later test's loop
             GLib.ExceptionManager.UnhandledException -= unhandled;
             if (error != null)
             {

@@ -159,6 +159,11 @@ namespace Daldevel.RemoteDesktopManager.Kernel
         public static void AddConnection(BaseConnectionDataSource dataSource, Connection connection, bool isSharedTemplate, bool forceSharedConnection = false, bool skipPrivateVaultDataSourceCheck = false)
         {
             connection.SharedTemplate = isSharedTemplate;
+            if (string.IsNullOrEmpty(connection.RepositoryID))
+            {
+                connection.RepositoryID = dataSource.RepositoryID;
+            }
+
             if (!SaveOffline(dataSource, connection, OfflineAction.Add))
             {
                 dataSource.SaveConnection(connection);

@@ -209,6 +209,7 @@ namespace Daldevel.RemoteDesktopManager.Kernel
             ResolvePasswords(connection);
             if (attachment != null)
             {
+                DataSource?.ResolvePasswords(connection, attachment);
                 attachment.Password = ResolvePassword(attachment.Password);
             }
         }
@@ -220,6 +221,8 @@ namespace Daldevel.RemoteDesktopManager.Kernel
                 return;
             }
 
+            // A data source that keeps the passwords encrypted apart (the Hub) decrypts them first.
+            DataSource?.ResolvePasswords(connection);
             connection.Password = ResolvePassword(connection.Password);
             connection.DataEntry.Password = ResolvePassword(connection.DataEntry.Password);
             connection.DataEntry.WebPassword = ResolvePassword(connection.DataEntry.WebPassword);
@@ -245,6 +248,7 @@ namespace Daldevel.RemoteDesktopManager.Kernel
                 return;
             }
 
+            DataSource?.ResolveSensitives(connection);
             var dataEntry = connection.DataEntry;
             dataEntry.EmailIMAPPassword = ResolvePassword(dataEntry.EmailIMAPPassword);
             dataEntry.EmailPOP3Password = ResolvePassword(dataEntry.EmailPOP3Password);

@@ -35,7 +35,8 @@ namespace Daldevel.RemoteDesktopManager.Kernel
                     return true;
                 }
 
-                return security.GetUser()?.IsAdministrator ?? false;
+                var user = security.GetUser();
+                return user != null && (user.IsAdministrator || user.UserSecurity?.IsAdministrator == true);
             }
         }
 

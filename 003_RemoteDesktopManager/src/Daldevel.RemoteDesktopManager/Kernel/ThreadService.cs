@@ -92,7 +92,9 @@ namespace Daldevel.RemoteDesktopManager.Kernel
                 }
             };
 
-            if (GLib.MainContext.Depth > 0)
+            // In the main loop, or, when waiting, on the program's first thread (Main's, which runs the main loop) before the loop runs (the start
+            // loading the data source): the action runs at once, waiting for the loop there would never end.
+            if (GLib.MainContext.Depth > 0 || (wait && Thread.CurrentThread.ManagedThreadId == 1))
             {
                 run();
                 return;

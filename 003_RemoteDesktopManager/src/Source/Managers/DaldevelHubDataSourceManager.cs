@@ -1789,7 +1789,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         private static Guid? FindParentConnectionId(Connection[] connections, Connection child)
         {
-            return FindParentConnectionId(connections, child.Groups.First(), child.ConnectionType == ConnectionType.Group);
+            return FindParentConnectionId(connections, child.Groups.FirstOrDefault(), child.ConnectionType == ConnectionType.Group);
         }
 
         private static Guid? FindParentConnectionId(Connection[] connections, string group, bool isFolder)
@@ -1806,7 +1806,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 parentGroup = GroupConnectionTypeManager.GetParentGroup(group);
             }
 
-            return connections.FirstOrDefault(c => c.Groups.First().Equals(parentGroup) && c.ConnectionType == ConnectionType.Group)?.ID;
+            return connections.FirstOrDefault(c => string.Equals(c.Groups.FirstOrDefault(), parentGroup) && c.ConnectionType == ConnectionType.Group)?.ID;
         }
 
         private static HubClient GetClient(Guid dataSourceId)

@@ -31,7 +31,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         {
             this.SetAuthenticationHeaderValue(request);
 
-            var response = await base.SendAsync(request, cancellationToken);
+            var response = await base.SendAsync(request, cancellationToken).ConfigureAwait(false);
 
             if (response.StatusCode != HttpStatusCode.Unauthorized)
             {
@@ -41,7 +41,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             this.webAuthentication.RefreshBearerTokenWithoutBrowserWindow();
             this.SetAuthenticationHeaderValue(request);
 
-            return await base.SendAsync(request, cancellationToken);
+            return await base.SendAsync(request, cancellationToken).ConfigureAwait(false);
         }
 
         private void SetAuthenticationHeaderValue(HttpRequestMessage request)

@@ -70,6 +70,8 @@ namespace Daldevel.RemoteDesktopManager.Business
                 throw new UserCancelConnectionException();
             }
 
+            BearerToken = user.AccessToken;
+
             if (!DaldevelHubDataSourceManager.Connect(dataSource, user.PrivateKeyBase64Url, key.PrivateKey))
             {
                 throw new UserCancelConnectionException();
