@@ -36,7 +36,7 @@ namespace RemoteDesktopManager.Tests.Client
 
         // Added from the Data Sources window, the Hub signs its administrator in; the entry is kept on the Hub encrypted with the
         // Hub key and its password with the entry's own key; opened again (signing in with the device key this time) the entry
-        // comes back and its password is resolved; the users window's list shows the Hub's users.
+        // comes back and View Password's credentials give its password; the users window's list shows the Hub's users.
         [Fact]
         public void AnEntryAddedToTheHubIsKeptEncryptedAndReadBackAndTheUsersAreListed()
         {
@@ -72,7 +72,7 @@ namespace RemoteDesktopManager.Tests.Client
             Assert.True(SecurityManager.IsAdministrator);
 
             var entry = ConnectionManager.CreateNewConnection(string.Empty, "Domain admin", ConnectionType.Credential);
-            entry.Password = "S3cret-pass";
+            entry.Credentials.Password = "S3cret-pass";
             ActionTests.RunInMainLoop(() => ActionManager.AddConnection(entry, true, false, false));
 
             var stored = this.server.Data["entries"].Children<Newtonsoft.Json.Linq.JProperty>().SelectMany(vault => vault.Value.Children<Newtonsoft.Json.Linq.JProperty>()).Select(e => e.Value).Single(e => (string)e["Metadata"]["Name"] == "Domain admin");
@@ -82,8 +82,7 @@ namespace RemoteDesktopManager.Tests.Client
             ActionTests.RunInMainLoop(() => ConnectionManager.DataSource = reopened);
             Assert.True(reopened.IsLogged);
             var readBack = EngineCurrencyManager.DataSourceEngine.Connections.Single(c => c.ID == (Guid)stored["Id"] && c.Name == "Domain admin");
-            DataSourceManager.ResolvePasswords(readBack);
-            Assert.Equal("S3cret-pass", readBack.Password);
+            Assert.Equal("S3cret-pass", readBack.ExtractCredentials(true, true).Password);
 
             var view = new UsersView(new CurrentDataSourceSecurityManager());
             Assert.Equal(2, Field<Gtk.ListStore>(view, "storeUsers").IterNChildren());

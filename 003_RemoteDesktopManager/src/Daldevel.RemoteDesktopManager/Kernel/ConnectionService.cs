@@ -320,6 +320,13 @@ namespace Daldevel.RemoteDesktopManager.Kernel
         public static CredentialInfo ExtractCredentials(Connection connection, bool applyCredentials, bool resolve)
         {
             var source = GetCredentialSource(connection, applyCredentials);
+            if (resolve && source != null && DataSource != null && DataSource.MustResolveSensitiveProperties)
+            {
+                // A data source that keeps the passwords encrypted apart (the Hub): a copy with them decrypted.
+                source = source.Clone(true);
+                DataSourceService.ResolvePasswords(source);
+            }
+
             if (applyCredentials && source.ConnectionType == ConnectionType.Credential)
             {
                 return CredentialTypeService.GetCredentialResolved(source, connection, CredentialRepositoryDestination.Default, CredentialResolveMode.None);
