@@ -42,7 +42,7 @@ namespace Daldevel.RemoteDesktopManager.Kernel
                     return OfflineSecurityInfo.IsAdministrator;
                 }
 
-                return user?.IsAdministrator ?? false;
+                return user != null && (user.IsAdministrator || user.UserSecurity?.IsAdministrator == true);
             }
         }
 
