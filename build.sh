@@ -3,7 +3,7 @@
 set -euo pipefail
 cd "$(dirname "$0")"
 
-packages="mono-devel libgtk3.0-cil-dev libmono-sqlite4.0-cil xvfb xauth libwebkit2gtk-4.1-0 libvte-2.91-0 xdg-utils python3 openssh-server" curl
+packages="mono-devel libgtk3.0-cil-dev libmono-sqlite4.0-cil xvfb xauth libwebkit2gtk-4.1-0 libvte-2.91-0 xdg-utils python3 openssh-server curl"
 missing=$(for p in $packages; do dpkg -s "$p" >/dev/null 2>&1 || echo "$p"; done)
 if [ -n "$missing" ]; then
     apt-get update -q
