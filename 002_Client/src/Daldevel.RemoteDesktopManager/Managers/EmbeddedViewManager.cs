@@ -302,6 +302,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 case ConnectionType.RDPConfigured:
                 case ConnectionType.VNC:
                 case ConnectionType.AppleRemoteDesktop:
+                case ConnectionType.SolroTiarkDashboard:
                     return true;
                 default:
                     return false;
@@ -346,6 +347,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
                     return new EmbeddedVNCView(result);
                 case ConnectionType.AppleRemoteDesktop:
                     return new EmbeddedARDView(result);
+                case ConnectionType.SolroTiarkDashboard:
+                    return new EmbeddedSolroTiarkDashboardView(result);
                 default:
                     return null;
             }
