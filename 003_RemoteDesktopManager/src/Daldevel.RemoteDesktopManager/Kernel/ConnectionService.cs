@@ -412,9 +412,10 @@ namespace Daldevel.RemoteDesktopManager.Kernel
             }
 
             engine.DataSourceSettings = offline ? OfflineManager.GetDataSourceSettings(engine) ?? new DataSourceSettings() : dataSource.GetDataSourceSettings();
-            if (dataSource.SupportOfflineMode && !offline)
+            if (dataSource.SupportOfflineMode && !dataSource.IsOffline)
             {
-                // The offline cache keeps a copy of what was read and of the user's security and settings, for going offline.
+                // The offline cache keeps a copy of what was read and of the user's security and settings, for going offline
+                // (not when the entries came from it: the data source went offline while signing in).
                 OfflineManager.Merge(engine, connections);
                 OfflineManager.Save(dataSource);
             }
