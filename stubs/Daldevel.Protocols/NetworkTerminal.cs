@@ -57,6 +57,11 @@ namespace Daldevel.Protocols
 
         protected abstract int DefaultPort { get; }
 
+        /// <summary>
+        /// The port connected to: the one given, else the protocol's default.
+        /// </summary>
+        protected int HostPort => this.Port > 0 ? this.Port : this.DefaultPort;
+
         protected NetworkStream Stream => this.client?.GetStream();
         #endregion
 
@@ -66,7 +71,7 @@ namespace Daldevel.Protocols
         /// </summary>
         public virtual bool Connect()
         {
-            int port = this.Port > 0 ? this.Port : this.DefaultPort;
+            int port = this.HostPort;
 
             if (string.IsNullOrEmpty(this.Host))
             {

@@ -88,7 +88,7 @@ namespace Daldevel.Protocols
         /// </summary>
         public void AddLocalForward(string boundHost, int boundPort, string host, int port)
         {
-            this.forwardedPorts.Add(new ForwardedPortLocal(string.IsNullOrEmpty(boundHost) ? "127.0.0.1" : boundHost, (uint)boundPort, host, (uint)port));
+            this.forwardedPorts.Add(new ForwardedPortLocal(BoundHost(boundHost), (uint)boundPort, host, (uint)port));
         }
 
         /// <summary>
@@ -96,7 +96,7 @@ namespace Daldevel.Protocols
         /// </summary>
         public void AddRemoteForward(string boundHost, int boundPort, string host, int port)
         {
-            this.forwardedPorts.Add(new ForwardedPortRemote(string.IsNullOrEmpty(boundHost) ? "127.0.0.1" : boundHost, (uint)boundPort, host, (uint)port));
+            this.forwardedPorts.Add(new ForwardedPortRemote(BoundHost(boundHost), (uint)boundPort, host, (uint)port));
         }
 
         /// <summary>
@@ -104,7 +104,7 @@ namespace Daldevel.Protocols
         /// </summary>
         public void AddDynamicForward(string boundHost, int boundPort)
         {
-            this.forwardedPorts.Add(new ForwardedPortDynamic(string.IsNullOrEmpty(boundHost) ? "127.0.0.1" : boundHost, (uint)boundPort));
+            this.forwardedPorts.Add(new ForwardedPortDynamic(BoundHost(boundHost), (uint)boundPort));
         }
 
         /// <summary>
@@ -112,7 +112,7 @@ namespace Daldevel.Protocols
         /// </summary>
         public override bool Connect()
         {
-            int port = this.Port > 0 ? this.Port : this.DefaultPort;
+            int port = this.HostPort;
 
             if (string.IsNullOrEmpty(this.Host))
             {
@@ -167,14 +167,7 @@ namespace Daldevel.Protocols
 
         public override void Disconnect()
         {
-            if (this.client == null)
-            {
-                return;
-            }
-
-            this.Close();
-            this.DisconnectionReason = CompletionCode.Success;
-            this.RaiseDisconnected();
+            this.OnClosed(null);
         }
 
         protected override void Receive(NetworkStream stream)
@@ -199,6 +192,14 @@ namespace Daldevel.Protocols
             {
                 this.WriteLog(LogType.Failure, exception.Message);
             }
+        }
+
+        /// <summary>
+        /// The address a forward listens on: the one given, else this machine's loopback only.
+        /// </summary>
+        private static string BoundHost(string boundHost)
+        {
+            return string.IsNullOrEmpty(boundHost) ? "127.0.0.1" : boundHost;
         }
 
         private static string Describe(ForwardedPort forwardedPort)
@@ -263,18 +264,16 @@ namespace Daldevel.Protocols
                 this.Password = this.AskPassword();
             }
 
-            if (this.Password != null)
+            string password = this.Password?.Reveal();
+            if (password != null)
             {
-                string password = this.Password.Reveal();
                 methods.Add(new PasswordAuthenticationMethod(user, password));
+            }
+
+            if (password != null || methods.Count == 0)
+            {
                 var interactive = new KeyboardInteractiveAuthenticationMethod(user);
                 interactive.AuthenticationPrompt += (sender, args) => this.Answer(args, password);
-                methods.Add(interactive);
-            }
-            else if (methods.Count == 0)
-            {
-                var interactive = new KeyboardInteractiveAuthenticationMethod(user);
-                interactive.AuthenticationPrompt += (sender, args) => this.Answer(args, null);
                 methods.Add(interactive);
             }
 
@@ -347,7 +346,7 @@ namespace Daldevel.Protocols
         /// </summary>
         private void OnHostKeyReceived(object sender, HostKeyEventArgs args)
         {
-            int port = this.Port > 0 ? this.Port : this.DefaultPort;
+            int port = this.HostPort;
             SshIsServerKnownResponse known = this.SshIsServerKnown?.Invoke(this, this.Host, port, Convert.ToBase64String(args.HostKey)) ?? SshIsServerKnownResponse.Unknown;
 
             if (known == SshIsServerKnownResponse.Ok)
