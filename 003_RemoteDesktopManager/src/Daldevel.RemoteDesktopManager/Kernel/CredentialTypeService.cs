@@ -84,7 +84,7 @@ namespace Daldevel.RemoteDesktopManager.Kernel
             }
 
             var info = resolver.ToCredentialInfo();
-            var otp = resolver.OTPInfo;
+            var otp = resolver.OTPInfo ?? (string.IsNullOrEmpty(copy.Credentials.OTPKey) ? null : OtpHelper.GetOTPInfo(copy.Credentials));
             if (otp != null)
             {
                 info.OTPKey = otp.Key;
@@ -93,15 +93,6 @@ namespace Daldevel.RemoteDesktopManager.Kernel
                 info.OTPCodeSize = otp.CodeSize == OTPCodeSize.EightDigit ? 8 : 6;
                 info.OTPAccountName = otp.QRCodeAccountName;
                 info.OTPApplicationName = otp.QRCodeApplicationName;
-            }
-            else if (!string.IsNullOrEmpty(copy.Credentials.OTPKey))
-            {
-                info.OTPKey = copy.Credentials.OTPKey;
-                info.OTPTimeStep = copy.Credentials.OTPTimeStep;
-                info.OTPHashAlgorithm = copy.Credentials.OTPHashAlgorithm.ToString();
-                info.OTPCodeSize = copy.Credentials.OTPCodeSize == OTPCodeSize.EightDigit ? 8 : 6;
-                info.OTPAccountName = copy.Credentials.OTPQRCodeAccountName;
-                info.OTPApplicationName = copy.Credentials.OTPQRCodeApplicationName;
             }
 
             return info;

@@ -976,7 +976,7 @@ namespace Daldevel.RemoteDesktopManager.Business
             };
         }
 
-        private static OTPInfo GetOTPInfo(CredentialsConnection credentialsConnection)
+        internal static OTPInfo GetOTPInfo(CredentialsConnection credentialsConnection)
         {
             return new OTPInfo()
             {
