@@ -461,7 +461,6 @@ namespace Daldevel.RemoteDesktopManager.Kernel
             }
 
             OpenedConnectionService.OpenedConnections.Add(connection);
-            EmbeddedViewService.ConnectionCount = OpenedConnectionService.OpenedConnections.Count;
             var log = new LogConnectionOpenedInfo(connection, DataSourceID, connection.RepositoryID, comment.Message, ConnectionTypeService.GetHostUserName(result.Connection), Guid.NewGuid())
             {
                 Comment = comment.Message,
@@ -710,7 +709,6 @@ namespace Daldevel.RemoteDesktopManager.Kernel
             }
 
             OpenedConnectionService.OpenedConnections.RemoveAll(c => c.ID == connection.ID);
-            EmbeddedViewService.ConnectionCount = OpenedConnectionService.OpenedConnections.Count;
             EmbeddedViewManager.CloseEmbeddedViews(connection);
 
             if (OpenedLogs.TryGetValue(connection.ID, out LogConnectionOpenedInfo opened))

@@ -11,9 +11,9 @@ namespace Daldevel.RemoteDesktopManager.Kernel
     {
         #region Properties
         /// <summary>
-        /// How many sessions are open in the program's tabs; the client keeps it up to date.
+        /// How many sessions are open (OpenedConnectionService.OpenedConnections).
         /// </summary>
-        public static int ConnectionCount { get; set; }
+        public static int ConnectionCount => OpenedConnectionService.OpenedConnections.Count;
         #endregion
 
         #region Methods
