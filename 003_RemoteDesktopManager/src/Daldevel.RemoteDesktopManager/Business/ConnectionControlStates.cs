@@ -58,8 +58,9 @@ namespace Daldevel.RemoteDesktopManager.Business
             this.CanCopyPassword = connection != null && SecurityService.CanViewPassword(connection);
             var credential = connection == null ? null : CredentialTypeService.GetInheritedCredentialConnection(connection) ?? (connection.ConnectionType == ConnectionType.Credential ? connection : null);
             bool resolvedOutside = credential != null && CredentialTypeService.IsResolvedOutside(credential);
-            this.CanCopyUserName = connection != null && (resolvedOutside || !string.IsNullOrEmpty(ConnectionService.ExtractUserName(connection, true)));
-            this.CanCopyDomain = connection != null && (resolvedOutside || !string.IsNullOrEmpty(ConnectionService.ExtractDomain(connection, true)));
+            var credentials = connection == null || resolvedOutside ? null : ConnectionService.ExtractCredentials(connection, true, false);
+            this.CanCopyUserName = connection != null && (resolvedOutside || !string.IsNullOrEmpty(credentials?.UserName));
+            this.CanCopyDomain = connection != null && (resolvedOutside || !string.IsNullOrEmpty(credentials?.Domain));
             this.CanCopyOTP = connection != null && !string.IsNullOrEmpty(connection.OTP?.Key);
             this.CanOpenUrl = connection != null && !string.IsNullOrEmpty(connection.WebBrowserUrl);
             this.CanCloseConnection = connections.Any(ConnectionService.CanCloseConnection);
