@@ -89,7 +89,7 @@ namespace Daldevel.RemoteDesktopManager.Kernel
         /// </summary>
         public static string ExtractDomain(Connection connection, bool applyCredentials)
         {
-            return ResolvedCredentialsOf(connection, applyCredentials).Domain;
+            return ExtractCredentials(connection, applyCredentials, false)?.Domain;
         }
 
         /// <summary>
@@ -97,7 +97,7 @@ namespace Daldevel.RemoteDesktopManager.Kernel
         /// </summary>
         public static string ExtractPassword(Connection connection, bool applyCredentials)
         {
-            return ResolvedCredentialsOf(connection, applyCredentials).Password;
+            return ExtractCredentials(connection, applyCredentials, false)?.Password;
         }
 
         /// <summary>
@@ -105,7 +105,7 @@ namespace Daldevel.RemoteDesktopManager.Kernel
         /// </summary>
         public static string ExtractUserName(Connection connection, bool applyCredentials)
         {
-            return ResolvedCredentialsOf(connection, applyCredentials).UserName;
+            return ExtractCredentials(connection, applyCredentials, false)?.UserName;
         }
 
         /// <summary>
@@ -324,7 +324,7 @@ namespace Daldevel.RemoteDesktopManager.Kernel
 
         /// <summary>
         /// The user name, domain and password that the entry connects with (see ResolvedCredentialsOf), or null when its credential entry's resolver fails
-        /// or stops (a licence check, a cancelled prompt).
+        /// or stops (a licence check, a cancelled prompt); with resolve, the passwords that the data source keeps apart decrypted.
         /// </summary>
         public static CredentialInfo ExtractCredentials(Connection connection, bool applyCredentials, bool resolve)
         {
@@ -336,18 +336,7 @@ namespace Daldevel.RemoteDesktopManager.Kernel
                 DataSourceService.ResolvePasswords(source);
             }
 
-            if (applyCredentials && source.ConnectionType == ConnectionType.Credential)
-            {
-                return CredentialTypeService.GetCredentialResolved(source, connection, CredentialRepositoryDestination.Default, CredentialResolveMode.None);
-            }
-
-            var credentials = CredentialsOf(source);
-            return new CredentialInfo
-            {
-                Domain = credentials.Domain,
-                UserName = credentials.UserName,
-                Password = credentials.Password,
-            };
+            return ResolvedCredentialsOf(source, connection, applyCredentials, CredentialResolveMode.None);
         }
 
         public static string ExtractHostName(Connection connection, bool applyCredentials)
@@ -486,10 +475,10 @@ namespace Daldevel.RemoteDesktopManager.Kernel
             var prepared = copy ? connection.Copy() : connection;
             if (applyCredentials && !string.IsNullOrEmpty(connection.CredentialConnectionID))
             {
-                var credentials = ResolvedCredentialsOf(connection, true, credentialResolveMode == CredentialResolveMode.Resolving ? CredentialResolveMode.None : credentialResolveMode);
-                prepared.SetUserName(credentials.UserName);
-                prepared.SetPassword(credentials.Password);
-                prepared.Domain = credentials.Domain;
+                var credentials = ResolvedCredentialsOf(GetCredentialSource(connection, true), connection, true, credentialResolveMode == CredentialResolveMode.Resolving ? CredentialResolveMode.None : credentialResolveMode);
+                prepared.SetUserName(credentials?.UserName);
+                prepared.SetPassword(credentials?.Password);
+                prepared.Domain = credentials?.Domain;
             }
 
             return prepared;
@@ -645,19 +634,24 @@ namespace Daldevel.RemoteDesktopManager.Kernel
         }
 
         /// <summary>
-        /// The user name, password and domain that the entry connects with. With applyCredentials, a credential entry (the one the entry
-        /// is linked to, or the entry itself) gives those of its resolver (empty when it fails); otherwise they come from where the kind keeps them.
+        /// The user name, password and domain that the entry connects with, read from <paramref name="source"/> (GetCredentialSource). With
+        /// applyCredentials, a credential entry (the one the entry is linked to, or the entry itself) gives those of its resolver (null when
+        /// it fails); otherwise they come from where the kind keeps them.
         /// </summary>
-        private static (string UserName, string Password, string Domain) ResolvedCredentialsOf(Connection connection, bool applyCredentials, CredentialResolveMode resolveMode = CredentialResolveMode.None)
+        private static CredentialInfo ResolvedCredentialsOf(Connection source, Connection connection, bool applyCredentials, CredentialResolveMode resolveMode)
         {
-            var source = GetCredentialSource(connection, applyCredentials);
-            if (!applyCredentials || source.ConnectionType != ConnectionType.Credential)
+            if (applyCredentials && source.ConnectionType == ConnectionType.Credential)
             {
-                return CredentialsOf(source);
+                return CredentialTypeService.GetCredentialResolved(source, connection, CredentialRepositoryDestination.Default, resolveMode);
             }
 
-            var info = CredentialTypeService.GetCredentialResolved(source, connection, CredentialRepositoryDestination.Default, resolveMode);
-            return info == null ? (null, null, null) : (info.UserName, info.Password, info.Domain);
+            var credentials = CredentialsOf(source);
+            return new CredentialInfo
+            {
+                Domain = credentials.Domain,
+                UserName = credentials.UserName,
+                Password = credentials.Password,
+            };
         }
 
         /// <summary>
