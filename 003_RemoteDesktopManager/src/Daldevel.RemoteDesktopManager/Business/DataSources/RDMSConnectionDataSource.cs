@@ -343,8 +343,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
         public override bool? SaveConnection(Connection connection)
         {
-            this.Login();
-            if (!this.IsLogged)
+            if (!this.EnsureSignedIn())
             {
                 return false;
             }
@@ -363,8 +362,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
         public override bool DeleteConnection(Connection connection)
         {
-            this.Login();
-            return this.IsLogged && this.Client.DeleteConnection(this.RepositoryID, connection.ID);
+            return this.EnsureSignedIn() && this.Client.DeleteConnection(this.RepositoryID, connection.ID);
         }
 
         /// <summary>
@@ -378,8 +376,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                 return string.IsNullOrEmpty(kept) ? this.Engine.DataSourceSettings : Managers.SerializationManager.LoadObjectFromString<DataSourceSettings>(kept);
             }
 
-            this.Login();
-            if (!this.IsLogged)
+            if (!this.EnsureSignedIn())
             {
                 return base.GetDataSourceSettings();
             }
@@ -397,8 +394,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
         public override void SaveDataSourceSettings(DataSourceSettings settings)
         {
-            this.Login();
-            if (!this.IsLogged)
+            if (!this.EnsureSignedIn())
             {
                 return;
             }
