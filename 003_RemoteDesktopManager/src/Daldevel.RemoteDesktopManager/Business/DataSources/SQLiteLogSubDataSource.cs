@@ -49,7 +49,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                 return;
             }
 
-            ConnectionLogEntity entity = this.Read(null).FirstOrDefault(e => e.ID == id);
+            ConnectionLogEntity entity = this.Read(log.Connection?.ID).FirstOrDefault(e => e.ID == id);
             if (entity == null)
             {
                 return;
