@@ -141,9 +141,13 @@ namespace RemoteDesktopManager.Tests.Client
 
         /// <summary>
         /// Runs the action as a click runs it, from the GTK main loop; what it throws, there or in a signal handler, fails the test.
+        /// It runs without xunit's synchronization context, as the program does: that context would count a session's
+        /// BackgroundWorker as a test still running and end the test on another thread than WebKit's.
         /// </summary>
         internal static void RunInMainLoop(Action action)
         {
+            var context = System.Threading.SynchronizationContext.Current;
+            System.Threading.SynchronizationContext.SetSynchronizationContext(null);
             Exception error = null;
             GLib.UnhandledExceptionHandler unhandled = args =>
             {
@@ -175,6 +179,7 @@ namespace RemoteDesktopManager.Tests.Client
                 return false;
             });
             Gtk.Application.Run();
+            System.Threading.SynchronizationContext.SetSynchronizationContext(context);
             GLib.ExceptionManager.UnhandledException -= unhandled;
             if (!timedOut)
             {

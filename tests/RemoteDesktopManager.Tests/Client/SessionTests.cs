@@ -83,12 +83,12 @@ namespace RemoteDesktopManager.Tests.Client
                 var window = this.home.Start(tunnel, entry);
                 window.SelectConnection(entry);
 
-                RunInMainLoop(() => ModalAnswer.Field<Gtk.MenuItem>(new SessionMenu(window), "mnuOpenConnection").Activate());
+                ActionTests.RunInMainLoop(() => ModalAnswer.Field<Gtk.MenuItem>(new SessionMenu(window), "mnuOpenConnection").Activate());
 
                 Assert.True(ConnectionManager.CanFocusConnection(tunnel));
                 Assert.True(ConnectionManager.CanFocusConnection(entry));
                 Assert.True(Pump(() => listener.Pending()));
-                RunInMainLoop(() => { ConnectionManager.CloseConnection(entry); ConnectionManager.CloseConnection(tunnel); });
+                ActionTests.RunInMainLoop(() => { ConnectionManager.CloseConnection(entry); ConnectionManager.CloseConnection(tunnel); });
                 listener.Stop();
                 window.Destroy();
             }
@@ -152,7 +152,7 @@ namespace RemoteDesktopManager.Tests.Client
             var view = Open(window, entry);
             Assert.True(Pump(() => ((IDaldevelTerminalView)view).Terminal.TerminalControl.IsSessionConnected));
 
-            RunInMainLoop(() => UIService.Service.ExecuteMacroScript(entry, macro, ExecuteMacroScriptMode.Default));
+            ActionTests.RunInMainLoop(() => UIService.Service.ExecuteMacroScript(entry, macro, ExecuteMacroScriptMode.Default));
 
             Assert.True(Pump(() => received == "show clock"), received);
             Close(window, entry);
@@ -210,7 +210,7 @@ namespace RemoteDesktopManager.Tests.Client
         {
             var window = this.home.Start();
 
-            RunInMainLoop(() => ModalAnswer.Answering<ReportListWindow>(
+            ActionTests.RunInMainLoop(() => ModalAnswer.Answering<ReportListWindow>(
                 list =>
                 {
                     var reports = ModalAnswer.Field<Gtk.TreeView>(list, "tvReports");
@@ -234,7 +234,7 @@ namespace RemoteDesktopManager.Tests.Client
             var window = this.home.Start(entry, template);
             window.SelectConnection(entry);
 
-            RunInMainLoop(() => ModalAnswer.Answering<SelectTemplateWindow>(
+            ActionTests.RunInMainLoop(() => ModalAnswer.Answering<SelectTemplateWindow>(
                 select =>
                 {
                     Assert.False(ModalAnswer.Field<Gtk.Button>(select, "butBlankTemplate").Visible);
@@ -247,7 +247,7 @@ namespace RemoteDesktopManager.Tests.Client
             Assert.Equal("Terminal server", view.Connection.Name);
             Assert.NotEqual(entry.ID, view.Connection.ID);
             Assert.True(Pump(() => listener.Pending()));
-            RunInMainLoop(() => EmbeddedViewManager.Close(view));
+            ActionTests.RunInMainLoop(() => EmbeddedViewManager.Close(view));
             listener.Stop();
             window.Destroy();
         }
@@ -260,7 +260,7 @@ namespace RemoteDesktopManager.Tests.Client
         {
             window.SelectConnection(entry);
             Action open = () => ModalAnswer.Field<Gtk.MenuItem>(new SessionMenu(window), "mnuOpenConnection").Activate();
-            RunInMainLoop(() => ModalAnswer.Answering(comment ?? (prompt => prompt.Respond(Gtk.ResponseType.Cancel)), open));
+            ActionTests.RunInMainLoop(() => ModalAnswer.Answering(comment ?? (prompt => prompt.Respond(Gtk.ResponseType.Cancel)), open));
 
             var view = EmbeddedViewManager.GetEmbeddedView(entry);
             Assert.NotNull(view);
@@ -276,7 +276,7 @@ namespace RemoteDesktopManager.Tests.Client
         private static void Close(MainWindow window, Connection entry)
         {
             window.SelectConnection(entry);
-            RunInMainLoop(() => new SessionMenu(window).Children.OfType<Gtk.MenuItem>().Single(item => item.Label == "Close").Activate());
+            ActionTests.RunInMainLoop(() => new SessionMenu(window).Children.OfType<Gtk.MenuItem>().Single(item => item.Label == "Close").Activate());
 
             Assert.Null(EmbeddedViewManager.GetEmbeddedView(entry));
             Assert.Equal(1, window.SessionTabs.NPages);
@@ -305,7 +305,7 @@ namespace RemoteDesktopManager.Tests.Client
 
         /// <summary>
         /// Runs the GTK main loop until the condition holds, for ten seconds at most (the synchronization context is kept, as
-        /// in RunInMainLoop).
+        /// in ActionTests.RunInMainLoop).
         /// </summary>
         private static bool Pump(Func<bool> condition)
         {
@@ -334,45 +334,6 @@ namespace RemoteDesktopManager.Tests.Client
             finally
             {
                 SynchronizationContext.SetSynchronizationContext(context);
-            }
-        }
-
-        /// <summary>
-        /// Runs the action from the GTK main loop, as the program runs it: without xunit's synchronization context, which would
-        /// count a session's BackgroundWorker as a test still running and end the test on another thread than WebKit's.
-        /// </summary>
-        private static void RunInMainLoop(Action action)
-        {
-            var context = SynchronizationContext.Current;
-            SynchronizationContext.SetSynchronizationContext(null);
-            Exception error = null;
-            var ran = false;
-            var idle = GLib.Idle.Add(() =>
-            {
-                ran = true;
-                try
-                {
-                    action();
-                }
-                catch (Exception exception)
-                {
-                    error = exception;
-                }
-
-                Gtk.Application.Quit();
-                return false;
-            });
-            Gtk.Application.Run();
-            SynchronizationContext.SetSynchronizationContext(context);
-            if (!ran)
-            {
-                GLib.Source.Remove(idle);
-                Assert.True(ran, "the main loop was ended before the action ran");
-            }
-
-            if (error != null)
-            {
-                throw error;
             }
         }
 
