@@ -13,6 +13,7 @@ using Client.Windows.Select;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
 using Xunit;
+using static RemoteDesktopManager.Tests.Client.ModalAnswer;
 
 namespace RemoteDesktopManager.Tests.Client
 {
@@ -212,20 +213,6 @@ namespace RemoteDesktopManager.Tests.Client
         private static TPage Page<TPage>(BaseConnectionSettingsWindow settings)
         {
             return Field<Gtk.Stack>(settings, "settingsStack").Children.OfType<TPage>().Single();
-        }
-
-        private static T Field<T>(object target, string name)
-        {
-            for (var type = target.GetType(); type != null; type = type.BaseType)
-            {
-                var field = type.GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
-                if (field != null)
-                {
-                    return (T)field.GetValue(target);
-                }
-            }
-
-            throw new MissingFieldException(target.GetType().Name, name);
         }
 
         private static bool Select(Gtk.TreeView view, Gtk.TreeIter iter)

@@ -96,9 +96,21 @@ namespace RemoteDesktopManager.Tests.Client
             }
         }
 
+        /// <summary>
+        /// The private field of the target, declared by its class or by one of its base classes.
+        /// </summary>
         public static TField Field<TField>(object target, string name)
         {
-            return (TField)target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
+            for (var type = target.GetType(); type != null; type = type.BaseType)
+            {
+                var field = type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic);
+                if (field != null)
+                {
+                    return (TField)field.GetValue(target);
+                }
+            }
+
+            throw new MissingFieldException(target.GetType().Name, name);
         }
 
         public static void Call(object target, string handler)
