@@ -54,7 +54,7 @@ namespace RemoteDesktopManager.Tests.Client
                             file = Path.Combine(folder, Path.GetFileName(chooser.Filename));
                             chooser.SetFilename(file);
                             chooser.Respond(Gtk.ResponseType.Accept);
-                        }, () => Item(menu, item).Activate());
+                        }, () => MainWindowMenuTests.MenuItem(menu, item).Activate());
                         menu.Destroy();
 
                         Assert.EndsWith(masterKey.Length > 0 ? ".xml" : ".rdm", file);
@@ -90,12 +90,6 @@ namespace RemoteDesktopManager.Tests.Client
                     Directory.Delete(folder, true);
                 }
             }
-        }
-
-        private static Gtk.MenuItem Item(Gtk.Menu menu, string label)
-        {
-            var items = menu.Children.OfType<Gtk.MenuItem>().ToArray();
-            return items.FirstOrDefault(i => i.Label == label) ?? items.Select(i => i.Submenu).OfType<Gtk.Menu>().Select(m => Item(m, label)).FirstOrDefault(i => i != null);
         }
 
         // SelectImportFileWindow itself checks no file name: it answers OK with what its list holds. The import command

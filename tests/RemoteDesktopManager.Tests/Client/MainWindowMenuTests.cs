@@ -124,21 +124,24 @@ namespace RemoteDesktopManager.Tests.Client
         /// </summary>
         internal static Gtk.MenuItem MenuItem(MainWindow window, string label)
         {
-            Gtk.MenuItem Find(Gtk.Container shell)
-            {
-                foreach (var item in shell.Children.OfType<Gtk.MenuItem>())
-                {
-                    var found = item.Label == label ? item : item.Submenu is Gtk.Menu menu ? Find(menu) : null;
-                    if (found != null)
-                    {
-                        return found;
-                    }
-                }
+            return MenuItem(ModalAnswer.Field<Gtk.MenuBar>(window, "mnuMain"), label);
+        }
 
-                return null;
+        /// <summary>
+        /// The item of the menu (a menu bar, a session menu) that has this label, in it or in one of its submenus.
+        /// </summary>
+        internal static Gtk.MenuItem MenuItem(Gtk.MenuShell shell, string label)
+        {
+            foreach (var item in shell.Children.OfType<Gtk.MenuItem>())
+            {
+                var found = item.Label == label ? item : item.Submenu is Gtk.Menu menu ? MenuItem(menu, label) : null;
+                if (found != null)
+                {
+                    return found;
+                }
             }
 
-            return Find(ModalAnswer.Field<Gtk.MenuBar>(window, "mnuMain"));
+            return null;
         }
     }
 }
