@@ -22,6 +22,20 @@ namespace Daldevel.RemoteDesktopManager.Managers
         #region Members
         private static readonly HashSet<IEmbeddedView> Closing = new HashSet<IEmbeddedView>();
         private static readonly List<Gtk.Window> SessionWindows = new List<Gtk.Window>();
+
+        /// <summary>
+        /// The kinds of entries that open in an embedded view, each with the view that shows its session.
+        /// </summary>
+        private static readonly Dictionary<ConnectionType, Func<EmbeddedConnectionResult, BaseEmbeddedView>> Views = new Dictionary<ConnectionType, Func<EmbeddedConnectionResult, BaseEmbeddedView>>
+        {
+            [ConnectionType.SSHShell] = result => new EmbeddedSshTerminalView(result),
+            [ConnectionType.SSHTunnel] = result => new EmbeddedNativeSSHTunnelView(result),
+            [ConnectionType.NativeSshTunnel] = result => new EmbeddedNativeSSHTunnelView(result),
+            [ConnectionType.Telnet] = result => new EmbeddedTelnetTerminalView(result),
+            [ConnectionType.RDPConfigured] = result => new EmbeddedRDPView(result),
+            [ConnectionType.VNC] = result => new EmbeddedVNCView(result),
+            [ConnectionType.AppleRemoteDesktop] = result => new EmbeddedARDView(result),
+        };
         #endregion
 
         #region Properties
@@ -293,19 +307,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         /// </summary>
         public static bool SupportsEmbeddedView(Connection connection)
         {
-            switch (connection?.ConnectionType)
-            {
-                case ConnectionType.SSHShell:
-                case ConnectionType.SSHTunnel:
-                case ConnectionType.NativeSshTunnel:
-                case ConnectionType.Telnet:
-                case ConnectionType.RDPConfigured:
-                case ConnectionType.VNC:
-                case ConnectionType.AppleRemoteDesktop:
-                    return true;
-                default:
-                    return false;
-            }
+            return connection != null && Views.ContainsKey(connection.ConnectionType);
         }
 
         public static void RefreshDashboard(IConnectionSource source)
@@ -331,24 +333,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         private static BaseEmbeddedView CreateEmbeddedView(EmbeddedConnectionResult result)
         {
-            switch (result.Connection.ConnectionType)
-            {
-                case ConnectionType.SSHShell:
-                    return new EmbeddedSshTerminalView(result);
-                case ConnectionType.SSHTunnel:
-                case ConnectionType.NativeSshTunnel:
-                    return new EmbeddedNativeSSHTunnelView(result);
-                case ConnectionType.Telnet:
-                    return new EmbeddedTelnetTerminalView(result);
-                case ConnectionType.RDPConfigured:
-                    return new EmbeddedRDPView(result);
-                case ConnectionType.VNC:
-                    return new EmbeddedVNCView(result);
-                case ConnectionType.AppleRemoteDesktop:
-                    return new EmbeddedARDView(result);
-                default:
-                    return null;
-            }
+            return Views.TryGetValue(result.Connection.ConnectionType, out var create) ? create(result) : null;
         }
 
         private static void Collect(Widget widget, List<IEmbeddedView> views)
