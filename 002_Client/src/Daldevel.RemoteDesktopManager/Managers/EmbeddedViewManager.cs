@@ -228,15 +228,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             var notebook = (UIManager.FrmMain as MainWindow)?.SessionTabs;
             if (notebook == null || result.Mode == OpenConnectionMode.External || result.Mode == OpenConnectionMode.FullScreen)
             {
-                var window = new Gtk.Window(title) { DefaultWidth = 1024, DefaultHeight = 700 };
-                window.Add(view);
-                window.DeleteEvent += (sender, args) =>
-                {
-                    args.RetVal = true;
-                    ActionManager.CloseConnection(view.Connection);
-                };
-                SessionWindows.Add(window);
-                window.ShowAll();
+                Gtk.Window window = AddWindow(view, title, () => ActionManager.CloseConnection(view.Connection));
                 if (result.Mode == OpenConnectionMode.FullScreen)
                 {
                     window.Fullscreen();
@@ -260,15 +252,12 @@ namespace Daldevel.RemoteDesktopManager.Managers
             var notebook = (UIManager.FrmMain as MainWindow)?.SessionTabs;
             if (notebook == null)
             {
-                var window = new Gtk.Window(descriptor.Name) { DefaultWidth = 1024, DefaultHeight = 700 };
-                window.Add(view);
-                SessionWindows.Add(window);
-                window.DeleteEvent += (sender, args) => Close(view);
-                window.ShowAll();
-                return;
+                AddWindow(view, descriptor.Name, () => Close(view));
             }
-
-            AddTab(notebook, view, descriptor.Name, () => Close(view));
+            else
+            {
+                AddTab(notebook, view, descriptor.Name, () => Close(view));
+            }
         }
 
         /// <summary>
@@ -329,6 +318,23 @@ namespace Daldevel.RemoteDesktopManager.Managers
             notebook.AppendPage(view, tab);
             view.ShowAll();
             notebook.CurrentPage = notebook.PageNum(view);
+        }
+
+        /// <summary>
+        /// Shows the view in a window of its own, whose close button runs close (which takes the view and the window away).
+        /// </summary>
+        private static Gtk.Window AddWindow(Widget view, string title, System.Action close)
+        {
+            var window = new Gtk.Window(title) { DefaultWidth = 1024, DefaultHeight = 700 };
+            window.Add(view);
+            window.DeleteEvent += (sender, args) =>
+            {
+                args.RetVal = true;
+                close();
+            };
+            SessionWindows.Add(window);
+            window.ShowAll();
+            return window;
         }
 
         private static BaseEmbeddedView CreateEmbeddedView(EmbeddedConnectionResult result)
