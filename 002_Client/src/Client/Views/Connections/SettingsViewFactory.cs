@@ -47,29 +47,25 @@ namespace Client.Views.Connections
         /// </summary>
         public bool HasEditor(object descriptor)
         {
-            for (Type descriptorType = descriptor?.GetType(); descriptorType != null; descriptorType = descriptorType.BaseType)
-            {
-                if (this.Editors.ContainsKey(descriptorType))
-                {
-                    return true;
-                }
-            }
-
-            return false;
+            return this.EditorOf(descriptor) != null;
         }
 
         public Gtk.Widget Create(object descriptor, Connection connection)
         {
-            if (descriptor == null)
-            {
-                return null;
-            }
+            Type viewType = this.EditorOf(descriptor);
+            return viewType == null ? null : (Gtk.Widget)Activator.CreateInstance(viewType, connection);
+        }
 
-            for (Type descriptorType = descriptor.GetType(); descriptorType != null; descriptorType = descriptorType.BaseType)
+        /// <summary>
+        /// The view type that edits the descriptor: the editor of its type or of the nearest base type that has one; null when none does.
+        /// </summary>
+        private Type EditorOf(object descriptor)
+        {
+            for (Type descriptorType = descriptor?.GetType(); descriptorType != null; descriptorType = descriptorType.BaseType)
             {
                 if (this.Editors.TryGetValue(descriptorType, out Type viewType))
                 {
-                    return (Gtk.Widget)Activator.CreateInstance(viewType, connection);
+                    return viewType;
                 }
             }
 
