@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using Client.Helpers;
 using Client.Views.DataSources;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
@@ -14,6 +15,16 @@ namespace Client.Windows.DataSource
         #region Variables
         [Builder.Object] private readonly Box boxView;
         private readonly BaseDataSourceView view;
+
+        /// <summary>
+        /// The kinds of data sources that the window edits, each with the view of its kind.
+        /// </summary>
+        private static readonly Dictionary<Type, Func<BaseConnectionDataSource, BaseDataSourceView>> Views = new Dictionary<Type, Func<BaseConnectionDataSource, BaseDataSourceView>>
+        {
+            [typeof(SQLiteConnectionDataSource)] = dataSource => new SQLiteConnectionView(dataSource),
+            [typeof(RDMSConnectionDataSource)] = dataSource => new RDMSConnectionView(dataSource, false),
+            [typeof(HubConnectionDataSource)] = dataSource => new HubConnectionView(dataSource),
+        };
         #endregion
 
         #region Constructors
@@ -43,22 +54,17 @@ namespace Client.Windows.DataSource
         /// </summary>
         public static bool CanEdit(BaseConnectionDataSource dataSource)
         {
-            return dataSource is SQLiteConnectionDataSource || dataSource is RDMSConnectionDataSource || dataSource is HubConnectionDataSource;
+            return Views.ContainsKey(dataSource.GetType());
         }
 
         private static BaseDataSourceView CreateView(BaseConnectionDataSource dataSource)
         {
-            switch (dataSource)
+            if (!Views.TryGetValue(dataSource.GetType(), out var create))
             {
-                case SQLiteConnectionDataSource _:
-                    return new SQLiteConnectionView(dataSource);
-                case RDMSConnectionDataSource _:
-                    return new RDMSConnectionView(dataSource, false);
-                case HubConnectionDataSource _:
-                    return new HubConnectionView(dataSource);
-                default:
-                    throw new NotSupportedException(dataSource.TypeName);
+                throw new NotSupportedException(dataSource.TypeName);
             }
+
+            return create(dataSource);
         }
         #endregion
 
