@@ -215,7 +215,7 @@ namespace RemoteDesktopManager.Tests.Client
             return Field<Gtk.Stack>(settings, "settingsStack").Children.OfType<TPage>().Single();
         }
 
-        private static bool Select(Gtk.TreeView view, Gtk.TreeIter iter)
+        internal static bool Select(Gtk.TreeView view, Gtk.TreeIter iter)
         {
             view.Selection.SelectIter(iter);
             return true;
@@ -227,7 +227,7 @@ namespace RemoteDesktopManager.Tests.Client
             return true;
         }
 
-        private static Gtk.MenuItem SessionMenuItem(MainWindow window, string label)
+        internal static Gtk.MenuItem SessionMenuItem(MainWindow window, string label)
         {
             return new SessionMenu(window).Children.OfType<Gtk.MenuItem>().Single(item => item.Label == label);
         }

@@ -214,7 +214,7 @@ namespace RemoteDesktopManager.Tests.Client
                 list =>
                 {
                     var reports = ModalAnswer.Field<Gtk.TreeView>(list, "tvReports");
-                    reports.Model.Foreach((model, path, iter) => model.GetValue(iter, 2) is VPNEntryUsageReportDescriptor && SelectRow(reports, iter));
+                    reports.Model.Foreach((model, path, iter) => model.GetValue(iter, 2) is VPNEntryUsageReportDescriptor && EntryKindTests.Select(reports, iter));
                     ModalAnswer.Field<Gtk.Button>(list, "btnOk").Click();
                 },
                 () => ActionStateManager.ReportsState.Command(window)));
@@ -276,17 +276,11 @@ namespace RemoteDesktopManager.Tests.Client
         private static void Close(MainWindow window, Connection entry)
         {
             window.SelectConnection(entry);
-            ActionTests.RunInMainLoop(() => new SessionMenu(window).Children.OfType<Gtk.MenuItem>().Single(item => item.Label == "Close").Activate());
+            ActionTests.RunInMainLoop(() => EntryKindTests.SessionMenuItem(window, "Close").Activate());
 
             Assert.Null(EmbeddedViewManager.GetEmbeddedView(entry));
             Assert.Equal(1, window.SessionTabs.NPages);
             Assert.False(ConnectionManager.CanFocusConnection(entry));
-        }
-
-        private static bool SelectRow(Gtk.TreeView tree, Gtk.TreeIter iter)
-        {
-            tree.Selection.SelectIter(iter);
-            return true;
         }
 
         private static int FreePort()
