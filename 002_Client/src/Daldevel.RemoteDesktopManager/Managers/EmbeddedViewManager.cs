@@ -22,6 +22,21 @@ namespace Daldevel.RemoteDesktopManager.Managers
         #region Members
         private static readonly HashSet<IEmbeddedView> Closing = new HashSet<IEmbeddedView>();
         private static readonly List<Gtk.Window> SessionWindows = new List<Gtk.Window>();
+
+        /// <summary>
+        /// The kinds of entries that open in an embedded view, each with the view that shows its session.
+        /// </summary>
+        private static readonly Dictionary<ConnectionType, Func<EmbeddedConnectionResult, BaseEmbeddedView>> Views = new Dictionary<ConnectionType, Func<EmbeddedConnectionResult, BaseEmbeddedView>>
+        {
+            [ConnectionType.SSHShell] = result => new EmbeddedSshTerminalView(result),
+            [ConnectionType.SSHTunnel] = result => new EmbeddedNativeSSHTunnelView(result),
+            [ConnectionType.NativeSshTunnel] = result => new EmbeddedNativeSSHTunnelView(result),
+            [ConnectionType.Telnet] = result => new EmbeddedTelnetTerminalView(result),
+            [ConnectionType.RDPConfigured] = result => new EmbeddedRDPView(result),
+            [ConnectionType.VNC] = result => new EmbeddedVNCView(result),
+            [ConnectionType.AppleRemoteDesktop] = result => new EmbeddedARDView(result),
+            [ConnectionType.SolroTiarkDashboard] = result => new EmbeddedSolroTiarkDashboardView(result),
+        };
         #endregion
 
         #region Properties
@@ -214,15 +229,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             var notebook = (UIManager.FrmMain as MainWindow)?.SessionTabs;
             if (notebook == null || result.Mode == OpenConnectionMode.External || result.Mode == OpenConnectionMode.FullScreen)
             {
-                var window = new Gtk.Window(title) { DefaultWidth = 1024, DefaultHeight = 700 };
-                window.Add(view);
-                window.DeleteEvent += (sender, args) =>
-                {
-                    args.RetVal = true;
-                    ActionManager.CloseConnection(view.Connection);
-                };
-                SessionWindows.Add(window);
-                window.ShowAll();
+                Gtk.Window window = AddWindow(view, title, () => ActionManager.CloseConnection(view.Connection));
                 if (result.Mode == OpenConnectionMode.FullScreen)
                 {
                     window.Fullscreen();
@@ -246,15 +253,12 @@ namespace Daldevel.RemoteDesktopManager.Managers
             var notebook = (UIManager.FrmMain as MainWindow)?.SessionTabs;
             if (notebook == null)
             {
-                var window = new Gtk.Window(descriptor.Name) { DefaultWidth = 1024, DefaultHeight = 700 };
-                window.Add(view);
-                SessionWindows.Add(window);
-                window.DeleteEvent += (sender, args) => Close(view);
-                window.ShowAll();
-                return;
+                AddWindow(view, descriptor.Name, () => Close(view));
             }
-
-            AddTab(notebook, view, descriptor.Name, () => Close(view));
+            else
+            {
+                AddTab(notebook, view, descriptor.Name, () => Close(view));
+            }
         }
 
         /// <summary>
@@ -293,20 +297,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         /// </summary>
         public static bool SupportsEmbeddedView(Connection connection)
         {
-            switch (connection?.ConnectionType)
-            {
-                case ConnectionType.SSHShell:
-                case ConnectionType.SSHTunnel:
-                case ConnectionType.NativeSshTunnel:
-                case ConnectionType.Telnet:
-                case ConnectionType.RDPConfigured:
-                case ConnectionType.VNC:
-                case ConnectionType.AppleRemoteDesktop:
-                case ConnectionType.SolroTiarkDashboard:
-                    return true;
-                default:
-                    return false;
-            }
+            return connection != null && Views.ContainsKey(connection.ConnectionType);
         }
 
         public static void RefreshDashboard(IConnectionSource source)
@@ -330,28 +321,26 @@ namespace Daldevel.RemoteDesktopManager.Managers
             notebook.CurrentPage = notebook.PageNum(view);
         }
 
+        /// <summary>
+        /// Shows the view in a window of its own, whose close button runs close (which takes the view and the window away).
+        /// </summary>
+        private static Gtk.Window AddWindow(Widget view, string title, System.Action close)
+        {
+            var window = new Gtk.Window(title) { DefaultWidth = 1024, DefaultHeight = 700 };
+            window.Add(view);
+            window.DeleteEvent += (sender, args) =>
+            {
+                args.RetVal = true;
+                close();
+            };
+            SessionWindows.Add(window);
+            window.ShowAll();
+            return window;
+        }
+
         private static BaseEmbeddedView CreateEmbeddedView(EmbeddedConnectionResult result)
         {
-            switch (result.Connection.ConnectionType)
-            {
-                case ConnectionType.SSHShell:
-                    return new EmbeddedSshTerminalView(result);
-                case ConnectionType.SSHTunnel:
-                case ConnectionType.NativeSshTunnel:
-                    return new EmbeddedNativeSSHTunnelView(result);
-                case ConnectionType.Telnet:
-                    return new EmbeddedTelnetTerminalView(result);
-                case ConnectionType.RDPConfigured:
-                    return new EmbeddedRDPView(result);
-                case ConnectionType.VNC:
-                    return new EmbeddedVNCView(result);
-                case ConnectionType.AppleRemoteDesktop:
-                    return new EmbeddedARDView(result);
-                case ConnectionType.SolroTiarkDashboard:
-                    return new EmbeddedSolroTiarkDashboardView(result);
-                default:
-                    return null;
-            }
+            return Views.TryGetValue(result.Connection.ConnectionType, out var create) ? create(result) : null;
         }
 
         private static void Collect(Widget widget, List<IEmbeddedView> views)
