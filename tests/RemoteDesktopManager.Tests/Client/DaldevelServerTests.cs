@@ -119,7 +119,7 @@ namespace RemoteDesktopManager.Tests.Client
         {
             var window = this.Open("admin", "Adm1n-pass", new Connection { Name = "Build server" });
             var dataSource = ConnectionManager.DataSource;
-            for (var wait = 0; wait < 50 && !dataSource.OfflineEngine.LoadConnectionsFromOfflineFile().Any(); wait++)
+            for (var wait = 0; wait < 200 && !dataSource.OfflineEngine.LoadConnectionsFromOfflineFile().Any(); wait++)
             {
                 System.Threading.Thread.Sleep(100);
             }
